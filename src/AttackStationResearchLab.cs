@@ -1,0 +1,10 @@
+using System;
+
+[System.Serializable]
+public class AttackStationResearchLab
+{
+	public AttackStationResearchLab()
+	{
+
+	}
+}

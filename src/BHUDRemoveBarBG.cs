@@ -1,0 +1,60 @@
+/*
+ * Tints the background image with _defaultColor and places it over the building's blocking center.
+ * The height is half the footprint's y size times fixed factors, plus _offsetYPosition. For walls,
+ * hide uses forceHide in place of the normal base hide.
+ */
+using UnityEngine;
+using UnityEngine.UI;
+
+public class BHUDRemoveBarBG : BHUD
+{
+  public Color _defaultColor = Color.white;
+
+  public override void init()
+  {
+    base.init();
+
+    gameObject.GetComponent<Image>().color = _defaultColor;
+    setPositionInMiddleTop();
+    show();
+  }
+
+  public override void setPositionInMiddleTop()
+  {
+    Point totalSize = _bmEntity.getCommonModel().getTotalSize();
+    transform.position = totalSize.y * 0.5f * Vector3.up * 0.16375f * 0.5f + Vector3.up * _offsetYPosition;
+
+    float posX = _bmEntity.getBlockingCenter().x;
+    float posY = _bmEntity.getBlockingCenter().y;
+    CSTransform.setPosition(transform, posX, posY + transform.position.y);
+  }
+
+  public override void show()
+  {
+    if (_bmEntity != null)
+    {
+      base.show();
+    }
+  }
+
+  public override void hide()
+  {
+    if (_bmEntity != null)
+    {
+      // Both wall TIDs take forceHide and return early, so base.hide never runs for them.
+      if (_bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_WALL ||
+          _bmEntity.getCommonModel().getTID() == TID.TID_BUILDING_STONE_WALL)
+      {
+        forceHide();
+        return;
+      }
+    }
+    base.hide();
+  }
+
+  private bool moveBuilding(bool canBuild)
+  {
+    setPositionInMiddleTop();
+    return true;
+  }
+}

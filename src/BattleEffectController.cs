@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class BattleEffectController {
+
+    public BattleEffectController(){
+
+    }
+
+    public virtual void clear()
+    {
+
+    }
+}

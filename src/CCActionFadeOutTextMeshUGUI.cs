@@ -1,0 +1,16 @@
+/*
+ * An empty MonoBehaviour whose Start and Update do nothing.
+ */
+using UnityEngine;
+
+public class CCActionFadeOutTextMeshUGUI : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}

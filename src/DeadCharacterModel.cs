@@ -1,0 +1,282 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class DeadCharacterModel : BaseModel<DeadCharacterModel> , ICommonModel
+{
+    public string Name;
+    public TID TID;
+    public string ExportName;
+    public string ExportNameBase;
+
+    public string getName()
+    {
+        return Name;
+    }
+
+    public string getNameTID()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public TID getTID()
+    {
+        return TID;
+    }
+
+    public string getDescription()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getLevel()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getTHNextLevel()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getAttackStationLevelReq()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public EResource getResourceCost()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public EResource getResourceCost2()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public string getResourceCostStr()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public EResource getResourceProduced()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public EResource getManaResource()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public string getBuildResource()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public string getBuildResource2()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getResourcePerHour()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getCost()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getCost2()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getUpgradeCost()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getUpgradeCost2()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getHitPoints()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getHousingSpace()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public string getExportNameBase()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public string getExportName()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public string getExportNameDestroyed()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Point getBlockSize()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public Point getTotalSize()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getTotalUpgradeInSec()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getTotalUpgradeInSec(int level)
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getTotalRemoveInSec()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getConstructionXP()
+    {
+        throw new System.NotImplementedException();
+    }
+
+	public ICommonModel getNextLevel(){
+		throw new System.NotImplementedException ();
+	}
+
+    public ICommonModel getCMLevel(int level)
+    {
+        throw new System.NotImplementedException();
+    }
+
+	public ICommonModel getLastLevel(){
+		throw new System.NotImplementedException ();
+	}
+
+    public int getMinRange()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getMaxRange()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool isPassable()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public float getAttackSpeed()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public float getDamage()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public float getDuration()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public UnityEngine.Sprite getUIBigSprite()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public UnityEngine.Sprite getUISprite()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public TID getTIDType()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public string getQuality()
+    {
+        return string.Empty;
+    }
+
+    public int getElementTier()
+    {
+        return 0;
+    }
+
+    public int getTrapHousingSpace()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getCardsReq()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public float getTrainingTime()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getTrainCost()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public EResource getTrainResource()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool detectedByMindController()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public bool convertibleByMindController()
+    {
+        throw new System.NotImplementedException();
+    }
+
+    public int getQuestMustUse()
+    {
+        throw new System.NotImplementedException();
+    }
+
+	public int getTHLevel(){
+		throw new System.NotImplementedException ();
+	}
+
+	public int getUsageLevel(){
+		throw new System.NotImplementedException ();
+	}
+
+    public int getEnergyTimeSec()
+    {
+        return 0;
+    }
+}

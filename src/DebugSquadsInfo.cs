@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public class DebugSquadsInfo {
+	public TID unitType;
+	public int unitsLevel;
+}

@@ -1,0 +1,15 @@
+namespace EvtaDor.Quest
+{
+    public class GUIQuestDialog : GUIDialogContent
+    {
+        protected override void init()
+        {
+            base.init();
+        }
+
+        protected override void updateData()
+        {
+            base.updateData();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace EvtaDor.Tutorial {
+    public enum TutorialScreenCharacterImage
+    {
+        woman,
+        woman_scared,
+        bandit,
+        size
+    }
+}

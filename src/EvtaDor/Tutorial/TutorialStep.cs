@@ -1,0 +1,6 @@
+namespace EvtaDor.Tutorial
+{
+	public class TutorialStep : UserHelperStateMachine
+	{
+	}
+}

@@ -1,0 +1,14 @@
+/*
+ * Serializable entry linking a building TID to its list of action button types.
+ */
+using UnityEngine;
+using EvtaDor.App;
+using System.Collections.Generic;
+
+[System.Serializable]
+public class GUIBuildingButtonsINFO
+{
+	public TID typeBuilding;
+	public List<GUIBuildingButtonsManager.TYPE_BUTTON> buttons;
+
+}

@@ -1,0 +1,59 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GUICreateClanSelectorIconColor : GUICreateClanSelector 
+{
+	private int createdElements = 5;
+
+	public override void initElements(int initialIndex = 1, bool disableButtons = false)
+	{
+		base.initElements(initialIndex, disableButtons);
+
+        _totalElements = ClanFlagModel.getAllColors().Count;
+
+		for(int i= 0; i < createdElements; i++)
+		{
+			int currentElement = (_currentIndex - 2 + i)%_totalElements;
+			currentElement = currentElement <= 0 ? _totalElements + currentElement : currentElement;
+
+            _listObjects.GetChild(i).GetComponent<Image>().color = ClanFlagModel.getColor(currentElement);
+            _listObjects.GetChild(i).GetComponent<Image>().name = "" + currentElement;
+        }
+
+        transform.parent.Find("IconSelector").GetComponent<GUICreateClanSelector>().OnNewIndex += onChangeIcon;
+	}
+	
+	public override void newIndex(bool left)
+	{
+		int currentElement = 0;
+		
+		if(left)
+		{
+			currentElement = (_currentIndex - 2)%_totalElements;
+			currentElement = currentElement <= 0 ? _totalElements + currentElement : currentElement;
+			
+            _listObjects.GetChild(createdElements - 1).GetComponent<Image>().color = ClanFlagModel.getColor(currentElement);
+            _listObjects.GetChild(createdElements - 1).GetComponent<Image>().name = "" + currentElement;
+        }
+		else
+		{
+			currentElement = (_currentIndex + 2)%_totalElements;
+			currentElement = currentElement == 0 ? _totalElements : currentElement;
+
+            _listObjects.GetChild(0).GetComponent<Image>().color = ClanFlagModel.getColor(currentElement);
+            _listObjects.GetChild(0).GetComponent<Image>().name = "" + currentElement;
+        }
+
+		base.newIndex(left);
+	}
+
+    public void onChangeIcon(int currentIndex, int numElemnts)
+    {
+        Sprite icon = ClanFlagModel.getIconUI(currentIndex);
+
+        for (int i = 0; i < createdElements; ++i)
+        {
+            _listObjects.GetChild(i).GetComponent<Image>().sprite = icon;
+        }
+    }
+}

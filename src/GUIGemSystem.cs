@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+public class GUIGemSystem : MonoBehaviour
+{
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Prot2D.Entities;
+
+public class GUIRankClanHonorReward : MonoBehaviour
+{
+    private GUIClanBadge _clanBadge;
+
+    public void init(GUIRankClanHonorElement parent)
+    {
+        _clanBadge = transform.Find("ClanIcon").GetComponent<GUIClanBadge>();
+    }
+
+    public void updateData(ClanInfo clanInfo, ClanHonorModel model, bool block)
+    {
+        clanInfo.honor = model.Points;
+        _clanBadge.setUp(clanInfo);
+    }
+}

@@ -1,0 +1,26 @@
+using UnityEngine;
+using TMPro;
+using Prot2D.Networking;
+using Prot2D.Util;
+
+public class GUISceneActivationBattleLog : GUISceneActivation {
+
+    protected override void Awake() {
+        base.Awake();
+    }
+
+    public override void sceneLoaded(GameScene gameScene)
+    {
+        base.sceneLoaded(gameScene);
+        if (this.gameObject.activeSelf)
+        {
+            bool activate = Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().getReplays().Count > 0;
+            if (!activate)
+            {
+                this.gameObject.SetActive(activate);
+            }
+
+
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using UnityEngine;
+using TMPro;
+using Prot2D.Networking;
+using Prot2D.Util;
+
+public class GUISceneActivationCardShopButton : GUISceneActivation {
+
+    
+	protected override void Awake () {
+        base.Awake();
+    }
+
+    public override void sceneLoaded(GameScene gameScene)
+    {
+        base.sceneLoaded(gameScene);
+        if (this.gameObject.activeSelf)
+        {
+            bool activate = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel() >= BaseModel<GlobalsModel>.FindByName("LEVEL_REQUIRED_TO_MULTIPLAYER_ATTACK").NumberValue;
+            Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnPlayerLevelChanged -= this.onLevelUp;
+            if (!activate)
+            {
+                Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnPlayerLevelChanged += this.onLevelUp;
+            }
+            this.gameObject.SetActive(activate);
+        }
+    }
+
+    private void onLevelUp(int level)
+    {
+        this.sceneLoaded(SceneManager.Instance.getCurScene());
+    }
+}

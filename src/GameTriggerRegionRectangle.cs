@@ -1,0 +1,30 @@
+using UnityEngine;
+
+internal class GameTriggerRegionRectangle : GameTriggerRegion
+{
+    private Rectangle rect;
+
+    public GameTriggerRegionRectangle(Vector2 bottomLeft, Vector2 topRight)
+    :base()
+    {
+        this.rect = new Rectangle(bottomLeft, topRight.x - bottomLeft.x, topRight.y - bottomLeft.y);
+    }
+
+    public override bool isTouching(Vector2 pos, float EntityRadius)
+    {
+        if (EntityRadius != 0)
+        {
+            Vector2 rectPos = new Vector2(pos.x - EntityRadius*.5f, pos.y - EntityRadius*.5f);
+            Rectangle rectToTest = new Rectangle(rectPos, EntityRadius, EntityRadius);
+            return rect.Overlap(rectToTest,true);
+        }
+        else
+        {
+            return rect.Contain(pos);
+        }
+    }
+
+    public override void render()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System.Collections.Generic;
+
+namespace GarnoVik.Replay{
+	public class AscendingOrderComparerReplayLog : IComparer<IShortReplayLog> {
+		public int Compare(IShortReplayLog x, IShortReplayLog y) {
+			if (x.getExpireTime() <= y.getExpireTime())
+				return -1;
+			else
+				return 1;
+		}
+	}	
+}

@@ -1,0 +1,53 @@
+public class GoalAffectedByAttackBuildingSpell : global::GoalComposite
+{
+	private global::Point centerCell;
+	private global::AttackBuildingSpell spell;
+	public GoalAffectedByAttackBuildingSpell(global::Unit pUnit, global::AttackBuildingSpell spell) : base(pUnit, global::GoalType.goal_affected_by_attack_building_spell)
+    {
+		this.spell = spell;
+    }
+
+	public override void activate()
+	{
+		if(this.spell.getTarget() != null && !this.spell.getTarget().isDisabled())
+		{
+			this.owner.getSensorMem().setActive(true);
+			this.owner.getTargetSys().setActive(true);
+			this.status = global::Goal.GoalResults.active;
+			this.owner.getPathPlanner().setCanJumpWalls(true);
+			this.owner.getPathPlanner().setDestinationPos(this.owner.getPos());
+			this.owner.getTargetSys().setTarget(this.spell.getTarget(), true);
+			this.owner.getPathPlanner().clearPath();
+			base.removeAllSubgoals();
+			global::GoalAttackTarget goalAttackTarget = global::PoolSystem.GAttackTargetPool.newObject();
+			goalAttackTarget.init(this.owner);
+			base.addSubgoal(goalAttackTarget);
+		}
+		else
+		{
+			this.status = global::Goal.GoalResults.completed;
+		}
+	}
+
+	public override global::Goal.GoalResults process()
+	{
+		this.activateIfInactive();
+		this.status = base.processSubgoals();
+		if(this.status == global::Goal.GoalResults.failed && this.spell.getTarget() != null && !this.spell.getTarget().isDisabled())
+		{
+			this.activate();
+		}
+		return this.status;
+	}
+
+	public override void terminate()
+	{
+		this.owner.getPathPlanner().setDefaultCanJumpWalls();
+	}
+
+	public override bool handleMessage(global::Telegram msg)
+	{
+		base.forwardMessageToFrontMostSubgoal(msg);
+        return false;
+    }
+}

@@ -1,0 +1,53 @@
+public class GoalFollowPath : global::GoalComposite
+{
+	private System.Collections.Generic.List<global::PathEdge> path;
+	private global::GoalTraverseEdge goalTraverseEdge;
+	private global::PathEdge edge;
+	public GoalFollowPath(global::Unit pUnit, System.Collections.Generic.List<global::PathEdge> path) : base(pUnit, global::GoalType.goal_follow_path)
+    {
+		this.path = path;
+		this.goalTraverseEdge = new global::GoalTraverseEdge(null);
+		base.addSubgoal(this.goalTraverseEdge);
+	}
+
+	public override void activate()
+	{
+		if(this.path != null && this.path.Count != 0)
+		{
+			this.status = global::Goal.GoalResults.active;
+			this.edge = this.path[0];
+			this.path.RemoveAt(0);
+			float num = this.edge.destination.x - this.edge.source.x;
+			float yOffset = this.edge.destination.y - this.edge.source.y;
+			this.owner.face(num, yOffset);
+			this.owner.getAnimSys().setAnim(this.owner.orientation, 0);
+			this.goalTraverseEdge.init(this.owner, this.edge, this.path.Count == 0);
+		}
+		else
+		{
+			base.removeAllSubgoals();
+			this.status = global::Goal.GoalResults.completed;
+		}
+	}
+
+	public override global::Goal.GoalResults process()
+	{
+		this.activateIfInactive();
+		this.status = base.processSubgoals();
+		if(this.status == global::Goal.GoalResults.completed && this.path.Count > 0)
+		{
+			this.activate();
+		}
+		return this.status;
+	}
+
+	public override void render()
+	{
+		base.render();
+	}
+
+	public override void terminate()
+	{
+		base.removeAllSubgoals();
+	}
+}

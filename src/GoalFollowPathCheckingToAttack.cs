@@ -1,0 +1,82 @@
+public class GoalFollowPathCheckingToAttack : global::GoalComposite
+{
+	private const int STATE_WAITING_FOR_NEXT_CELL_EMPTY = 1;
+	private int state;
+	private System.Collections.Generic.Stack<global::PathEdge> path;
+	private global::PathEdge edge;
+	private global::TID tidBlockPath;
+	private float lastDirX;
+	private float lastDirY;
+	private global::GoalTraverseEdge goalTraverseEdge;
+	public GoalFollowPathCheckingToAttack() : base(null, global::GoalType.goal_follow_path_checking_to_attack)
+    {
+    }
+
+	public void init(global::Unit pUnit, System.Collections.Generic.Stack<global::PathEdge> path, bool checkByDist, global::Point targetCell)
+	{
+		this.status = global::Goal.GoalResults.inactive;
+		this.subGoal = null;
+		this.owner = pUnit;
+		this.path = path;
+		global::GridExtensions.gridSpaceToGridSpace(targetCell, global::Constants.BATTLE_MAP_GRID_SPACE, global::Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
+		if(path.Count == 0)
+		{
+			this.status = global::Goal.GoalResults.completed;
+		}
+		this.lastDirX = -1f;
+		this.lastDirY = -1f;
+		this.goalTraverseEdge = new global::GoalTraverseEdge(null);
+		base.addSubgoal(this.goalTraverseEdge);
+	}
+
+	public override void activate()
+	{
+		if(this.path.Count != 0)
+		{
+			this.status = global::Goal.GoalResults.active;
+			this.edge = this.path.Pop();
+			float num = this.edge.destination.x - this.edge.source.x;
+			float num2 = this.edge.destination.y - this.edge.source.y;
+			if(num != this.lastDirX && num2 != this.lastDirY)
+			{
+				this.owner.face(num, num2);
+				this.owner.getAnimSys().setAnim(this.owner.orientation, 0);
+				this.lastDirX = num;
+				this.lastDirY = num2;
+			}
+			this.goalTraverseEdge.init(this.owner, this.edge, this.path.Count == 0);
+		}
+		else
+		{
+			this.status = global::Goal.GoalResults.completed;
+		}
+	}
+
+	public override global::Goal.GoalResults process()
+	{
+		this.activateIfInactive();
+		if(this.status != global::Goal.GoalResults.completed)
+		{
+			this.status = base.processSubgoals();
+		}
+		if(this.status == global::Goal.GoalResults.completed && this.path.Count > 0)
+		{
+			this.activate();
+		}
+		return this.status;
+	}
+
+	public override void render()
+	{
+		base.render();
+	}
+
+	public override void terminate()
+	{
+		global::PoolSystem.stacksPool.free(this.path);
+		if(this.path == null)
+		{
+			UnityEngine.Debug.LogError("Goal Follow pat puth a path NULL! to the stackPool!");
+		}
+	}
+}

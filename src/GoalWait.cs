@@ -1,0 +1,42 @@
+public class GoalWait : global::Goal
+{
+	private float seconds;
+	public GoalWait() : base(null, global::GoalType.goal_wait)
+    {
+    }
+
+	public global::GoalWait init(global::Unit pUnit, float sec = 3.40282347E+38f)
+	{
+		this.owner = pUnit;
+		this.status = global::Goal.GoalResults.inactive;
+		this.seconds = sec;
+		return this;
+	}
+
+	public void set(float seconds)
+	{
+		this.seconds = seconds;
+	}
+
+	public override void activate()
+	{
+		this.owner.getSteering().moveToOff();
+		this.status = global::Goal.GoalResults.active;
+	}
+
+	public override global::Goal.GoalResults process()
+	{
+		this.activateIfInactive();
+		this.seconds -= UnityEngine.Time.deltaTime;
+		if(this.seconds <= 0f)
+		{
+			this.status = global::Goal.GoalResults.completed;
+		}
+		return this.status;
+	}
+
+	public override void terminate()
+	{
+		this.owner.getSteering().isMoveToOn();
+	}
+}

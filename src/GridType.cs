@@ -1,0 +1,13 @@
+public enum GridType
+{
+	NavGrid,
+	HrchyGridNavGraph,
+	SpawnProtectionArea,
+	HrchyRangeGRid,
+	BigMapGridNavGraph,
+	BigMapSectorGrid,
+	BigMapLOD1Grid,
+	BigMapLOD2Grid,
+	BigMapGrid,
+	MapScene,
+}

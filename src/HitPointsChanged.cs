@@ -1,0 +1,1 @@
+public delegate void HitPointsChanged(int curHP, int maxHP);

@@ -1,0 +1,6 @@
+public interface HousingSpaceHolder
+{
+	bool canHoldHousingSpace (int hs);
+	void addHousingSpace (int hs);
+	int getHousingSpaceAvaliable ();
+}

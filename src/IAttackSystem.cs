@@ -1,0 +1,6 @@
+public interface IAttackSystem
+{
+	SensorMemory getSensorMem ();
+	TargetingSystem getTargetSys ();
+	WeaponSystem getWeaponSys ();	
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IEntityFactory
+{
+	Unit createUnit (int unitType);
+}

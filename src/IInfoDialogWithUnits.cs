@@ -1,0 +1,4 @@
+public interface IInfoDialogWithUnits
+{
+	void removeUnit (TID tid, int level);
+}

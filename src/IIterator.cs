@@ -1,0 +1,6 @@
+public interface IIterator
+{
+	bool hasNext ();
+
+	object next ();
+}

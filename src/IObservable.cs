@@ -1,0 +1,8 @@
+using System;
+
+public interface IObservable
+{
+	void addObserver (IObserver observer);
+
+	void notifyObservers ();
+}

@@ -1,0 +1,6 @@
+using System;
+
+public interface IObserver
+{
+	void update (IObservable obs, object args);
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Facebook.MiniJSON;
+using System;
+
+public interface ISocialPlatform
+{	
+	void Initialize();
+
+	void UnAuthenticate();
+
+	string GetPlatformName();
+
+	void Authenticate( Action<bool> callback );
+}

@@ -1,0 +1,4 @@
+public interface IUnitHolder
+{
+	bool isAtBuilding (Unit u);
+}

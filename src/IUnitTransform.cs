@@ -1,0 +1,12 @@
+using System;
+
+public interface IUnitTransform
+{
+	String getUnitName();
+	
+	int getUnitLevel();
+	
+	float getTransfDuration();
+	
+	int getMaxUnits();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NotEnoughtGemsOpenShop : INotEnoughtResourcesBehaviour
+{
+    public void notEnoughtResources ()
+	{
+		SingletonMono<GUIManager>.Instance.openDialog(GUIManager.EDialogs.EnterShopDialog, null, null);
+	}
+}

@@ -1,0 +1,1 @@
+public delegate void NumTreasuresChanged(ChestModel chestModel, int nTreasures);

@@ -1,0 +1,9 @@
+using UnityEngine;
+using EvtaDor.Building;
+
+public class PreComputedBuildingTargets
+{
+	public PreComputedBuildingTargets()
+	{
+	}
+}

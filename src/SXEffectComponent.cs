@@ -1,0 +1,46 @@
+using System;
+using UnityEngine;
+using EvtaDor.Effects;
+
+public abstract class SXEffectComponent : MonoBehaviour
+{
+    public abstract int Id { get; }
+    protected EffectModel model;
+
+    public SXEffect Parent
+    {
+        get { return parent; }
+    }
+    [HideInInspector]
+    public SXEffect.EState State;
+    public int Index { get; set; }
+
+    private SXEffect parent;
+    protected virtual void Awake() { }
+    public virtual void Init(EffectModel model, SXEffect parent)
+    {
+        this.model = model;
+        State = SXEffect.EState.Running;
+        this.parent = parent;
+        transform.SetParent(parent.transform);
+    }
+
+    public abstract SXEffect.EState UpdateEffect();
+    public virtual void PauseEffect(bool pause)
+    {
+        if (State != SXEffect.EState.Completed)
+            State = pause ? SXEffect.EState.Paused : SXEffect.EState.Running;
+    }
+    public virtual void UpdateEffectArgs(EffectArgs args)
+    {
+
+    }
+    public virtual void ResetNEffectComponent()
+    {
+        gameObject.name = GetType().Name;
+        Index = 0;
+        model = null;
+        State = SXEffect.EState.Running;
+        transform.SetParent(Parent.Parent.Inactive);
+    }
+}

@@ -1,0 +1,1 @@
+public delegate void	StarsChanged( int curStars , int incrementedStars );

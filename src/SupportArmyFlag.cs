@@ -1,0 +1,7 @@
+using UnityEngine;
+
+
+public class SupportArmyFlag : BattleMapGameEntity
+{
+	public SupportArmyFlag() {}
+}

@@ -1,0 +1,6 @@
+public class TreasureChestFactory {
+    public TreasureChestFactory() {
+    }
+    public void createTreasureChest(TID TID, int level) {
+    }
+}

@@ -1,0 +1,10 @@
+using Cocos2D;
+using UnityEngine;
+
+public class UHSpellHouseInit : UserHelperState
+{
+    public UHSpellHouseInit(UserHelperStateMachine stateMachine) : base(stateMachine)
+    {
+    }
+
+}

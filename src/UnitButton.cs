@@ -1,0 +1,2 @@
+public class UnitButton : UnityEngine.MonoBehaviour {
+}

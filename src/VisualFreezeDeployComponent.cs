@@ -1,0 +1,153 @@
+using System;
+using UnityEngine;
+using Cocos2D;
+
+public class VisualFreezeDeployComponent : SXVisualEffectComponent {
+    new public const int ID = 13;
+    public override int Id {
+        get { return ID; }
+    }
+
+    public const int PIECES_X_RADIUS = 30;
+    public static readonly Color StartColor = new Color(0f, 1f, 1f, 0.5f);
+
+    private const float Delay = 0.2f;
+    private const float FadeOutDuration = 0.5f;
+
+    int radius;
+
+    LineRenderer lineRenderer;
+    Vector3[] vertices;
+    Vector2 elipseRad;
+    Vector3 center;
+    float spellDuration;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        spRen = gameObject.AddComponent<SpriteRenderer>();
+    }
+
+    public override void Init(EffectModel model, SXEffect parent){
+        lineRenderer = GetComponent<LineRenderer>();
+        base.Init(model, parent);
+        radius = (int)Parent.Args[EffKey.radius];
+        if(radius == 0)
+        {
+            Debug.LogError(parent.ModelZero.Name+" Has a VisualEffectCircleComponent that the given radius is 0! Please remove the visual effect from Effects.csv");
+            State = EState.Completed;
+            return;
+        }
+
+        float _x                = Parent.Args[EffKey.origin_x];
+        float _y                = Parent.Args[EffKey.origin_y];
+
+        spellDuration = Parent.Args[EffKey.buff_duration];
+
+
+        if(model.AttachToParent){
+            this.trans.localPosition = new Vector2(_x,_y);  
+        }else{
+            this.trans.position      = new Vector2(_x,_y); 
+        }
+
+        Color col = StartColor;
+        col.a = 0f;
+        spRen.color = col;
+        lineRenderer.SetWidth(1f, 1f);
+
+        Show();
+        schedule();
+        State = EState.Running;
+    }
+
+    void Show(){
+        center = trans.position;
+
+        if(vertices == null)
+        {
+            vertices = new Vector3[PIECES_X_RADIUS*radius];
+        }else if(vertices.Length != PIECES_X_RADIUS*radius){
+            Array.Resize<Vector3>(ref vertices,PIECES_X_RADIUS*radius);
+        }
+
+        elipseRad = TileUtils.elipseRadius(radius);
+
+        int texSize = lineRenderer.materials[0].mainTexture.height;
+        float innerMargin = (texSize/100f)*1.3f;
+        elipseRad.x -= innerMargin;
+        elipseRad.y -= innerMargin;
+        lineRenderer.SetVertexCount(vertices.Length);
+        LineRendererComp.UpdateVertices(center.x,center.y,elipseRad.x,elipseRad.y,0f,vertices);
+        lineRenderer.SetPositions(vertices);
+        lineRenderer.SetColors(spRen.color,spRen.color);
+
+    }
+
+    public override EState UpdateEffect(){
+        lineRenderer.SetColors(spRen.color,spRen.color);
+        return State;
+    }
+
+    void schedule(){
+        var callFunc = new CCCallFunc(effectComplete);
+        var actions = new CCFiniteTimeAction[]{
+            new CCDelayTime(Delay),
+            new CCTintTo(0, StartColor),
+            new CCDelayTime(spellDuration),
+            new CCFadeOut(FadeOutDuration),
+            callFunc
+        };
+
+        var blinkSeq = new CCSequence(actions);
+        Singleton<CCActionManagerBattle>.Instance.AddAction(blinkSeq,spRen,false);
+    }
+    private void effectComplete(){
+        this.State = EState.Completed;
+    }
+
+
+    public override void ResetNEffectComponent ()
+    {
+        base.ResetNEffectComponent();
+        Singleton<CCActionManagerBattle>.Instance.RemoveAllActionsFromTarget(spRen);
+        radius = 0;
+        center = default(Vector2);
+        elipseRad = default(Vector2);
+        lineRenderer.SetVertexCount(0);
+    }
+
+    protected override void setIsoLayer(){
+        if(!model.UsesOwnerObject){
+            switch (model.IsoLayer)
+            {
+                case "top":
+                    lineRenderer.sortingOrder = 11;
+                    this.lineRenderer.sortingLayerName =  "ItemsGUI";
+                    break;
+                case "objects":
+                    this.lineRenderer.sortingLayerName = "Items";
+                    break;
+                case "ground":
+                    this.lineRenderer.sortingOrder = 11;
+                    this.lineRenderer.sortingLayerName = "BuildingGround";
+                    break;
+                 default:
+                    throw new Exception("Invalid layer specified for effect: "+model.Name +". Set it to: top | objects | ground ");
+            }
+        }
+    }
+    public static VisualFreezeDeployComponent GetInstance(EffectModel model)
+    {
+        SXEffectComponent comp;
+        if (!SXEffectComponentPool.TryPop(ID, out comp))
+        {
+            var resource = Resources.Load<GameObject>("items/complements/range/Range");
+            var attackEffect  = UnityEngine.Object.Instantiate(resource);
+            attackEffect.name = "VisualFreezeDeployComponent";
+            comp = attackEffect.AddComponent<VisualFreezeDeployComponent>();
+        }
+        return (VisualFreezeDeployComponent)comp;
+    }
+
+}
