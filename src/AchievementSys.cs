@@ -1,7 +1,6 @@
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
-using EvtaDor.Framework.Util;
 using EvtaDor.Framework.TriggerSys;
 using System;
 
@@ -723,7 +722,7 @@ public class AchievementSys
             Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().modifyCurrentValue(EResource.GEMS, value);
 
             // seend to the server
-            GarnoVik.Game.Client.sendCmd(GarnoVik.Game.CMD.ClaimAchievement, this, info.model.Name);
+            Prot2D.Game.Client.sendCmd(Prot2D.Game.CMD.ClaimAchievement, this, info.model.Name);
 
 
             // remove the quest        
@@ -750,7 +749,7 @@ public class AchievementSys
         stones -= Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().modifyCurrentValue(EResource.STONES, stones);
 
         // send to the server
-        GarnoVik.Game.Client.sendCmd(GarnoVik.Game.CMD.ClaimDailyAchievement, this, info.model.Name, SingletonMono<GlobalTimePlanner>.Instance.nowSec().ToString(), gold.ToString(), stones.ToString());
+        Prot2D.Game.Client.sendCmd(Prot2D.Game.CMD.ClaimDailyAchievement, this, info.model.Name, SingletonMono<GlobalTimePlanner>.Instance.nowSec().ToString(), gold.ToString(), stones.ToString());
 
         //set new time on the achievement
         _dailyAchievementBeingRequest.setNextCompletionTime();
@@ -769,7 +768,7 @@ public class AchievementSys
     }
 
     /** Called when the server answers the daily achievement claim */
-    private void onClaimDailyAchievement(GarnoVik.Game.ClientAction response)
+    private void onClaimDailyAchievement(Prot2D.Game.ClientAction response)
     {
         if (response.success())
         {

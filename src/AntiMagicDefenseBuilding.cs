@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prot2D.Types;
 
 public class AntiMagicDefenseBuilding : DefenseBuilding
 {

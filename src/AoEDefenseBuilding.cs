@@ -1,6 +1,3 @@
-using Prot2D.Ai.Combat.NavGrid;
-using Prot2D.Search;
-using Prot2D.Types;
 using UnityEngine;
 
 public class AoEDefenseBuilding : DefenseBuilding

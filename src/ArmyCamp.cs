@@ -1,5 +1,4 @@
 using Facebook.Unity;
-using I2.Loc;
 using EvtaDor.Messages;
 using System.Collections.Generic;
 using UnityEngine;

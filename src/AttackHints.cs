@@ -4,13 +4,10 @@
  * deactivated. OnDisable and OnDestroy unsubscribe.
  */
 using Cocos2D;
-using I2.Loc;
-using MovementEffects;
 using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 
 public class AttackHints : MonoBehaviour {
 	TextMeshProUGUI _headerText;

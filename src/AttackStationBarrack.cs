@@ -1,4 +1,3 @@
-using I2.Loc;
 using Prot2D.Game;
 using EvtaDor.Production;
 using SimpleJSON;

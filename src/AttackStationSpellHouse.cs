@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Prot2D.Game;
 
 [System.Serializable] 
 public class AttackStationSpellHouse

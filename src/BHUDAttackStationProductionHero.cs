@@ -1,4 +1,3 @@
-using SandCore;
 using EvtaDor.Production;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using SandCore;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,3 @@
-using SandCore;
-using Pathfinding;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

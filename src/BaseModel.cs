@@ -2,10 +2,10 @@ using UnityEngine;
 using System.Collections;
 using System.IO;
 using System;
-using MiniJSON;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
+using Object = System.Object;
 
 public enum TypeOperation
 {

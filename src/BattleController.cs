@@ -481,7 +481,7 @@ public class BattleController : Entity
         }
         
         Singleton<BattleBatchUpdate>.Instance.getAnimationBBU().resetAnimatorsTime();
-        RetroMath.Utils.initDeterministicRandom(0);
+        Utils.initDeterministicRandom(0);
 
         this.battleInfo.setCurSec(this.battleInfo.getTotalSec());
         this.timer = 0;

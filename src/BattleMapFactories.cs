@@ -1,4 +1,3 @@
-using Prot2D.Entities;
 using UnityEngine;
 
 public struct BattleMapFactories

@@ -1,8 +1,3 @@
-using Com.Prot2D.Entities.Building;
-using Com.Prot2D.Entities.Hero;
-using Com.Prot2D.Entities.Spell;
-using Com.Prot2D.Entities.Unit;
-using Com.Prot2D.Replay;
 using Prot2D.Replay;
 using UnityEngine;
 

@@ -1,7 +1,4 @@
-using Assets.Model;
-using Coffee.UIExtensions;
 using Facebook.Unity;
-using I2.Loc;
 using SimpleJSON;
 using System.Collections;
 using System.Collections.Generic;

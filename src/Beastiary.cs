@@ -1,5 +1,4 @@
 using UnityEngine;
-using AlvaVia.Component;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class Beastiary : Building {

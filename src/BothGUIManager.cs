@@ -9,13 +9,7 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using EvtaDor.AddressablesTag;
-using EvtaDor.App;
 using TMPro;
-using EvtaDor.MapBuilding;
-using EvtaDor.Services.Defense;
-using EvtaDor.Map;
-using EvtaDor.Units;
 using EvtaDor.Messages;
 
 /** Elements to control the GUI. Process and control Alert messages. **/

@@ -4,11 +4,9 @@ using UnityEngine;
 using Daldevo.CompactVersion;
 using EvtaDor.Messages;
 using CodeStage.AntiCheat.ObscuredTypes;
-using EvtaDor.Commands;
 using Cocos2D;
 using System;
 using Warlanders;
-using Warlanders.Tutorial.Navigation;
 //------------------------------------------------------------------------
 //  building
 //------------------------------------------------------------------------

@@ -1,6 +1,6 @@
 using GarnoVik;
 using GarnoVik.Battlemap;
-using GarnoVik.Game;
+using Prot2D.Game;
 using GarnoVik.Servers;
 using System;
 using System.Collections.Generic;
@@ -518,7 +518,7 @@ public class BuildingManager : Singleton<BuildingManager>
             list.Add(walls[i].getID().ToString());
         }
 
-        GarnoVik.Game.CMD cmd = GarnoVik.Game.CMD.UpgradeMultipleBuildings;
+        Prot2D.Game.CMD cmd = Prot2D.Game.CMD.UpgradeMultipleBuildings;
 
         if (Client.isWaitingForCompound())
         {

@@ -9,7 +9,7 @@
  * checkSignal, and collectResource moves stock into the player's totals. distributionComplete and
  * takeHitPoints work out and hand out loot during raids.
  */
-using GarnoVik.Game;
+using Prot2D.Game;
 using System;
 using UnityEngine;
 

@@ -1,11 +1,8 @@
 using System;
-using Prot2D.Common;
-using Prot2D.Messages;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System.Collections.Generic;
-using Prot2D.Models;
 
 public class CheckForExistingGameState
 {

@@ -1,4 +1,3 @@
-using EvtaDor.Display;
 using Prot2D.Game;
 using SimpleJSON;
 using SocketIO;

@@ -1,4 +1,3 @@
-using Prot2D.Common;
 
 public class CredentialsChoiceHandler
 {

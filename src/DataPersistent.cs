@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
-using I2.Loc;
 
 public class DataPersistent : Singleton<DataPersistent>
 {

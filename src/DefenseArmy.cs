@@ -1,5 +1,4 @@
 using UnityEngine;
-using AlvaVia.Component;
 using Prot2D.Game;
 
 public class DefenseArmy : HouseBuilding, IUnitHolder {

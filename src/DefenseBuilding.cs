@@ -1,24 +1,14 @@
 using UnityEngine;
 using System.Collections.Generic;
-using clash2d.scene;
-using clash2d.game;
-using clash2d.graph;
-using clash2d.util;
 using clash2d.@object;
 using Prot2D.MemStream;
 using Prot2D.Replay;
 
 using Cocos2D;
-using WarlandersMessages;
-using EvtaDor.Framework.Messaging;
 using EvtaDor.Framework.Scheduler;
 using EvtaDor.Messages;
-using EvtaDor.Effects.Background;
 using EvtaDor.Effects;
 using Daldevo.CompactVersion;
-using CocosSharp;
-using MatchMade.Realtime.Client.Shared;
-using Warlanders.Common.ServerModel;
 
 public class DefenseBuilding : Building, ITMemoryStream, ITask
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SimpleJSON2;
 using EvtaDor.BanditCampaign;
 
 public class EnemyPlayerLoader

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SimpleJSON2;
 
 public class EnvLoader
 {

@@ -1,9 +1,7 @@
-using QUARORO.Game;
 using EvtaDor.Framework;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
-using GameEngine.Templates;
 using System.Xml.Serialization;
 
 public class GUIAchievementDialog : GUIDialogContent

@@ -5,7 +5,6 @@ using Prot2D.Game;
 using SimpleJSON;
 using TMPro;
 using UnityEngine;
-using Utils;
 
 public class GUIArmyCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 {

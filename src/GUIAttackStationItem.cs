@@ -11,7 +11,6 @@ using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.UI;
 using TMPro;
-using Spelll;
 using System.Collections.Generic;
 
 public class GUIAttackStationItem : MonoBehaviour {

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using DataModels;
 using UnityEngine;
 using UnityEngine.UI;
-using FarmCore;
-using I2.Loc;
 using TMPro;
 
 public class GUIBarrackDialogElemnt : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using FarmCore;
 using CodeStage.AntiCheat.ObscuredTypes;
 using TMPro;
 

@@ -1,8 +1,5 @@
-using ClientServiceProto;
-using Com.Prot3D.Resources.Scripts.TID;
 using Facebook.Unity;
 using Prot2D.Replay;
-using Prot3D.Resources.Scripts.Directory;
 using System;
 using System.Collections.Generic;
 using TMPro;

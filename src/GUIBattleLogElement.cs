@@ -1,4 +1,3 @@
-using ClientServiceProto;
 using Prot2D.Replay;
 using System.Collections.Generic;
 using TMPro;

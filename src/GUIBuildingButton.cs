@@ -10,12 +10,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using EvtaDor.App;
 using TMPro;
-using EvtaDor.World;
-using EvtaDor.MapBuilding;
-using EvtaDor.Services.Defense;
-using EvtaDor.Units;
 
 public class GUIBuildingButton : MonoBehaviour
 {

@@ -2,7 +2,6 @@
  * Serializable entry linking a building TID to its list of action button types.
  */
 using UnityEngine;
-using EvtaDor.App;
 using System.Collections.Generic;
 
 [System.Serializable]

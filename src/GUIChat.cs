@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Cocos2D;
-using Prot2D.Expanders;
 using Prot2D.Replay;
 using EvtaDor.Messages;
 using SimpleJSON;

@@ -1,4 +1,3 @@
-using Prot2D.GameData;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Prot2D.GameData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -32,7 +32,7 @@ public class GUIChestShopChest : MonoBehaviour {
         _chestImage.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(model.ExportName);
         _nameChestText.text = ChestProbabilityModel.getChestName(model);
         _chestPriceText.text = (_chestGetBy == EChestGetBy.BoughtGems ? model.GemCost : model.MagicDustCost).ToString();
-        TID tid = _chestGetBy == EChestGetBy.BoughtGems ? TID.GEMS_ICON : TID.MAGIC_DUST_ICON;
+        TID tid = _chestGetBy == EChestGetBy.BoughtGems ? TID.TID_GEMS : TID.TID_MAGIC_DUST;
         string resourceIconExportName = ResourceModel.getByTID(tid, 1).ResourceIconExportName;
         _chestPriceSymbol.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(resourceIconExportName);
     }

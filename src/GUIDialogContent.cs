@@ -2,17 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Assertions;
-using FarmCore;
-using Holoville.HOTween;
-using Holoville.HOTween.Core;
-using I2.Loc;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Cocos2D;
-using Holoville.HOTween.Plugins;
-using FarmCore.Log;
 using TMPro;
-using GameTelemetryEventData;
-using DataModels;
 using UnityEngine.Android;
 
 public class GUIDialogContent : MonoBehaviour

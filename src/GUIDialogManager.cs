@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Assertions;
 using Cocos2D;
-using FarmCore;
 
 public class GUIDialogManager : MonoBehaviour
 {

@@ -1,10 +1,7 @@
-using DataModels;
 using UnityEngine;
-using FarmCore;
 using Cocos2D;
 using UnityEngine.UI;
 using TMPro;
-using GameTelemetryEventData;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class GUIGenericDialog : GUIElement

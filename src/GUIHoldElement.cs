@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using FarmCore;
 using Cocos2D;
 using CodeStage.AntiCheat.ObscuredTypes;
 

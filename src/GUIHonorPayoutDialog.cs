@@ -2,7 +2,6 @@
 
 using System.Collections;
 using System.Collections.Generic;
-using EvtaDor.Art;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using Prot2D.Networking;
-using Prot2D.Util;
 
 public class GUILevelEditorButton : GUISceneActivation {
 

@@ -3,7 +3,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
 
 public class GUILevelEditorScrollElement : MonoBehaviour , IBeginDragHandler, IDragHandler, IEndDragHandler

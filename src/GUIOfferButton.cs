@@ -1,7 +1,5 @@
 using UnityEngine;
-using Prot2D.Util;
 using TMPro;
-using Prot2D.Audio;
 using System.Runtime.CompilerServices;
 
 

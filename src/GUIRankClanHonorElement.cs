@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Prot2D.Entities;
 using TMPro;
 
 public class GUIRankClanHonorElement : MonoBehaviour

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Prot2D.Entities;
 
 public class GUIRankClanHonorReward : MonoBehaviour
 {

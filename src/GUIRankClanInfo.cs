@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Prot2D.LeaderBoard;
 using TMPro;
-using Prot2D.Entities;
 
 public class GUIRankClanInfo : MonoBehaviour
 {

@@ -1,4 +1,3 @@
-using Prot2D.SO.Player;
 using UnityEngine;
 
 public class GUIRankTabShowdown : MonoBehaviour

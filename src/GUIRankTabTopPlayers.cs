@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Cocos2D;
 using Prot2D.LeaderBoard;
-using Prot2D.SO.Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using Prot2D.SO.Player;
 using UnityEngine;
 
 public class GUIRankTabTournament : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prot2D.Util;
 
 
 public class GUISceneActivationManaCounter : GUISceneActivation

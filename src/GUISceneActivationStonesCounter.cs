@@ -1,5 +1,4 @@
 using UnityEngine;
-using Prot2D.Util;
 
 //Show and hide the listed GUIs
 public class GUISceneActivationStonesCounter : GUISceneActivation

@@ -2,7 +2,6 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.SocialPlatforms;
 using Cocos2D;
-using Prot2D.Util;
 
 public class GUISettingButton : GUISceneActivation {
     public GameObject _notificationBadge;

@@ -1,15 +1,10 @@
 #region
 
 using System;
-using Facebook.MiniJSON;
 using EvtaDor;
-using EvtaDor.Art;
-using EvtaDor.Event;
-using EvtaDor.Event.Payload;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SocialPlatforms.GameCenter;
 using UnityEngine.UI;
 
 #endregion

@@ -1,4 +1,3 @@
-using Prot2D.Util;
 using TMPro;
 using UnityEngine;
 

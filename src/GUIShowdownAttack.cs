@@ -1,4 +1,3 @@
-using Prot2D.SO.Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

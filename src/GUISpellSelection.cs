@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Utils;
 using TMPro;
 using Prot2D;
 using SimpleJSON;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Utils;
 using TMPro;
 using UnityEngine.UI;
 

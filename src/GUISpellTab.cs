@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine.UI;
 using TMPro;
-using Spelll;
 
 public class GUISpellTab : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Prot2D.Game;
 using Prot2D.Player;
-using Prot2D.StaticData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -713,7 +712,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
         startResearch();
     }
     private int _lastCost;
-    private ResourceModel.EResource _lastResource;
+    private EResource _lastResource;
     private int _gemsToResearch;
 
     private void buyResourceForResearch()

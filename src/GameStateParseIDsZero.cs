@@ -2,7 +2,6 @@
  * Both the constructor and parse accept a JSON map node but do nothing.
  */
 using UnityEngine;
-using LitJson;
 using SimpleJSON;
 
 public class GameStateParseIDsZero

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CodeStage.AntiCheat.ObscuredTypes;
-using GarnoVik.Game;
+using Prot2D.Game;
 using UnityEngine;
 
 [System.Serializable]

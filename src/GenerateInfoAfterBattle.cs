@@ -5,8 +5,6 @@ using Prot2D;
 using Prot2D.Game;
 using Prot2D.Logic;
 using System.Collections.Generic;
-using Prot2D.Audio;
-using Prot2D.Interface;
 using Prot2D.Replay;
 
 /// <summary>
@@ -168,7 +166,7 @@ public class GenerateInfoAfterBattle
 								||
 								(isStoneMine = (buildings [i].buildingModel.TID == TID.TID_BUILDING_STONE_COLLECTOR))
 								) {
-								Prot2D.Logic.BuildingResource mine = (Prot2D.Logic.BuildingResource)buildings [i];
+								BuildingResource mine = (BuildingResource)buildings [i];
 								int removedValue = 0;
 								
 								if (isGoldMine) {

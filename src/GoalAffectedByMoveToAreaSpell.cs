@@ -1,6 +1,3 @@
-using AwesomeNavMesh.Pathfinder.GridNav;
-using EvtaDor.Goals;
-using Utils;
 
 public class GoalAffectedByMoveToAreaSpell : GoalComposite
 {

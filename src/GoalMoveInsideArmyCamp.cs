@@ -1,6 +1,4 @@
 using System;
-using AwesomeNavMesh.Pathfinder.GridNav;
-using EvtaDor.Goals;
 using EvtaDor.Messages;
 using UnityEngine;
 
@@ -59,7 +57,7 @@ public class GoalMoveInsideArmyCamp : GoalComposite
 		status = GoalResults.active;
 		removeAllSubgoals();
 
-		hasToSleep = Utils.Utils.randBool() == hasToSleepTest;
+		hasToSleep = Utils.randBool() == hasToSleepTest;
 		if (hasToSleep)
 		{
 			owner.becomeStatic(true);
@@ -69,7 +67,7 @@ public class GoalMoveInsideArmyCamp : GoalComposite
 		{
 			owner.becomeStatic(false);
 			owner.getAnimSys().setAnim("walk", 0);
-			cell = TileUtils.getRandEmptyCell(owner.battleMap.map.navGrid, armycampLocalArea.lowerLeft, armycampLocalArea.topRight);
+			cell = TileUtils.getRandEmptyCell(owner.battleMap.map.hrchyNavGrid, armycampLocalArea.lowerLeft, armycampLocalArea.topRight);
 			addSubgoal(new GoalMoveToCell(owner, cell));
 		}
 	}
@@ -90,7 +88,7 @@ public class GoalMoveInsideArmyCamp : GoalComposite
 				oldCell.x = owner.cell.x;
 				oldCell.y = owner.cell.y;
 
-				if (!owner.battleMap.map.navGrid.isValue(cell.x, cell.y, Navigation.NULL))
+				if (!owner.battleMap.map.hrchyNavGrid.isValue(cell.x / 4, cell.y / 4, Navigation.NULL))
 				{
 					status = GoalResults.failed;
 				}

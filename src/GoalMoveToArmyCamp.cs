@@ -1,5 +1,3 @@
-using AwesomeNavMesh.Pathfinder.GridNav;
-using EvtaDor.Goals;
 using EvtaDor.Messages;
 using UnityEngine;
 

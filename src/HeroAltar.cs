@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using AlvaVia.Component;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class HeroAltar : Building {

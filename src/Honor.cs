@@ -4,10 +4,8 @@
  * with the honor index. HonorModel converts between gem and honor indices, so both collect methods
  * set the same bit and send the same index.
  */
-using feffects;
 using UnityEngine;
 using SimpleJSON;
-using DarkTonic.MasterAudio;
 using Prot2D.Game;
 using EvtaDor;
 public class Honor {

@@ -1,4 +1,3 @@
-using Tactical.Platform.Utils;
 using UnityEngine;
 using EvtaDor.Messages;
 

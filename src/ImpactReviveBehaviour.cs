@@ -1,5 +1,4 @@
 using System;
-using Tactical.Platform.Utils;
 using EvtaDor.Messages;
 
 public class ImpactReviveBehaviour : ProjectileImpactBase {

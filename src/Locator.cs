@@ -1,5 +1,4 @@
 using Logic;
-using EvtaDor.Effects.ParticleS;
 using EvtaDor.Effects;
 
 public class Locator

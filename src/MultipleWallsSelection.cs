@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using I2.Loc;
 using Prot2D.Game;
 using SimpleJSON;
 

@@ -1,10 +1,6 @@
 using UnityEngine;
-using EvtaDor.Service;
 using EvtaDor.Framework.TriggerSys;
-using EvtaDor.GameState.StateData;
 using EvtaDor.Building;
-using EvtaDor.Framework.TriggerSys.TriggerData;
-using EvtaDor.Defence;
 
 public class Prot2DTriggerSys : EvtaDor.Framework.TriggerSys.TriggerSys
 {

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using Cocos2D;
-using Holoville.HOTween;
 
 public class RangeController : MonoBehaviour {
     #region private vars

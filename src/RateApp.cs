@@ -1,6 +1,5 @@
 using UnityEngine;
 using Cocos2D;
-using AssemblyCSharp;
 
 public class RateApp {
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
 using GarnoVik.Replay;
-using GarnoVik.Game;
+using Prot2D.Game;
 
 public class ResearchLab : Building
 {

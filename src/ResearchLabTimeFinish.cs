@@ -8,7 +8,7 @@ public class ResearchLabTimeFinish : TimePlanner.ITimePlannerComplete {
 
     public void onTimeComplete() {
         if (SingletonMono<SceneManager>.Instance.isVillage()) {
-            ResearchLab rL = SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(isSpecialResearchLab ? TID.BUILDING_RESEARCH_LAB_TALENTS : TID.BUILDING_RESEARCH_LAB);
+            ResearchLab rL = SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(isSpecialResearchLab ? TID.TID_BUILDING_SPECIAL_RESEARCH_LAB : TID.TID_BUILDING_RESEARCH_LAB);
             rL.finishResearch(false,0);
         }
     }

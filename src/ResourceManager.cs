@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using EvtaDor.Exceptions;
 using EvtaDor;
-using EvtaDor.Player.Save;
 using EvtaDor.System;
 using System;
-using EvtaDor.Map.Entities;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SimpleJSON;
 

@@ -7,7 +7,6 @@
  * AttackCurrentPlayer loads the same rival in attack mode. Init must succeed before any of these
  * run, because they all index _playersAttackOrdered.
  */
-using Loaders;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvtaDor.Dataset;
 
 public class SoundEffectDiscard
 {

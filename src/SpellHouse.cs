@@ -1,8 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SwordPower.UserManager;
 using GarnoVik.Replay;
-using GarnoVik.Game;
+using Prot2D.Game;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public class SpellHouse : Building

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SandCore;
 using Prot2D.Game;
 using UnityEngine;
 

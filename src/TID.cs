@@ -1781,6 +1781,9 @@ public enum TID
     SHOWDOWN_FINISH_NOTIFICATION_PROMOTED,
     SHOWDOWN_FINISH_NOTIFICATION_DEMOTED,
     SHOWDOWN_BATTLELOG_BUTTON_TEXT,
+    TID_DIALOG_CONFIRM,
+    TID_DIALOG_CANCEL,
+    TID_SETTINGS_CLOUD_MSG_DISCONNECT,
 
     /// <summary>
     /// The last text key sits thousands of values below this marker, so keys appended just before
@@ -2232,4 +2235,10 @@ public enum TID
     /// appended after it without an initializer would become 1000000000.
     /// </summary>
     SIZE = 999999999,
+    // other names of "no TID" and of a blocked cell of the hierarchical grid
+    NONE = TID_NONE,
+    Empty = TID_NONE,
+    TID_NULL = TID_NONE,
+    UNKNOWN = TID_NONE,
+    TID_HRCHY_BLOCKED = TID_BLOCKED,
 };

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 
 [Serializable]
 public class TimePrototypeHelper{

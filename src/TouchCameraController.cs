@@ -1,4 +1,3 @@
-using Core.Timer;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

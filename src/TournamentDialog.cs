@@ -3,7 +3,6 @@
  * win-streak views get their data before they are opened, and then the find-opponent button
  * updates its fields.
  */
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;

@@ -1,5 +1,5 @@
 using System;
-using GarnoVik.Game;
+using Prot2D.Game;
 using SimpleJSON;
 
 public class TournamentLeaderboard

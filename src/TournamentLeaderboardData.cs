@@ -1,4 +1,3 @@
-using GarnoVik.Game;
 using SimpleJSON;
 using System.Collections.Generic;
 

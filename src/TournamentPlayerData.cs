@@ -1,4 +1,3 @@
-using GarnoVik.Game;
 using SimpleJSON;
 
 public class TournamentPlayerData

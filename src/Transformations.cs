@@ -4,7 +4,6 @@
  * the same result.
  */
 using UnityEngine;
-using ThinkSharp.Common;
 
 public static class Transformations{
 	/// <summary>

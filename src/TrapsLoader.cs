@@ -1,6 +1,5 @@
 using System.Security.Cryptography;
 using UnityEngine;
-using Prime31;
 using SimpleJSON;
 
 public class TrapsLoader

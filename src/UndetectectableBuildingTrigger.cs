@@ -1,4 +1,3 @@
-using Tactical.Platform.Utils;
 using System.Collections.Generic;
 using EvtaDor.Messages;
 

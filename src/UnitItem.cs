@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DigitalOpus.MB.Core;
 using EvtaDor.Messages;
 using EvtaDor.Abilities;
 using UnityEngine;

@@ -3,7 +3,6 @@ using System.Collections;
 using System;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
-using CodeStage.AntiCheat.Storage;
 
 /// <summary>
 /// Made for holding a list of units groups an old version of an ArmyProfile

@@ -4,8 +4,6 @@ using CodeStage.AntiCheat.ObscuredTypes;
 
 
 using UnityEngine;
-using Com.Prot2D.Entities.Unit;
-using Com.Prot2D.Entities.Hero;
 
 /// <summary>
 /// Fills a list of UnitModels from the unit prototypes held by a UnitProfiles

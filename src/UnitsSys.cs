@@ -1,4 +1,3 @@
-using SandCore;
 using System.Collections.Generic;
 
 public abstract class UnitsSys {

@@ -7,7 +7,6 @@
  */
 using System;
 using UnityEngine;
-using ThinkSharp.Common;
 
 
 public class Vector2Utils

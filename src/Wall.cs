@@ -9,7 +9,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Daldevo.CompactVersion;
-using Holoville.HOTween;
 
 public class Wall : Building {
     // Composition var

@@ -37,7 +37,7 @@ public class WaveBallProjectile : Projectile
 			shadow.transform.localPosition = new Vector3(0f, -0.5f, 0f);
 			child.localScale = new Vector3(1f, 1f, 1f);
 			CSTransform.setRotationZ(shadow.transform, rotationZ);
-			((Renderer)spriteRenderer).color = new Color(0f, 0f, 0f, 0.2f);
+			spriteRenderer.color = new Color(0f, 0f, 0f, 0.2f);
 			origin += new Vector2(0f, 0.5f);
 		}
 		return true;

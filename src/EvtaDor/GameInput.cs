@@ -8,14 +8,8 @@
  */
 using C5;
 using Cocos2D;
-using DarkTonic.MasterAudio;
-using Holoville.HOTween;
-using Newtonsoft.Json;
-using EvtaDor.Chat.Exceptions;
-using EvtaDor.Invidus;
 using EvtaDor.Messages;
 using SimpleJSON;
-using SmoothMoves;
 using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;

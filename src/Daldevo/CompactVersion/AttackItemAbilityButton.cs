@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Cocos2D;
 using TMPro;
-using A2N;
 using UnityEngine.EventSystems;
 
 namespace Daldevo.CompactVersion

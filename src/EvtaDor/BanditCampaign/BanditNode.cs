@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using EvtaDor.BD;
 using SimpleJSON;
 
 namespace EvtaDor.BanditCampaign {

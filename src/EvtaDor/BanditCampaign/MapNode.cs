@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvtaDor.BD;
 
 /// <summary>
 /// A node of a sparse graph that represent a treasure spot.

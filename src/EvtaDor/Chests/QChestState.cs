@@ -2,7 +2,6 @@
  * States a reward chest can be in: active, inactive or ready.
  */
 using System;using EvtaDor;
-using PersistantSystem;
 using Prot2D;
 
 namespace EvtaDor.Chests

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ModestTree;
 using Cocos2D;
 
 namespace EvtaDor.Effects

@@ -9,14 +9,8 @@
 using System;
 using System.Runtime.CompilerServices;
 using Cocos2D;
-using EvtaDor.DataManager;
 using EvtaDor.Messages;
-using EvtaDor.Model;
 using UnityEngine;
-using EvtaDor.GameViewController;
-using EvtaDor.HudController;
-using EvtaDor.Managers;
-using EvtaDor.Util;
 
 namespace EvtaDor.Effects
 {

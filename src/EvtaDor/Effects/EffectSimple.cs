@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModestTree;
 
 namespace EvtaDor.Effects
 {

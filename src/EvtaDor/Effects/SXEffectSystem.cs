@@ -1,8 +1,5 @@
-using Assets.Scripts.Battle_Map;
 using Cocos2D;
 using CodeStage.AntiCheat.ObscuredTypes;
-using EvtaDor.Dataset;
-using EvtaDor.Networks.Benos;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

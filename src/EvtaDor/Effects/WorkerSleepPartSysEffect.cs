@@ -5,9 +5,7 @@
  * ParticleEffect through PSEOb. Terminate, pause and argument updates do nothing here.
  */
 using Cocos2D;
-using EvtaDor.DataManager;
 using EvtaDor.Messages;
-using EvtaDor.Util;
 using UnityEngine;
 
 namespace EvtaDor.Effects

@@ -7,9 +7,7 @@
  * the effect completes at once without creating anything.
  */
 using Cocos2D;
-using EvtaDor.DataManager;
 using EvtaDor.Messages;
-using EvtaDor.Util;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,9 +1,7 @@
 using System;
 using EvtaDor.System;
 using EvtaDor.Production;
-using EvtaDor.DebugBuildUtils;
 using CodeStage.AntiCheat.ObscuredTypes;
-using EvtaDor.Map.Entities;
 
 namespace EvtaDor.Production
 {

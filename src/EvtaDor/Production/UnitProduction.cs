@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using EvtaDor.Production;
-using EvtaDor.Map.Entities;
 using EvtaDor.System;
-using EvtaDor.DebugBuildUtils;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace EvtaDor.Production

@@ -2,7 +2,6 @@ using Cocos2D;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using Prime31;
 using Daldevo.CompactVersion;
 
 namespace EvtaDor.Tutorial

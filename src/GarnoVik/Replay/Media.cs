@@ -1,6 +1,5 @@
 using UnityEngine;
 using EvtaDor.Framework.Scheduler;
-using EvtaDor.Framework.Scheduler.Prot;
 
 namespace GarnoVik.Replay
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
-using GarnoVik.Game;
 
 namespace GarnoVik.Replay
 {

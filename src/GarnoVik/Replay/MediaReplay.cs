@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using GarnoVik.Game;
 
 namespace GarnoVik.Replay
 {		

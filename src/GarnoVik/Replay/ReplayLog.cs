@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
-using GarnoVik.Game;
 
 namespace GarnoVik.Replay {
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
 using System;
-using GarnoVik.Game;
+using Prot2D.Game;
 
 namespace GarnoVik.Replay {
 	/**Del Main Player*/

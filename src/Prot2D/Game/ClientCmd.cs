@@ -335,8 +335,8 @@ namespace Prot2D.Game
                     string url = String.Empty;
                     if (GUIDebugMenu.debugTesting)
                     {
-                        var list = BaseModel<NPCModel>.getAllExcelRows();
-                        NPCModel npc = null;
+                        var list = BaseModel<NpcsModel>.getAllExcelRows();
+                        NpcsModel npc = null;
                         for (int i = 0; i < list.Length; i++)
                         {
                             if (args[0] == list[i].Name)

@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using EvtaDor.Configurables;
 
 
 //Combat Combination Generator using MatchMl for Algebra Solver System

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Cocos2D;
 using UnityEngine;
-using Prot2D.Raven;
 
 namespace Prot2D.Ai.TPS
 {

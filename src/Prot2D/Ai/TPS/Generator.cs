@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Cocos2D;
 using UnityEngine;
-using Prot2D.Raven;
 
 namespace Prot2D.Ai.TPS
 {

@@ -1,4 +1,3 @@
-using Prot2D.Search;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -3,7 +3,6 @@
  * side relative to an attention target, and choose how a spot is picked.
  */
 using Prot2D;
-using PersistantSystem;
 
 namespace Prot2D.Ai.TPS
 {

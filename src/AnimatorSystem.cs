@@ -1,0 +1,1 @@
+public class AnimatorSystem { public AnimatorSystem(UnityEngine.Transform t){} }

@@ -1,0 +1,1 @@
+public abstract class BattleMapGameEntity : MapGameEntity { }

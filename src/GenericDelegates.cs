@@ -1,0 +1,4 @@
+public static class GenericDelegates
+{
+    public delegate void VoidDelegate();
+}

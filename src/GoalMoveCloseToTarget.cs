@@ -1,0 +1,1 @@
+public class GoalMoveCloseToTarget : GoalComposite { public GoalMoveCloseToTarget():base(null, GoalType.goal_move_close_to_target){} public override void activate(){} public override GoalResults process(){return status;} public override void terminate(){} }

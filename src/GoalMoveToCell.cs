@@ -1,0 +1,1 @@
+public class GoalMoveToCell : GoalComposite { public GoalMoveToCell(Unit u, Point c):base(u, GoalType.goal_move_to_cell){} public override void activate(){} public override GoalResults process(){return status;} public override void terminate(){} }

@@ -1,0 +1,1 @@
+public class GoalThink : GoalComposite { public GoalThink(Unit u):base(u, GoalType.goal_think){} public override void activate(){} public override GoalResults process(){return status;} public override void terminate(){} }

@@ -1,0 +1,36 @@
+// Stand-in for the engine's ParticleSystem (UnityEngine): no particles are made; the system keeps whether it plays. A
+// looping system plays until stopped; one that does not loop stops by itself when its duration has passed.
+namespace UnityEngine
+{
+    public class ParticleSystem : Component
+    {
+        const float Duration = 5f;   // the engine's default system duration, in seconds
+
+        bool playing;
+        float startedAt;
+        float shapeRadius = 1f;
+
+        // The shape particles are emitted from; like the engine's modules it is a handle that writes through to the system.
+        public struct ShapeModule
+        {
+            readonly ParticleSystem system;
+
+            internal ShapeModule(ParticleSystem system) { this.system = system; }
+
+            public float radius { get { return system.shapeRadius; } set { system.shapeRadius = value; } }
+        }
+
+        public ShapeModule shape { get { return new ShapeModule(this); } }
+
+        public bool loop { get; set; } = true;
+        public bool playOnAwake { get; set; } = true;
+
+        public bool isPlaying { get { return playing && (loop || Time.time - startedAt < Duration); } }
+
+        // No particles are simulated, so none are alive.
+        public int particleCount { get { return 0; } }
+
+        public void Play() { if (!isPlaying) startedAt = Time.time; playing = true; }
+        public void Stop() { playing = false; }
+    }
+}
