@@ -70,7 +70,7 @@ public class AffectPropertiesApplier
                 return true;
             case MessageType.Msg_RemoveAffectProperties:
                 string api = (string)msg.extraInfo;
-                EntityBuff apm1 = null;
+                EntityBuff apm1;
                 if (this.affectPropMemory.TryGetValue(api, out apm1))
                 {
                     apm1.curCount = 0;

@@ -2,8 +2,8 @@ public class BattleScoutMode : BattleMode
 {
     public BattleScoutMode(BattleManager atkM)
         : base(atkM,
-          endBatleCondition: (SingletonMono<SceneManager>.Instance.isScout()) ? int.MaxValue : GlobalsModel.FindByName("PRE_BATTLE_TIME_SECONDS").NumberValue,
-          endPreBatleCondition: (SingletonMono<SceneManager>.Instance.isScout()) ? int.MaxValue : GlobalsModel.FindByName("BATTLE_TIME_SECONDS").NumberValue)
+          preBattleSec: (SingletonMono<SceneManager>.Instance.isScout()) ? int.MaxValue : GlobalsModel.FindByName("PRE_BATTLE_TIME_SECONDS").NumberValue,
+          battleSec: (SingletonMono<SceneManager>.Instance.isScout()) ? int.MaxValue : GlobalsModel.FindByName("BATTLE_TIME_SECONDS").NumberValue)
     {
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += HandleOnBattleMapSceneWasLoaded;
     }

@@ -1,11 +1,9 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Assertions;
 using CodeStage.AntiCheat.ObscuredTypes;
 using Cocos2D;
 using TMPro;
-using UnityEngine.Android;
 
 public class GUIDialogContent : MonoBehaviour
 {    

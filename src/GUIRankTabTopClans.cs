@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using Cocos2D;
 using TMPro;
 
-using GarnoVik.LeaderBoard;
+using Prot2D.LeaderBoard;
 
 public class GUIRankTabTopClans : MonoBehaviour
 {

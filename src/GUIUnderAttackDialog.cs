@@ -22,7 +22,7 @@ public class GUIUnderAttackDialog : GUIElement
         Task task = _startGameFlow.GetTaskById(TaskID.UnderAttackTask);
         if (task != null)
         {
-            if (task.state == Task.State.Waiting)
+            if (task.state == Task.State.NotStarted)
             {
                 _startGameFlow.OnTaskStarted += onTaskStarted;
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Prot2D.Game;
-using Prot2D.Player;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -27,10 +27,10 @@ public class ParticleDragonFireEffectComponent : SXParticleEffectComponent {
 		partSys.Play();
     
         media = Singleton<DataPersistent>.Instance.getMedia();
-		State = SXEffect.EState.Running;
+		State = EState.Running;
 	}
 
-	public override SXEffect.EState UpdateEffect () {
+	public override EState UpdateEffect () {
 
         base.UpdateEffect();
         if (fireLineProjectile.Firing)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using EvtaDor.Building;
 
 public class PreComputedBuildingTargets
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using EvtaDor.Framework.TriggerSys;
-using EvtaDor.Building;
 
 public class Prot2DTriggerSys : EvtaDor.Framework.TriggerSys.TriggerSys
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
-using GarnoVik.Replay;
 using Prot2D.Game;
 
 public class ResearchLab : Building

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using EvtaDor.Exceptions;
 using EvtaDor;
-using EvtaDor.System;
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SimpleJSON;

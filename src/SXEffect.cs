@@ -5,13 +5,6 @@ using UnityEngine;
 
 public class SXEffect : MonoBehaviour
 {
-	public enum EState
-	{
-		Running,
-		Paused,
-		Completed
-	}
-
 	private const int ComponentArraySize = 5;
 
 	protected SXEffectComponent[] _components;
@@ -26,7 +19,7 @@ public class SXEffect : MonoBehaviour
 
 	protected bool paused;
 
-	public SXEffect.EState State;
+	public EState State;
 
 	public int ID
 	{
@@ -91,7 +84,7 @@ public class SXEffect : MonoBehaviour
 		this.nextComponentIndx = 0;
 		this.Args = args;
 		this.paused = paused;
-		this.State = SXEffect.EState.Running;
+		this.State = EState.Running;
 		base.transform.SetParent(this.Parent.transform);
 		bool created = this.SetComponents() == 1;
 		if (created && paused)
@@ -101,7 +94,7 @@ public class SXEffect : MonoBehaviour
 		return created;
 	}
 
-	public SXEffect.EState UpdateEffect()
+	public EState UpdateEffect()
 	{
 		int index = this.nextComponentIndx;
 		bool anyActive = false;
@@ -109,12 +102,12 @@ public class SXEffect : MonoBehaviour
 		{
 			if (this._components[index] != null)
 			{
-				SXEffect.EState state = this._components[index].State;
-				if (state == SXEffect.EState.Running)
+				EState state = this._components[index].State;
+				if (state == EState.Running)
 				{
 					state = this._components[index].UpdateEffect();
 				}
-				if (state == SXEffect.EState.Completed)
+				if (state == EState.Completed)
 				{
 					this.RemoveComponent(index);
 				}
@@ -126,16 +119,16 @@ public class SXEffect : MonoBehaviour
 		}
 		if (!anyActive)
 		{
-			this.State = SXEffect.EState.Completed;
+			this.State = EState.Completed;
 		}
 		return this.State;
 	}
 
 	public void PauseEffect(bool pause)
 	{
-		if (this.State != SXEffect.EState.Completed)
+		if (this.State != EState.Completed)
 		{
-			this.State = ((!pause) ? SXEffect.EState.Running : SXEffect.EState.Paused);
+			this.State = ((!pause) ? EState.Running : EState.Paused);
 			for (int i = 0; i < this.nextComponentIndx; i++)
 			{
 				if (this._components[i] != null)

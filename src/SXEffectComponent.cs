@@ -12,7 +12,7 @@ public abstract class SXEffectComponent : MonoBehaviour
         get { return parent; }
     }
     [HideInInspector]
-    public SXEffect.EState State;
+    public EState State;
     public int Index { get; set; }
 
     private SXEffect parent;
@@ -20,16 +20,16 @@ public abstract class SXEffectComponent : MonoBehaviour
     public virtual void Init(EffectModel model, SXEffect parent)
     {
         this.model = model;
-        State = SXEffect.EState.Running;
+        State = EState.Running;
         this.parent = parent;
         transform.SetParent(parent.transform);
     }
 
-    public abstract SXEffect.EState UpdateEffect();
+    public abstract EState UpdateEffect();
     public virtual void PauseEffect(bool pause)
     {
-        if (State != SXEffect.EState.Completed)
-            State = pause ? SXEffect.EState.Paused : SXEffect.EState.Running;
+        if (State != EState.Completed)
+            State = pause ? EState.Paused : EState.Running;
     }
     public virtual void UpdateEffectArgs(EffectArgs args)
     {
@@ -40,7 +40,7 @@ public abstract class SXEffectComponent : MonoBehaviour
         gameObject.name = GetType().Name;
         Index = 0;
         model = null;
-        State = SXEffect.EState.Running;
+        State = EState.Running;
         transform.SetParent(Parent.Parent.Inactive);
     }
 }

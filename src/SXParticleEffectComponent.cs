@@ -31,7 +31,7 @@ public abstract class SXParticleEffectComponent : SXEffectComponent
         partSys.Play();
     }
 
-    public override SXEffect.EState UpdateEffect()
+    public override EState UpdateEffect()
     {
         if (parentObj != null)
         {
@@ -43,12 +43,12 @@ public abstract class SXParticleEffectComponent : SXEffectComponent
         {
             // this is useful for the BuaiCrescent when unit is not dead yet, and particle count becomes zero.
             if (isStopped && partSys.particleCount == 0)
-                State = SXEffect.EState.Completed;
+                State = EState.Completed;
         }
         else
         {
             if (!partSys.isPlaying && partSys.particleCount == 0)
-                State = SXEffect.EState.Completed;
+                State = EState.Completed;
         }
 
         return State;
@@ -62,7 +62,7 @@ public abstract class SXParticleEffectComponent : SXEffectComponent
             isStopped = true;
         }
         else
-            State = SXEffect.EState.Completed;
+            State = EState.Completed;
     }
 
     protected void StopAfter(float duration)

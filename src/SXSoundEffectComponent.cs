@@ -32,7 +32,7 @@ public class SXSoundEffectComponent : SXEffectComponent
 
         if (!audioSys.SWFShared.belowSoundMaxCount(Parent.ModelZero))
         {
-            State = SXEffect.EState.Completed;
+            State = EState.Completed;
             return;
         }
 
@@ -42,11 +42,11 @@ public class SXSoundEffectComponent : SXEffectComponent
         AudioClip tempClip = SoundCache.Instance.audioClipByFileName(model.Sound);
         if (tempClip == null)
         {
-            State = SXEffect.EState.Completed;
+            State = EState.Completed;
         }
         else
         {
-            State = SXEffect.EState.Running;
+            State = EState.Running;
 
             audioSys.SWFShared.incSoundMaxCount(parent.ModelZero);
 
@@ -87,12 +87,12 @@ public class SXSoundEffectComponent : SXEffectComponent
             
         }
     }
-    public override SXEffect.EState UpdateEffect()
+    public override EState UpdateEffect()
     {
         float cur = Time.realtimeSinceStartup;
 
         float remainingTime = completedTS - cur;
-        if (remainingTime < 0) State = SXEffect.EState.Completed;
+        if (remainingTime < 0) State = EState.Completed;
 
         // if fading out, process here
         if (fadeOutTS > 0)
@@ -100,7 +100,7 @@ public class SXSoundEffectComponent : SXEffectComponent
             if (cur >= fadeOutTS)
             {
                 AudioSource.volume = 0f;
-                State = SXEffect.EState.Completed;
+                State = EState.Completed;
             }
             else
             {

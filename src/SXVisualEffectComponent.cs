@@ -39,12 +39,12 @@ public abstract class SXVisualEffectComponent : SXEffectComponent
         if (spRen != null)
             spRen.enabled = true;
     }
-    public override SXEffect.EState UpdateEffect()
+    public override EState UpdateEffect()
     {
         if (model.AttachToParent)
         {
             if (parentObj == null || parentObj.isDead())
-                State = SXEffect.EState.Completed;
+                State = EState.Completed;
         }
 
         return State;

@@ -117,7 +117,7 @@ public abstract class Spell : BattleMapGameEntity
                 var en = (BattleMapGameEntity)Singleton<EntityManager>.Instance.getEntityFromID(msg.sender);
                 if (en.getCommonModel().getTID().isBuilding())
                 {
-                    this.player.getEntitties().notifyTeamOfBuildingRemoval((Building)en);
+                    this.player.getEntitties().notifyTeamOfBuildingRemoval((Building)en, null);
                 }
                 return true;
         }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GarnoVik.Replay;
 using Prot2D.Game;
 using CodeStage.AntiCheat.ObscuredTypes;
 

@@ -79,13 +79,13 @@ public class SteeringBehavior2 : ITMemoryStream
 	}
 
 	public void scheduleUpdate (){
-		((SteeringBehBBU)Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU ()).register (this);
+		((SteeringBehaviorBBU)Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU ()).register (this);
 	}
 
 	public void finalize () {
 		
 		moveToOff ();		
-		((SteeringBehBBU)Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU()).unRegister (this);
+		((SteeringBehaviorBBU)Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU()).unRegister (this);
 	}
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using CodeStage.AntiCheat.ObscuredTypes;
-using GarnoVik.Replay;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using GarnoVik.Ai.TPS;
+using Prot2D.Ai.TPS;
 
 public static class TacticalPositionDebug 
 {

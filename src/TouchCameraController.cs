@@ -322,7 +322,7 @@ public class TouchCameraController : TouchDelegate
 		}
 		else if (numberTouches == 1)
 		{
-			if (touch[0].phase == TouchData.TouchPhase.Begin || !oldTouchPositions[0].HasValue || oldTouchPositions[1].HasValue)
+			if (touch[0].phase == TouchData.TouchPhase.Began || !oldTouchPositions[0].HasValue || oldTouchPositions[1].HasValue)
 			{
 				int num = 0;
 				while (num < _inertiaMax)
@@ -417,7 +417,7 @@ public class TouchCameraController : TouchDelegate
 					releaseSpringZoom();
 				}
 			}
-			else if (!oldTouchPositions[1].HasValue || touch[0].phase == TouchData.TouchPhase.Begin || touch[1].phase == TouchData.TouchPhase.Begin)
+			else if (!oldTouchPositions[1].HasValue || touch[0].phase == TouchData.TouchPhase.Began || touch[1].phase == TouchData.TouchPhase.Began)
 			{
 				oldTouchPositions[0] = (Vector3)touch[0].position;
 				oldTouchPositions[1] = (Vector3)touch[1].position;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GarnoVik.Replay;
 
 public class TowerTestBuilding : DefenseBuilding
 {

@@ -24,7 +24,7 @@ public class VisualSingleUnitDeployComponent : SXVisualEffectComponent {
 
     private LineRenderer lineRenderer;
     private float spellDuration;
-    private EvtaDor.Effects.AEL.SingleUnitSpell spell;
+    private SingleUnitSpell spell;
     private bool fadingOut = false;
 
     public override int Id {
@@ -51,7 +51,7 @@ public class VisualSingleUnitDeployComponent : SXVisualEffectComponent {
         float origin_y   = Parent.Args[EffKey.origin_y];
 
         int eid          = (int) Parent.Args[EffKey.owner_id];
-        spell = (EvtaDor.Effects.AEL.SingleUnitSpell) EntityManager.Instance.getEntityFromID(eid);
+        spell = (SingleUnitSpell) EntityManager.Instance.getEntityFromID(eid);
         spellDuration    = Parent.Args[EffKey.duration];
 
         if (model.AttachToParent) {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Cocos2D;
-using EvtaDor.Effects.AEL;
+using static EvtaDor.Effects.AEL;
 
 
 /// <summary>

@@ -1,5 +1,4 @@
 using Cocos2D;
-using Logic;
 using EvtaDor;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using Cocos2D;
 using EvtaDor;
 using UnityEngine;
-using Logic;
 
 namespace EvtaDor.Effects
 {

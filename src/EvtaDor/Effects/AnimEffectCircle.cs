@@ -39,7 +39,7 @@ namespace EvtaDor.Effects
             CSTransform.setPosition(parent.AEOb.transAE, orgX, orgY);
             CSTransform.setScale(parent.AEOb.transAE, scale);
 
-            StaticCircleProps scp = AEL.circleEffects[effectModel.Effect];
+            AEL.StaticCircleProps scp = AEL.circleEffects[effectModel.Effect];
             if (scp.duration == 0)
             {
                 scp.duration = effectArgs[EffKey.duration];

@@ -161,8 +161,8 @@ namespace EvtaDor.Effects
             {
                 var effect = effects[i];
 
-                if (effect.State == SXEffect.EState.Running)
-                    if (effect.UpdateEffect() == SXEffect.EState.Completed)
+                if (effect.State == EState.Running)
+                    if (effect.UpdateEffect() == EState.Completed)
                     {
                         removeAt(i);
                     }

@@ -1,5 +1,4 @@
 using System;
-using EvtaDor.System;
 using EvtaDor.Production;
 using CodeStage.AntiCheat.ObscuredTypes;
 

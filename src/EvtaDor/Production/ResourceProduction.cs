@@ -1,5 +1,4 @@
 using System;
-using EvtaDor.System;
 using UnityEngine;
 using CodeStage.AntiCheat.ObscuredTypes;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using EvtaDor.Production;
-using EvtaDor.System;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 namespace EvtaDor.Production

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace GarnoVik.Replay{
+namespace Prot2D.Replay{
 	public class AscendingOrderComparerReplayLog : IComparer<IShortReplayLog> {
 		public int Compare(IShortReplayLog x, IShortReplayLog y) {
 			if (x.getExpireTime() <= y.getExpireTime())

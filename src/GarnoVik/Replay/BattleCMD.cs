@@ -1,7 +1,7 @@
 using UnityEngine;
 using SimpleJSON;
 
-namespace GarnoVik.Replay
+namespace Prot2D.Replay
 {
 	public class BattleCMD {
 		public int 	battleFrame;

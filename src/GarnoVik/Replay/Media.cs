@@ -1,7 +1,7 @@
 using UnityEngine;
 using EvtaDor.Framework.Scheduler;
 
-namespace GarnoVik.Replay
+namespace Prot2D.Replay
 {
     public class Media : ITask
     {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using SimpleJSON;
 
-namespace GarnoVik.Replay
+namespace Prot2D.Replay
 {
 	public class MediaRecorder: Media
 	{

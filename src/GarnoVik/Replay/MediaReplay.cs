@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-namespace GarnoVik.Replay
+namespace Prot2D.Replay
 {		
 	/*
 	 *  All this mechanis is necesasry to allow the replay of a battle to skip some of them 

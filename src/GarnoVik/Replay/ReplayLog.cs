@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SimpleJSON;
 
-namespace GarnoVik.Replay {
+namespace Prot2D.Replay {
 
 	public class ReplayLog : IShortReplayLog{
 		public enum State {

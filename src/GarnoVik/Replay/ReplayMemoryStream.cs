@@ -1,9 +1,9 @@
 using UnityEngine;
 using System.IO;
 using System;
-using GarnoVik.MemStream;
+using Prot2D.MemStream;
 
-namespace GarnoVik.Replay{
+namespace Prot2D.Replay{
 	public class ReplayMemoryStream : TMemoryStream {
 		protected static MemoryStream  	lastBattleSaved;
 		

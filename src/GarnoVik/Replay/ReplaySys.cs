@@ -5,7 +5,7 @@ using SimpleJSON;
 using System;
 using Prot2D.Game;
 
-namespace GarnoVik.Replay {
+namespace Prot2D.Replay {
 	/**Del Main Player*/
 	public class ReplaySys {
 		public delegate void AboutToPlayAReplay(ReplayLog replayLog);

@@ -1,4 +1,4 @@
-namespace GarnoVik.Replay {
+namespace Prot2D.Replay {
 	public struct SpawnInfo
 	{
 		public TID spawnTID;

@@ -6,7 +6,7 @@ namespace Prot2D.Loading
     public class LoadPlayerGSTask : Task
     {
         public LoadPlayerGSTask(StartGameFlow sgf, Task[] startTaskDependences, Task[] endTaskDependences)
-            : base(Task.TaskID.LoadPlayerGameState, sgf, startTaskDependences, endTaskDependences)
+            : base(TaskID.LoadPlayerGameState, sgf, startTaskDependences, endTaskDependences)
         {
         }
 

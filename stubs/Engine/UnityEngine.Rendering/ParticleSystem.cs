@@ -1,5 +1,5 @@
 // Stand-in for the engine's ParticleSystem (UnityEngine): no particles are made; the system keeps whether it plays. A
-// looping system plays until stopped; one that does not loop stops by itself when its duration has passed.
+// looping system plays until stopped; one that does not loop stops by itself when its duration has passed (at its playback speed).
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -24,8 +24,9 @@ namespace UnityEngine
 
         public bool loop { get; set; } = true;
         public bool playOnAwake { get; set; } = true;
+        public float playbackSpeed { get; set; } = 1f;
 
-        public bool isPlaying { get { return playing && (loop || Time.time - startedAt < Duration); } }
+        public bool isPlaying { get { return playing && (loop || (Time.time - startedAt) * playbackSpeed < Duration); } }
 
         // No particles are simulated, so none are alive.
         public int particleCount { get { return 0; } }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's rendering types: renderers, sprites, textures and materials. Nothing is drawn; each keeps the
+// Stand-in for the engine's rendering types: renderers, sprites, textures, materials and world text. Nothing is drawn; each keeps the
 // state the game sets so that it reads back, and the members that compute something (sprite bounds and mesh, renderer
 // bounds, texture pixels with wrap modes) compute it.
 using System;
@@ -190,5 +190,14 @@ namespace UnityEngine
             int n = Math.Min(positions.Length, points.Count);
             for (int i = 0; i < n; i++) points[i] = positions[i];
         }
+    }
+
+    // Text drawn in the world by a mesh; it keeps its text and colour.
+    public class TextMesh : Component
+    {
+        string value = "";
+
+        public string text { get { return value; } set { this.value = value ?? ""; } }
+        public Color color { get; set; } = Color.white;
     }
 }

@@ -56,6 +56,7 @@ namespace UnityEngine
             Resources.Clear();
             SceneManager.Reset();
             Time.Reset();
+            Input.reset();
             isQuitting = false;
         }
 

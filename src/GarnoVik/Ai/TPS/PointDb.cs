@@ -3,9 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
-using GarnoVik.Ai.TPS;
 
-namespace GarnoVik.Ai.TPS
+namespace Prot2D.Ai.TPS
 {
 	public class PointDb
 	{

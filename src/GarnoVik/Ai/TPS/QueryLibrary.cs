@@ -2,9 +2,8 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-using GarnoVik.Ai.TPS;
 
-namespace GarnoVik.Ai.TPS
+namespace Prot2D.Ai.TPS
 {
 	public class QueryLibrary 
 	{

@@ -1,0 +1,1 @@
+public delegate void TotalResourceChanged(EResource resource, int amount);

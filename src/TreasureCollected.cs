@@ -1,0 +1,1 @@
+public delegate void TreasureCollected(TID tid, int level);
