@@ -7,7 +7,7 @@
  * the sprite through setImage, which caches the last TID.
  */
 using EvtaDor.Production;
-using UnitProfiles;
+using static UnitProfiles;
 using UnityEngine;
 using UnityEngine.UI;
 

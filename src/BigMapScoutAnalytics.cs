@@ -1,6 +1,5 @@
 using UnityEngine;
 using Prot2D.Game;
-using Prot2D.Logic;
 using Prot2D;
 using SimpleJSON;
 

@@ -1,7 +1,4 @@
-using GarnoVik;
-using GarnoVik.Battlemap;
 using Prot2D.Game;
-using GarnoVik.Servers;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

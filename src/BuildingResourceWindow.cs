@@ -6,7 +6,6 @@
 using UnityEngine;
 
 using TMPro;
-using UI;
 
 public class BuildingResourceWindow: BattleMapEditorWindow
 {

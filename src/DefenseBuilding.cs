@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using clash2d.@object;
 using Prot2D.MemStream;
 using Prot2D.Replay;
 
@@ -73,9 +72,9 @@ public class DefenseBuilding : Building, ITMemoryStream, ITask
 		var sr = tform.GetComponent<SpriteRenderer>();
 		if ( selected )
 		{
-			var upDown = EvtaDor.Effects.ActionAnimLibrary.selectUpDownAction();
-			var lightDark = EvtaDor.Effects.ActionAnimLibrary.selectLightDarkAction();
-			var scaleUpDownAction = EvtaDor.Effects.ActionAnimLibrary.selectScaleUpDownAction();
+			var upDown = ActionAnimLibrary.selectUpDownAction();
+			var lightDark = ActionAnimLibrary.selectLightDarkAction();
+			var scaleUpDownAction = ActionAnimLibrary.selectScaleUpDownAction();
 
 			_originalLocalPos = tform.localPosition;
 

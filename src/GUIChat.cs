@@ -5,7 +5,6 @@ using EvtaDor.Messages;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
-using PlayerInfo = Prot2D.Game.PlayerInfo;
 
 public class GUIChat : MonoBehaviour
 {
@@ -492,7 +491,7 @@ public class GUIChat : MonoBehaviour
     public void clickInDownArrowButton()
     {
         if (Input.touchCount > 1 || SingletonMono<TouchController>.Instance.getInputs().Count > 1 ||
-            SingletonMono<TouchController>.Instance.getState() != TouchController.ETouchState.NONE)
+            SingletonMono<TouchController>.Instance.getState() != TouchController.TouchState.NONE)
             return;
         if (Singleton<CCActionManager>.Instance.NumberOfRunningActionsInTarget(_content.transform) > 0)
             return;

@@ -203,7 +203,7 @@ public class GUIDefenseArmyDialog : GUIDialogContent
 
         _unitSelected.setSelected(true);
 
-        _unitImage.sprite = SpriteCache<GarnoVikSpriteCache>.Instance.spriteByName(unitInfo.BigPicture, unitInfo.ExportNameBase);
+        _unitImage.sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteByName(unitInfo.BigPicture, unitInfo.ExportNameBase);
         _unitDescription.text = TextModel.findByNameAndReplaceLbs(unitInfo.InfoTID);
 
 

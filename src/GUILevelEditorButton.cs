@@ -31,7 +31,7 @@ public class GUILevelEditorButton : GUISceneActivation {
 
     public void onClick()
     {
-        if (SingletonMono<TouchController>.Instance.getState() == TouchController.State.NONE)
+        if (SingletonMono<TouchController>.Instance.getState() == TouchController.TouchState.NONE)
         {
             SingletonMono<LevelEditorManager>.Instance.startEdit();
         }

@@ -3,7 +3,6 @@ using System.Collections;
 using SimpleJSON;
 using Prot2D;
 using Prot2D.Game;
-using Prot2D.Logic;
 using System.Collections.Generic;
 using Prot2D.Replay;
 

@@ -1,4 +1,4 @@
-public static class GenericDelegates
+namespace GenericDelegates
 {
     public delegate void VoidDelegate();
 }

@@ -97,6 +97,10 @@ public class Grid {
 		return nodes[row, col] == value;
 	}
 
+	public void setValuesAtCells (int col, int row, int nc, int nr, int value){
+		GridExtensions.setValuesAtCells (this, col, row, nc, nr, value);
+	}
+
 
 
 	public Point getRandNeighbourCell (int ty, int tx, int tHeigh, int tWidth, 

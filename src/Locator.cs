@@ -1,4 +1,3 @@
-using Logic;
 using EvtaDor.Effects;
 
 public class Locator

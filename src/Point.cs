@@ -1,7 +1,7 @@
 /*
  * A grid cell: column x and row y (lower left is 0,0). A mutable value, compared by its
- * coordinates, so it also serves as a dictionary key. World positions come from
- * GridExtensions / the TileUtils extensions with a GridSpace.
+ * coordinates, so it also serves as a dictionary key. Grid-space conversions are the TileUtils
+ * extensions (gridSpaceToWorldSpace, gridSpaceToGridSpace, cellToIndx).
  */
 using System;
 
@@ -40,18 +40,6 @@ public struct Point : IEquatable<Point>
 		int dx = Math.Abs(other.x - x);
 		int dy = Math.Abs(other.y - y);
 		return dx <= 1 && dy <= 1 && (dx + dy) > 0;
-	}
-
-	public UnityEngine.Vector2 gridSpaceToWorldSpace(GridSpace gridSpace) {
-		return GridExtensions.gridSpaceToWorldSpace(this, gridSpace);
-	}
-
-	public Point gridSpaceToGridSpace(GridSpace curGridSpace, GridSpace newGridSpace) {
-		return GridExtensions.gridSpaceToGridSpace(this, curGridSpace, newGridSpace);
-	}
-
-	public int cellToIndx(GridSpace gridSpace) {
-		return GridExtensions.cellToIndx(this, gridSpace);
 	}
 
 	//---------------------------------------------------------------------------------------------

@@ -1,7 +1,7 @@
 /*
  * Base of the game's plain (non-component) managers: one shared instance per type, made with
- * new T() the first time Instance is read. A reload drops the instance so the next reader gets
- * a fresh one.
+ * new T() the first time Instance is read. A reload (GameApplication) sets _instance of every
+ * class derived from Singleton back to null, so the next reader gets a fresh one.
  */
 public class Singleton<T> where T : class, new()
 {
@@ -11,7 +11,6 @@ public class Singleton<T> where T : class, new()
 		get {
 			if (_instance == null) {
 				_instance = new T();
-				GameApplication.registerSingletonReset(reset);
 			}
 			return _instance;
 		}
@@ -20,9 +19,5 @@ public class Singleton<T> where T : class, new()
 	// The instance if one was made already; never creates it.
 	public static T InstanceNoNCreating {
 		get { return _instance; }
-	}
-
-	private static void reset() {
-		_instance = null;
 	}
 }

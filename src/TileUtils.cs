@@ -158,6 +158,18 @@ public static class TileUtils
 	//---------------------------------------------------------------------------------------------
 	// Extensions
 
+	public static Vector2 gridSpaceToWorldSpace(this Point cell, GridSpace gridSpace) {
+		return GridExtensions.gridSpaceToWorldSpace(cell, gridSpace);
+	}
+
+	public static Point gridSpaceToGridSpace(this Point cell, GridSpace curGridSpace, GridSpace newGridSpace) {
+		return GridExtensions.gridSpaceToGridSpace(cell, curGridSpace, newGridSpace);
+	}
+
+	public static int cellToIndx(this Point cell, GridSpace gridSpace) {
+		return GridExtensions.cellToIndx(cell, gridSpace);
+	}
+
 	public static Point worldSpaceToGridSpace(this Vector2 worldPos, GridSpace gridSpace) {
 		return GridExtensions.worldSpaceToGridSpace(worldPos, gridSpace);
 	}

@@ -22,9 +22,14 @@ namespace EvtaDor.Effects
 
 		protected abstract void getProps(BaseType psType, out int count, out bool loop);
 
-		protected abstract void onInit(T t);
+		// a player handed out / given back (nothing to do unless the subclass says so)
+		protected virtual void onInit(T t)
+		{
+		}
 
-		protected abstract void onFree(T t);
+		protected virtual void onFree(T t)
+		{
+		}
 
 		protected override void Awake()
 		{

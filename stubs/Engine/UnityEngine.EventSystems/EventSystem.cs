@@ -1,22 +1,10 @@
-// Stand-in for the engine's EventSystem and input modules: the current event system, the selected object, and whether a
-// pointer (the mouse, or a touch by finger id) is over a UI graphic that takes raycasts. Input modules only keep their flags.
-using System.Collections.Generic;
-
+// Stand-in for the engine's EventSystem and input modules: the selected object, and whether a pointer (the mouse, or a
+// touch by finger id) is over a UI graphic. Input modules only keep their flags.
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : UIBehaviour
     {
-        static readonly List<EventSystem> systems = new List<EventSystem>();
         GameObject selected;
-
-        public static EventSystem current
-        {
-            get { return systems.Count > 0 ? systems[0] : null; }
-            set { systems.Remove(value); if (value != null) systems.Insert(0, value); }
-        }
-
-        protected override void OnEnable() { base.OnEnable(); if (!systems.Contains(this)) systems.Add(this); }
-        protected override void OnDisable() { systems.Remove(this); base.OnDisable(); }
 
         public GameObject currentSelectedGameObject { get { return selected; } }
         public void SetSelectedGameObject(GameObject selected) { this.selected = selected; }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's UnityEngine.Events: UnityAction delegates (0-4 arguments) and UnityEvent / UnityEvent<T0> / UnityEvent<T0, T1>,
-// which keep a list of listeners added at run time and call them in order on Invoke.
+// Stand-in for the engine's UnityEngine.Events: UnityAction delegates (0-4 arguments) and UnityEvent, UnityEvent<T0> and
+// UnityEvent<T0, T1>, which keep a list of listeners added at run time and call them in order on Invoke.
 using System;
 using System.Collections.Generic;
 

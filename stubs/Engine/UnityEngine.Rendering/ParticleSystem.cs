@@ -1,5 +1,6 @@
 // Stand-in for the engine's ParticleSystem (UnityEngine): no particles are made; the system keeps whether it plays. A
-// looping system plays until stopped; one that does not loop stops by itself when its duration has passed (at its playback speed).
+// looping system plays until stopped; one that does not loop stops by itself when its duration has passed (at its
+// playback speed).
 namespace UnityEngine
 {
     public class ParticleSystem : Component

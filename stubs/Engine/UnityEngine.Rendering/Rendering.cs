@@ -1,6 +1,6 @@
-// Stand-in for the engine's rendering types: renderers, sprites, textures, materials and world text. Nothing is drawn; each keeps the
-// state the game sets so that it reads back, and the members that compute something (sprite bounds and mesh, renderer
-// bounds, texture pixels with wrap modes) compute it.
+// Stand-in for the engine's rendering types: renderers, sprites, textures, materials and world text. Nothing is drawn;
+// each keeps the state the game sets so that it reads back, and the members that compute something (sprite bounds and
+// mesh, renderer bounds, texture pixels with wrap modes) compute it.
 using System;
 using System.Collections.Generic;
 
@@ -158,7 +158,20 @@ namespace UnityEngine
 
     public class SpriteRenderer : Renderer
     {
-        public Sprite sprite { get; set; }
+        Sprite shown;
+        bool assigned;
+
+        // On an object that stands in for a missing prefab, a renderer whose sprite was never set shows a blank one, as
+        // the prefab's renderer would show its art.
+        public Sprite sprite
+        {
+            get
+            {
+                if (!assigned && shown == null && gameObject != null && gameObject.placeholder) { shown = new Sprite(); assigned = true; }
+                return shown;
+            }
+            set { shown = value; assigned = true; }
+        }
         public Color color { get; set; } = Color.white;
 
         public override Bounds bounds { get { return sprite == null ? base.bounds : WorldBounds(sprite.bounds); } }

@@ -1,6 +1,6 @@
 // Stand-in for the engine's UI graphics (UnityEngine.UI): Graphic, MaskableGraphic, Image and Text. Nothing is drawn; the
 // colour, sprite, fill and text set on them read back, Image.SetNativeSize sizes the rectangle from the sprite, and the
-// enabled graphics are registered with their canvas so that the event system can tell whether a pointer is over one.
+// enabled graphics are listed so that the event system can tell whether a pointer is over one.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -15,17 +15,20 @@ namespace UnityEngine.UI
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
-        // The nearest enabled canvas above (or on) this graphic.
+        // The nearest enabled canvas above (or on) this graphic. A graphic within an object that stands in for a missing
+        // prefab and has no canvas above it gets one on that object's top, where the prefab would have had it.
         public Canvas canvas
         {
             get
             {
+                Transform top = null;
                 for (Transform t = transform; t != null; t = t.parent)
                 {
                     Canvas[] found = t.GetComponents<Canvas>();
                     if (found.Length > 0 && found[0].enabled) return found[0];
+                    if (t.gameObject.placeholder) top = t;
                 }
-                return null;
+                return top != null ? top.gameObject.AddComponent<Canvas>() : null;
             }
         }
 
@@ -49,7 +52,7 @@ namespace UnityEngine.UI
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
         // The sprite shown: the override when one is set, else the sprite.
         public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
-        public Type type { get { return m_Type; } set { m_Type = value; } }
+        public Type type { get { return m_Type; } }
         // Kept within 0..1.
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 

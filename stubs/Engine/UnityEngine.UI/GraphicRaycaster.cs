@@ -1,5 +1,6 @@
-// Stand-in for the engine's GraphicRaycaster (UnityEngine.UI) and its hit test: a screen point hits an active graphic when
-// the graphic's rectangle covers it and its canvas has an enabled raycaster. A canvas' space maps to the screen with the canvas' origin at the screen's centre, one unit to one pixel.
+// Stand-in for the engine's GraphicRaycaster (UnityEngine.UI) and its hit test: a screen point hits an active graphic
+// when the graphic's rectangle covers it and its canvas has an enabled raycaster. A canvas' space maps to the screen
+// with the root canvas' origin at the screen's centre, one unit to one pixel.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -29,11 +30,17 @@ namespace UnityEngine.UI
             Transform root = canvas.transform;
             for (Transform t = root.parent; t != null; t = t.parent)
                 if (t.GetComponents<Canvas>().Length > 0) root = t;
-            Rect r2 = g.rectTransform.rect;
+            Rect area = g.rectTransform.rect;
+            Vector2 a = ToScreen(root, g.transform, new Vector3(area.xMin, area.yMin, 0f));
+            Vector2 b = ToScreen(root, g.transform, new Vector3(area.xMax, area.yMax, 0f));
+            return screen.x >= Mathf.Min(a.x, b.x) && screen.x <= Mathf.Max(a.x, b.x)
+                && screen.y >= Mathf.Min(a.y, b.y) && screen.y <= Mathf.Max(a.y, b.y);
+        }
+
+        static Vector2 ToScreen(Transform root, Transform t, Vector3 local)
+        {
             Vector2 centre = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
-            Vector2 a = centre + (Vector2)root.InverseTransformPoint(g.transform.TransformPoint(new Vector3(r2.xMin, r2.yMin, 0f)));
-            Vector2 b = centre + (Vector2)root.InverseTransformPoint(g.transform.TransformPoint(new Vector3(r2.xMax, r2.yMax, 0f)));
-            return screen.x >= Mathf.Min(a.x, b.x) && screen.x <= Mathf.Max(a.x, b.x) && screen.y >= Mathf.Min(a.y, b.y) && screen.y <= Mathf.Max(a.y, b.y);
+            return centre + (Vector2)root.InverseTransformPoint(t.TransformPoint(local));
         }
     }
 }

@@ -1,7 +1,7 @@
-// Stand-in for the engine's UI layout (UnityEngine.UI): LayoutElement, the vertical layout group, ContentSizeFitter and the
-// rebuild the engine runs before drawing. A layout group stacks its active children from the top inside its padding; a
-// fitter sets its rectangle's height to the preferred height. Preferred sizes come from a LayoutElement that sets one, a
-// layout group's children, a text's measured size or an image's sprite, else the rectangle's own size.
+// Stand-in for the engine's UI layout (UnityEngine.UI): LayoutElement, VerticalLayoutGroup, ContentSizeFitter and the
+// layout pass the engine runs before drawing. A vertical layout group stacks its active children from the top inside its
+// padding; a fitter sets its rectangle's height to the preferred height. Preferred sizes come from a LayoutElement that
+// sets one, a layout group's children, a text's measured size or an image's sprite, else the rectangle's own size.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -14,18 +14,22 @@ namespace UnityEngine.UI
         public float preferredHeight { get; set; } = -1f;
     }
 
-    public abstract class LayoutGroup : UIBehaviour
+    // Stacks its active children from the top, inside its padding, each at its preferred height.
+    public class VerticalLayoutGroup : UIBehaviour
     {
-        internal static readonly List<LayoutGroup> live = new List<LayoutGroup>();
+        internal static readonly List<VerticalLayoutGroup> live = new List<VerticalLayoutGroup>();
 
-        RectOffset m_Padding = new RectOffset();
+        readonly RectOffset m_Padding = new RectOffset();
 
-        public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
+        public RectOffset padding { get { return m_Padding; } }
 
         protected override void OnEnable() { base.OnEnable(); if (!live.Contains(this)) live.Add(this); }
         protected override void OnDisable() { live.Remove(this); base.OnDisable(); }
 
-        internal List<RectTransform> Children()
+        // The engine lays out before drawing each frame.
+        void LateUpdate() { Arrange(); }
+
+        List<RectTransform> Children()
         {
             List<RectTransform> r = new List<RectTransform>();
             foreach (Transform t in transform)
@@ -37,43 +41,27 @@ namespace UnityEngine.UI
             return r;
         }
 
-        internal abstract float Preferred(int axis);
-        internal abstract void Arrange();
-
-        // The engine lays out before drawing each frame.
-        void LateUpdate() { Arrange(); }
-    }
-
-    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
-    {
-        internal float spacingValue;
-    }
-
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        // Height: padding plus the children's heights and the spacing between them; width: padding plus the widest child.
-        internal override float Preferred(int axis)
+        // Height: padding plus the children's heights; width: padding plus the widest child.
+        internal float Preferred(int axis)
         {
-            List<RectTransform> kids = Children();
             float size = 0f;
-            foreach (RectTransform k in kids)
+            foreach (RectTransform k in Children())
                 size = axis == 1 ? size + LayoutCalc.Preferred(k, 1) : Mathf.Max(size, LayoutCalc.Preferred(k, 0));
-            if (axis == 1 && kids.Count > 1) size += spacingValue * (kids.Count - 1);
-            return size + (axis == 1 ? padding.vertical : padding.horizontal);
+            return size + (axis == 1 ? m_Padding.vertical : m_Padding.horizontal);
         }
 
         // Children are anchored to the top-left corner and placed one under the other, each at its preferred height.
-        internal override void Arrange()
+        internal void Arrange()
         {
-            float y = padding.top;
+            float y = m_Padding.top;
             foreach (RectTransform k in Children())
             {
                 float h = LayoutCalc.Preferred(k, 1);
                 Vector2 size = k.rect.size;
                 k.anchorMin = k.anchorMax = new Vector2(0f, 1f);
                 k.sizeDelta = new Vector2(size.x, h);
-                k.anchoredPosition = new Vector2(padding.left + size.x * k.pivot.x, -(y + h * (1f - k.pivot.y)));
-                y += h + spacingValue;
+                k.anchoredPosition = new Vector2(m_Padding.left + size.x * k.pivot.x, -(y + h * (1f - k.pivot.y)));
+                y += h;
             }
         }
     }
@@ -89,7 +77,7 @@ namespace UnityEngine.UI
         void LateUpdate() { SetLayoutVertical(); }
 
         // Sets the height to the preferred height (the fit that the game's fitters use).
-        public virtual void SetLayoutVertical()
+        public void SetLayoutVertical()
         {
             RectTransform rt = transform as RectTransform;
             if (rt != null) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, LayoutCalc.Preferred(rt, 1));
@@ -102,11 +90,9 @@ namespace UnityEngine.UI
         // Fitters first (sizes), then groups (places), as the engine's layout pass does.
         internal static void RebuildAll()
         {
-            foreach (ContentSizeFitter f in live(ContentSizeFitter.live)) if (f.isActiveAndEnabled) f.SetLayoutVertical();
-            foreach (LayoutGroup g in live(LayoutGroup.live)) if (g.isActiveAndEnabled) g.Arrange();
+            foreach (ContentSizeFitter f in ContentSizeFitter.live.ToArray()) if (f.isActiveAndEnabled) f.SetLayoutVertical();
+            foreach (VerticalLayoutGroup g in VerticalLayoutGroup.live.ToArray()) if (g.isActiveAndEnabled) g.Arrange();
         }
-
-        static T[] live<T>(List<T> l) { return l.ToArray(); }
     }
 
     internal static class LayoutCalc
@@ -120,11 +106,14 @@ namespace UnityEngine.UI
                 float p = axis == 0 ? le.preferredWidth : le.preferredHeight;
                 if (p >= 0f) return p;
             }
-            foreach (LayoutGroup g in rt.GetComponents<LayoutGroup>()) if (g.enabled) return g.Preferred(axis);
+            foreach (VerticalLayoutGroup g in rt.GetComponents<VerticalLayoutGroup>()) if (g.enabled) return g.Preferred(axis);
             foreach (TMPro.TMP_Text t in rt.GetComponents<TMPro.TMP_Text>())
                 if (t.enabled) return axis == 0 ? t.preferredWidth : t.preferredHeight;
             foreach (Image i in rt.GetComponents<Image>())
-                if (i.enabled && i.overrideSprite != null) return (axis == 0 ? i.overrideSprite.rect.width : i.overrideSprite.rect.height) * 100f / i.overrideSprite.ppu;
+            {
+                Sprite s = i.overrideSprite;
+                if (i.enabled && s != null) return s.rect.size[axis] * 100f / s.ppu;
+            }
             return rt.rect.size[axis];
         }
     }

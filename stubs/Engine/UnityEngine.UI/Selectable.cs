@@ -10,23 +10,22 @@ namespace UnityEngine.UI
     {
         bool m_Interactable = true;
         Graphic m_TargetGraphic;
-        [NonSerialized] internal bool pressed;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
 
         // The graphic the control tints; when none was set, the graphic on the control's own object, as the editor sets it.
-        public Graphic targetGraphic
+        internal Graphic targetGraphic
         {
-            get { return m_TargetGraphic != null ? m_TargetGraphic : GetComponents<Graphic>().Length > 0 ? GetComponents<Graphic>()[0] : null; }
-            set { m_TargetGraphic = value; }
+            get
+            {
+                if (m_TargetGraphic != null) return m_TargetGraphic;
+                Graphic[] own = GetComponents<Graphic>();
+                return own.Length > 0 ? own[0] : null;
+            }
         }
 
         // The target graphic as an Image; an object that stands in for a missing prefab gets one.
-        public Image image
-        {
-            get { Graphic g = targetGraphic; return g != null ? g as Image : GetComponent<Image>(); }
-            set { m_TargetGraphic = value; }
-        }
+        public Image image { get { Graphic g = targetGraphic; return g != null ? g as Image : GetComponent<Image>(); } }
 
         // Interactable, and no canvas group above blocks interaction.
         internal bool IsInteractable()
@@ -41,8 +40,9 @@ namespace UnityEngine.UI
             return true;
         }
 
-        public virtual void OnPointerDown(PointerEventData eventData) { if (IsActive() && IsInteractable()) pressed = true; }
-        public virtual void OnPointerUp(PointerEventData eventData) { pressed = false; }
+        // A press changes only how the control looks in the engine; nothing is drawn here.
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 
     public class Button : Selectable, IPointerClickHandler

@@ -1,0 +1,144 @@
+/*
+ * The spells the main player takes into battle: five slots, TID_NONE when empty, filled from the
+ * game state's "se" array. The spell house tells when it is built; until then no spell counts as
+ * equipped. After each change the whole slot list goes to the server (EquipSpell or UnEquipSpell,
+ * one tid string per slot); equipSpell can skip that, and it is never sent while a scene loads or
+ * during the tutorial.
+ */
+using Prot2D.Game;
+using SimpleJSON;
+using System.Collections.Generic;
+
+public class SpellEquipped
+{
+	private const int MAX_SPELLS_EQUIPPED = 5;
+
+	private List<TID> spells;
+	private bool spellHouseBuilt;
+
+	public SpellEquipped()
+	{
+		spells = new List<TID>(MAX_SPELLS_EQUIPPED);
+		for (int i = 0; i < MAX_SPELLS_EQUIPPED; i++)
+		{
+			spells.Add(TID.TID_NONE);
+		}
+	}
+
+	public SpellEquipped(JSONNode node) : this()
+	{
+		JSONArray asArray = node != null ? node.AsArray : null;
+		if (asArray == null)
+		{
+			return;
+		}
+		for (int i = 0; i < asArray.Count && i < MAX_SPELLS_EQUIPPED; i++)
+		{
+			spells[i] = (TID)asArray[i].AsInt;
+		}
+	}
+
+	//------------------------------------------------------------------------
+	public void equipSpell(TID tid, int pos, bool notifyServer = true)
+	{
+		spells[pos] = tid;
+		if (notifyServer && canNotify())
+		{
+			sendSlots(CMD.EquipSpell);
+		}
+	}
+
+	public void unEquipSpell(int pos)
+	{
+		spells[pos] = TID.TID_NONE;
+		if (canNotify())
+		{
+			sendSlots(CMD.UnEquipSpell);
+		}
+	}
+
+	public void swapSpellPos(int pos1, int pos2)
+	{
+		TID value = spells[pos1];
+		spells[pos1] = spells[pos2];
+		spells[pos2] = value;
+		if (canNotify())
+		{
+			sendSlots(CMD.EquipSpell);
+		}
+	}
+
+	private bool canNotify()
+	{
+		return !SingletonMono<SceneManager>.Instance.isLoadingScene() && !SingletonMono<GameInfo>.Instance.playingTutorial;
+	}
+
+	private void sendSlots(CMD cmd)
+	{
+		string[] args = new string[spells.Count];
+		for (int i = 0; i < spells.Count; i++)
+		{
+			args[i] = spells[i].ToStringAsInt();
+		}
+		Client.sendCmd(cmd, this, args);
+	}
+
+	//------------------------------------------------------------------------
+	public TID getSpellByPos(int pos)
+	{
+		if (pos < 0 || pos >= spells.Count)
+		{
+			return TID.TID_NONE;
+		}
+		return spells[pos];
+	}
+
+	/// <summary>
+	/// The live slot list.
+	/// </summary>
+	public List<TID> getSpells()
+	{
+		return spells;
+	}
+
+	public bool isEquipped(TID tid)
+	{
+		for (int i = 0; i < spells.Count; i++)
+		{
+			if (spells[i] == tid)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// True when the spell house stands and at least one slot holds a spell.
+	/// </summary>
+	public bool haveSpellsEquipped()
+	{
+		if (!spellHouseBuilt)
+		{
+			return false;
+		}
+		for (int i = 0; i < spells.Count; i++)
+		{
+			if (spells[i] != TID.TID_NONE)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public void setSpellHouseBuilt()
+	{
+		spellHouseBuilt = true;
+	}
+
+	public bool isSpellHouseBuilt()
+	{
+		return spellHouseBuilt;
+	}
+}
