@@ -115,19 +115,35 @@ public class AnimatorSystem
         allowUpdate = allow;
     }
 
-    public Utils.Orientation getOrientation()
-    {
-        return orientation;
-    }
-
-    public string getCurAnimName()
-    {
-        return curAnimName;
-    }
-
     public bool hasAnim(string animName)
     {
         return animations.ContainsKey(animName);
+    }
+
+    // Makes every facing of the animation loop (or not).
+    public void setLooping(string animName, bool looping)
+    {
+        SpriteAnimation[] anims;
+        if (!animations.TryGetValue(animName, out anims) || anims == null)
+        {
+            return;
+        }
+        for (int i = 0; i < anims.Length; i++)
+        {
+            if (anims[i] != null)
+            {
+                anims[i].setLooping(looping);
+            }
+        }
+    }
+
+    // Has the animation frames of its own for that facing?
+    public bool hasAnimIn(string animName, Utils.Orientation or)
+    {
+        SpriteAnimation[] anims;
+        int indx = (int)or;
+        return animations.TryGetValue(animName, out anims) && anims != null && indx < anims.Length
+            && anims[indx] != null && anims[indx].getNumFrames() > 0;
     }
 
     // The middle of what is drawn, in world space.
@@ -298,11 +314,6 @@ public class AnimatorSystem
         elapsed = 0f;
         curFrame = 0;
         showFrame(0);
-    }
-
-    public int getCurFrame()
-    {
-        return curFrame;
     }
 
     //------------------------------------------------------------------------

@@ -80,7 +80,7 @@ public class GUIArmyContent : SummaryTabContent {
 				}
 				j++;
 				
-				BaseModel<UnitModel> model = BaseModel<UnitModel>.getByTID(heroes[i]);
+				UnitModel model = BaseModel<UnitModel>.getByTID(heroes[i]);
 				element.Init(model, ha.getID(), this);
 
 			}
@@ -110,7 +110,7 @@ public class GUIArmyContent : SummaryTabContent {
 				}
 				j++;
 				
-				BaseModel<SpellModel> model = BaseModel<SpellModel>.getByTID(spells[i]);
+				SpellModel model = BaseModel<SpellModel>.getByTID(spells[i]);
 				element.Init(model, sh.getID(), this);
 			}
 		}

@@ -150,7 +150,7 @@ public class AttackStationBarrack
 			current = rm.getCurrentValue(_resource);
 		}
 
-		_prodMan.pauseProduction(getAttackStation().getID());
+		_prodMan.pauseProduction(getAttackStation().getID(), true);
 
 		//If still have some production we need to update time production.
 		if (_prodMan.isProductionOn(getAttackStation().getID()))

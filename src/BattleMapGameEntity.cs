@@ -18,9 +18,6 @@ using Cocos2D;
 using EvtaDor.Messages;
 using UnityEngine;
 
-public delegate void BuildingDelegate(Building building);
-public delegate void UnitDelegate(Unit unit);
-
 public abstract class BattleMapGameEntity : MapGameEntity
 {
     public enum Status
@@ -86,8 +83,6 @@ public abstract class BattleMapGameEntity : MapGameEntity
     private bool battleMapEntityTag;
 
     // game triggers: when each trigger (or shared trigger name) may touch this entity again
-    private bool triggersDefenderSide;
-    private ICommonModel triggersModel;
     private Dictionary<string, float> triggerNextReadyTime = new Dictionary<string, float>(4);
 
     private GameTriggerRegionTileRectangle boundingRect;
@@ -156,11 +151,6 @@ public abstract class BattleMapGameEntity : MapGameEntity
         }
     }
 
-    protected virtual void OnDestroy()
-    {
-        placedEntities.Remove(this);
-    }
-
     //------------------------------------------------------------------------
     public void init(int id, BattleMap world)
     {
@@ -191,18 +181,11 @@ public abstract class BattleMapGameEntity : MapGameEntity
         spriteActionTool = new SpRendererActionTool(sprite);
     }
 
-    // Game triggers keep, per entity, when they may touch it again. isDefender is the side the
-    // entity fights on; model is what the triggers ask about it.
+    // Game triggers keep, per entity, when they may touch it again: a new entity (of either side,
+    // whatever its model) starts untouched.
     public void initTriggers(bool isDefender, ICommonModel model)
     {
-        triggersDefenderSide = isDefender;
-        triggersModel = model;
         triggerNextReadyTime.Clear();
-    }
-
-    public bool isTriggersDefenderSide()
-    {
-        return triggersDefenderSide;
     }
 
     //------------------------------------------------------------------------
@@ -645,15 +628,25 @@ public abstract class BattleMapGameEntity : MapGameEntity
     //------------------------------------------------------------------------
     public static IList<BattleMapGameEntity> getAllEntities()
     {
+        // objects destroyed with their scene compare equal to null: they are dropped here
+        int i = placedEntities.Count;
+        while (i-- > 0)
+        {
+            if (placedEntities[i] == null)
+            {
+                placedEntities.RemoveAt(i);
+            }
+        }
         return placedEntities;
     }
 
     // The first placed entity touching the cells from cell to cell + (w, h), both ends included.
     public static BattleMapGameEntity findAtCell(Point cell, int w, int h)
     {
-        for (int i = 0; i < placedEntities.Count; i++)
+        IList<BattleMapGameEntity> entities = getAllEntities();
+        for (int i = 0; i < entities.Count; i++)
         {
-            BattleMapGameEntity e = placedEntities[i];
+            BattleMapGameEntity e = entities[i];
             if (e == null || e.isDisabled())
             {
                 continue;

@@ -201,7 +201,7 @@ public class BuildingManager : Singleton<BuildingManager>
         GUIManager.Instance.showSharedUpgradeBar(battleMapEntity, false);
         BattleMap.Instance.remove(battleMapEntity);
         UnityEngine.Object.Destroy(battleMapEntity.gameObject);
-        TouchController.Instance.getTouchOnBattleMapEntity().movingEntity(null);
+        TouchController.Instance.getTouchOnBattleMapEntity().movingEntity(null, false);
     }
 
     #region Checking Entity For Build, Upgrade, Remove, Repair

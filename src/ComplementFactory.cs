@@ -148,14 +148,22 @@ public class ComplementFactory
 	}
 
 	//-----------------------------------------------------------------------------------
-	// The hit-point bar over a unit (a hero's bar shows its level too).
+	// The hit-point bar over a unit (a hero's bar shows its level too). A unit back from its pool
+	// keeps the bar made the first time.
 	public HPBar createHPBar(BattleMapGameEntity entity, bool hero)
 	{
-		GameObject template = Resources.Load<GameObject>(hero ? ResourcePaths.heroHPBarRefPath : ResourcePaths.HPBarRefPath);
-		GameObject barObj = Object.Instantiate(template);
-		barObj.name = hero ? "HeroHPBar" : "HPBar";
-		barObj.transform.SetParent(entity.transform);
-		CSTransform.setLocalPosition(barObj.transform, 0f, entity.spriteHeight + HP_BAR_HEIGHT);
+		string name = hero ? "HeroHPBar" : "HPBar";
+		Transform barTrans = entity.transform.Search(name);
+		if (barTrans == null)
+		{
+			GameObject template = Resources.Load<GameObject>(hero ? ResourcePaths.heroHPBarRefPath : ResourcePaths.HPBarRefPath);
+			GameObject created = Object.Instantiate(template);
+			created.name = name;
+			created.transform.SetParent(entity.transform);
+			barTrans = created.transform;
+		}
+		GameObject barObj = barTrans.gameObject;
+		CSTransform.setLocalPosition(barTrans, 0f, entity.spriteHeight + HP_BAR_HEIGHT);
 
 		HPBar bar;
 		if (hero)
@@ -178,9 +186,10 @@ public class ComplementFactory
 		// the bar's parts: a background and the hit points over it
 		if (bar.images == null || bar.images.Length < 2)
 		{
-			bar.images = new Image[] { barPart(barObj.transform, "Background"), barPart(barObj.transform, "HitPoints") };
+			bar.images = new Image[] { barPart(barTrans, "Background"), barPart(barTrans, "HitPoints") };
+			bar.hitPointsTrans = bar.images[1].transform;
 		}
-		if (bar.hitPointsTrans == null || bar.hitPointsTrans == barObj.transform)
+		if (bar.hitPointsTrans == null)
 		{
 			bar.hitPointsTrans = bar.images[1].transform;
 		}
@@ -189,7 +198,7 @@ public class ComplementFactory
 
 	private static Image barPart(Transform parent, string name)
 	{
-		Transform part = parent.Find(name);
+		Transform part = parent.Search(name);
 		if (part == null)
 		{
 			GameObject go = new GameObject(name);

@@ -6,9 +6,8 @@
  */
 using System;
 using System.Collections;
-using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
-using Prot2D.Loading;
 
 public class GameApplication : SingletonMono<GameApplication>
 {
@@ -29,8 +28,11 @@ public class GameApplication : SingletonMono<GameApplication>
 	public event EventHandler<GameAppEventArgs> OnAppPauseEvent;
 	public event EventHandler OnAppQuitEvent;
 
-	// Plain singletons made since the last reload; each entry forgets its instance.
-	private static List<Action> singletonResets = new List<Action>();
+	// The start flow's component, found by name: it is built from start tasks of its own, and the
+	// application's life does not wait for them.
+	private const string START_GAME_FLOW_TYPE = "Prot2D.Loading.StartGameFlow";
+	// the first scene of the game (SceneManager.ZLogoScene), where the start flow lives
+	private const string FIRST_SCENE = "Z.LogoScene";
 
 	private bool paused;
 	private DateTime pausedAt;
@@ -41,10 +43,6 @@ public class GameApplication : SingletonMono<GameApplication>
 	public override void Awake() {
 		base.Awake();
 		DontDestroyOnLoad(gameObject);
-	}
-
-	public static void registerSingletonReset(Action reset) {
-		singletonResets.Add(reset);
 	}
 
 	//-----------------------------------------------------------------------------------------
@@ -119,13 +117,9 @@ public class GameApplication : SingletonMono<GameApplication>
 
 		// The plain singletons start again empty; the scene objects go with the scene load
 		// (this object is kept) and the component singletons are found or made anew.
-		List<Action> resets = singletonResets;
-		singletonResets = new List<Action>();
-		for (int i = 0; i < resets.Count; i++) {
-			resets[i]();
-		}
+		resetPlainSingletons();
 
-		UnityEngine.SceneManagement.SceneManager.LoadScene(SceneManager.ZLogoScene);
+		UnityEngine.SceneManagement.SceneManager.LoadScene(FIRST_SCENE);
 		StartCoroutine(startAgainCo());
 	}
 
@@ -135,7 +129,25 @@ public class GameApplication : SingletonMono<GameApplication>
 		yield return null;
 		reloadRunning = false;
 		if (GameObject.Find("StartGameFlow") == null) {
-			new GameObject("StartGameFlow").AddComponent<StartGameFlow>();
+			Type flowType = typeof(GameApplication).Assembly.GetType(START_GAME_FLOW_TYPE);
+			new GameObject("StartGameFlow").AddComponent(flowType);
+		}
+	}
+
+	// Sets Singleton<T>._instance back to null for every class of the game derived from a
+	// Singleton<T>.
+	private static void resetPlainSingletons() {
+		Type[] types = typeof(GameApplication).Assembly.GetTypes();
+		for (int i = 0; i < types.Length; i++) {
+			for (Type t = types[i].BaseType; t != null; t = t.BaseType) {
+				if (t.IsGenericType && !t.ContainsGenericParameters && t.GetGenericTypeDefinition() == typeof(Singleton<>)) {
+					FieldInfo field = t.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic);
+					if (field != null) {
+						field.SetValue(null, null);
+					}
+					break;
+				}
+			}
 		}
 	}
 }

@@ -2,8 +2,9 @@
  * Runs the actions. AddAction starts an action on a target (a Component); every Update(dt) steps
  * each running action of each target that is not paused, in the order they were added, and drops
  * an action once it is done (after its Stop). A target that has been destroyed is dropped with
- * its actions. Removing actions does not call their Stop, so the callers put the target's state
- * back themselves.
+ * its actions. A removed action is stopped too, so it does nothing more even when it is removed
+ * by a callback in its own step (the rest of a sequence is not run); the callers put the target's
+ * other state (colour, scale) back themselves.
  *
  * Nothing ticks the manager until scheduleUpdate is called (the start flow does so once loading
  * is over): it makes a hidden object whose Update calls the manager's Update with the frame's
@@ -64,7 +65,6 @@ namespace Cocos2D
 
         public event Action onReset;
 
-        //---------------------------------------------------------------------------------------
         // Adding and removing
 
         /// <summary>
@@ -126,9 +126,11 @@ namespace Cocos2D
             }
             for (int i = 0; i < element.actions.Count; i++)
             {
-                if (element.actions[i].Tag == tag)
+                CCAction action = element.actions[i];
+                if (action.Tag == tag)
                 {
                     element.actions.RemoveAt(i);
+                    action.Stop();
                     break;
                 }
             }
@@ -152,7 +154,6 @@ namespace Cocos2D
             return 0;
         }
 
-        //---------------------------------------------------------------------------------------
         // Pausing
 
         public void PauseTarget(Component target)
@@ -173,7 +174,6 @@ namespace Cocos2D
             }
         }
 
-        //---------------------------------------------------------------------------------------
         // Ticking
 
         /// <summary>
@@ -265,9 +265,14 @@ namespace Cocos2D
                 return;
             }
             element.removed = true;
+            CCAction[] actions = element.actions.ToArray();
             element.actions.Clear();
             m_pTargets.Remove(element);
             m_pTargetMap.Remove(element.target);
+            for (int i = 0; i < actions.Length; i++)
+            {
+                actions[i].Stop();
+            }
         }
     }
 }

@@ -71,7 +71,7 @@ namespace EvtaDor.Production
 	
 		private int calculateTime(TID buildingTID, int buildingLvl, int numResourceUnits)
 	    {
-			BaseModel<BuildingModel> rModel = BaseModel<BuildingModel>.getByTID (buildingTID, buildingLvl);
+			BuildingModel rModel = BaseModel<BuildingModel>.getByTID (buildingTID, buildingLvl);
 			int mana_training_time = rModel.ManaTrainingTime;
 			
 	        int totalTime = numResourceUnits * mana_training_time;
