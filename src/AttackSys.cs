@@ -107,6 +107,12 @@ public class AttackSys : UnitsSys
             building.getController().getListeners().addFinishUpgradeListener(onArmyCampFinishUpgrade);
             building.getController().getListeners().removeFinishLoadListener(onArmyCampFinishUpgrade);
             building.getController().getListeners().addFinishLoadListener(onArmyCampFinishUpgrade);
+
+            // a camp built at once is finished before it is added
+            if (!building.getController().isCreating() && !SingletonMono<SceneManager>.Instance.isLoadingScene())
+            {
+                updateHousingSpace();
+            }
         }
     }
 

@@ -445,7 +445,7 @@ public class BattleController : Entity
         if (this.battleState == BattleState.BattleStarted_WaitingToCastSpell)
         {
             //async check to let all units be spawned and updated first (we give a small delay)
-            MessageDispatcher.Instance.DispatchMsg(1, this.id, this.id, EvtaDor.Messages.MessageType.Msg_CallBack);
+            MessageDispatcher.Instance.DispatchMsg(1, this.id, this.id, EvtaDor.Messages.MessageType.Msg_CallBack, null, true, false);
 
             BattleMapGameEntity.SpellSpawnEvent -= onSpellSpawnHandler;
             this.battleState = BattleState.BattleStarted_WaitingForSpellToTakeEffect;
@@ -541,7 +541,7 @@ public class BattleController : Entity
                 }
                 else if (Singleton<DataPersistent>.Instance.getAttacker().getEntitties().getProjectiles().Count > 0)
                 {
-                    MessageDispatcher.Instance.DispatchMsg(0.5f, this.id, this.id, EvtaDor.Messages.MessageType.Msg_CallBack);
+                    MessageDispatcher.Instance.DispatchMsg(0.5f, this.id, this.id, EvtaDor.Messages.MessageType.Msg_CallBack, null, true, false);
                     this.battleState = BattleState.BattleStarted_WaitingForLastProjToImpact;
                 }
                 else

@@ -63,6 +63,16 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
     /// </summary>
     public void init(BattleMapGameEntity entity)
     {
+        // a pooled entity comes back with the state of its last use
+        releaseTimer();
+        _work = Work.None;
+        _builderWorking = false;
+        _upgrading = false;
+        _removing = false;
+        _repairing = false;
+        _upgradeToAnotherLevel = 0;
+        clearPaid();
+
         _entity = entity;
         _selected = false;
         _canBuild = true;
@@ -493,7 +503,12 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
         {
             Player owner = env.getPlayer();
             TID tid = env.envModel.TID;
-            SingletonMono<BattleMap>.Instance.tryToDeleteEnvEntity(env);
+            BattleMap battleMap = SingletonMono<BattleMap>.Instance;
+            battleMap.tryToDeleteEnvEntity(env);
+            if (battleMap.factories.envFactory != null)
+            {
+                battleMap.factories.envFactory.free(env);
+            }
             EntityProcessor.processEntities(tid, owner);
         }
         else

@@ -18,7 +18,7 @@ public class GoalTraverseEdge : Goal
 		if(owner != null)
 		{
 			global::Unit unit = owner;
-			float cellWidth = global::Constants.BATTLE_MAP_GRID_SPACE;
+			global::GridSpace cellWidth = global::Constants.BATTLE_MAP_GRID_SPACE;
 			unit.updateCellFromPos(cellWidth);
 		}
 	}
@@ -74,7 +74,7 @@ public class GoalTraverseEdge : Goal
 		this.owner.getAnimSys().updateSortingOrder();
 		this.activateIfInactive();
 		global::Unit unit = this.owner;
-		float cellWidth = global::Constants.BATTLE_MAP_GRID_SPACE;
+		global::GridSpace cellWidth = global::Constants.BATTLE_MAP_GRID_SPACE;
 		unit.updateCellFromPos(cellWidth);
 		if(this.owner.steering.isDone(this.lastEdge))
 		{
@@ -88,7 +88,7 @@ public class GoalTraverseEdge : Goal
 		{
 			this.owner.setPos(this.edge.destination);
 			global::Unit unit2 = this.owner;
-			float cellWidth2 = global::Constants.BATTLE_MAP_GRID_SPACE;
+			global::GridSpace cellWidth2 = global::Constants.BATTLE_MAP_GRID_SPACE;
 			unit2.updateCellFromPos(cellWidth2);
 			this.owner.steering.moveToOff();
 		}

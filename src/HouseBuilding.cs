@@ -301,15 +301,23 @@ public class HouseBuilding : DefenseBuilding
     {
         for (int i = 0; i < squad.Count; i++)
         {
-            squad[i].getAnimSys().setAnim("idle", Utils.genNextDeterministicRandNum(8));
+            AnimatorSystem animSys = squad[i].getAnimSys();
+            if (animSys != null)
+            {
+                animSys.reset();
+                animSys.update(Utils.genNextDeterministicRandNum(100) / 100f);
+            }
         }
     }
 
+    /// <summary>
+    /// The units walk back to the house.
+    /// </summary>
     public void notifyUnitsHouseBuildingMoved()
     {
         for (int i = 0; i < squad.Count; i++)
         {
-            SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, getID(), squad[i].getID(), MessageType.Msg_HouseBuildingMoved, this);
+            SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, getID(), squad[i].getID(), MessageType.Msg_EntityMoved, null);
         }
     }
 
@@ -320,9 +328,10 @@ public class HouseBuilding : DefenseBuilding
     {
         for (int i = 0; i < squad.Count; i++)
         {
-            if (squad[i] != null && squad[i].isAlive())
+            Unit unit = squad[i];
+            if (unit != null && unit.isAlive() && unit.getTargetSys() != null && !unit.getTargetSys().isTargetPresent())
             {
-                SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, getID(), squad[i].getID(), MessageType.Msg_DefenseArmyGiveMeTargetToAttack, target);
+                unit.getTargetSys().setTarget(target);
             }
         }
     }

@@ -7,8 +7,9 @@
  * When the search ends the planner keeps the path (world space edges from the unit to the last
  * cell) and tells its unit by telegram: Msg_EntityDetected with the building found (a wall when
  * one stands in the way of a unit that cannot jump walls) or Msg_EntityNotDetected for building
- * searches, Msg_PathReady or Msg_NoPathAvailable for place searches. The last cell of the path is
- * the destination cell that the tactical position system keeps spots consistent with.
+ * searches, Msg_PathReady or Msg_NoPathAvailable for place searches (a place path stops before a
+ * wall that the unit cannot jump; getWallFound tells which). The last cell of the path is the
+ * destination cell that the tactical position system keeps spots consistent with.
  *
  * Formation data lives here too: whether the unit is the captain of its squad (only captains look
  * for targets) and the squad's id.
@@ -46,6 +47,7 @@ public class PathPlanner
 
 	private List<PathEdge> path;
 	private Building targetFound;
+	private Building wallFound;
 
 	public PathPlanner(Unit owner, IUnitSearchTerminationPolices unitTermPolices)
 	{
@@ -128,6 +130,7 @@ public class PathPlanner
 	{
 		path.Clear();
 		targetFound = null;
+		wallFound = null;
 		searchOn = false;
 		notify(false);
 	}
@@ -137,9 +140,11 @@ public class PathPlanner
 		searchOn = false;
 		path.Clear();
 		targetFound = null;
+		wallFound = null;
 		if (found)
 		{
 			targetFound = finder.getTargetFound();
+			wallFound = finder.getWallFound();
 			List<Point> nodes = finder.getPathNodes();
 			buildEdges(nodes, !itemSearch && finder.getWallFound() == null);
 			if (nodes.Count > 0)
@@ -272,6 +277,12 @@ public class PathPlanner
 		return targetFound;
 	}
 
+	// The wall that cut the last path short (the unit cannot jump it), or null.
+	public Building getWallFound()
+	{
+		return wallFound;
+	}
+
 	//-----------------------------------------------------------------------------------
 	public void setDestinationPos(Vector2 pos)
 	{
@@ -347,6 +358,7 @@ public class PathPlanner
 		unregisgerSearch();
 		path.Clear();
 		targetFound = null;
+		wallFound = null;
 		destSet = false;
 		destPosExact = false;
 		captain = false;

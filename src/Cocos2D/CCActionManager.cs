@@ -243,21 +243,6 @@ namespace Cocos2D
             m_pElementsToStep.Clear();
         }
 
-        /// <summary>
-        /// Drops every running action of every target and tells the onReset listeners.
-        /// </summary>
-        public void reset()
-        {
-            for (int i = m_pTargets.Count - 1; i >= 0; i--)
-            {
-                removeElement(m_pTargets[i]);
-            }
-            if (onReset != null)
-            {
-                onReset();
-            }
-        }
-
         private void removeElement(HashElement element)
         {
             if (element.removed)
