@@ -2,13 +2,14 @@
  * Makes the buildings of the battle map. The building class comes from the building's TID: the
  * town hall, storages and collectors, army camps and the support camp, the production buildings
  * (barrack, beastiary, hero altar, spell house, attack station, research labs), the worker hut,
- * walls, and the defenses: towers that shoot projectiles, area and bomb towers, ray and beam
- * towers, the booster, the anti-magic flare tower and the chain lighting tower.
+ * walls, and the defenses: towers that shoot projectiles, area and bomb towers, the mana charge
+ * ray tower, the ice beam tower, the booster, the anti-magic flare tower and the chain lighting
+ * tower.
  *
  * A building is a copy of the building prefab with a "Sprite" child (its renderer and graphic);
  * after init its controller is set up, its graphic and animations are loaded, and the pieces that
- * hang from it are added: range rings in battle, scouting and the village, the village GUI and
- * the construction posts.
+ * hang from it are added: range rings in battle, scouting and the village, the charge gauge of
+ * the mana charge tower in battle, the village GUI and the construction posts.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -55,6 +56,10 @@ public class BuildingFactory
 		else if (scene.isAttackOrReplay() || scene.isScout())
 		{
 			ComplementFactory.addRanges(obj, building, model);
+			if (model.TID == TID.TID_BUILDING_MANA_CHARGE_TOWER)
+			{
+				complementFactory.addManaChargeAmount((RayDefenseBuilding)building);
+			}
 		}
 		complementFactory.initConstructionPost(building);
 
@@ -117,9 +122,9 @@ public class BuildingFactory
 			case TID.TID_BUILDING_BOMB_TOWER:
 			case TID.TID_BUILDING_HEALING_TOTEM:
 				return add<AoEDefenseBuilding>(obj);
-			case TID.TID_BUILDING_ICE_BEAM_TOWER:
-				return add<RayDefenseBuilding>(obj);
 			case TID.TID_BUILDING_MANA_CHARGE_TOWER:
+				return add<RayDefenseBuilding>(obj);
+			case TID.TID_BUILDING_ICE_BEAM_TOWER:
 				return add<PointAndRayDefenseBuilding>(obj);
 			case TID.TID_BUILDING_BOOSTER_TOWER:
 				return add<BoosterTower>(obj);

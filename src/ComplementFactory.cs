@@ -1,8 +1,9 @@
 /*
  * Adds to the entities of the battle map the pieces that hang from them: the rings of their
  * attack range (what a selected defense or trap reaches; anti-magic towers show theirs during a
- * battle), the village GUI holder over a building, the construction posts shown while it is built
- * or upgraded, and the hit-point bars of units and heroes.
+ * battle), the charge gauge of a mana charge tower, the village GUI holder over a building, the
+ * construction posts shown while it is built or upgraded, and the hit-point bars of units and
+ * heroes.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -72,6 +73,24 @@ public class ComplementFactory
 		}
 		ring.Init(range, width, reversed);
 		return ring;
+	}
+
+	// The gauge over a mana charge tower that fills with its charge phases.
+	public void addManaChargeAmount(RayDefenseBuilding tower)
+	{
+		GameObject template = Resources.Load<GameObject>(ResourcePaths.manaChargeTowerAmountRefPath);
+		GameObject gauge = Object.Instantiate(template);
+		gauge.name = "ManaChargeTowerAmountSprite";
+		gauge.transform.SetParent(tower.transform);
+		Vector2 top = tower.getBlockingCenter() + new Vector2(0f, tower.spriteHeight);
+		CSTransform.setPosition(gauge.transform, top);
+
+		ManaChargePhaseAmountDefBuilding amount = gauge.GetComponent<ManaChargePhaseAmountDefBuilding>();
+		if (amount == null)
+		{
+			amount = gauge.AddComponent<ManaChargePhaseAmountDefBuilding>();
+		}
+		amount.init(tower);
 	}
 
 	//-----------------------------------------------------------------------------------

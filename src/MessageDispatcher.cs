@@ -38,7 +38,7 @@ public class MessageDispatcher : SingletonMono<MessageDispatcher> {
 	                         int sender,
 	                         int receiver,
 	                         EvtaDor.Messages.MessageType msg,
-	                         object additionalInfo,bool battleMsg=true,bool reciverExtensMonoBeh=true){
+	                         object additionalInfo = null,bool battleMsg=true,bool reciverExtensMonoBeh=true){
         if (receiver == 0)
             return null;
 		//just send it immediately
@@ -123,7 +123,7 @@ public class MessageDispatcher : SingletonMono<MessageDispatcher> {
             return priorityQ.Find(telegramHandler, out t);
         
     }
-    public Telegram DeleteMsg(IPriorityQueueHandle<Telegram> telegramHandler,bool battleMsg)
+    public Telegram DeleteMsg(IPriorityQueueHandle<Telegram> telegramHandler,bool battleMsg = true)
     {
         if (battleMsg)
             return priorityQBattle.Delete(telegramHandler);

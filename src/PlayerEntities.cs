@@ -124,7 +124,7 @@ public class PlayerEntities
 	public bool remove (DeadCharacter dc)
 	{
 		dc.battleMap.factories.deadCharFactory.free (dc);
-		return true;
+		return this.deadCharacters.Remove (dc);
 	}
 
 	public void remove (Spell s)

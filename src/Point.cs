@@ -31,8 +31,9 @@ public struct Point : IEquatable<Point>
 		return dx * dx + dy * dy;
 	}
 
-	public float dist(Point other) {
-		return (float)Math.Sqrt(distSq(other));
+	// Distance in whole cells.
+	public int dist(Point other) {
+		return (int)Math.Sqrt(distSq(other));
 	}
 
 	// Is other one of the eight cells around this one?
