@@ -7,10 +7,12 @@
  * hear of it. finishNow ends the work at once (the caller pays the gems); cancel gives the cost
  * back. Selection and the can-build state of a dragged entity are kept here too.
  *
- * Commands: BuyBuilding/BuyTrap (tid, x, y), UpgradeBuilding/UpgradeTrap (id, new level),
- * CancelConstruction/CancelTrap (id), FinishNowBuilding/FinishNowTrap (id), ClearObstacle,
- * CancelClearing and FinishNowClearing (id). A command goes into the pending compound when a
- * BuyResources is waiting for it. There is no repair command.
+ * Commands: BuyBuilding/BuyTrap (tid, x, y, seconds[, army camp unit tid]), UpgradeBuilding/
+ * UpgradeTrap (id, tid, new level, seconds[, unit tid]), CancelConstruction/CancelTrap (id, tid,
+ * level, 0 when not built yet), FinishNowBuilding/FinishNowTrap (id, tid, new level),
+ * ClearObstacle (id, tid, seconds), CancelClearing (id, tid), FinishNowClearing (id). A command
+ * goes into the pending compound when a BuyResources is waiting for it. There is no repair
+ * command, and none is sent in the map editor.
  */
 using System;
 using Prot2D.Game;
@@ -276,7 +278,7 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
 
         if (sendCmd)
         {
-            sendUpgradeCommand(creating, targetLevel);
+            sendUpgradeCommand(creating, targetLevel, totalSec);
         }
 
         startWork(totalSec, SingletonMono<GlobalTimePlanner>.Instance.nowSec() + totalSec);
@@ -323,29 +325,55 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
         return model.getTotalUpgradeInSec(model.getLevel() + 1);
     }
 
-    private void sendUpgradeCommand(bool creating, int targetLevel)
+    private void sendUpgradeCommand(bool creating, int targetLevel, int totalSec)
     {
-        bool isTrap = _entity.getCommonModel().getTID().isTrap();
-        CMD cmd;
-        string[] args;
+        ICommonModel model = _entity.getCommonModel();
+        bool isTrap = model.getTID().isTrap();
+        string tid = model.getTID().ToStringAsInt();
+        string sec = Mathf.Max(0, totalSec).ToString();
+        string unitTid = defenseUnitTid();
 
         if (creating)
         {
-            cmd = isTrap ? CMD.BuyTrap : CMD.BuyBuilding;
-            args = new string[]
+            if (unitTid != null)
             {
-                _entity.getCommonModel().getTID().ToStringAsInt(),
-                _entity.cell.x.ToString(),
-                _entity.cell.y.ToString()
-            };
+                send(CMD.BuyBuilding, new string[] { tid, _entity.cell.x.ToString(), _entity.cell.y.ToString(), sec, unitTid });
+            }
+            else
+            {
+                send(isTrap ? CMD.BuyTrap : CMD.BuyBuilding, new string[] { tid, _entity.cell.x.ToString(), _entity.cell.y.ToString(), sec });
+            }
         }
         else
         {
-            cmd = isTrap ? CMD.UpgradeTrap : CMD.UpgradeBuilding;
-            args = new string[] { _entity.getID().ToString(), targetLevel.ToString() };
+            string id = _entity.getID().ToString();
+            if (unitTid != null)
+            {
+                send(CMD.UpgradeBuilding, new string[] { id, tid, targetLevel.ToString(), sec, unitTid });
+            }
+            else
+            {
+                send(isTrap ? CMD.UpgradeTrap : CMD.UpgradeBuilding, new string[] { id, tid, targetLevel.ToString(), sec });
+            }
         }
+    }
 
-        send(cmd, args);
+    // The unit kind that defends an army camp, told to the server with the camp.
+    private string defenseUnitTid()
+    {
+        DefenseArmy camp = _entity as DefenseArmy;
+        if (camp != null && camp.getUnitModel() != null)
+        {
+            return camp.getUnitModel().getTID().ToStringAsInt();
+        }
+        return null;
+    }
+
+    // id, tid and the level the server knows (0 for a building not built yet)
+    private string[] idTidLevel(int level)
+    {
+        ICommonModel model = _entity.getCommonModel();
+        return new string[] { _entity.getID().ToString(), model.getTID().ToStringAsInt(), level.ToString() };
     }
 
     private void finishUpgrade()
@@ -403,7 +431,7 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
         stopWork();
         refund();
 
-        send(isTrap ? CMD.CancelTrap : CMD.CancelConstruction, new string[] { _entity.getID().ToString() });
+        send(isTrap ? CMD.CancelTrap : CMD.CancelConstruction, idTidLevel(wasCreating ? 0 : _entity.getCommonModel().getLevel()));
 
         if (wasCreating)
         {
@@ -436,7 +464,7 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
 
         int totalSec = model.getTotalRemoveInSec();
 
-        send(CMD.ClearObstacle, new string[] { _entity.getID().ToString() });
+        send(CMD.ClearObstacle, new string[] { _entity.getID().ToString(), model.getTID().ToStringAsInt(), Mathf.Max(0, totalSec).ToString() });
 
         startWork(totalSec, SingletonMono<GlobalTimePlanner>.Instance.nowSec() + Mathf.Max(0, totalSec));
         _listeners.executeStartRemoveListener();
@@ -528,7 +556,7 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
         refund();
         _removing = false;
 
-        send(CMD.CancelClearing, new string[] { _entity.getID().ToString() });
+        send(CMD.CancelClearing, new string[] { _entity.getID().ToString(), _entity.getCommonModel().getTID().ToStringAsInt() });
 
         _listeners.executeFinishRemoveListener();
     }
@@ -607,7 +635,7 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
             {
                 bool isTrap = _entity.getCommonModel().getTID().isTrap();
                 finishUpgrade();
-                send(isTrap ? CMD.FinishNowTrap : CMD.FinishNowBuilding, new string[] { _entity.getID().ToString() });
+                send(isTrap ? CMD.FinishNowTrap : CMD.FinishNowBuilding, idTidLevel(_entity.getCommonModel().getLevel()));
                 break;
             }
             case Work.Remove:

@@ -3,8 +3,9 @@
  * checked (an army, no shield of one's own unless the player drops it, the attack cost); a failed
  * check goes to AttackAnyPlayerHandler, which asks the player and goes on. The request
  * (OpponentRequest: own id, the match-making range of the crown basket, clan, the opponents seen
- * lately) goes to the server as GetAttackGameState; the answer names the opponent ("pi.pid", or
- * "pid"), and the attack scene of that player is loaded. When no opponent comes back, the
+ * lately) goes to the server as GetAttackGameState; the answer is the opponent's game state (its
+ * "pi.pid" names the player; getLastOpponentGameState keeps it), and the attack scene of that
+ * player is loaded. When no opponent comes back, the
  * search is widened (next crown basket) and the player is told.
  */
 using System;
@@ -22,6 +23,7 @@ public class FindOpponent : OpponentRequestHandler
 	private PreAttackRequisites preReq;
 	private bool searching;
 	private string lastOpponentID;
+	private JSONNode lastOpponentGameState;
 
 	public FindOpponent(Player p)
 	{
@@ -48,6 +50,14 @@ public class FindOpponent : OpponentRequestHandler
 	public string getLastOpponentID()
 	{
 		return lastOpponentID;
+	}
+
+	/// <summary>
+	/// The game state of the last opponent found, as the server sent it (null when none).
+	/// </summary>
+	public JSONNode getLastOpponentGameState()
+	{
+		return lastOpponentGameState;
 	}
 
 	//------------------------------------------------------------------------
@@ -95,9 +105,10 @@ public class FindOpponent : OpponentRequestHandler
 		searching = false;
 
 		string opponentID = string.Empty;
+		JSONNode answer = null;
 		if (cl.success() && cl.Response != null && !string.IsNullOrEmpty(cl.Response.Result))
 		{
-			JSONNode answer = JSON.Parse(cl.Response.Result);
+			answer = JSON.Parse(cl.Response.Result);
 			if (answer != null)
 			{
 				opponentID = answer["pi"]["pid"].Value;
@@ -115,6 +126,7 @@ public class FindOpponent : OpponentRequestHandler
 		}
 
 		lastOpponentID = opponentID;
+		lastOpponentGameState = answer;
 		oppList.addOppId(opponentID);
 
 		if (OnOpponentFound != null)

@@ -1,4 +1,3 @@
-using Prot2D.Game.View.Message;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -120,11 +120,7 @@ public class GUIInfoDataDialog : GUIDialogContent
 	private int getShownLevel()
 	{
 		TID tid = _model.getTID();
-		if (tid.isUnit() || tid.isSpellTid())
-		{
-			return _model.getLevel();
-		}
-		if (tid.isBuilding() || tid.isTrap())
+		if (tid.isUnit() || tid.isSpellTid() || tid.isBuilding() || tid.isTrap())
 		{
 			return _model.getLevel();
 		}

@@ -1,9 +1,8 @@
 /*
  * The spells the main player takes into battle: five slots, TID_NONE when empty, filled from the
  * game state's "se" array. The spell house tells when it is built; until then no spell counts as
- * equipped. After each change the whole slot list goes to the server (EquipSpell or UnEquipSpell,
- * one tid string per slot); equipSpell can skip that, and it is never sent while a scene loads or
- * during the tutorial.
+ * equipped. The server is told of each spell put in (EquipSpell) or taken out (UnEquipSpell);
+ * equipSpell can skip that, and nothing is sent while a scene loads or during the tutorial.
  */
 using Prot2D.Game;
 using SimpleJSON;
@@ -41,31 +40,39 @@ public class SpellEquipped
 	//------------------------------------------------------------------------
 	public void equipSpell(TID tid, int pos, bool notifyServer = true)
 	{
+		TID replaced = spells[pos];
 		spells[pos] = tid;
-		if (notifyServer && canNotify())
+		if (notifyServer && canNotify() && replaced != tid)
 		{
-			sendSlots(CMD.EquipSpell);
+			if (replaced != TID.TID_NONE)
+			{
+				send(CMD.UnEquipSpell, replaced);
+			}
+			if (tid != TID.TID_NONE)
+			{
+				send(CMD.EquipSpell, tid);
+			}
 		}
 	}
 
 	public void unEquipSpell(int pos)
 	{
+		TID removed = spells[pos];
 		spells[pos] = TID.TID_NONE;
-		if (canNotify())
+		if (removed != TID.TID_NONE && canNotify())
 		{
-			sendSlots(CMD.UnEquipSpell);
+			send(CMD.UnEquipSpell, removed);
 		}
 	}
 
+	/// <summary>
+	/// Only the order changes; the server keeps which spells are equipped, not where.
+	/// </summary>
 	public void swapSpellPos(int pos1, int pos2)
 	{
 		TID value = spells[pos1];
 		spells[pos1] = spells[pos2];
 		spells[pos2] = value;
-		if (canNotify())
-		{
-			sendSlots(CMD.EquipSpell);
-		}
 	}
 
 	private bool canNotify()
@@ -73,14 +80,9 @@ public class SpellEquipped
 		return !SingletonMono<SceneManager>.Instance.isLoadingScene() && !SingletonMono<GameInfo>.Instance.playingTutorial;
 	}
 
-	private void sendSlots(CMD cmd)
+	private void send(CMD cmd, TID spell)
 	{
-		string[] args = new string[spells.Count];
-		for (int i = 0; i < spells.Count; i++)
-		{
-			args[i] = spells[i].ToStringAsInt();
-		}
-		Client.sendCmd(cmd, this, args);
+		Client.sendCmd(cmd, this, spell.ToStringAsInt());
 	}
 
 	//------------------------------------------------------------------------

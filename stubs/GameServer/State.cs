@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace GameServer
 {
-    public class World
+    internal class World
     {
         public Dictionary<string, Player> Players = new Dictionary<string, Player>();
         public Dictionary<string, string> Social = new Dictionary<string, string>();     // "platform:socialId" -> uid
@@ -42,7 +42,7 @@ namespace GameServer
         }
     }
 
-    public class Player
+    internal class Player
     {
         public string Uid, Token, Name = "";
         public int Level = 1, Crowns, Honor, HonorCollected, AttackPoints, League, LeagueLevel = 1;
@@ -102,12 +102,15 @@ namespace GameServer
                 Entities.Remove(id);
             foreach (Batch lab in Labs.Values)
                 if (lab.Ct > 0 && lab.Ct <= now && !lab.Done)
-                    lab.Done = Researched[lab.T] = lab.L) > 0 || true;
+                {
+                    Researched[lab.T] = lab.L;
+                    lab.Done = true;
+                }
         }
     }
 
     // A building ("b"), trap ("t") or obstacle ("e") of a player's village
-    public class Entity
+    internal class Entity
     {
         public int Id, Tid, Level, X, Y;
         public string Kind;
@@ -116,7 +119,7 @@ namespace GameServer
 
         public void Finish()
         {
-            if (Busy)
+            if (Busy && Level >= 0)
                 Level++;
             Busy = false;
             Ct = 0;
@@ -124,14 +127,14 @@ namespace GameServer
     }
 
     // A queue entry: units of a kind (T, C = count, Sec = seconds per unit when known), or a research (T, L, Ct)
-    public class Batch
+    internal class Batch
     {
         public int T, C, L, Sec, Type;
         public long Ct;
         public bool Done;
     }
 
-    public class Clan
+    internal class Clan
     {
         public string Id, Name = "", Tag = "", Desc = "";
         public int Country, ReqCrowns, Banner, Symbol, SymbolColor, Type;
@@ -144,21 +147,21 @@ namespace GameServer
         }
     }
 
-    public class Member
+    internal class Member
     {
         public string Uid;
         public int Role;
         public long Joined;
     }
 
-    public class Tournament
+    internal class Tournament
     {
         public int Id, League, LeagueLevel;
         public long Created, Ct;
         public List<Entry> Players = new List<Entry>();
     }
 
-    public class Showdown
+    internal class Showdown
     {
         public int Id, MaxPlayers;
         public string Bracket = "";
@@ -166,14 +169,14 @@ namespace GameServer
         public List<Entry> Players = new List<Entry>();
     }
 
-    public class Entry
+    internal class Entry
     {
         public string Uid;
         public int Score;
         public long Joined;
     }
 
-    public class Battle
+    internal class Battle
     {
         public string Id, Attacker, AttackerName, Defender, DefenderName;
         public int AttackerLevel, DefenderLevel, Stars, Destroyed, ShowdownId;
