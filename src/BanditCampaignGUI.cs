@@ -52,11 +52,18 @@ public class BanditCampaignGUI : MonoBehaviour
 		_banditsCampaign = Singleton<DataPersistent>.Instance.getMainPlayer().getBanditCampaign();
 		_nodes = new List<BanditNodeGUI>();
 
+		GameObject prefab = NodePrefab != null ? NodePrefab.gameObject : Resources.Load<GameObject>(NODE_PREFAB_PATH);
+		if (prefab.transform.parent == transform)
+		{
+			// a template kept inside the map is not a node itself
+			prefab.SetActive(false);
+		}
+
 		List<BanditNode> nodes = _banditsCampaign.getBanditGraph().getGraph().getNodes();
 		for (int i = 0; i < nodes.Count; i++)
 		{
-			GameObject prefab = NodePrefab != null ? NodePrefab.gameObject : Resources.Load<GameObject>(NODE_PREFAB_PATH);
 			GameObject obj = Instantiate(prefab);
+			obj.SetActive(true);
 			obj.name = "CampaignNode" + i.ToString("00");
 			BanditNodeGUI nodeGUI = obj.GetComponent<BanditNodeGUI>();
 			nodeGUI.init(nodes[i], this);

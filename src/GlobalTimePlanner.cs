@@ -58,6 +58,10 @@ public class GlobalTimePlanner : SingletonMono<GlobalTimePlanner> {
         return createAndRegisterTimePlanner(id, totalTimeSec, nowSec() + totalTimeSec, timePlannerComplete, oneSecElapsedSec, updateFrequency);
     }
 
+    public TimePlanner createAndRegisterTimePlanerNow(int id, double totalTimeSec, Battle timePlannerComplete, float oneSecElapsedSec = 1, float updateFrequency = 1) {
+        return createAndRegisterTimePlanerNow(id, totalTimeSec, new InvokeTimeFinish(timePlannerComplete), oneSecElapsedSec, updateFrequency);
+    }
+
     public TimePlanner findTimePlanner(int id) {
         TimePlanner result = null;
         for (int i = 0; i < timePlanners.Count; i++) {
