@@ -1,6 +1,5 @@
 using UnityEngine;
 using TMPro;
-using Prot2D.Networking;
 
 public class GUISceneActivationBattleLog : GUISceneActivation {
 

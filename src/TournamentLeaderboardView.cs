@@ -25,7 +25,6 @@ public class TournamentLeaderboardView : MonoBehaviour
 
 	private TournamentLeaderboard _board;
 	private TournamentData _data;
-	private bool _requestingData;
 	private int _mainPlayerAt;
 
 	//---------------------------------------------------------------------
@@ -69,7 +68,6 @@ public class TournamentLeaderboardView : MonoBehaviour
 		}
 		else
 		{
-			_requestingData = true;
 			LoadingWheelImage.enabled = true;
 			CCRepeatForever turn = new CCRepeatForever(new CCRotateBy(1.0f, 360f));
 			Singleton<CCActionManager>.Instance.AddAction(turn, LoadingWheelImage.transform, false);
@@ -103,7 +101,6 @@ public class TournamentLeaderboardView : MonoBehaviour
 	//---------------------------------------------------------------------
 	private void OnRequestComplete()
 	{
-		_requestingData = false;
 		stopLoadingWheel();
 		if (!enabled || !gameObject.activeInHierarchy)
 		{
@@ -214,10 +211,5 @@ public class TournamentLeaderboardView : MonoBehaviour
 			return;
 		}
 		ScrollRect.verticalNormalizedPosition = 1f - (float)_mainPlayerAt / (float)(count - 1);
-	}
-
-	public bool isRequestingData()
-	{
-		return _requestingData;
 	}
 }

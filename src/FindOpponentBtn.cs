@@ -1,0 +1,33 @@
+/*
+ * The find opponent button of the tournament dialog. refreshFields shows the attack energy left
+ * (current/max) and whether a battle can start now; a click goes to a multiplayer battle when the
+ * attack conditions hold (GUIManager shows what is missing otherwise).
+ */
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class FindOpponentBtn : MonoBehaviour
+{
+	public Button Button;
+	public TextMeshProUGUI EnergyText;
+
+	public void refreshFields()
+	{
+		EnergySystem energySystem = Singleton<DataPersistent>.Instance.getMainPlayer().getEnergySystem();
+		int current = energySystem.getCurrent();
+		EnergyText.text = current + "/" + energySystem.getMax();
+		EnergyText.color = current > 0 ? Color.white : Color.red;
+
+		Button.onClick.RemoveAllListeners();
+		Button.onClick.AddListener(ClickInFindOpponent);
+	}
+
+	public void ClickInFindOpponent()
+	{
+		if (SingletonMono<GUIManager>.Instance.checkAttackConditions(false, false))
+		{
+			SingletonMono<GUIManager>.Instance.goToAttack();
+		}
+	}
+}
