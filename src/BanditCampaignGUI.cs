@@ -13,8 +13,8 @@ using UnityEngine;
 
 public class BanditCampaignGUI : MonoBehaviour
 {
-	private const string NODE_PREFAB_PATH = "gui/Campaign/BanditNodeGUIPrefab";
-	private const string SELECTED_PREFAB_PATH = "gui/Campaign/BanditNodeGUIPrefabSelectedPrefab";
+	private const string NODE_PREFAB_PATH = "gui/Dialogs/PreAttackDialog/BanditNodeGUIPrefab";
+	private const string SELECTED_PREFAB_PATH = "gui/Dialogs/PreAttackDialog/BanditNodeGUIPrefabSelectedPrefab";
 
 	public Transform BanditNodesContent;
 	public BanditNodeGUI NodePrefab;

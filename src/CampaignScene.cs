@@ -1,61 +1,43 @@
 /*
- * The bandit campaign screen (object "CampaignScene"), opened from the village's attack button: the
- * campaign map (BanditCampaignGUI) and the way to a multiplayer battle. The tutorial and the attack
- * energy dialogs find it by its name; back closes it. While it is open GUIManager knows the PVE
- * screen is open.
+ * The bandit campaign screen (object "CampaignScene" inside the PVE dialog, GUIPreAttackDialog): the
+ * campaign map (BanditCampaignGUI, child "BanditCampaign") and the way to a multiplayer battle. The
+ * tutorial knows the PVE screen is open while an object of this name is active, and the attack
+ * energy dialogs close it through back.
  */
 using UnityEngine;
 
 public class CampaignScene : MonoBehaviour
 {
-	private const string PREFAB_PATH = "gui/Campaign/CampaignScene";
-	public const string OBJECT_NAME = "CampaignScene";
-
+	private GUIPreAttackDialog _dialog;
 	private BanditCampaignGUI _banditCampaignGUI;
 
 	//---------------------------------------------------------------------
-	/// <summary>
-	/// Shows the campaign screen (made the first time).
-	/// </summary>
-	public static CampaignScene open()
+	public void init(GUIPreAttackDialog dialog)
 	{
-		GameObject obj = GameObject.Find(OBJECT_NAME);
-		if (obj == null)
-		{
-			obj = Instantiate(Resources.Load<GameObject>(PREFAB_PATH));
-			obj.name = OBJECT_NAME;
-		}
-
-		CampaignScene scene = obj.GetComponent<CampaignScene>();
-		if (scene == null)
-		{
-			scene = obj.AddComponent<CampaignScene>();
-		}
-		scene.show();
-		return scene;
+		_dialog = dialog;
+		_banditCampaignGUI = transform.Find("BanditCampaign").GetComponent<BanditCampaignGUI>();
+		_banditCampaignGUI.init();
 	}
 
-	//---------------------------------------------------------------------
-	private void show()
+	public void refresh()
 	{
-		gameObject.SetActive(true);
-		if (_banditCampaignGUI == null)
-		{
-			_banditCampaignGUI = transform.Find("BanditCampaign").GetComponent<BanditCampaignGUI>();
-			_banditCampaignGUI.init();
-		}
 		_banditCampaignGUI.refresh();
-		SingletonMono<GUIManager>.Instance.setPVEDialogOpenend(true);
 	}
 
 	//---------------------------------------------------------------------
+	/// <summary>
+	/// Closes the campaign screen.
+	/// </summary>
 	public void back()
 	{
-		if (SingletonMono<GUIManager>.InstanceNoNCreating != null)
+		if (_dialog != null)
 		{
-			SingletonMono<GUIManager>.Instance.setPVEDialogOpenend(false);
+			_dialog.hide();
 		}
-		Destroy(gameObject);
+		else
+		{
+			gameObject.SetActive(false);
+		}
 	}
 
 	/// <summary>
@@ -65,7 +47,6 @@ public class CampaignScene : MonoBehaviour
 	{
 		if (SingletonMono<GUIManager>.Instance.checkAttackConditions(false, false))
 		{
-			back();
 			SingletonMono<GUIManager>.Instance.goToAttack();
 		}
 	}

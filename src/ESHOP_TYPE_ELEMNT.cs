@@ -1,7 +1,7 @@
 /*
- * The kinds of article the shop sells (IShopElementData.getType): a building or a trap to place,
- * an amount of a resource or a shield bought with gems, and the store packages (gems, attack
- * energy, builder offers) paid through the billing service.
+ * The kinds of article the shop sells (IShopElementData.getType): a building or a trap to place, an
+ * amount of a resource, a shield or the refill of the attack energy, bought with gems, and the store
+ * packages (gems or attack energy, and the builder offers) paid through the billing service.
  */
 public enum ESHOP_TYPE_ELEMNT
 {

@@ -1,8 +1,10 @@
 /*
- * The tournament tab when the player is in no tournament: the league whose tournament the player
- * would join (name and icon), how many players it holds and the gems of its first three places.
- * A player enters by winning stars in multiplayer battles (Tournament.AddStarsToEnterTournament), so
- * the find opponent button goes to a battle. Init must run before Open; Close only hides the view.
+ * The tournament tab when the player is in no tournament. It shows the league whose tournament the
+ * player would join (name and icon), how many players it holds, the gems of its first three places,
+ * and the stars won towards entering (EnterStarsTournament of MaxEnterStarsTournament, as text and as
+ * a fill bar). Stars are won in multiplayer battles, so the find opponent button goes to a battle;
+ * with all the stars won the start button joins the tournament (Tournament.TournamentJoin).
+ * Init must run before Open; Close only hides the view.
  */
 using TMPro;
 using UnityEngine;
@@ -16,12 +18,16 @@ public class EnterTournamentView : MonoBehaviour
 	public TextMeshProUGUI FirstRewardText;
 	public TextMeshProUGUI SecondRewardText;
 	public TextMeshProUGUI ThirdRewardText;
+	public TextMeshProUGUI StarsText;
+	public Image FillBar;
+	public Button StartButton;
 	public Button FindOpponentButton;
 
 	private Tournament _tournament;
 
 	public void Init(Tournament tournament)
 	{
+		findWidgets();
 		_tournament = tournament;
 	}
 
@@ -41,7 +47,16 @@ public class EnterTournamentView : MonoBehaviour
 			ThirdRewardText.text = league.TournamentGemsRewardThird.ToString();
 		}
 
-		FindOpponentButton.gameObject.SetActive(_tournament != null && !_tournament.IsJoininedTournament);
+		int stars = _tournament.EnterStarsTournament;
+		int maxStars = _tournament.MaxEnterStarsTournament;
+		StarsText.text = stars + "/" + maxStars;
+		FillBar.fillAmount = maxStars > 0 ? (float)stars / (float)maxStars : 0f;
+
+		StartButton.gameObject.SetActive(_tournament.CanEnterTournament);
+		StartButton.onClick.RemoveAllListeners();
+		StartButton.onClick.AddListener(_tournament.TournamentJoin);
+
+		FindOpponentButton.gameObject.SetActive(!_tournament.CanEnterTournament);
 		FindOpponentButton.onClick.RemoveAllListeners();
 		FindOpponentButton.onClick.AddListener(ClickInFindOpponent);
 	}
@@ -60,5 +75,28 @@ public class EnterTournamentView : MonoBehaviour
 		{
 			SingletonMono<GUIManager>.Instance.goToAttack();
 		}
+	}
+
+	//---------------------------------------------------------------------
+	/// <summary>
+	/// The widgets not set on the view are its children of the same names.
+	/// </summary>
+	private void findWidgets()
+	{
+		LeagueText = findIfMissing(LeagueText, "LeagueText");
+		LeagueImage = findIfMissing(LeagueImage, "LeagueImage");
+		PlayersText = findIfMissing(PlayersText, "PlayersText");
+		FirstRewardText = findIfMissing(FirstRewardText, "FirstRewardText");
+		SecondRewardText = findIfMissing(SecondRewardText, "SecondRewardText");
+		ThirdRewardText = findIfMissing(ThirdRewardText, "ThirdRewardText");
+		StarsText = findIfMissing(StarsText, "StarsText");
+		FillBar = findIfMissing(FillBar, "FillBar");
+		StartButton = findIfMissing(StartButton, "StartButton");
+		FindOpponentButton = findIfMissing(FindOpponentButton, "FindOpponentButton");
+	}
+
+	private T findIfMissing<T>(T current, string path) where T : Component
+	{
+		return current != null ? current : transform.Find(path).GetComponent<T>();
 	}
 }

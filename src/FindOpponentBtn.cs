@@ -1,5 +1,5 @@
 /*
- * The find opponent button of the tournament dialog. refreshFields shows the attack energy left
+ * The find opponent button of the tournament dialog (the Button on its object). refreshFields shows the attack energy left
  * (current/max) and whether a battle can start now; a click goes to a multiplayer battle when the
  * attack conditions hold (GUIManager shows what is missing otherwise).
  */
@@ -14,6 +14,7 @@ public class FindOpponentBtn : MonoBehaviour
 
 	public void refreshFields()
 	{
+		findWidgets();
 		EnergySystem energySystem = Singleton<DataPersistent>.Instance.getMainPlayer().getEnergySystem();
 		int current = energySystem.getCurrent();
 		EnergyText.text = current + "/" + energySystem.getMax();
@@ -29,5 +30,23 @@ public class FindOpponentBtn : MonoBehaviour
 		{
 			SingletonMono<GUIManager>.Instance.goToAttack();
 		}
+	}
+
+	//---------------------------------------------------------------------
+	/// <summary>
+	/// The widgets not set on the view are its children of the same names.
+	/// </summary>
+	private void findWidgets()
+	{
+		if (Button == null)
+		{
+			Button = GetComponent<Button>();
+		}
+		EnergyText = findIfMissing(EnergyText, "EnergyText");
+	}
+
+	private T findIfMissing<T>(T current, string path) where T : Component
+	{
+		return current != null ? current : transform.Find(path).GetComponent<T>();
 	}
 }

@@ -14,6 +14,8 @@ public class GUIAttackStationDialog : GUIDialogContent
 	/// </summary>
 	public delegate void AttackstationDelegate(GUIAttackStationItem item);
 
+	private const string PREFABS_PATH = "gui/Dialogs/AttackStationDialog/";
+
 	private GUITrainTab _trainTab;
 	private GUISpellTab _spellTab;
 
@@ -30,11 +32,33 @@ public class GUIAttackStationDialog : GUIDialogContent
 		_trainTabButtonSelected = transform.Find("Tabs/TrainTabButton/Selected").gameObject;
 		_spellTabButtonSelected = transform.Find("Tabs/SpellTabButton/Selected").gameObject;
 
+		setMissingPrefabs();
 		_trainTab.init(this);
 		_spellTab.init(this);
 
 		_trainTab.gameObject.SetActive(false);
 		_spellTab.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// The card prefabs the tabs make their lists from, when the tabs were not given them.
+	/// </summary>
+	private void setMissingPrefabs()
+	{
+		if (_trainTab._trainUnitPrefab == null)
+		{
+			_trainTab._trainUnitPrefab = Resources.Load<GameObject>(PREFABS_PATH + "TrainUnit").GetComponent<GUIAttackStationItem>();
+		}
+		if (_trainTab._productionTrainUnitPrefab == null)
+		{
+			_trainTab._productionTrainUnitPrefab = Resources.Load<GameObject>(PREFABS_PATH + "ProductionUnit").GetComponent<GUITrainTabBarrackProductionItem>();
+		}
+
+		GUISpellSelection spellSelection = _spellTab.transform.Find("SpellEquip").GetComponent<GUISpellSelection>();
+		if (spellSelection._prefab == null)
+		{
+			spellSelection._prefab = Resources.Load<GameObject>(PREFABS_PATH + "Spell").GetComponent<GUIAttackStationItem>();
+		}
 	}
 
 	//---------------------------------------------------------------------
@@ -117,11 +141,5 @@ public class GUIAttackStationDialog : GUIDialogContent
 		{
 			_spellTab.hide();
 		}
-	}
-
-	public override void onDisable()
-	{
-		base.onDisable();
-		_trainTab.onDisable();
 	}
 }

@@ -80,7 +80,7 @@ public class GUIBarrackArmyCampElement : MonoBehaviour
         bgImage.color = getColor();
     }
 
-    public void setVisibleSelectedArea(bool enable)
+    public void setVisibleSelectedArea(bool isActive)
     {
         bool isSelected = false;
         // Each step of the chain may be null. Altar entries never count as selected because
@@ -95,7 +95,7 @@ public class GUIBarrackArmyCampElement : MonoBehaviour
         if (_selectionBg != null && _selectionBg.gameObject != null)
         {
             // Shown when either the caller asks for it or the camp is selected on the map.
-            _selectionBg.gameObject.SetActive(enable || isSelected);
+            _selectionBg.gameObject.SetActive(isActive || isSelected);
         }
     }
 

@@ -45,6 +45,7 @@ public class GUIBarrackAvailableUnitElement : MonoBehaviour
 
 	private void bind(UnitModel unitModel)
 	{
+		findWidgets();
 		_firstLevelModel = (UnitModel)unitModel.getCMLevel(1);
 		if (_firstLevelModel == null)
 		{
@@ -55,6 +56,31 @@ public class GUIBarrackAvailableUnitElement : MonoBehaviour
 		_characterImage.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(_firstLevelModel.IconExportName);
 		_bgImage.color = getColor();
 		setVisibleSelectedArea(false);
+	}
+
+	/// <summary>
+	/// The widgets not set on the element are its children of the same names.
+	/// </summary>
+	private void findWidgets()
+	{
+		_characterImage = findIfMissing(_characterImage, "CharacterImage");
+		_bgImage = findIfMissing(_bgImage, "BgImage");
+		_selectionBg = findIfMissing(_selectionBg, "SelectionBg");
+		_levelText = findIfMissing(_levelText, "LevelText");
+		_lockText = findIfMissing(_lockText, "Lock/Text");
+		if (_lockObj == null)
+		{
+			_lockObj = transform.Find("Lock").gameObject;
+		}
+		if (_inUseObj == null)
+		{
+			_inUseObj = transform.Find("InUse").gameObject;
+		}
+	}
+
+	private T findIfMissing<T>(T current, string path) where T : Component
+	{
+		return current != null ? current : transform.Find(path).GetComponent<T>();
 	}
 
 	//---------------------------------------------------------------------

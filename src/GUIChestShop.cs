@@ -66,7 +66,8 @@ public class GUIChestShop : GUIDialogContent
 	protected override void updateData()
 	{
 		LeaguesModel league = Singleton<DataPersistent>.Instance.getMainPlayer().getLeagues().getCurrent();
-		List<KeyValuePair<string, string>> chests = CardsShopModel.getChestByLeague(league.Name);
+		List<KeyValuePair<string, string>> chests = BaseModel<CardsShopModel>.FindByName(league.Name) != null
+			? CardsShopModel.getChestByLeague(league.Name) : new List<KeyValuePair<string, string>>();
 		for (int i = 0; i < _chests.Count; i++)
 		{
 			ChestProbabilityModel chestModel = i < chests.Count ? ChestProbabilityModel.getChestProbability(chests[i].Key, league.Name) : null;

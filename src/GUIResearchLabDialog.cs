@@ -53,6 +53,11 @@ public class GUIResearchLabDialog : GUIDialogContent
 		_noResearchText = transform.Find("Top/NoResearch").gameObject;
 
 		_items = new List<GUIAttackStationItem>();
+		if (_prefabItem != null && _prefabItem.transform.parent == transform)
+		{
+			// a template kept inside the dialog is not a card itself
+			_prefabItem.gameObject.SetActive(false);
+		}
 	}
 
 	//---------------------------------------------------------------------
@@ -138,6 +143,7 @@ public class GUIResearchLabDialog : GUIDialogContent
 		}
 
 		GUIAttackStationItem item = Instantiate(prefab.gameObject).GetComponent<GUIAttackStationItem>();
+		item.gameObject.SetActive(true);
 		item.transform.SetParent(_list.transform);
 		item.transform.localScale = Vector3.one;
 		item.name = model.getName() + "ResearchButton";

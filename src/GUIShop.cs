@@ -2,7 +2,7 @@
  * The shop's first page (EDialogs.Shop): one button per category ("<category>Category"). The
  * building categories are the BuildingClass values of the buildings a town hall can have (traps go
  * with "Defense"); "Treasure" holds the resource packs, the shields and the store packages (gems,
- * attack energy, builders). Clicking a category opens the shop dialog (GUIShopDialog) on it;
+ * attack energy, builders) and the refill of the attack energy. Clicking a category opens the shop dialog (GUIShopDialog) on it;
  * "Cards" opens the card shop (GUIChestShop). Each building category shows how many buildings could still be built.
  * The tutorial allows only some categories (allowAllCategories / allowSomeCategories).
  * The shop also answers what its elements ask (checkResource, checkAmount, checkLevel, the amounts),
@@ -74,16 +74,27 @@ public class GUIShop : GUIDialogContent
 			}
 		}
 
-		_iapHandler = GetComponent<IAPHandler>();
-		if (_iapHandler == null)
+		IAPHandler[] handlers = GetComponentsInChildren<IAPHandler>();
+		if (handlers.Length > 0)
 		{
-			_iapHandler = gameObject.AddComponent<IAPHandler>();
+			_iapHandler = handlers[0];
+		}
+		else
+		{
+			GameObject handlerObject = new GameObject("IAPHandler");
+			handlerObject.transform.SetParent(transform, false);
+			_iapHandler = handlerObject.AddComponent<IAPHandler>();
 		}
 		_iapHandler._shop = this;
 		_iapHandler.init();
 
 		getShopOffers();
-		_gemSystem = new GemSystem(this);
+		// the gem bar needs its table (gem_bar_system); without it the shop sells without the bar
+		GemBarSystemModel[] gemBar = BaseModel<GemBarSystemModel>.getAllExcelRows();
+		if (gemBar != null && gemBar.Length > 0)
+		{
+			_gemSystem = new GemSystem(this);
+		}
 	}
 
 	//---------------------------------------------------------------------
@@ -103,7 +114,7 @@ public class GUIShop : GUIDialogContent
 		}
 		if (!categories.Contains(TRAP_CATEGORY))
 		{
-			foreach (TrapModel trap in BaseModel<TrapModel>.getAllExcelRowsFirstLevel())
+			foreach (TrapModel trap in getTrapsFirstLevel())
 			{
 				if (trap.AvailableInShop)
 				{
@@ -176,7 +187,7 @@ public class GUIShop : GUIDialogContent
 		}
 		if (category == TRAP_CATEGORY)
 		{
-			foreach (TrapModel trap in BaseModel<TrapModel>.getAllExcelRowsFirstLevel())
+			foreach (TrapModel trap in getTrapsFirstLevel())
 			{
 				ShopElementData data = new ShopElementData(ESHOP_TYPE_ELEMNT.TRAP, trap);
 				if (data.needShow())
@@ -203,6 +214,8 @@ public class GUIShop : GUIDialogContent
 		packages.Sort(orderByPriority);
 		elements.AddRange(packages);
 
+		elements.Add(new ShopElementData());
+
 		ResourceShopModel[] resources = BaseModel<ResourceShopModel>.getAllExcelRows();
 		for (int i = 0; resources != null && i < resources.Length; i++)
 		{
@@ -220,17 +233,14 @@ public class GUIShop : GUIDialogContent
 		}
 	}
 
+	private static TrapModel[] getTrapsFirstLevel()
+	{
+		return BaseModel<TrapModel>.getAllExcelRows() != null ? BaseModel<TrapModel>.getAllExcelRowsFirstLevel() : new TrapModel[0];
+	}
+
 	private static ESHOP_TYPE_ELEMNT getBillingType(BillingShopModel model)
 	{
-		if (isBuilderPackage(model))
-		{
-			return ESHOP_TYPE_ELEMNT.BUILDER_OFFER;
-		}
-		if (model.Diamonds <= 0 && (model.AttackEnergy > 0 || model.AttackEnergyCapacity > 0))
-		{
-			return ESHOP_TYPE_ELEMNT.ENERGY;
-		}
-		return ESHOP_TYPE_ELEMNT.BILLING;
+		return isBuilderPackage(model) ? ESHOP_TYPE_ELEMNT.BUILDER_OFFER : ESHOP_TYPE_ELEMNT.BILLING;
 	}
 
 	private static bool isBuilderPackage(BillingShopModel model)

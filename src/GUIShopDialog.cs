@@ -8,6 +8,7 @@
  *   low or has all of them already, which is told with a message;
  * - a resource pack fills that share of the storage for gems (BuyResources);
  * - a shield is bought for gems after a confirmation (BuyShield) and extends the player's shield;
+ * - the attack energy is filled for gems (EnergySystem.FinishNow);
  * - a store package goes to the billing service (GUIShop.startPurchase).
  * During the tutorial only the building the tutorial asks for can be chosen (setTutorialBuilding).
  */
@@ -180,6 +181,9 @@ public class GUIShopDialog : GUIDialogContent
 			case ESHOP_TYPE_ELEMNT.SHIELD:
 				askToBuyShield((ShieldModel)data.getCommonModel());
 				break;
+			case ESHOP_TYPE_ELEMNT.ENERGY:
+				refillEnergy(data);
+				break;
 			default:
 				getShop().startPurchase(data.getAsBillingShopModel().Name);
 				break;
@@ -234,6 +238,27 @@ public class GUIShopDialog : GUIDialogContent
 			ResourceManager resourceManager = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager();
 			resourceManager.modifyCurrentValue(resource, amount);
 			Client.sendCmd(CMD.BuyResources, resourceManager, ResourceManager.EResourceToTID(resource).ToStringAsInt(), amount.ToString());
+			updateData();
+		}
+	}
+
+	//---------------------------------------------------------------------
+	/// <summary>
+	/// Fills the attack energy for the gems of finishing its recharge now (EnergySystem.FinishNow,
+	/// which sends FinishNowEnergy).
+	/// </summary>
+	private void refillEnergy(IShopElementData data)
+	{
+		if (data.getReward() <= 0)
+		{
+			SingletonMono<BothGUIManager>.Instance.showMessage(TID.TID_NOTIFICATION_ENERGY_FULL, Color.red);
+			return;
+		}
+
+		if (SingletonMono<GUIManager>.Instance.spendGems((int)data.getCost()))
+		{
+			Singleton<DataPersistent>.Instance.getMainPlayer().getEnergySystem().FinishNow();
+			SingletonMono<BothGUIManager>.Instance.showMessage(TID.TID_TEXT_FINISH_NOW_ENERGY, Color.white);
 			updateData();
 		}
 	}

@@ -17,6 +17,13 @@ public class HouseBuilding : DefenseBuilding
     public event ListenersDependencies OnRegisterListenersHandler;
     public event ListenersDependencies OnUnRegisterListenersHandler;
 
+    public delegate void HousingSpaceChange(int current, int max);
+    /// <summary>
+    /// The housing space taken by the squad and the house's housing space, after each change of
+    /// the squad.
+    /// </summary>
+    public event HousingSpaceChange OnHousingSpaceChange;
+
     protected List<Unit> squad = new List<Unit>();
 
     //------------------------------------------------------------------------
@@ -179,6 +186,7 @@ public class HouseBuilding : DefenseBuilding
         Unit unit = battleMap.create(model, player, unitID, false, readyForBattle, true);
         squad.Add(unit);
         SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, getID(), unit.getID(), MessageType.Msg_AssociateHouseBuilding, this);
+        housingSpaceChanged();
         return unit;
     }
 
@@ -200,6 +208,7 @@ public class HouseBuilding : DefenseBuilding
             {
                 squad.RemoveAt(i);
                 player.getEntitties().removeUnit(unit);
+                housingSpaceChanged();
                 return true;
             }
         }
@@ -211,7 +220,10 @@ public class HouseBuilding : DefenseBuilding
     /// </summary>
     public void removeUnit(Unit unit)
     {
-        squad.Remove(unit);
+        if (squad.Remove(unit))
+        {
+            housingSpaceChanged();
+        }
     }
 
     /// <summary>
@@ -228,6 +240,15 @@ public class HouseBuilding : DefenseBuilding
             }
         }
         squad.Clear();
+        housingSpaceChanged();
+    }
+
+    private void housingSpaceChanged()
+    {
+        if (OnHousingSpaceChange != null)
+        {
+            OnHousingSpaceChange(getUsedHS(), getMaxHS());
+        }
     }
 
     /// <summary>
@@ -370,6 +391,7 @@ public class HouseBuilding : DefenseBuilding
         }
         OnRegisterListenersHandler = null;
         OnUnRegisterListenersHandler = null;
+        OnHousingSpaceChange = null;
         base.destroy();
     }
 }

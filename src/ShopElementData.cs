@@ -1,7 +1,8 @@
 /*
  * One article of the shop (IShopElementData), made by GUIShop from the model it sells: a building or
  * trap (its first level: build cost, time and experience), a resource pack (ResourceShopModel: a
- * share of the storage capacity, bought with gems), a shield (ShieldModel, bought with gems), or a
+ * share of the storage capacity, bought with gems), a shield (ShieldModel, bought with gems), the
+ * refill of the attack energy (bought with gems at the price of finishing its recharge now), or a
  * store package (BillingShopModel: gems, attack energy or a builder, paid through the billing
  * service at its USD price).
  */
@@ -30,6 +31,14 @@ public class ShopElementData : IShopElementData
 		_billingModel = billingModel;
 	}
 
+	/// <summary>
+	/// The refill of the attack energy.
+	/// </summary>
+	public ShopElementData()
+	{
+		_type = ESHOP_TYPE_ELEMNT.ENERGY;
+	}
+
 	//---------------------------------------------------------------------
 	public ESHOP_TYPE_ELEMNT getType()
 	{
@@ -47,6 +56,10 @@ public class ShopElementData : IShopElementData
 		{
 			return ParseUtils.parseEnum<TID>(_billingModel.Name, TID.TID_NONE);
 		}
+		if (_type == ESHOP_TYPE_ELEMNT.ENERGY)
+		{
+			return TID.TID_ENERGY;
+		}
 		return _model.getTID();
 	}
 
@@ -55,6 +68,10 @@ public class ShopElementData : IShopElementData
 		if (_billingModel != null)
 		{
 			return TextModel.findByNameAndReplaceLbs(_billingModel.Name);
+		}
+		if (_type == ESHOP_TYPE_ELEMNT.ENERGY)
+		{
+			return TextModel.findByNameAndReplaceLbs(TID.TID_WORD_ATTACK_ENERGY);
 		}
 		return TextModel.findByNameAndReplaceLbs(_model.getNameTID());
 	}
@@ -70,15 +87,19 @@ public class ShopElementData : IShopElementData
 			case ESHOP_TYPE_ELEMNT.RESOURCE:
 				return getReward().ToString();
 			case ESHOP_TYPE_ELEMNT.ENERGY:
-				if (_billingModel.AttackEnergyCapacity > 0 && _billingModel.AttackEnergy <= 0)
-				{
-					return TextModel.findByNameAndReplaceLbs(TID.TID_OFFER_DIALOG_X_ATTACK_ENERGY_CAPACITY, "<count>", _billingModel.AttackEnergyCapacity.ToString());
-				}
-				return TextModel.findByNameAndReplaceLbs(TID.TID_OFFER_DIALOG_X_ATTACK_ENERGY, "<count>", _billingModel.AttackEnergy.ToString());
+				return TextModel.findByNameAndReplaceLbs(TID.TID_OFFER_DIALOG_X_ATTACK_ENERGY, "<count>", getReward().ToString());
 			case ESHOP_TYPE_ELEMNT.BUILDER_OFFER:
 				return TextModel.findByNameAndReplaceLbs(TID.TID_TEXT_BUY_BUILDER);
 			default:
-				return TextModel.findByNameAndReplaceLbs(TID.TID_OFFER_DIALOG_X_GEMS, "<count>", _billingModel.Diamonds.ToString());
+				if (_billingModel.Diamonds > 0)
+				{
+					return TextModel.findByNameAndReplaceLbs(TID.TID_OFFER_DIALOG_X_GEMS, "<count>", _billingModel.Diamonds.ToString());
+				}
+				if (_billingModel.AttackEnergy > 0)
+				{
+					return TextModel.findByNameAndReplaceLbs(TID.TID_OFFER_DIALOG_X_ATTACK_ENERGY, "<count>", _billingModel.AttackEnergy.ToString());
+				}
+				return TextModel.findByNameAndReplaceLbs(TID.TID_OFFER_DIALOG_X_ATTACK_ENERGY_CAPACITY, "<count>", _billingModel.AttackEnergyCapacity.ToString());
 		}
 	}
 
@@ -93,6 +114,8 @@ public class ShopElementData : IShopElementData
 				return SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(_resourceModel.IconExportName);
 			case ESHOP_TYPE_ELEMNT.SHIELD:
 				return SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(_shieldModel.IconExportName);
+			case ESHOP_TYPE_ELEMNT.ENERGY:
+				return ResourceModel.getResourceIcon(EResource.ENERGY);
 			default:
 				return SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(_billingModel.OfferBigIconExportName);
 		}
@@ -135,6 +158,8 @@ public class ShopElementData : IShopElementData
 				return _model.getCost();
 			case ESHOP_TYPE_ELEMNT.RESOURCE:
 				return GlobalsModel.getGemsForResource(getReward(), getResourceReward() == EResource.STONES);
+			case ESHOP_TYPE_ELEMNT.ENERGY:
+				return Singleton<DataPersistent>.Instance.getMainPlayer().getEnergySystem().getCostToFinishNow();
 			default:
 				return _billingModel.USD;
 		}
@@ -152,6 +177,7 @@ public class ShopElementData : IShopElementData
 				return _model.getResourceCost();
 			case ESHOP_TYPE_ELEMNT.RESOURCE:
 			case ESHOP_TYPE_ELEMNT.SHIELD:
+			case ESHOP_TYPE_ELEMNT.ENERGY:
 				return EResource.GEMS;
 			default:
 				return EResource.SIZE;
@@ -217,10 +243,15 @@ public class ShopElementData : IShopElementData
 				int share = Mathf.CeilToInt(max * _resourceModel.CapacityPercentage / 100f);
 				return Mathf.Min(share, free);
 			case ESHOP_TYPE_ELEMNT.ENERGY:
-				return _billingModel.AttackEnergy > 0 ? _billingModel.AttackEnergy : _billingModel.AttackEnergyCapacity;
+				EnergySystem energySystem = Singleton<DataPersistent>.Instance.getMainPlayer().getEnergySystem();
+				return Mathf.Max(0, energySystem.getMax() - energySystem.getCurrent());
 			case ESHOP_TYPE_ELEMNT.BILLING:
 			case ESHOP_TYPE_ELEMNT.BUILDER_OFFER:
-				return _billingModel.Diamonds;
+				if (_billingModel.Diamonds > 0)
+				{
+					return _billingModel.Diamonds;
+				}
+				return _billingModel.AttackEnergy > 0 ? _billingModel.AttackEnergy : _billingModel.AttackEnergyCapacity;
 			default:
 				return 0;
 		}
@@ -236,7 +267,7 @@ public class ShopElementData : IShopElementData
 				return EResource.ENERGY;
 			case ESHOP_TYPE_ELEMNT.BILLING:
 			case ESHOP_TYPE_ELEMNT.BUILDER_OFFER:
-				return EResource.GEMS;
+				return _billingModel.Diamonds > 0 || (_billingModel.AttackEnergy <= 0 && _billingModel.AttackEnergyCapacity <= 0) ? EResource.GEMS : EResource.ENERGY;
 			default:
 				return EResource.SIZE;
 		}
@@ -267,7 +298,6 @@ public class ShopElementData : IShopElementData
 				return ((TrapModel)_model).AvailableInShop;
 			case ESHOP_TYPE_ELEMNT.SHIELD:
 				return _shieldModel.ShowInShop;
-			case ESHOP_TYPE_ELEMNT.ENERGY:
 			case ESHOP_TYPE_ELEMNT.BILLING:
 			case ESHOP_TYPE_ELEMNT.BUILDER_OFFER:
 				return _billingModel.ExpiryTimeSec <= 0;

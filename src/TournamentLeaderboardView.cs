@@ -30,6 +30,7 @@ public class TournamentLeaderboardView : MonoBehaviour
 	//---------------------------------------------------------------------
 	public void Init(TournamentLeaderboard board)
 	{
+		findWidgets();
 		_board = board;
 		LoadingWheelImage.enabled = false;
 	}
@@ -211,5 +212,28 @@ public class TournamentLeaderboardView : MonoBehaviour
 			return;
 		}
 		ScrollRect.verticalNormalizedPosition = 1f - (float)_mainPlayerAt / (float)(count - 1);
+	}
+
+	//---------------------------------------------------------------------
+	/// <summary>
+	/// The widgets not set on the view are its children of the same names.
+	/// </summary>
+	private void findWidgets()
+	{
+		ScrollRect = findIfMissing(ScrollRect, "ScrollRect");
+		CompleteTimeText = findIfMissing(CompleteTimeText, "CompleteTimeText");
+		CompletedTimeTitle = findIfMissing(CompletedTimeTitle, "CompletedTimeTitle");
+		LeagueText = findIfMissing(LeagueText, "LeagueText");
+		LeagueImage = findIfMissing(LeagueImage, "LeagueImage");
+		LoadingWheelImage = findIfMissing(LoadingWheelImage, "LoadingWheelImage");
+		if (RegisterPrefab == null)
+		{
+			RegisterPrefab = Resources.Load<GameObject>("gui/Dialogs/TournamentDialog/TournamentRegisterView");
+		}
+	}
+
+	private T findIfMissing<T>(T current, string path) where T : Component
+	{
+		return current != null ? current : transform.Find(path).GetComponent<T>();
 	}
 }

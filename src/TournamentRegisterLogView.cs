@@ -29,6 +29,7 @@ public class TournamentRegisterLogView : MonoBehaviour
 	/// </summary>
 	public void Refresh(int index, int position, int completeCt, int score, int expireCt, bool promotionDemotionEnabled, LeaguesModel league)
 	{
+		findWidgets();
 		_index = index;
 
 		PositionText.text = "#" + (position + 1);
@@ -58,5 +59,25 @@ public class TournamentRegisterLogView : MonoBehaviour
 		{
 			Parent.ViewDetails(_index);
 		}
+	}
+
+	//---------------------------------------------------------------------
+	/// <summary>
+	/// The widgets not set on the view are its children of the same names.
+	/// </summary>
+	private void findWidgets()
+	{
+		PositionText = findIfMissing(PositionText, "PositionText");
+		LeagueText = findIfMissing(LeagueText, "LeagueText");
+		ScoreText = findIfMissing(ScoreText, "ScoreText");
+		TimeAgoText = findIfMissing(TimeAgoText, "TimeAgoText");
+		LeagueImage = findIfMissing(LeagueImage, "LeagueImage");
+		BackgroundImage = findIfMissing(BackgroundImage, "BackgroundImage");
+		ViewDetailsButton = findIfMissing(ViewDetailsButton, "ViewDetailsButton");
+	}
+
+	private T findIfMissing<T>(T current, string path) where T : Component
+	{
+		return current != null ? current : transform.Find(path).GetComponent<T>();
 	}
 }

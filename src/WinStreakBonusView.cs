@@ -17,6 +17,7 @@ public class WinStreakBonusView : MonoBehaviour
 
 	public void Init(Tournament tournament)
 	{
+		findWidgets();
 		_tournament = tournament;
 	}
 
@@ -31,5 +32,20 @@ public class WinStreakBonusView : MonoBehaviour
 		StreakText.text = _tournament.WinStreak.ToString();
 		int bonus = _tournament.GetWinStreakCrownsBonus(MAX_STARS_IN_A_BATTLE);
 		BonusText.text = "+" + bonus;
+	}
+
+	//---------------------------------------------------------------------
+	/// <summary>
+	/// The widgets not set on the view are its children of the same names.
+	/// </summary>
+	private void findWidgets()
+	{
+		StreakText = findIfMissing(StreakText, "StreakText");
+		BonusText = findIfMissing(BonusText, "BonusText");
+	}
+
+	private T findIfMissing<T>(T current, string path) where T : Component
+	{
+		return current != null ? current : transform.Find(path).GetComponent<T>();
 	}
 }

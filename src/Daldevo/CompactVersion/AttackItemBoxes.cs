@@ -49,6 +49,11 @@ namespace Daldevo.CompactVersion
 			{
 				boxItemRef = Resources.Load<GameObject>(BOX_PREFAB_PATH);
 			}
+			else if (boxItemRef.transform.parent == transform)
+			{
+				// a template kept inside the panel is not a box itself
+				boxItemRef.SetActive(false);
+			}
 			if (ContentList == null)
 			{
 				ContentList = transform;

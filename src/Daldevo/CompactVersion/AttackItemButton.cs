@@ -49,6 +49,7 @@ namespace Daldevo.CompactVersion
 			atkItem = item;
 			_switchVisible = switchVisible;
 			_scrollRect = scrollRect;
+			findWidgets();
 
 			Transform parent = view.ButtonsListTransform != null ? view.ButtonsListTransform : scrollRect.content;
 			transform.SetParent(parent, false);
@@ -57,6 +58,30 @@ namespace Daldevo.CompactVersion
 
 			atkItem.OnAtkItemEvent += onAtkItemEvent;
 			refresh();
+		}
+
+		/// <summary>
+		/// The widgets not set on the button are its children of the same names.
+		/// </summary>
+		private void findWidgets()
+		{
+			foreGroundUnitImage = findIfMissing(foreGroundUnitImage, "ForeGroundUnitImage");
+			whiteImg = findIfMissing(whiteImg, "WhiteImg");
+			AmountText = findIfMissing(AmountText, "AmountText");
+			LevelText = findIfMissing(LevelText, "LevelText");
+			if (SwitchIcon == null)
+			{
+				SwitchIcon = transform.Find("SwitchIcon").gameObject;
+			}
+			if (SelectedImage == null)
+			{
+				SelectedImage = transform.Find("SelectedImage").gameObject;
+			}
+		}
+
+		private T findIfMissing<T>(T current, string path) where T : Component
+		{
+			return current != null ? current : transform.Find(path).GetComponent<T>();
 		}
 
 		//---------------------------------------------------------------------

@@ -106,6 +106,19 @@ namespace Prot2D.Game
         ShowdownLeaderboard,
         ShowdownBattleLeaderboard,
 
+        // Daily quests (DailyQuests, QuestRegister, QuestCounter). A register travels as the JSON
+        // {"t":questTid,"c":class,"d":data,"n":nextInCt,"cc":count,"mc":maxCount,"cl":0|1,"cr":crowns,
+        // "rr":"gold"|"stones","ra":amount,"s":0|1}; each answer is {}.
+        DailyQuestUpdate,           // (slot, register): progress made or a new quest rolled into the slot
+        DailyQuestClaim,            // (slot, crowns, "gold"|"stones", amount, register): the reward taken
+        DailyQuestSkip,             // (slot, skipCt, register): the quest replaced, next skip at skipCt
+        DailyQuestReward,           // (gems, questsClaimed): the quest counter's gems taken
+
+        // Tournament and showdown entry (Tournament, Showdown)
+        TournamentJoin,             // (league tid, league level) -> the tournament as TournamentData.Read reads it
+        ShowdownJoin,               // (bracket) -> the showdown as ShowdownLogData.Read reads it
+        ShowdownLeave,              // (showdownId) -> {} (only before the showdown has started)
+
         // Two commands in one request (Client.compoundCommand)
         CompoundCommand
     }

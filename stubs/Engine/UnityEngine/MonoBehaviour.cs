@@ -10,6 +10,7 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, started, enabledState;
 
         public static void print(object message) { Debug.Log(message); }
+        public bool useGUILayout { get; set; } = true;
 
         // --- coroutines
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }

@@ -167,6 +167,12 @@ namespace SimpleJSON
             return node.Value;
         }
 
+        // (int)node reads the node as a number, like AsInt
+        public static explicit operator int(JSONNode node)
+        {
+            return ReferenceEquals(node, null) ? 0 : node.AsInt;
+        }
+
         public static bool operator ==(JSONNode a, object b)
         {
             if (ReferenceEquals(a, b))

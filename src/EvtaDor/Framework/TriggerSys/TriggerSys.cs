@@ -134,6 +134,9 @@ namespace EvtaDor.Framework.TriggerSys {
             }
         }
 
+        public TriggerCondition(int completeValue, TAction action) : this(completeValue, action, NO_ACTION_DATA, -1, -1, 0) {
+        }
+
         public TriggerCondition(int completeValue, TAction action, string actionData, int actionFromDataLvl, int actionToDataLvl, int initialValue) {
             condition = (int)action;
             this.actionData = actionData.Split(',');
