@@ -442,6 +442,14 @@ public abstract class BattleMapGameEntity : MapGameEntity
     //------------------------------------------------------------------------
     //  cells
     //------------------------------------------------------------------------
+    // The lower left blocking cell, with the blocking offset worked out again from the
+    // entity's bounds first (the entity may not have done so since its bounds were set).
+    public Point calculateAndGetCollisionPivot()
+    {
+        calculateBlockingCellOffset();
+        return getBlockingPivotCell();
+    }
+
     // The blocking cells of the entity: lower left cell, width and height less one.
     public GameTriggerRegionTileRectangle boundingCellRect()
     {
