@@ -85,6 +85,28 @@ public class ChestPropertiesCardsAndRemaining
     public int remainingCards;
     public int totalCards;
     public bool usedInLastBattles;
+
+    /// <summary>
+    /// Makes the entry of a card from the row of the card at its tier limit (the highest level the player may collect
+    /// cards for); any other level row of the card gives null, so that each card has one entry. totalCards is what
+    /// all the levels up to that tier take. Which qualities a chest of the league gives is in chest_probability, so
+    /// the league is not read here.
+    /// </summary>
+    public static void Init(ref ChestPropertiesCardsAndRemaining cardAndRemaining, int tierLimit, ICommonModel commonModel, LeaguesModel leagueModel)
+    {
+        if (commonModel == null || commonModel.getLevel() != tierLimit)
+        {
+            cardAndRemaining = null;
+            return;
+        }
+
+        cardAndRemaining = new ChestPropertiesCardsAndRemaining();
+        cardAndRemaining.commonModel = commonModel;
+        for (int level = 1; level <= tierLimit; level++)
+        {
+            cardAndRemaining.totalCards += commonModel.getCMLevel(level).getCardsReq();
+        }
+    }
 }
 
 [Serializable]

@@ -57,7 +57,7 @@ public class GUIRankTabMyLeague : MonoBehaviour
 	public void updateCrownElement(GameObject rankElement, int pos)
 	{
 		int num = pos * 3;
-		rankElement.GetComponent<GUIRankMyLeagueElement>().updateData(_currentCrowns, _allLeagues[num], current: false);
+		rankElement.GetComponent<GUIRankMyLeagueElement>().updateData(_currentCrowns, _allLeagues[num], forceShowInitialIcon: false);
 	}
 
 	public void hide()

@@ -48,7 +48,7 @@ public class GlobalTimePlanner : SingletonMono<GlobalTimePlanner> {
             OnTimeSetup(serverTimeSec);
     }
 
-    public TimePlanner createAndRegisterTimePlanner(int id, double totalTimeSec, double completeTimeSec, TimePlanner.ITimePlannerComplete timePlannerComplete, float oneSecElapsedSec = 1, float updateFrequency = 1) {
+    public TimePlanner createAndRegisterTimePlanner(int id, double totalTimeSec, double completeTimeSec, TimePlanner.ITimePlannerComplete timePlannerComplete = null, float oneSecElapsedSec = 1, float updateFrequency = 1) {
         TimePlanner planner = new TimePlanner(id, completeTimeSec, totalTimeSec, timePlannerComplete, oneSecElapsedSec, updateFrequency);
         timePlanners.Add(planner);
         return planner;

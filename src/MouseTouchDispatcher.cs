@@ -408,6 +408,31 @@ public partial class MouseTouchDispatcher : SingletonMono<MouseTouchDispatcher>
         return null;
     }
 
+    /// <summary>
+    /// Returns the handler wrapping pDelegate in the targeted list, else in the standard list, or
+    /// null.
+    /// </summary>
+    public MouseTouchHandler findHandler(IMouseTouchDelegate pDelegate)
+    {
+        foreach (var handler in targetedHandlers)
+        {
+            if (handler.getDelegate() == pDelegate)
+            {
+                return handler;
+            }
+        }
+
+        foreach (var handler in standardHandlers)
+        {
+            if (handler.getDelegate() == pDelegate)
+            {
+                return handler;
+            }
+        }
+
+        return null;
+    }
+
     // 重新排列handler.
     public void rearrangeHandlers(List<MouseTouchHandler> array)
     {

@@ -8,8 +8,8 @@ public class BallisticLocomotion : ProjectileLocomotion
 	public BallisticLocomotion(Projectile proj)
 		: base(proj)
 	{
-		Point point = GridExtensions.worldSpaceToGridSpace(proj.targetPos, (double)Constants.BATTLE_MAP_GRID_SPACE);
-		Point point2 = GridExtensions.worldSpaceToGridSpace(proj.origin, (double)Constants.BATTLE_MAP_GRID_SPACE);
+		Point point = GridExtensions.worldSpaceToGridSpace(proj.targetPos, Constants.BATTLE_MAP_GRID_SPACE);
+		Point point2 = GridExtensions.worldSpaceToGridSpace(proj.origin, Constants.BATTLE_MAP_GRID_SPACE);
 		Point delta = point - point2;
 		bezConfig = proj.battleMap.getTPS().getBezierConfig(proj.projModel.Name, delta);
 		duration = bezConfig.nPointsLen / proj.projModel.Speed;

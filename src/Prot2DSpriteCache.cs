@@ -11,6 +11,14 @@ public class Prot2DSpriteCache : SpriteCache<Prot2DSpriteCache> {
 		return spriteFrameByName(namesprite,"textures/gui");
 	}
 
+	// reload drops the sprite kept under that name first, so it is read again from Resources.
+	public Sprite getGUISprite(string namesprite, bool reload) {
+		if (reload) {
+			unloadSprite(namesprite);
+		}
+		return getGUISprite(namesprite);
+	}
+
 	public Sprite getPVESprite(string namesprite) {
 		return spriteFrameByName(namesprite,"textures/pve");
 	}

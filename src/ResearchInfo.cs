@@ -50,6 +50,12 @@ public class ResearchInfo
         return false;
     }
 
+    // A card can be researched once it is unlocked, that is once it has an entry (the unlocking
+    // building sets its level, see SpellHouse and HeroAltar).
+    public bool isResearchAvailable(TID tid) {
+        return tidLevel.ContainsKey(tid);
+    }
+
     public bool isResearching() {
         return _researching != TID.TID_NONE;
     }

@@ -78,7 +78,8 @@ public class ScoutUnitsButtonsManager : MonoBehaviour {
         btnItem = buttonItem.gameObject;
         // The same SpawnUnitButton is kept under both its concrete type, for setSpriteUnselect,
         // and its base type, for the shared setup calls.
-        var spawnUnitButton = button = buttonItem.AddComponent<SpawnUnitButton> ();
+        var spawnUnitButton = buttonItem.AddComponent<SpawnUnitButton> ();
+        button = spawnUnitButton;
 
         button.init(index, null);
 

@@ -11,6 +11,8 @@ using UnityEngine;
 public class TownHallLevelModel : BaseModel<TownHallLevelModel>
 {
     public string Name;
+    // player level needed to upgrade the town hall to this level
+    public int LevelReq;
 
     // crowns at stake in a battle against a town hall of this level
     public int BattleCrowns;

@@ -7,4 +7,11 @@ public class UHSpellHouseInit : UserHelperState
     {
     }
 
+    public override void init()
+    {
+    }
+
+    public override void finish()
+    {
+    }
 }

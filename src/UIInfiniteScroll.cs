@@ -397,7 +397,7 @@ public class UIInfiniteScroll : UnityEngine.UI.ScrollRect, IPointerEnterHandler,
             _hiddenElements = Mathf.Max(_numElements - content.childCount, 0);
     }
 
-    public void moveTop(Vector2 offset)
+    public void moveTop(Vector2 offset = default(Vector2))
     {
         if (base.vertical)
         {

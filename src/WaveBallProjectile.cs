@@ -12,8 +12,8 @@ public class WaveBallProjectile : Projectile
 
 	public override bool init(BattleMap world, Player p, int shooterId, int targetId, Vector2 originPos, Vector2 targetPos, int damage, int damageRadius, int damage2, int damageRadius2, int damage3, int damageRadius3, bool targetUnits, bool targetBuildings, bool targetTraps, bool targetDeadCharacters, bool groundTargets, bool airTargets, ProjectileModel projectileInfo, ProjectileImpactBase impBehaviour)
 	{
-		Point point = GridExtensions.worldSpaceToGridSpace(targetPos, (double)Constants.BATTLE_MAP_GRID_SPACE);
-		targetPos = GridExtensions.gridSpaceToWorldSpace(point, (double)Constants.BATTLE_MAP_GRID_SPACE);
+		Point point = GridExtensions.worldSpaceToGridSpace(targetPos, Constants.BATTLE_MAP_GRID_SPACE);
+		targetPos = GridExtensions.gridSpaceToWorldSpace(point, Constants.BATTLE_MAP_GRID_SPACE);
 		base.init(world, p, shooterId, targetId, originPos, targetPos, damage, damageRadius, 0, 0, 0, 0, targetUnits, targetBuildings, targetTraps, targetDeadCharacters, groundTargets, airTargets, projectileInfo, impBehaviour);
 		collided.Clear();
 		Transform val = base.transform;

@@ -47,7 +47,7 @@ namespace Prot2D.Replay {
 			return replays;
 		}
 
-		public void downloadAndPlayReplay(string replayID) {
+		public bool downloadAndPlayReplay(string replayID) {
 			ReplayLog replayLog = null;
 			bool foundit        = this.findReplay(replayID, out replayLog);
 			if ( foundit || ((replayLog = replayCached) != null && replayCached.getReplayID() == replayID)) {
@@ -56,10 +56,12 @@ namespace Prot2D.Replay {
 				} else {
 					//This shouldn't happen, because it was expired, good luck
 					Debug.Log("Never should enter here, check previously if the replay has expired first!");
+					return false;
 				}
 			} else {
 				downloadAndReplay(replayID);
 			}
+			return true;
 		}
 
 		private void downloadAndReplay(string replayID) {

@@ -341,6 +341,32 @@ namespace Prot2D.Ai.TPS
             }
         }
 
+        /// <summary>
+        /// Fills the hierarchical range grid and the range packages of each building for every
+        /// unit-versus-building combination made for the building's width (the points of the
+        /// other widths were not generated for it).
+        /// </summary>
+        public void fillRange(List<Building> buildings, TacticalPositionSystem TPS)
+        {
+            CombatCombination combatCombination = TPS.getCombatCombination();
+            IList<CombatCombination.CombatData> combatData = combatCombination != null ? combatCombination.getUnitVsBuildingCombatData() : null;
+            if (combatData == null)
+            {
+                return;
+            }
+
+            for (int i = 0; i < buildings.Count; i++)
+            {
+                for (int k = 0; k < combatData.Count; k++)
+                {
+                    if (combatData[k].targetSize == buildings[i].cellsCollW)
+                    {
+                        process(buildings[i], true, combatData[k]);
+                    }
+                }
+            }
+        }
+
         public IDictionary<int, Dictionary<int, RangePackage>> getBuildingToRangePack()
         {
             return buildingToRangePacks;
