@@ -17,7 +17,6 @@ public class BanditCampaignGUI : MonoBehaviour
 	private const string SELECTED_PREFAB_PATH = "gui/Dialogs/PreAttackDialog/BanditNodeGUIPrefabSelectedPrefab";
 
 	public Transform BanditNodesContent;
-	public BanditNodeGUI NodePrefab;
 	public GameObject SelectedPanel;
 
 	private BanditsCampaign _banditsCampaign;
@@ -52,18 +51,11 @@ public class BanditCampaignGUI : MonoBehaviour
 		_banditsCampaign = Singleton<DataPersistent>.Instance.getMainPlayer().getBanditCampaign();
 		_nodes = new List<BanditNodeGUI>();
 
-		GameObject prefab = NodePrefab != null ? NodePrefab.gameObject : Resources.Load<GameObject>(NODE_PREFAB_PATH);
-		if (prefab.transform.parent == transform)
-		{
-			// a template kept inside the map is not a node itself
-			prefab.SetActive(false);
-		}
-
+		GameObject prefab = Resources.Load<GameObject>(NODE_PREFAB_PATH);
 		List<BanditNode> nodes = _banditsCampaign.getBanditGraph().getGraph().getNodes();
 		for (int i = 0; i < nodes.Count; i++)
 		{
 			GameObject obj = Instantiate(prefab);
-			obj.SetActive(true);
 			obj.name = "CampaignNode" + i.ToString("00");
 			BanditNodeGUI nodeGUI = obj.GetComponent<BanditNodeGUI>();
 			nodeGUI.init(nodes[i], this);

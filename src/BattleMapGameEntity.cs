@@ -137,8 +137,8 @@ public abstract class BattleMapGameEntity : MapGameEntity
     protected override void Awake()
     {
         base.Awake();
-        // The prefabs draw the entity through a child named "Sprite".
-        if (transform.Search("Sprite") == null)
+        // The prefabs draw the entity through a child named "Sprite" (a blank prefab makes it on Find).
+        if (transform.Search("Sprite") == null && transform.Find("Sprite") == null)
         {
             GameObject sprite = new GameObject("Sprite");
             sprite.AddComponent<SpriteRenderer>();

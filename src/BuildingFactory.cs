@@ -39,6 +39,10 @@ public class BuildingFactory
 
 		Transform sprite = prepareSprite(obj, model.TID);
 		Building building = addBuildingComponent(obj, model.TID);
+		if (building is Wall)
+		{
+			((Wall)building).setGraphics(sprite.GetComponent<BuildingWallGraphic>());
+		}
 		building.init(world, model, p, cell, id, readyForBattle);
 		if (building.getController() != null)
 		{

@@ -23,8 +23,9 @@ public class BuildingsLoader
 
                 loadBuilding(building, gameState, supportUnitsDict, storageAndCollectors, p, readyForAttack);
             }
-            catch
+            catch (System.Exception e)
             {
+                UnityEngine.Debug.LogException(e);
                 brokenBuildingsPositions.Add(i);
             }
         }

@@ -17,8 +17,6 @@ public class GUIResearchLabDialog : GUIDialogContent
 {
 	private const string ITEM_PREFAB_PATH = "gui/Dialogs/ResearchLabDialog/ResearchItem";
 
-	public GUIAttackStationItem _prefabItem;
-
 	public bool IsSpecialResearchLab { get; set; }
 
 	private UIList _list;
@@ -53,11 +51,6 @@ public class GUIResearchLabDialog : GUIDialogContent
 		_noResearchText = transform.Find("Top/NoResearch").gameObject;
 
 		_items = new List<GUIAttackStationItem>();
-		if (_prefabItem != null && _prefabItem.transform.parent == transform)
-		{
-			// a template kept inside the dialog is not a card itself
-			_prefabItem.gameObject.SetActive(false);
-		}
 	}
 
 	//---------------------------------------------------------------------
@@ -136,14 +129,8 @@ public class GUIResearchLabDialog : GUIDialogContent
 
 	private void createItem(ICommonModel model)
 	{
-		GUIAttackStationItem prefab = _prefabItem;
-		if (prefab == null)
-		{
-			prefab = Resources.Load<GameObject>(ITEM_PREFAB_PATH).GetComponent<GUIAttackStationItem>();
-		}
-
-		GUIAttackStationItem item = Instantiate(prefab.gameObject).GetComponent<GUIAttackStationItem>();
-		item.gameObject.SetActive(true);
+		GameObject prefab = Resources.Load<GameObject>(ITEM_PREFAB_PATH);
+		GUIAttackStationItem item = Instantiate(prefab).GetComponent<GUIAttackStationItem>();
 		item.transform.SetParent(_list.transform);
 		item.transform.localScale = Vector3.one;
 		item.name = model.getName() + "ResearchButton";
@@ -154,6 +141,11 @@ public class GUIResearchLabDialog : GUIDialogContent
 	//---------------------------------------------------------------------
 	private void updateItems()
 	{
+		if (_researchLab == null)
+		{
+			// no research lab of that kind in the village: the cards stay as they are
+			return;
+		}
 		Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
 		ResearchInfo researchInfo = player.getResearchInfo();
 		ChestCardSystem cardSystem = player.getChestCardSystem();

@@ -117,13 +117,16 @@ public class GUIShopDialog : GUIDialogContent
 
 		GameObject obj = Instantiate(Resources.Load<GameObject>(ELEMENTS_PATH + prefabName));
 		obj.name = data.getName() + " Shop";
-		obj.transform.SetParent(_list.transform);
-		obj.transform.localScale = Vector3.one;
 
+		// the element wakes (and finds its parts) while its object is still a live root: the
+		// dialog is not active yet while it fills
 		GUIShopElement element = getElementComponent(obj, data.getType());
 		UIButton button = obj.GetComponent<UIButton>();
 		button.onClick.RemoveAllListeners();
 		button.onClick.AddListener(element.click);
+
+		obj.transform.SetParent(_list.transform);
+		obj.transform.localScale = Vector3.one;
 		return element;
 	}
 

@@ -1,8 +1,9 @@
 /*
  * The application's life: pause and quit notices for the game, and the reload that throws the
  * running game away and starts the start flow again (as loading the first scene does).
- * reLoading is true from doReload until StartGameFlow has finished all its tasks; quitting is
- * true once the application is closing. Objects read both to skip work while being torn down.
+ * reLoading is true from doReload until the first scene is loaded again (the old game's tasks and
+ * coroutines stop on it; the new StartGameFlow waits while it is set); quitting is true once the
+ * application is closing. Objects read both to skip work while being torn down.
  */
 using System;
 using System.Collections;
@@ -123,11 +124,11 @@ public class GameApplication : SingletonMono<GameApplication>
 		StartCoroutine(startAgainCo());
 	}
 
-	// Once the first scene is loaded again, its start flow runs again (StartGameFlow sets
-	// reLoading back to false when it has finished).
+	// Once the first scene is loaded again, its start flow runs again.
 	private IEnumerator startAgainCo() {
 		yield return null;
 		reloadRunning = false;
+		reLoading = false;
 		if (GameObject.Find("StartGameFlow") == null) {
 			Type flowType = typeof(GameApplication).Assembly.GetType(START_GAME_FLOW_TYPE);
 			new GameObject("StartGameFlow").AddComponent(flowType);

@@ -38,9 +38,14 @@ public class SpriteCache<T> where T : SpriteCache<T>, new()
 		}
 	}
 
+	// The info of an atlas that is not shipped is blank: no animations.
 	public SpriteInfo spriteInfo(string name) {
 		SpriteInfo info;
-		spriteInfos.TryGetValue(name ?? string.Empty, out info);
+		if (!spriteInfos.TryGetValue(name ?? string.Empty, out info)) {
+			info = new SpriteInfo();
+			info.name = name;
+			spriteInfos[name ?? string.Empty] = info;
+		}
 		return info;
 	}
 

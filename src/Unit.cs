@@ -170,7 +170,7 @@ public class Unit : BattleMapGameEntity
         attackAnimHasActionFrame = false;
 
         Prot2DSpriteCache cache = SpriteCache<Prot2DSpriteCache>.Instance;
-        if (cache == null || cache.spriteInfo(unitModel.ExportNameBaseTarget) == null)
+        if (cache == null || cache.spriteInfo(unitModel.ExportNameBaseTarget).animationsDic.Count == 0)
         {
             return;
         }

@@ -3,6 +3,8 @@
 // game loads one of its other scenes, the objects that scene held (scenes are not written: only what the code finds by
 // name, with the components it asks of them). Then it runs the engine stand-in's frame loop until the game quits or the
 // frame count given on the command line is reached. The game's log goes to standard output.
+using System.Diagnostics;
+using System.Threading;
 using Daldevo.CompactVersion;
 using EvtaDor;
 using Prot2D.Loading;
@@ -16,9 +18,13 @@ public static class Program
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : int.MaxValue;
         start();
+        // Frames come at the engine's pace: one each Time.deltaTime of real time.
+        Stopwatch clock = Stopwatch.StartNew();
         for (int i = 0; i < frames && !EngineLoop.isQuitting; i++)
         {
             EngineLoop.Step();
+            int ahead = (int)((i + 1) * EngineLoop.deltaTime * 1000 - clock.ElapsedMilliseconds);
+            if (ahead > 0) Thread.Sleep(ahead);
         }
         return 0;
     }
@@ -69,7 +75,11 @@ public static class Program
                 GameObject camera = named("Main Camera");
                 camera.tag = "MainCamera";
                 camera.AddComponent<Camera>().orthographic = true;
-                named("BattleMap").AddComponent<BattleMap>();
+                named("MessageDispatcher").AddComponent<MessageDispatcher>();
+                GameObject map = named("BattleMap");
+                BattleMap battleMap = map.GetComponent<BattleMap>() ?? map.AddComponent<BattleMap>();
+                battleMap.grids = new SpriteRenderer[] {
+                    named("BattleMapGrid1").AddComponent<SpriteRenderer>(), named("BattleMapGrid2").AddComponent<SpriteRenderer>() };
                 break;
             case "VillageScene":
                 named("VillageObjects");

@@ -79,8 +79,9 @@ namespace GameServer
         // Texts (TID ints) that the game's "server mismatch" dialog shows
         const int MISMATCH = 130873, ERR_FUNDS = 130874, ERR_COLLECTOR = 130876, ERR_CLAIMED = 130877,
             ERR_RESEARCHING = 130084, ERR_TAG = 130488, ERR_CROWNS = 130531, ERR_LEAVE_FIRST = 130523,
-            ERR_LEADER_LEAVE = 130547, ERR_CLAN_FULL = 130577, ERR_CLAN = 130721, ERR_CLAN_CLOSED = 130826;
-        const int ARMY_CAMP = 10019, MAGIC_DUST = 390001, GEMS = 60000, GOLD = 60001;
+            ERR_LEADER_LEAVE = 130547, ERR_CLAN_FULL = 130577, ERR_CLAN = 130721, ERR_CLAN_CLOSED = 130826,
+            ERR_SHOWDOWN_STARTED = 130934;
+        const int ARMY_CAMP = 10019, MAGIC_DUST = 390001, GEMS = 60000, GOLD = 60001, STONES = 60006;
         const int LEADER = 4, OFFICER = 3;
 
         public static readonly Dictionary<string, Func<Ctx, JsonNode>> All = new Dictionary<string, Func<Ctx, JsonNode>>
@@ -159,6 +160,12 @@ namespace GameServer
             ["ReportBadBehaviour"] = c => { c.W.Reports.Add(c.Json(0).ToJsonString()); return Empty(); },
             ["GetAttackGameState"] = GetAttackGameState,
 
+            // Daily quests: the register sent is kept per slot
+            ["DailyQuestUpdate"] = c => { KeepQuest(c, 1); return Empty(); },
+            ["DailyQuestClaim"] = DailyQuestClaim,
+            ["DailyQuestSkip"] = DailyQuestSkip,
+            ["DailyQuestReward"] = c => { AddBought(c.P, GEMS, Positive(c, 0)); Positive(c, 1); return Empty(); },
+
             // Clans
             ["RequestClanInfo"] = c => { Clan k = ClanOf(c.W, c.Str(0)); return k == null ? Empty() : new JsonObject { ["c"] = ClanJson(c.W, k) }; },
             ["CheckTagAvailable"] = c => new JsonObject { ["status"] = TagFree(c.W, c.Str(0)) ? 1 : -1 },
@@ -170,9 +177,12 @@ namespace GameServer
             ["RequestSuggestedClanList"] = SuggestedClans,
             ["SearchForAlliance"] = SearchClans,
 
-            // Boards
-            ["TournamentLeaderboard"] = TournamentBoard,
-            ["ShowdownLeaderboard"] = ShowdownBoard,
+            // Tournaments, showdowns, boards
+            ["TournamentJoin"] = TournamentJoin,
+            ["ShowdownJoin"] = ShowdownJoin,
+            ["ShowdownLeave"] = ShowdownLeave,
+            ["TournamentLeaderboard"] = c => { Tournament t; return c.W.Tournaments.TryGetValue(c.Int(0), out t) ? TournamentJson(c, t) : Empty(); },
+            ["ShowdownLeaderboard"] = c => { Showdown s; return c.W.Showdowns.TryGetValue(c.Int(0), out s) ? ShowdownJson(c, s) : Empty(); },
             ["ShowdownBattleLeaderboard"] = ShowdownBattles,
         };
 
@@ -1089,60 +1099,153 @@ namespace GameServer
         }
 
         //---------------------------------------------------------------------------------------------
-        // Boards. A player asking for a board of a tournament or showdown that still takes players joins it (the id
-        // comes from the player's own game state); a tournament's score is the stars won while it runs, a showdown's the
-        // best destruction per rival.
+        // Daily quests. A register: {"t":questTid,"c","d","n":nextInCt,"cc","mc","cl":0|1 claimed,"cr","rr","ra","s"}.
 
-        static JsonNode TournamentBoard(Ctx c)
+        // Keeps the register of argument i for the slot of argument 0; answers the one held before (null = none)
+        static JsonObject KeepQuest(Ctx c, int i)
         {
-            int id = c.Int(0);
-            if (id <= 0)
-                return Empty();
-            Tournament t;
-            if (!c.W.Tournaments.TryGetValue(id, out t))
-                c.W.Tournaments[id] = t = new Tournament
-                {
-                    Id = id, League = c.P.League, LeagueLevel = c.P.LeagueLevel, Created = c.Now, Ct = c.Now + c.S.TournamentSec
-                };
-            if (c.Now < t.Ct && t.Players.Count < c.S.TournamentMaxPlayers && !t.Players.Exists(e => e.Uid == c.P.Uid))
-                t.Players.Add(new Entry { Uid = c.P.Uid, Joined = c.Now });
+            int slot = c.Int(0);
+            JsonObject register = c.Json(i) as JsonObject;
+            if (slot < 0 || register == null)
+                throw Bad("a slot and a register {t,c,d,n,...} expected");
+            string held;
+            c.P.Quests.TryGetValue(slot, out held);
+            c.P.Quests[slot] = register.ToJsonString();
+            return held == null ? null : JsonNode.Parse(held) as JsonObject;
+        }
+
+        // (slot, crowns, "gold"|"stones", amount, register): once per quest (a new quest comes with DailyQuestUpdate)
+        static JsonNode DailyQuestClaim(Ctx c)
+        {
+            int crowns = c.Int(1), amount = c.Int(3);
+            string kind = c.Str(2);
+            if (crowns < 0 || amount < 0 || (kind != "gold" && kind != "stones"))
+                throw Bad("crowns, \"gold\"|\"stones\" and an amount expected");
+            JsonObject held = KeepQuest(c, 4);
+            if (held != null && JInt(held["cl"]) == 1)
+                throw Fail("the quest of slot " + c.A[0] + " is already claimed", ERR_CLAIMED);
+            c.P.Crowns += crowns;
+            AddBought(c.P, kind == "gold" ? GOLD : STONES, amount);
+            return Empty();
+        }
+
+        // (slot, skipCt, register): no other skip before skipCt
+        static JsonNode DailyQuestSkip(Ctx c)
+        {
+            long next = (long)c.Num(1);
+            if (c.P.QuestSkipCt > c.Now)
+                throw Fail("no skip before " + c.P.QuestSkipCt, MISMATCH);
+            KeepQuest(c, 2);
+            c.P.QuestSkipCt = next;
+            return Empty();
+        }
+
+        //---------------------------------------------------------------------------------------------
+        // Tournaments, showdowns, boards. A player enters one only by TournamentJoin / ShowdownJoin (joining while in one
+        // answers that one); the boards only show. A tournament takes players for TournamentOpenSec after it was made and
+        // scores the stars won while it runs; a showdown starts when full and scores the best destruction per rival.
+        // Places ("pos") count from 0 = first, as the game does; -1 = the caller is not on the board.
+
+        static int FreeId<T>(Dictionary<int, T> taken, ref int next)
+        {
+            while (taken.ContainsKey(next))
+                next++;
+            return next++;
+        }
+
+        // (league tid, league level)
+        static JsonNode TournamentJoin(Ctx c)
+        {
+            int league = Positive(c, 0), level = Positive(c, 1);
+            c.P.League = league;
+            c.P.LeagueLevel = level;
+            Tournament t = null;
+            foreach (Tournament x in c.W.Tournaments.Values)
+            {
+                if (c.Now < x.Ct && x.Players.Exists(e => e.Uid == c.P.Uid))
+                    return TournamentJson(c, x);
+                if (t == null && x.League == league && x.LeagueLevel == level && c.Now < x.Created + c.S.TournamentOpenSec
+                    && x.Players.Count < c.S.TournamentMaxPlayers)
+                    t = x;
+            }
+            if (t == null)
+            {
+                t = new Tournament { League = league, LeagueLevel = level, Created = c.Now, Ct = c.Now + c.S.TournamentSec };
+                t.Id = FreeId(c.W.Tournaments, ref c.W.NextTournamentId);
+                c.W.Tournaments[t.Id] = t;
+            }
+            t.Players.Add(new Entry { Uid = c.P.Uid, Joined = c.Now });
+            return TournamentJson(c, t);
+        }
+
+        static JsonNode TournamentJson(Ctx c, Tournament t)
+        {
             List<Entry> order = new List<Entry>(t.Players);
             order.Sort((a, b) => a.Score != b.Score ? b.Score.CompareTo(a.Score) : a.Joined.CompareTo(b.Joined));
             JsonArray players = new JsonArray();
-            int pos = 0, score = 0;
+            int pos = -1, score = 0;
             for (int i = 0; i < order.Count; i++)
             {
                 Player p = c.W.Find(order[i].Uid);
                 if (p == c.P)
                 {
-                    pos = i + 1;
+                    pos = i;
                     score = order[i].Score;
                 }
                 players.Add(new JsonObject
                 {
-                    ["id"] = p.Uid, ["name"] = p.Name, ["level"] = p.Level, ["pos"] = i + 1, ["score"] = order[i].Score, ["tournamentid"] = id
+                    ["id"] = p.Uid, ["name"] = p.Name, ["level"] = p.Level, ["pos"] = i, ["score"] = order[i].Score, ["tournamentid"] = t.Id
                 });
             }
             return new JsonObject
             {
-                ["id"] = id, ["league"] = t.League, ["leaguelevel"] = t.LeagueLevel, ["ct"] = t.Ct, ["pos"] = pos, ["score"] = score,
+                ["id"] = t.Id, ["league"] = t.League, ["leaguelevel"] = t.LeagueLevel, ["ct"] = t.Ct, ["pos"] = pos, ["score"] = score,
                 ["completed"] = c.Now >= t.Ct ? 1 : 0, ["totalplayers"] = order.Count, ["players"] = players
             };
         }
 
-        static Showdown ShowdownFor(Ctx c, int id)
+        // (bracket)
+        static JsonNode ShowdownJoin(Ctx c)
+        {
+            string bracket = c.Str(0).Trim();
+            if (bracket == "")
+                throw Bad("a bracket expected");
+            c.P.Bracket = bracket;
+            Showdown s = null;
+            foreach (Showdown x in c.W.Showdowns.Values)
+            {
+                if ((x.Started == 0 || c.Now < x.Ct) && x.Players.Exists(e => e.Uid == c.P.Uid))
+                    return ShowdownJson(c, x);
+                if (s == null && x.Started == 0 && x.Bracket == bracket)
+                    s = x;
+            }
+            if (s == null)
+            {
+                s = new Showdown { Bracket = bracket, MaxPlayers = c.S.ShowdownMaxPlayers, Created = c.Now };
+                s.Id = FreeId(c.W.Showdowns, ref c.W.NextShowdownId);
+                c.W.Showdowns[s.Id] = s;
+            }
+            s.Players.Add(new Entry { Uid = c.P.Uid, Joined = c.Now });
+            if (s.Players.Count >= s.MaxPlayers)
+                s.Started = c.Now;
+            s.Ct = (s.Started > 0 ? s.Started : s.Created) + c.S.ShowdownSec;
+            return ShowdownJson(c, s);
+        }
+
+        // (showdownId): only while it waits for players
+        static JsonNode ShowdownLeave(Ctx c)
         {
             Showdown s;
-            if (!c.W.Showdowns.TryGetValue(id, out s))
-                c.W.Showdowns[id] = s = new Showdown { Id = id, Bracket = c.P.Bracket, MaxPlayers = c.S.ShowdownMaxPlayers, Created = c.Now };
-            if (s.Started == 0 && !s.Players.Exists(e => e.Uid == c.P.Uid))
-            {
-                s.Players.Add(new Entry { Uid = c.P.Uid, Joined = c.Now });
-                if (s.Players.Count >= s.MaxPlayers)
-                    s.Started = c.Now;
-            }
-            s.Ct = (s.Started > 0 ? s.Started : s.Created) + c.S.ShowdownSec;
-            return s;
+            c.W.Showdowns.TryGetValue(c.Int(0), out s);
+            Entry me = s?.Players.Find(e => e.Uid == c.P.Uid);
+            if (me == null)
+                throw Fail("not in showdown " + c.A[0], MISMATCH);
+            if (s.Started > 0)
+                throw Fail("showdown " + s.Id + " has started", ERR_SHOWDOWN_STARTED);
+            s.Players.Remove(me);
+            if (s.Players.Count == 0)
+                c.W.Showdowns.Remove(s.Id);
+            return Empty();
         }
 
         // Best stars and destruction of each rival attacked by uid in the showdown
@@ -1168,12 +1271,9 @@ namespace GameServer
             public JsonArray Attacked = new JsonArray();
         }
 
-        static JsonNode ShowdownBoard(Ctx c)
+        static JsonNode ShowdownJson(Ctx c, Showdown s)
         {
-            int id = c.Int(0);
-            if (id <= 0)
-                return Empty();
-            Showdown s = ShowdownFor(c, id);
+            int id = s.Id;
             List<Row> rows = new List<Row>();
             foreach (Entry e in s.Players)
             {
@@ -1192,13 +1292,13 @@ namespace GameServer
             for (int i = 0; i < rows.Count; i++)
                 players.Add(new JsonObject
                 {
-                    ["id"] = rows[i].P.Uid, ["name"] = rows[i].P.Name, ["level"] = rows[i].P.Level, ["pos"] = i + 1,
+                    ["id"] = rows[i].P.Uid, ["name"] = rows[i].P.Name, ["level"] = rows[i].P.Level, ["pos"] = i,
                     ["score"] = rows[i].Score, ["stars"] = rows[i].Stars, ["showdownid"] = id, ["mapid"] = rows[i].P.Uid
                 });
             Row mine = pos >= 0 ? rows[pos] : new Row { E = new Entry() };
             return new JsonObject
             {
-                ["id"] = id, ["bracket"] = s.Bracket, ["ct"] = s.Ct, ["pos"] = pos + 1, ["score"] = mine.Score, ["stars"] = mine.Stars,
+                ["id"] = id, ["bracket"] = s.Bracket, ["ct"] = s.Ct, ["pos"] = pos, ["score"] = mine.Score, ["stars"] = mine.Stars,
                 ["state"] = s.Started == 0 ? 0 : c.Now < s.Ct ? 1 : 2, ["openpositions"] = Math.Max(0, s.MaxPlayers - s.Players.Count),
                 ["joined"] = mine.E.Joined, ["opponentsattacked"] = mine.Attacked, ["players"] = players
             };

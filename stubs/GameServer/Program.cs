@@ -22,6 +22,12 @@
  *   POST /cmd/<CMD name> {"a":[..]} the command's answer (Commands.cs); /cmd/CompoundCommand {"c":[{cmd,a},..]}
  *                                   -> [[answer1, answer2]], all or nothing. 412 = the held state does not allow it,
  *                                   400 bad arguments, 404 unknown name, 501 a name that never comes here.
+ *     Daily quests: DailyQuestUpdate (slot, register), DailyQuestClaim (slot, crowns, "gold"|"stones", amount, register),
+ *       DailyQuestSkip (slot, skipCt, register), DailyQuestReward (gems, questsClaimed) -> {}; registers kept per slot.
+ *     TournamentJoin (league, leagueLevel) -> the tournament with its board; ShowdownJoin (bracket) -> the showdown with
+ *       its board; ShowdownLeave (id) -> {} (412 once started). Only these enter or leave: TournamentLeaderboard (id),
+ *       ShowdownLeaderboard (id) and ShowdownBattleLeaderboard (id) only show ({} = none). "pos" counts from 0 = first
+ *       (-1 = the caller is not on it), as the game does; the HTTP leaderboards above count from 1.
  * Socket: ws://127.0.0.1:<port>/socket?uid=&token=, text frames {"event":name,"data":json} both ways.
  *   game -> server: NodeUpdate, DebugCreateMove (relayed to the other players whose MovesNotifications are on),
  *     PlayTime, MovesNotifications {"on"}, ChatMessage <message> (relayed to every connected player, sender included),

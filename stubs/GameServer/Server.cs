@@ -24,8 +24,8 @@ namespace GameServer
         public long MaintenanceEndSec;                                   // maintenance until then (0 = none)
         public int[] StartingLevels = { 1, 5, 10, 15, 20, 25, 30, 35 };  // levels a new account can start at
         public int StartLeague = 409001, EnergyCapacity = 5, EnergySecPerUnit = 1800;
-        public int ClanMaxMembers = 50, TournamentMaxPlayers = 50, ShowdownMaxPlayers = 8, ChatKept = 50;
-        public long TournamentSec = 7 * 86400, ShowdownSec = 86400;
+        public int ClanMaxMembers = 50, TournamentMaxPlayers = 50, ShowdownMaxPlayers = 20, ChatKept = 50;  // players: the tables'
+        public long TournamentSec = 7 * 86400, TournamentOpenSec = 86400, ShowdownSec = 86400;          // open = takes players
         public Func<double> Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
         public Action<string> Log;
 

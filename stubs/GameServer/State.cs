@@ -16,7 +16,7 @@ namespace GameServer
         public List<Battle> Battles = new List<Battle>();
         public List<string> Reports = new List<string>();
         public long NextUid = 1000001;
-        public int NextClanId = 1;
+        public int NextClanId = 1, NextTournamentId = 1, NextShowdownId = 1;
 
         public Player Find(string uid)
         {
@@ -76,6 +76,8 @@ namespace GameServer
         public HashSet<string> Achievements = new HashSet<string>();
         public Dictionary<string, long> DailyClaims = new Dictionary<string, long>();    // name -> day number of the claim
         public Dictionary<string, int> Replays = new Dictionary<string, int>();          // replay id -> state
+        public Dictionary<int, string> Quests = new Dictionary<int, string>();           // daily quest slot -> register JSON
+        public long QuestSkipCt;                                                         // next daily quest skip allowed
 
         public int EnergyAt(long now)
         {

@@ -95,10 +95,22 @@ namespace Prot2D.Game
      *     CreateClan (pid, name, crowns, honor, level, clanName, desc, country, reqCrowns, tag, bannerColor, symbol,
      *                 symbolColor, type)         -> {"result":{"ci":newClanId}}
      *     RequestSuggestedClanList (crowns), SearchForAlliance (text) -> {"c":[clan,...]}
-     *   Boards (callbacks): TournamentLeaderboard (id) -> as TournamentLeaderboardData.Read reads ({"id","league",
-     *     "leaguelevel","ct","pos","score","completed","totalplayers","players":[{"id","name","level","pos","score",
-     *     "tournamentid"}]}); ShowdownLeaderboard (id) -> ShowdownLeaderboardData.Read; ShowdownBattleLeaderboard (id)
-     *     -> ShowdownBatteLogLeaderboardData.Read; {} = none.
+     *   Daily quests (register = {"t","c","d","n","cc","mc","cl","cr","rr","ra","s"}, see CMD) -> {}
+     *     DailyQuestUpdate (slot, register), DailyQuestClaim (slot, crowns, "gold"|"stones", amount, register: a quest
+     *     is claimed once), DailyQuestSkip (slot, skipCt, register: no other skip before skipCt), DailyQuestReward
+     *     (gems, questsClaimed)
+     *   Tournaments and showdowns (callbacks). Places ("pos", the caller's and each player's) count from 0 = first;
+     *     -1 = the caller is not on the board. Only a join enters one; a join while in one answers that one.
+     *     TournamentJoin (league tid, league level) -> the tournament as TournamentData.Read reads it ({"id","league",
+     *       "leaguelevel","ct":completeSec,"pos","score","completed":0|1,"totalplayers"}, plus "players" as below)
+     *     ShowdownJoin (bracket)                 -> the showdown as ShowdownLogData.Read reads it ({"id","bracket","ct",
+     *       "pos","score","stars","state":0 waiting|1 started|2 finished,"openpositions","joined":sec,"opponentsattacked":
+     *       [{"id","stars","destroyed"}]}, plus "players" as below)
+     *     ShowdownLeave (showdownId)             -> {}; 412 once it has started
+     *   Boards (callbacks): TournamentLeaderboard (id) -> as TournamentLeaderboardData.Read reads (the tournament and
+     *     "players":[{"id","name","level","pos","score","tournamentid"}]); ShowdownLeaderboard (id) -> as
+     *     ShowdownLeaderboardData.Read reads (the showdown and "players":[{"id","name","level","pos","score","stars",
+     *     "showdownid","mapid"}]); ShowdownBattleLeaderboard (id) -> ShowdownBatteLogLeaderboardData.Read; {} = none.
      *
      * Socket (Client.Socket, SocketIO stand-in): WebSocket ws://<server host:port>/socket?uid=<uid>&token=<token>,
      *   every text frame one event {"event":name,"data":json}, both ways.
