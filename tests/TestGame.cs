@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+// Runs the game as the start program does, against the game server stand-in, for the tests of the jobs.
+public sealed class TestGame : IDisposable
+{
+    public readonly GameServer.Server server = new GameServer.Server();
+    readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+
+    public TestGame()
+    {
+        server.Start(0);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        EngineLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        server.Stop();
+        if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
+    }
+
+    // The start program's first objects, then frames until the start flow has ended.
+    public bool boot()
+    {
+        Program.start();
+        return runStartFlow();
+    }
+
+    // Answers come from a real server: frames run until the start flow has ended, a minute at most.
+    public static bool runStartFlow()
+    {
+        int frame = 0;
+        return runUntil(() => ++frame > 3 && GameObject.Find("StartGameFlow") == null, 60);
+    }
+
+    // Frames (with a short real pause each, for the server's answers) until done, or false after seconds.
+    public static bool runUntil(Func<bool> done, double seconds = 10)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (clock.Elapsed.TotalSeconds < seconds)
+        {
+            EngineLoop.Step();
+            if (done()) return true;
+            Thread.Sleep(1);
+        }
+        return false;
+    }
+
+    public static void frames(int n)
+    {
+        for (int i = 0; i < n; i++) EngineLoop.Step();
+    }
+}
