@@ -62,7 +62,7 @@ public abstract class BattleMapGameEntity : MapGameEntity
     private static readonly List<BattleMapGameEntity> placedEntities = new List<BattleMapGameEntity>(256);
 
     //------------------------------------------------------------------------
-    public BattleMap battleMap;
+    [System.NonSerialized] public BattleMap battleMap;   // set by init; a prefab holds no scene object
     public Player player;
     public AffectPropertiesApplier affectPropsApplier;
     public SpRendererActionTool spriteActionTool;

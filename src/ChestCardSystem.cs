@@ -821,7 +821,7 @@ public partial class ChestCardSystem
     /// <param name="commonModel">Common model.</param>
     public int getMaxAllowCards(ICommonModel commonModel)
     {
-        CardQualityModel qualityModel = null;
+        CardQualityModel qualityModel = CardQualityModel.FindByName(commonModel.getRarity());
         return calculateMaxAllowCards(commonModel, qualityModel);
     }
 

@@ -181,7 +181,7 @@ public class GUIBattleLogDialog : GUIDialogContent
         _currentList = uilist.transform.parent.gameObject;
         _currentList.SetActive(true);
         _currentCanvas = _currentList.GetComponentInParent<CanvasGroup>();
-        uilist.GetComponentInParent<ScrollRect>().verticalNormalizedPosition = 1F;
+        _currentList.GetComponent<ScrollRect>().verticalNormalizedPosition = 1F;
         Dictionary<string, GUIBattleLogElement> dicc = _allBattleLog[(int)tab];
         HashSet<string> set = new HashSet<string>();
         for (int i = list.Count - 1; i >= 0; i--)

@@ -278,6 +278,15 @@ public class GUIChestShop : GUIDialogContent
 		_buyingCards.updateData(offerElement.getAmount(), offerElement.getModel());
 	}
 
+	/// <summary>
+	/// The magic dust one card of the offer costs (0 when the card is not offered).
+	/// </summary>
+	public int getMagicDustCost(ICommonModel cardItem)
+	{
+		CardOffer offer = findOffer(cardItem);
+		return offer != null ? offer.magicDustCost : 0;
+	}
+
 	//---------------------------------------------------------------------
 	public void buyOneCard(ICommonModel cardItem)
 	{

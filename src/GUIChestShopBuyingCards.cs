@@ -137,7 +137,7 @@ public class GUIChestShopBuyingCards : MonoBehaviour
     {
         int currentMagicDust = DataPersistent.Instance.getMainPlayer().getChestCardSystem().getCurrentCards(TID.TID_MAGIC_DUST);
         int currentCardAmounts = DataPersistent.Instance.getMainPlayer().getChestCardSystem().getCurrentCards(_cardItem);
-        int priceNeeded = 0;
+        int priceNeeded = _guiChestShop.getMagicDustCost(_cardItem);
         int limitAllowCards = DataPersistent.Instance.getMainPlayer().getChestCardSystem().getMaxAllowCards(_cardItem);
 
         _missingMagicDustForBuy1 = currentMagicDust - priceNeeded;
@@ -151,6 +151,7 @@ public class GUIChestShopBuyingCards : MonoBehaviour
             _buy1Price.color = UnityEngine.Color.white;
             _buy1NotResource = false;
         }
+        _buy1Price.text = priceNeeded.ToString();
 
 
         var missing = new KeyValuePair<string, string>("<count>", "1");
@@ -174,6 +175,7 @@ public class GUIChestShopBuyingCards : MonoBehaviour
         else
         {
             _buyXButton.gameObject.SetActive(true);
+            _missingMagicDustForBuyX = currentMagicDust - priceNeeded * _maxCanBuy;
             if (_missingMagicDustForBuyX < 0)
             {
                 _buyXPrice.color = ColorExtensions.lightRed;

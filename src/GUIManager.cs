@@ -128,6 +128,9 @@ public class GUIManager : SingletonMono<GUIManager>
 	private const int SHARED_BARS = 5;
 	private const float DELAY_VIEW_DETAILS = 0.3f;
 	private const int STALLED_FRAMES = 3;
+	private const string PROMOTION_DIALOG = "PromotionDialogOLD";
+	private const string LEVEL_UP_DIALOG = "LevelUpDialog";
+	private const int ACHIEVEMENT_ROWS = 6;
 
 	//---------------------------------------------------------------
 	private BattleMapGameEntity _currentEntity;
@@ -1334,6 +1337,14 @@ public class GUIManager : SingletonMono<GUIManager>
 				Transform page = createChild(contents, CONTENT_TYPES[i].ToString());
 				GUIDialogContent content = (GUIDialogContent)page.gameObject.AddComponent(contentClass);
 				content._type = CONTENT_TYPES[i];
+				if(content is GUIAchievementDialog)
+				{
+					buildAchievementList((GUIAchievementDialog)content);
+				}
+				if(content is DailyQuestDialog)
+				{
+					buildQuestBoard((DailyQuestDialog)content);
+				}
 			}
 		}
 
@@ -1343,6 +1354,45 @@ public class GUIManager : SingletonMono<GUIManager>
 			addButtonToDialog(GUIBuildingButtonsManager.TYPE_BUTTON.REPAIR_TOWN_HALL, EDialogs.RepairDialog);
 			addButtonToDialog(GUIBuildingButtonsManager.TYPE_BUTTON.SUPPORT_INFO, EDialogs.SupportCampDialog);
 			addButtonToDialog(GUIBuildingButtonsManager.TYPE_BUTTON.ARMY_CAMP, EDialogs.ArmyCampDialog);
+		}
+	}
+
+	/// <summary>
+	/// The achievement page's infinite scroll: the rows it recycles while scrolling and the event that fills
+	/// a row (the page's updateScroll). The page waits inactive, so the scroll wakes with its rows in place.
+	/// </summary>
+	private void buildAchievementList(GUIAchievementDialog page)
+	{
+		page.gameObject.SetActive(false);
+		Transform scrollTransform = findOrCreateChild(findOrCreateChild(page.transform, "Bot"), "Scroll");
+		RectTransform content = addComponent<RectTransform>(createChild(scrollTransform, "Content"));
+		for(int i = 0; i < ACHIEVEMENT_ROWS; i++)
+		{
+			addComponent<GUIAchievementElement>(createChild(content, "Achievement" + i));
+		}
+
+		UIInfiniteScroll scroll = addComponent<UIInfiniteScroll>(scrollTransform);
+		scroll.content = content;
+		scroll.vertical = true;
+		scroll.horizontal = false;
+		if(scroll.OnNewIndexEvent == null)
+		{
+			scroll.OnNewIndexEvent = new UIInfiniteScroll.NewIndexEvent();
+		}
+		scroll.OnNewIndexEvent.RemoveAllListeners();
+		scroll.OnNewIndexEvent.AddListener(page.updateScroll);
+	}
+
+	/// <summary>
+	/// The daily quest board: one register view per quest slot.
+	/// </summary>
+	private void buildQuestBoard(DailyQuestDialog page)
+	{
+		DailyQuestBoardView board = page.DailyQuestBoardView;
+		board.QuestRegisterViews = new QuestRegisterView[DailyQuests.NUM_QUESTS];
+		for(int i = 0; i < board.QuestRegisterViews.Length; i++)
+		{
+			board.QuestRegisterViews[i] = addComponent<QuestRegisterView>(createChild(board.transform, "QuestRegister" + i));
 		}
 	}
 
@@ -1566,7 +1616,7 @@ public class GUIManager : SingletonMono<GUIManager>
 
 	/// <summary>
 	/// BothGUIManager and what it manages: alert messages, the confirmation dialog (its buttons wired), and
-	/// the attack energy and full storage dialogs it finds by name.
+	/// the attack energy and full storage dialogs it finds by name, the league promotion dialog and the level-up notice.
 	/// </summary>
 	private void buildBothGUIParts()
 	{
@@ -1580,6 +1630,13 @@ public class GUIManager : SingletonMono<GUIManager>
 		if(root == null)
 		{
 			root = findOrCreateChild(transform, "BothGUI");
+		}
+
+		// a BothGUIManager made before the GUI (by its first caller) has no message prefab: its pool gets the blank one
+		if(both._prefabAlertMessages == null)
+		{
+			both._prefabAlertMessages = Resources.Load<GameObject>(BLANK_PREFAB_PATH + "AlertMessage");
+			PoolSystem.initGUIMessagesPrefabPool(both._prefabAlertMessages, both._poolGUIContainer);
 		}
 
 		if(FindObjectOfType<GUIAlertMessageManager>() == null)
@@ -1615,6 +1672,19 @@ public class GUIManager : SingletonMono<GUIManager>
 			GUIStorageFullDialog dialog = addComponent<GUIStorageFullDialog>(dialogTransform);
 			dialogTransform.Find("ImageBg/YesButton").GetComponent<Button>().onClick.AddListener(dialog.clickOnYes);
 			dialogTransform.Find("ImageBg/NoButton").GetComponent<Button>().onClick.AddListener(dialog.clickOnNo);
+		}
+
+		// the league promotion dialog (found by name, it registers itself) and the level-up notice
+		if(both.getOtherGUIByName(PROMOTION_DIALOG) == null && FindObjectOfType<GUIPromotionDialog>() == null)
+		{
+			Transform dialogTransform = createChild(root, PROMOTION_DIALOG);
+			GUIPromotionDialog dialog = addComponent<GUIPromotionDialog>(dialogTransform);
+			dialogTransform.Find("Dialog/Content/OkButton").GetComponent<Button>().onClick.AddListener(dialog.clickInOk);
+		}
+
+		if(FindObjectOfType<GUILevelUpDialog>() == null)
+		{
+			addComponent<GUILevelUpDialog>(findOrCreateChild(root, LEVEL_UP_DIALOG));
 		}
 	}
 }

@@ -22,8 +22,36 @@ public class Leagues
         int crownsLostInDefenderBattles = p.getReplaySys().getCrownsLostInDefenderBattles();
 
         curLeague = BaseModel<LeaguesModel>.getByTID(p.getPlayerInfo().getLeague(), p.getPlayerInfo().getLeagueLevel());
-        prevLeague = null;
-        state = LeagueState.equal;
+        // the league the crowns were in before the defenses not seen yet changed them
+        prevLeague = getLeagueByCrowns(lastCrowns - crownsLostInDefenderBattles);
+        state = compareLeagues(prevLeague, getLeagueByCrowns(lastCrowns));
+        leagueAfterBattle = curLeague;
+    }
+
+    /// <summary>
+    /// The league (and level) of a crown count: the row with the highest MinCrownReq the crowns reach.
+    /// </summary>
+    private static LeaguesModel getLeagueByCrowns(int crowns)
+    {
+        LeaguesModel result = null;
+        LeaguesModel[] rows = BaseModel<LeaguesModel>.getAllExcelRows();
+        for (int i = 0; rows != null && i < rows.Length; i++)
+        {
+            if (rows[i].MinCrownReq <= crowns && (result == null || rows[i].MinCrownReq > result.MinCrownReq))
+            {
+                result = rows[i];
+            }
+        }
+        return result;
+    }
+
+    private static LeagueState compareLeagues(LeaguesModel before, LeaguesModel after)
+    {
+        if (before == null || after == null || before.MinCrownReq == after.MinCrownReq)
+        {
+            return LeagueState.equal;
+        }
+        return after.MinCrownReq > before.MinCrownReq ? LeagueState.upgrade : LeagueState.downgrade;
     }
 
     public void checkStateChanged(int crownsAfterBattle)

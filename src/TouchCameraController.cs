@@ -820,6 +820,8 @@ public class TouchCameraController : TouchDelegate
 
 	public void resetPositionAndZoom()
 	{
+		setCenterPos();
+		setZoom(_camera.orthographicSize);
 	}
 
 	public void setCenterPos()

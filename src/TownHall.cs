@@ -5,7 +5,8 @@
  * The stored count comes from the player info ("lv"); without it the hall is whole.
  * Gold in the hall: during an attack the loader moves part of the collectors' gold into Storage
  * (scaled by EffectiveStolen); hits on the hall hand that gold out as loot, like any storage.
- * In the village of the main player its level is the main base level of BuildingManager.
+ * In the village of the main player its level is the main base level of BuildingManager, and it
+ * houses the builders.
  */
 using UnityEngine;
 
@@ -51,6 +52,12 @@ public class TownHall : BuildingResource
         {
             Singleton<BuildingManager>.Instance.setMainBaseLevelUp(bModel.Level);
             getListenersInterface().addFinishUpgradeListener(onFinishUpgrade);
+
+            // the builders (player info "b") live in the hall; a bought one joins them (BuilderPurchased)
+            if (SingletonMono<SceneManager>.Instance.isLoadingScene())
+            {
+                p.getWorkerManager().AddTownhall(this);
+            }
         }
 
         return ret;

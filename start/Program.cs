@@ -46,6 +46,12 @@ public static class Program
         {
             new GameObject("GameInput").AddComponent<GameInput>();
         }
+        // The touch controller sits beside the game input: it listens for the map loads from its first frame on, before
+        // the loading screen turns input off (a map load turns it on again and starts its delegates).
+        if (Object.FindObjectOfType<TouchController>() == null)
+        {
+            new GameObject("TouchController").AddComponent<TouchController>();
+        }
         GameObject flow = GameObject.Find("StartGameFlow");
         if (flow != null)
         {
@@ -70,27 +76,112 @@ public static class Program
                 child(limits, "LimitTopRight", new Vector3(44f, 31.68f, 0f));
                 limits.AddComponent<CamLimit>();
                 named("GlobalAttackState").AddComponent<GlobalAttackState>();
-                named("TouchOnBattleMapEntity").AddComponent<TouchOnBattleMapEntity>();
-                named("TouchOnGUI").AddComponent<TouchOnGUI>();
+                // the touch delegates are the touch controller's children: it starts them when a map has loaded
+                TouchController touchController = SingletonMono<TouchController>.Instance;
+                TouchOnGUI touchOnGUI = named("TouchOnGUI").AddComponent<TouchOnGUI>();
+                touchOnGUI._priority = TouchController.Priority.GUI;
+                touchOnGUI._always = true;
+                touchOnGUI.transform.SetParent(touchController.transform);
+                TouchOnBattleMapEntity touchOnEntity = named("TouchOnBattleMapEntity").AddComponent<TouchOnBattleMapEntity>();
+                touchOnEntity._priority = TouchController.Priority.BUILDING;
+                touchOnEntity._always = true;
+                touchOnEntity.transform.SetParent(touchController.transform);
+                // the camera over the middle of the map; it pans and zooms within the limits (its values are in place
+                // before it wakes, as a scene's are)
                 GameObject camera = named("Main Camera");
+                camera.SetActive(false);
                 camera.tag = "MainCamera";
-                camera.AddComponent<Camera>().orthographic = true;
+                camera.transform.position = new Vector3(22f, 17f, -10f);
+                Camera mainCamera = camera.AddComponent<Camera>();
+                mainCamera.orthographic = true;
+                mainCamera.orthographicSize = 8f;
+                TouchCameraController cameraController = camera.AddComponent<TouchCameraController>();
+                cameraController._priority = TouchController.Priority.CAMERA;
+                cameraController._always = true;
+                cameraController._sensibilityMovement = 0.01f;
+                cameraController._zoomMod = 1f;
+                cameraController._maxZoom = 4f;                 // nearest (orthographic size)
+                cameraController._minZoomVillage = 12f;         // farthest
+                cameraController._minZoomBigMap = 12f;
+                cameraController._timeToDetectTouchInVillage = cameraController._timeToDetectTouchInBattle = 0.1f;
+                cameraController._distanceToDetechTouchInVillage = cameraController._distanceToDetechTouchInBattle = 0.2f;
+                cameraController._distanceToSwipe2FingerInVillage = cameraController._distanceToSwipe2FingerInBattle = 0.2f;
+                cameraController._distanceToZoomInVillage = cameraController._distanceToZoomInBattle = 0.05f;
+                touchController._cameraObject = cameraController;
+                camera.SetActive(true);
                 named("MessageDispatcher").AddComponent<MessageDispatcher>();
                 GameObject map = named("BattleMap");
                 BattleMap battleMap = map.GetComponent<BattleMap>() ?? map.AddComponent<BattleMap>();
                 battleMap.grids = new SpriteRenderer[] {
                     named("BattleMapGrid1").AddComponent<SpriteRenderer>(), named("BattleMapGrid2").AddComponent<SpriteRenderer>() };
                 break;
+            case "LoadingScene":
+                // The under-attack wait's dialog (its countdown text, header and retry button)
+                GameObject underAttack = named("UnderAttackDialog");
+                underAttack.AddComponent<CanvasGroup>();
+                uiChild(uiChild(underAttack, "Contents"), "RemainingText").AddComponent<TMPro.TextMeshProUGUI>();
+                uiChild(uiChild(underAttack, "Headers"), "Text").AddComponent<TMPro.TextMeshProUGUI>();
+                UnityEngine.UI.Button retry = uiChild(underAttack, "RetryButton").AddComponent<UnityEngine.UI.Button>();
+                GUIUnderAttackDialog underAttackDialog = underAttack.AddComponent<GUIUnderAttackDialog>();
+                retry.onClick.AddListener(underAttackDialog.clickInRetry);
+                break;
             case "VillageScene":
                 named("VillageObjects");
                 break;
             case "AttackScene":
-                named("AttackObjects");
+                attackScene(named("AttackObjects"), false);
                 break;
             case "ReplayScene":
-                named("ReplayObjects");
+                attackScene(named("ReplayObjects"), true);
                 break;
         }
+    }
+
+    // The attack scene (and the replay scene, the same HUD with the speed button and no end-battle button): the attack bar
+    // (one button a unit, hero or spell) and the HUD that AttackGUIManager finds by name when it wakes (end-battle button,
+    // pre-battle and battle texts), its star counter and end dialog. Their inner widgets are blanks.
+    static void attackScene(GameObject root, bool replay)
+    {
+        blank(root, "ViewAttackUnitsButtons").AddComponent<ViewAttackButtons>();
+
+        GameObject hud = blank(root, "AttackGUI");
+        GameObject endButton = hud.transform.Find("EndBattleButton").gameObject;
+        EndBattleButton endBattleButton = endButton.AddComponent<EndBattleButton>();
+        endButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endBattleButton.click);
+        hud.transform.Find("PreBattle");
+        hud.transform.Find("Battle");
+        AttackGUIManager attackGUIManager = hud.AddComponent<AttackGUIManager>();
+        attackGUIManager.isReplay = replay;
+        if (replay)
+        {
+            hud.transform.Find("SpeedButton/Text");
+            hud.transform.Find("SpeedButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(attackGUIManager.clickInSpeed);
+        }
+
+        StarsCounter starsCounter = hud.transform.Find("StarCounter").gameObject.AddComponent<StarsCounter>();
+        starsCounter._stars = new UnityEngine.UI.Image[3];
+        for (int i = 0; i < starsCounter._stars.Length; i++)
+        {
+            starsCounter._stars[i] = hud.transform.Find("StarCounter/Stars/Star0" + (i + 1)).GetComponent<UnityEngine.UI.Image>();
+        }
+        hud.transform.Find("EndDialog").gameObject.AddComponent<EndDialog>();
+    }
+
+    // A scene object whose inner objects are not written: like a missing prefab, it answers Find and GetComponent with blanks.
+    static GameObject blank(GameObject parent, string name)
+    {
+        GameObject go = Object.Instantiate(Resources.Load<GameObject>(name));
+        go.name = name;
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static GameObject uiChild(GameObject parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<RectTransform>();
+        go.transform.SetParent(parent.transform, false);
+        return go;
     }
 
     static void child(GameObject parent, string name, Vector3 position)

@@ -1,27 +1,36 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 
-// Runs the game as the start program does, against the game server stand-in, for the tests of the jobs.
+// Runs the game as the start program does, against the game server stand-in, for the tests of the jobs. The game reads its
+// server address once, so one server serves every test of the run; each game gets a new data folder (no credentials yet).
 public sealed class TestGame : IDisposable
 {
-    public readonly GameServer.Server server = new GameServer.Server();
+    static readonly GameServer.Server shared = new GameServer.Server();
+
+    [ModuleInitializer]
+    internal static void startServer()
+    {
+        shared.Start(0);
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", shared.Url);
+    }
+
+    public readonly GameServer.Server server = shared;
     readonly string dataDir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 
     public TestGame()
     {
-        server.Start(0);
-        Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
         EngineLoop.Reset();
+        Application.persistentDataPath = dataDir;
+        Prot2D.Game.Client.GameClient.setCredentials(null, null);
     }
 
     public void Dispose()
     {
         EngineLoop.Reset();
-        server.Stop();
         if (Directory.Exists(dataDir)) Directory.Delete(dataDir, true);
     }
 

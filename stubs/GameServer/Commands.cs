@@ -139,8 +139,8 @@ namespace GameServer
             ["BuyShield"] = c => { c.P.ShieldCt = Math.Max(c.Now, c.P.ShieldCt) + Positive(c, 0); return Shield(c.P); },
             ["RemoveShield"] = c => { c.P.ShieldCt = 0; c.P.ShieldsRemoved++; return Shield(c.P); },
             ["BuyMagicDust"] = c => { AddCard(c.P, MAGIC_DUST, Positive(c, 0)); return Empty(); },
-            ["BuyChest"] = c => { c.Int(0); c.Int(1); c.P.ChestsBought++; return Empty(); },
-            ["BuyChestMagicDust"] = c => { AddCard(c.P, MAGIC_DUST, -c.Int(0)); c.Int(1); c.P.ChestsBought++; return Empty(); },
+            ["BuyChest"] = c => { c.Int(0); c.Str(1); c.P.ChestsBought++; return Empty(); },                     // (gems, chest type)
+            ["BuyChestMagicDust"] = c => { AddCard(c.P, MAGIC_DUST, -c.Int(0)); c.Str(1); c.P.ChestsBought++; return Empty(); },
             ["AddCards"] = c => Cards(c, 1),
             ["RemoveCards"] = c => Cards(c, -1),
             ["ChestsQuality"] = c => { c.P.ChestsQuality = c.Json(0).ToJsonString(); return Empty(); },
@@ -854,6 +854,9 @@ namespace GameServer
             }
             if (best == null)
                 throw new CmdError(404, "no opponent in range");
+            // Under attack until the battle ends (EndBattle, or the attacker's NodeUpdate "ua":"0") or its time is out;
+            // the defender's log-in answer reports it meanwhile.
+            best.UnderAttackUntil = c.Now + c.S.AttackSec;
             JsonObject bm = new JsonObject { ["b"] = new JsonArray(), ["t"] = new JsonArray(), ["e"] = new JsonArray() };
             foreach (Entity e in best.Entities.Values)
                 if (e.Tid > 0 && e.Level >= 0)

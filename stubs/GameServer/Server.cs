@@ -26,6 +26,7 @@ namespace GameServer
         public int StartLeague = 409001, EnergyCapacity = 5, EnergySecPerUnit = 1800;
         public int ClanMaxMembers = 50, TournamentMaxPlayers = 50, ShowdownMaxPlayers = 20, ChatKept = 50;  // players: the tables'
         public long TournamentSec = 7 * 86400, TournamentOpenSec = 86400, ShowdownSec = 86400;          // open = takes players
+        public long AttackSec = 30 + 180;  // a served opponent is under attack this long: the tables' pre-battle + battle time
         public Func<double> Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
         public Action<string> Log;
 

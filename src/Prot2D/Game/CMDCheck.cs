@@ -831,7 +831,7 @@ namespace Prot2D.Game
             JSONNode energyNode = response["e"];
 
             int maxEnergy = energyNode["s"].AsInt;
-            float rechargingEnergyTime = energyNode["ct"].AsInt;
+            int rechargingEnergyTime = energyNode["ct"].AsInt;
             int currentEnergy = energyNode["v"].AsInt;
             int maxEnergyForBooster = energyNode["c"].AsInt;
 

@@ -6,7 +6,7 @@ namespace Prot2D.Loading
     /// <summary>
     /// Once the scenes are loaded: gives the Locator its services, the effect system of the scene's
     /// "EvtaDorEM" object (made here when the scenes do not hold it) with its audio and particle
-    /// systems.
+    /// systems and the AudioConfig that keeps the sound settings.
     /// </summary>
     public class LoadManagers : Task
     {
@@ -32,6 +32,11 @@ namespace Prot2D.Loading
             if (effectSys == null)
             {
                 effectSys = effectManagerObj.AddComponent<SXEffectSystem>();
+            }
+            // the sound settings (music and effects on/off) are kept and restored by the AudioConfig beside the audio system
+            if (effectManagerObj.GetComponent<AudioConfig>() == null)
+            {
+                effectManagerObj.AddComponent<AudioConfig>();
             }
 
             Locator.initialize();

@@ -155,15 +155,28 @@ namespace UnityEngine
 
         static int Depth(Transform t) { int d = 0; for (; t.parentT != null; t = t.parentT) d++; return d; }
 
+        // A game component of that type above the owner: the reference a prefab's child holds to the view it sits in.
+        static Component Above(Type t, Component owner)
+        {
+            if (!typeof(Component).IsAssignableFrom(t) || Cloner.IsEngineType(t)) return null;
+            for (Transform p = owner.go.tr.parentT; p != null; p = p.parentT)
+            {
+                Component c = p.go.FindComponent(t);
+                if (c != null) return c;
+            }
+            return null;
+        }
+
         internal static void Fill(Component c)
         {
             if (c is Transform || Cloner.IsEngineType(c.GetType())) return;
-            bool deepEnough = Depth(c.go.tr) >= 4;
+            bool deepEnough = Depth(c.go.tr) >= 10;
             foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
             {
                 if (Cloner.IsEngineType(f.DeclaringType) || f.GetValue(c) != null) continue;
                 if (f.FieldType != typeof(GameObject) && f.FieldType.IsInstanceOfType(c)) continue;   // no endless chains of its own kind
-                object v = Blank(f.FieldType, f.Name, c, deepEnough);
+                Component above = Above(f.FieldType, c);   // nor chains through the views above
+                object v = above != null ? above : Blank(f.FieldType, f.Name, c, deepEnough);
                 if (v != null) f.SetValue(c, v);
             }
         }

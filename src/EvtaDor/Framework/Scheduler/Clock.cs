@@ -132,7 +132,7 @@ namespace EvtaDor.Framework.Scheduler
 		
 		private long	timeGetTime()
 		{
-			return (System.DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
+			return (long)(UnityEngine.Time.realtimeSinceStartup * 1000.0);
 		}
 		
 		private bool	m_running;
