@@ -15,11 +15,9 @@ public class ComplementFactory
 
 	public ComplementFactory()
 	{
-		if (PoolSystem.buildingConstructionPolesPrefabPool == null)
-		{
-			GameObject poleRef = Resources.Load<GameObject>(ResourcePaths.constructingPostsRefPath);
-			PoolSystem.initBuildingConstructionPolesPrefabPool(poleRef, null, 0, POLES_POOL_SIZE);
-		}
+		// a pool for this map: the posts pooled for an earlier one went with its scene
+		GameObject poleRef = Resources.Load<GameObject>(ResourcePaths.constructingPostsRefPath);
+		PoolSystem.initBuildingConstructionPolesPrefabPool(poleRef, null, 0, POLES_POOL_SIZE);
 	}
 
 	//-----------------------------------------------------------------------------------

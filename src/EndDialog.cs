@@ -62,7 +62,7 @@ public class EndDialog : GUIElement
 		{
 			_stars[i].gameObject.SetActive(i < stars);
 		}
-		_percentageText.text = Mathf.FloorToInt(battleInfo.getCurPercentageDestroyed()) + "%";
+		_percentageText.text = Mathf.RoundToInt(battleInfo.getCurPercentageDestroyed() * 100) + "%";
 
 		_goldText.text = getLoot(battleInfo, EResource.GOLD).ToString();
 		_foodText.text = getLoot(battleInfo, EResource.FOOD).ToString();

@@ -323,7 +323,7 @@ public class GUIAttackStationItem : MonoBehaviour {
 
             // The colour and _enoughResource, which haveEnoughResource reads, both follow the
             // player's current stock of that resource.
-            if (Singleton<Requirements>.Instance.haveEnoughResource(er, val))
+            if (er == EResource.SIZE || Singleton<Requirements>.Instance.haveEnoughResource(er, val))
             {
                 _cost.color = Color.white;
                 _enoughResource = true;

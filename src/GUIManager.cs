@@ -329,7 +329,11 @@ public class GUIManager : SingletonMono<GUIManager>
 
 		_lastEntities.Add(_currentEntity);
 		_lastModels.Add(_currentModel);
-		_currentEntity = entity;
+		// without an entity the page is about the selected one (the building buttons pass none)
+		if(entity != null)
+		{
+			_currentEntity = entity;
+		}
 		_currentModel = model;
 
 		if(type == EDialogs.PreAttackDialog)
@@ -1345,6 +1349,7 @@ public class GUIManager : SingletonMono<GUIManager>
 				{
 					buildQuestBoard((DailyQuestDialog)content);
 				}
+				wirePageButtons(content);
 			}
 		}
 
@@ -1393,6 +1398,21 @@ public class GUIManager : SingletonMono<GUIManager>
 		for(int i = 0; i < board.QuestRegisterViews.Length; i++)
 		{
 			board.QuestRegisterViews[i] = addComponent<QuestRegisterView>(createChild(board.transform, "QuestRegister" + i));
+		}
+	}
+
+	/// <summary>
+	/// The buttons of a page that call its handlers: upgrade ("Footer/Button"), repair ("Bot/Button").
+	/// </summary>
+	private void wirePageButtons(GUIDialogContent content)
+	{
+		if(content is GUIUpgradeDataDialog)
+		{
+			wire(content.transform.Find("Footer/Button").GetComponent<Button>(), ((GUIUpgradeDataDialog)content).clickInUpgradeButton);
+		}
+		else if(content is GUIRepairDialog)
+		{
+			wire(content.transform.Find("Bot/Button").GetComponent<Button>(), ((GUIRepairDialog)content).clickInRepair);
 		}
 	}
 

@@ -304,7 +304,7 @@ public class GUIShopDialog : GUIDialogContent
 			int now = SingletonMono<GlobalTimePlanner>.Instance.nowSecAsInt();
 			int start = Mathf.Max(now, playerInfo.getShieldCT());
 			playerInfo.setShieldCT(start + (int)shield.getDuration());
-			Client.sendCmd(CMD.BuyShield, playerInfo, ((int)shield.TID).ToString(), shield.getCost().ToString());
+			Client.sendCmd(CMD.BuyShield, playerInfo, ((int)shield.getDuration()).ToString(), shield.getCost().ToString());
 			SingletonMono<BothGUIManager>.Instance.showMessage(TID.TID_MESSAGE_ADD_SHIELD, Color.white);
 			SingletonMono<GUIManager>.Instance.hideAllDialogs(false);
 		}

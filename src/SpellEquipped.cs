@@ -1,5 +1,5 @@
 /*
- * The spells the main player takes into battle: five slots, TID_NONE when empty, filled from the
+ * The spells the main player takes into battle: four slots (the spell tab's), TID_NONE when empty, filled from the
  * game state's "se" array. The spell house tells when it is built; until then no spell counts as
  * equipped. The server is told of each spell put in (EquipSpell) or taken out (UnEquipSpell);
  * equipSpell can skip that, and nothing is sent while a scene loads or during the tutorial.
@@ -10,7 +10,7 @@ using System.Collections.Generic;
 
 public class SpellEquipped
 {
-	private const int MAX_SPELLS_EQUIPPED = 5;
+	private const int MAX_SPELLS_EQUIPPED = 4;
 
 	private List<TID> spells;
 	private bool spellHouseBuilt;

@@ -57,10 +57,20 @@ public class TownHall : BuildingResource
             if (SingletonMono<SceneManager>.Instance.isLoadingScene())
             {
                 p.getWorkerManager().AddTownhall(this);
+
+                // its stores join the player's maxima once it has loaded (the loader gives them to
+                // the storages and collectors only)
+                getListenersInterface().addFinishLoadListener(onFinishLoad);
             }
         }
 
         return ret;
+    }
+
+    private void onFinishLoad(bool ok)
+    {
+        getListenersInterface().removeFinishLoadListener(onFinishLoad);
+        updateStorage(ok);
     }
 
     private bool isMainPlayerVillage()

@@ -29,14 +29,21 @@ public static class Program
         return 0;
     }
 
-    // Creates the first scene's objects now and after each load of that scene.
+    static bool listening;
+
+    // Creates the first scene's objects now and after each load of that scene (the scene event is listened to once, however
+    // many times the game is started in this process).
     public static StartGameFlow start()
     {
-        UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+        if (!listening)
         {
-            if (scene.name == FIRST_SCENE) createFirstScene();
-            else createSceneObjects(scene.name);
-        };
+            listening = true;
+            UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+            {
+                if (scene.name == FIRST_SCENE) createFirstScene();
+                else createSceneObjects(scene.name);
+            };
+        }
         return createFirstScene();
     }
 
@@ -72,8 +79,9 @@ public static class Program
                 named("BuildingTargetCrossPool");
                 named("SPAPool").AddComponent<SpawnProtectionArea>();
                 GameObject limits = named("Limits");
-                child(limits, "LimitBotLeft", new Vector3(0f, 2.2f, 0f));
-                child(limits, "LimitTopRight", new Vector3(44f, 31.68f, 0f));
+                // the camera's limits: the corners of the map's diamond (Constants: 160 x 180 tiles from (0, 16.94))
+                child(limits, "LimitBotLeft", new Vector3(0f, 16.94f, 0f));
+                child(limits, "LimitTopRight", new Vector3(46.75f, 44.78f, 0f));
                 limits.AddComponent<CamLimit>();
                 named("GlobalAttackState").AddComponent<GlobalAttackState>();
                 // the touch delegates are the touch controller's children: it starts them when a map has loaded
@@ -91,7 +99,7 @@ public static class Program
                 GameObject camera = named("Main Camera");
                 camera.SetActive(false);
                 camera.tag = "MainCamera";
-                camera.transform.position = new Vector3(22f, 17f, -10f);
+                camera.transform.position = new Vector3(23.4f, 30.9f, -10f);
                 Camera mainCamera = camera.AddComponent<Camera>();
                 mainCamera.orthographic = true;
                 mainCamera.orthographicSize = 8f;
@@ -111,6 +119,10 @@ public static class Program
                 camera.SetActive(true);
                 named("MessageDispatcher").AddComponent<MessageDispatcher>();
                 GameObject map = named("BattleMap");
+                // the pools the battle map's factories put the entities in (found by path when the map wakes)
+                Transform pools = map.transform.Find("SwapActive/Pools") ?? childAt(childAt(map.transform, "SwapActive").transform, "Pools").transform;
+                foreach (string pool in new[] { "UnitsPool", "EnvPool", "TrapsPool", "BuildingsPool", "FloatingElementPool" })
+                    if (pools.Find(pool) == null) childAt(pools, pool);
                 BattleMap battleMap = map.GetComponent<BattleMap>() ?? map.AddComponent<BattleMap>();
                 battleMap.grids = new SpriteRenderer[] {
                     named("BattleMapGrid1").AddComponent<SpriteRenderer>(), named("BattleMapGrid2").AddComponent<SpriteRenderer>() };
@@ -150,6 +162,12 @@ public static class Program
         endButton.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endBattleButton.click);
         hud.transform.Find("PreBattle");
         hud.transform.Find("Battle");
+        string[] counters = { "LeftGroup/GoldCounter", "LeftGroup/StoneCounter", "RightGroup/GoldCounterEnemy", "RightGroup/StoneCounterEnemy" };
+        for (int i = 0; i < counters.Length; i++)
+        {
+            BattleResourceCounter counter = hud.transform.Find("HUD/Counters/" + counters[i]).gameObject.AddComponent<BattleResourceCounter>();
+            counter._resource = i % 2 == 0 ? EResource.GOLD : EResource.STONES;
+        }
         AttackGUIManager attackGUIManager = hud.AddComponent<AttackGUIManager>();
         attackGUIManager.isReplay = replay;
         if (replay)
@@ -181,6 +199,13 @@ public static class Program
         GameObject go = new GameObject(name);
         go.AddComponent<RectTransform>();
         go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static GameObject childAt(Transform parent, string name)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent, false);
         return go;
     }
 

@@ -24,6 +24,8 @@ public sealed class TestGame : IDisposable
     public TestGame()
     {
         EngineLoop.Reset();
+        // the game's plain singletons (players, managers, saved values) start empty, as after a reload
+        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
         Application.persistentDataPath = dataDir;
         Prot2D.Game.Client.GameClient.setCredentials(null, null);
     }

@@ -354,7 +354,15 @@ namespace GameServer
                 throw Bad("a list of ids expected");
             foreach (JsonNode n in ids)
             {
-                Entity e = Held(c, "b", JInt(n));
+                // a wall never seen (one of the village the player started with) is taken in, as a move does
+                int id = JInt(n);
+                if (id == 0)
+                    throw Bad("an id expected");
+                Entity e;
+                if (!c.P.Entities.TryGetValue(id, out e))
+                    c.P.Entities[id] = e = new Entity { Id = id, Kind = "b", Level = -1 };
+                else if (e.Kind != "b")
+                    throw Fail("id " + id + " is not a b", MISMATCH);
                 if (e.Busy)
                     throw Fail("id " + e.Id + " is being upgraded", MISMATCH);
                 if (e.Level >= 0)

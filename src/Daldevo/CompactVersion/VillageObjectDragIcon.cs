@@ -23,9 +23,9 @@ namespace Daldevo.CompactVersion
 
 			transform.localScale = new Vector3(1f, 1f, 1f);
 
-			IconSprite = transform.Search<SpriteRenderer>("IconSprite");
-			IconBgSprite = transform.Search<SpriteRenderer>("IconBgSprite");
-			CrossSprite = transform.Search<SpriteRenderer>("CrossSprite");
+			IconSprite = findSprite("IconSprite");
+			IconBgSprite = findSprite("IconBgSprite");
+			CrossSprite = findSprite("CrossSprite");
 
 			IconSprite.sprite = item.getModel().getUISprite();
 			bgColor = getColor(item.getModel());
@@ -55,6 +55,19 @@ namespace Daldevo.CompactVersion
 					{ EffKey.update_pos, (float)1 },
 				});
 			}
+		}
+
+		// The prefab's sprite of that name; made when the prefab has none (the blank that stands for a missing prefab).
+		private SpriteRenderer findSprite(string name)
+		{
+			SpriteRenderer sprite = transform.Search<SpriteRenderer>(name);
+			if (sprite == null)
+			{
+				GameObject go = new GameObject(name);
+				sprite = go.AddComponent<SpriteRenderer>();
+				go.transform.SetParent(transform, false);
+			}
+			return sprite;
 		}
 
 		public DragState State

@@ -49,8 +49,13 @@ namespace UnityEngine
         /// <summary>Destroys every object, forgets loaded assets and puts time, scenes and quitting back to the start.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
-                if (!go.destroyed && go.tr.parentT == null) DestroyNow(go);
+            // an object made while the others are torn down (a singleton looked up again by an OnDestroy) goes too
+            for (int pass = 0; pass < 8; pass++)
+            {
+                List<GameObject> roots = objects.FindAll(go => !go.destroyed && go.tr.parentT == null);
+                if (roots.Count == 0) break;
+                foreach (GameObject go in roots) DestroyNow(go);
+            }
             objects.Clear(); behaviours.Clear(); pendingDestroys.Clear();
             Coroutines.Clear(); Invokes.Clear();
             Resources.Clear();
