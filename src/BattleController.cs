@@ -57,6 +57,7 @@ public class BattleController : Entity
         this.battleEffects = new BattleEffectController();
 
         this.battleState = BattleState.WaitForPreBattle;
+        BATTLE_STARTED = false;
 
         //--Register events from BattleMap-------------------
         BattleMapGameEntity.BuildingSpawnEvent += onBuildingSpawnHandler;

@@ -22,6 +22,8 @@ public class GUIClanHonorPayoutDialog : GUIDialogContent
         base.init();
         
         _list = transform.Find("Bot/Scroll/UIList").GetComponent<UIList>();
+        // the rows are made over the next frames on the map's coroutine (the page waits inactive)
+        SingletonMono<BattleMap>.Instance.StartCoroutine(generateRankPayoutInfoCo());
 
         if (SingletonMono<SceneManager>.Instance.isStartingTheGame() == true)
         {

@@ -29,6 +29,8 @@ public class GUIHonorPayoutDialog : GUIDialogContent
     {
         base.init();
         _list = transform.Find("Bot/Scroll/UIList").GetComponent<UIList>();
+        // the rows are made over the next frames on the map's coroutine (the page waits inactive)
+        SingletonMono<BattleMap>.Instance.StartCoroutine(generateRankPayoutInfoCo());
         if (SingletonMono<SceneManager>.Instance.isStartingTheGame())
         {
             SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += setMaxCo;

@@ -71,6 +71,8 @@ public class GUIRankDialog : GUIDialogContent
         _tabTopClans = this.transform.Find("Content/TabTopClans").GetComponent<GUIRankTabTopClans>();
         _tabTopClans.init(this);
         _tabTopClans.gameObject.SetActive(false);
+        _tabTournament.init(this);
+        _tabShowdown.init(this);
 
         _notificationBadgeText = this.transform.Find("Tabs/TabMyHonor/NotificationBadge/Text").GetComponent<TMPro.TextMeshProUGUI>();
 

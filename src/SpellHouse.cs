@@ -300,7 +300,7 @@ public class SpellHouse : Building
 
     public TimePlanner getTimePlanner()
     {
-        if (_invokeId >= 0)//For invoke works, because its works with id != -1
+        if (_invokeId != -1)//For invoke works, because its works with id != -1
         {
             return SingletonMono<GlobalTimePlanner>.Instance.findTimePlanner(_invokeId);
         }
