@@ -5,8 +5,9 @@
  * The command follows the scene: a village, a scout or an attack asks GetPlayerGameState for that
  * player's game state, a replay asks GetReplay for the replay. The main player's village is asked for
  * by the player's own id ("" on the first load = the id of the credentials); a player with no game
- * state of his own starts from the main-player base ("main_player"). The id "0" of a scout or attack
- * is the bandit camp chosen in the campaign (its npcs row's Name).
+ * state of his own (village or scout) starts from the main-player base ("main_player"). The id "0" of a
+ * scout or attack is the bandit camp chosen in the campaign (its npcs row's Name); the opponent that
+ * FindOpponent found is attacked on the game state that came with it.
  *
  * Only the last request counts: a new request or cancel drops the answer of the one before.
  */
@@ -15,6 +16,7 @@ using EvtaDor.BanditCampaign;
 using Prot2D.Game;
 using SimpleJSON;
 using UnityEngine;
+using Warlanders.Networking;
 
 public class BattleMapRefresh
 {
@@ -87,11 +89,16 @@ public class BattleMapRefresh
             return;
         }
 
-        if (scene.isVillage() && action.notFound() && mapID != MAIN_PLAYER_BASE)
+        if ((scene.isVillage() || scene.isScout()) && action.notFound() && mapID != MAIN_PLAYER_BASE)
         {
             Debug.Log("BattleMapRefresh: no game state for player " + mapID + ", starting from the main-player base");
             send(reqId, scene, MAIN_PLAYER_BASE);
             return;
+        }
+
+        if (scene.isAttack() && action.notFound())
+        {
+            useOpponentFound(mapID, action);
         }
 
         curAction = null;
@@ -101,6 +108,22 @@ public class BattleMapRefresh
         {
             OnReqArrived(action);
         }
+    }
+
+    // The opponent that FindOpponent found came with its game state (GetAttackGameState): that is the attacked map.
+    private void useOpponentFound(string mapID, ClientAction action)
+    {
+        FindOpponent findOpponent = Singleton<DataPersistent>.Instance.getMainPlayer().getFindOpponent();
+        if (findOpponent == null || findOpponent.getLastOpponentGameState() == null || findOpponent.getLastOpponentID() != mapID)
+        {
+            return;
+        }
+        action.setResponseWWW(new Response()
+        {
+            Result = findOpponent.getLastOpponentGameState().ToString(),
+            Metadata = new HttpMetadata() { StatusCode = System.Net.HttpStatusCode.OK, ContentType = "application/json" },
+            Succeeded = true
+        });
     }
 
     private string getMapID(GameScene scene)

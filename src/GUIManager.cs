@@ -1349,6 +1349,10 @@ public class GUIManager : SingletonMono<GUIManager>
 				{
 					buildQuestBoard((DailyQuestDialog)content);
 				}
+				if(content is GUICreateClanDialog)
+				{
+					buildClanIconSelectors(content.transform);
+				}
 				wirePageButtons(content);
 			}
 		}
@@ -1386,6 +1390,17 @@ public class GUIManager : SingletonMono<GUIManager>
 		}
 		scroll.OnNewIndexEvent.RemoveAllListeners();
 		scroll.OnNewIndexEvent.AddListener(page.updateScroll);
+	}
+
+	/// <summary>
+	/// The three selectors of a clan's flag: banner colour, symbol and symbol colour.
+	/// </summary>
+	private void buildClanIconSelectors(Transform page)
+	{
+		Transform selectors = findOrCreateChild(findOrCreateChild(page, "RightContent"), "IconSelector");
+		addComponent<GUICreateClanSelectorBgColor>(findOrCreateChild(selectors, "FlagColorSelector"));
+		addComponent<GUICreateClanSelectorIcon>(findOrCreateChild(selectors, "IconSelector"));
+		addComponent<GUICreateClanSelectorIconColor>(findOrCreateChild(selectors, "IconColorSelector"));
 	}
 
 	/// <summary>
@@ -1657,6 +1672,11 @@ public class GUIManager : SingletonMono<GUIManager>
 		{
 			both._prefabAlertMessages = Resources.Load<GameObject>(BLANK_PREFAB_PATH + "AlertMessage");
 			PoolSystem.initGUIMessagesPrefabPool(both._prefabAlertMessages, both._poolGUIContainer);
+		}
+
+		if(both._loadingImg == null)
+		{
+			both._loadingImg = addComponent<LoadingImg>(createChild(root, "LoadingImg"));
 		}
 
 		if(FindObjectOfType<GUIAlertMessageManager>() == null)

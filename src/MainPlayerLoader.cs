@@ -24,6 +24,12 @@ public class MainPlayerLoader
         // The queues of the last village are loaded again from this game state.
         SingletonMono<UnitProductionManager>.Instance.reset();
 
+        // The main-player base that a new player starts from has no id of its own: it is the credentials' player.
+        if (string.IsNullOrEmpty(gameState["pi"]["pid"].Value))
+        {
+            gameState["pi"]["pid"] = Prot2D.Game.Client.GameClient.getID();
+        }
+
         Player player = new Player(gameState, DataPersistent.MAIN_PLAYER);
         Singleton<DataPersistent>.Instance.setPlayer(player);
 

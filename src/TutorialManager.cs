@@ -8,9 +8,10 @@
  * The steps run in the order their own goals imply: the introduction, the attack on the first bandit camp
  * (it brings the loot), the gold mine, the archer tower, the second army camp, the town hall at level 2,
  * the player's name (its step sends FinishTutorial to the server) and the closing words. When the manager
- * starts, the steps whose goal the player's state already meets are skipped, using the steps' own
- * conditions (campaign level finished, number of buildings built, town hall level); the introduction plays
- * only when no goal is met yet.
+ * starts (once the game has loaded) and after each step, the steps whose goal the player's state already
+ * meets are skipped, using the steps' own conditions (campaign level finished, number of buildings built,
+ * town hall level), and so is a building step whose building the tables do not have; the introduction
+ * plays only when no goal is met yet.
  *
  * While it lives, GameInfo.playingTutorial is on. The manager also holds the tutorial GUI (background,
  * text box, screen characters, arrows, hands, floating text, wave effect, cut scene, name dialog) under an
@@ -130,7 +131,7 @@ public class TutorialManager : SingletonMono<TutorialManager>
 	private bool canStartStep()
 	{
 		SceneManager sceneManager = SingletonMono<SceneManager>.InstanceNoNCreating;
-		if(sceneManager == null || !sceneManager.isVillage() || sceneManager.isLoadingScene())
+		if(sceneManager == null || sceneManager.isStartingTheGame() || !sceneManager.isVillage() || sceneManager.isLoadingScene())
 		{
 			return false;
 		}
@@ -169,6 +170,40 @@ public class TutorialManager : SingletonMono<TutorialManager>
 	}
 
 	/// <summary>
+	/// The building a step has the player build (TID_NONE for the other steps).
+	/// </summary>
+	private TID buildingOf(TutorialSteps step)
+	{
+		switch(step)
+		{
+			case TutorialSteps.buildGoldMine_phase: return TID.TID_BUILDING_GOLD_MINE;
+			case TutorialSteps.buildArcherTower_phase: return TID.TID_BUILDING_SHORT_RANGE_TOWER;
+			case TutorialSteps.buildArmyCamp_phase: return TID.TID_BUILDING_ARMY_CAMP;
+		}
+		return TID.TID_NONE;
+	}
+
+	/// <summary>
+	/// A step with a goal is done once the player's state meets it; a building step whose building the
+	/// tables do not have cannot be played and counts as done.
+	/// </summary>
+	private bool isStepDone(TutorialSteps step)
+	{
+		UserHelperTransition goal = goalOf(step);
+		if(goal == null)
+		{
+			return false;
+		}
+
+		TID building = buildingOf(step);
+		if(building != TID.TID_NONE && BaseModel<BuildingModel>.getByTID(building) == null)
+		{
+			return true;
+		}
+		return goal.checkChangeState();
+	}
+
+	/// <summary>
 	/// The goal of a step, as the step itself tests it; null for the steps that only talk or ask.
 	/// </summary>
 	private UserHelperTransition goalOf(TutorialSteps step)
@@ -195,13 +230,12 @@ public class TutorialManager : SingletonMono<TutorialManager>
 
 		for(int i = 0; i < STEPS_ORDER.Length; i++)
 		{
-			UserHelperTransition goal = goalOf(STEPS_ORDER[i]);
-			if(goal == null)
+			if(goalOf(STEPS_ORDER[i]) == null)
 			{
 				continue;
 			}
 
-			if(goal.checkChangeState())
+			if(isStepDone(STEPS_ORDER[i]))
 			{
 				anyDone = true;
 			}
@@ -238,14 +272,19 @@ public class TutorialManager : SingletonMono<TutorialManager>
 
 		_currentMachine = null;
 
-		int index = Array.IndexOf(STEPS_ORDER, step);
-		if(index < 0 || index + 1 >= STEPS_ORDER.Length)
+		// the next step whose goal is not met yet
+		int index = Array.IndexOf(STEPS_ORDER, step) + 1;
+		while(index > 0 && index < STEPS_ORDER.Length && isStepDone(STEPS_ORDER[index]))
+		{
+			index++;
+		}
+		if(index <= 0 || index >= STEPS_ORDER.Length)
 		{
 			endTutorial();
 			return;
 		}
 
-		_currentStep = STEPS_ORDER[index + 1];
+		_currentStep = STEPS_ORDER[index];
 		_stepPending = true;
 	}
 

@@ -80,7 +80,7 @@ namespace Prot2D.Replay
 			
 			//Endtime es starttime mas la duracion de la puja
 			replayLog.getReplayData()["bi"]["ts"]["st"] = ((int)startTS).ToString();
-			replayLog.getReplayData()["bi"]["ts"]["ct"] = ((int)endTS).ToString();
+			replayLog.getReplayData()["bi"]["ts"]["ct"] = ((int)startTS + Mathf.CeilToInt(binfo.getBattleElapsedSec())).ToString();	//whole seconds that cover the battle
 		}
 		
 		public override void dispose(){
