@@ -131,6 +131,9 @@ public class GUIManager : SingletonMono<GUIManager>
 	private const string PROMOTION_DIALOG = "PromotionDialogOLD";
 	private const string LEVEL_UP_DIALOG = "LevelUpDialog";
 	private const int ACHIEVEMENT_ROWS = 6;
+	private const int CLAN_ROWS = 10;
+	private const int SPELL_SLOTS = 4;
+	private const string SUMMARY_MENU = "Menu";
 
 	//---------------------------------------------------------------
 	private BattleMapGameEntity _currentEntity;
@@ -984,7 +987,8 @@ public class GUIManager : SingletonMono<GUIManager>
 			_currentEntity = entity;
 			_currentModel = entity.getCommonModel();
 
-			if(_dialogManager.openDialog(button))
+			EDialogs page = dialogOfButton(type, _currentModel);
+			if(page != EDialogs.SIZE && _dialogManager.openDialog(page))
 			{
 				_buildingButtons.hideButtons(false);
 				return;
@@ -994,6 +998,28 @@ public class GUIManager : SingletonMono<GUIManager>
 		}
 
 		_buildingButtons.clickInButton(type);
+	}
+
+	/// <summary>
+	/// The page a building button opens itself, from the frame's list of buttons and pages (SIZE: none). An army
+	/// camp's info is its own page: the army it houses, which can be sent away from there.
+	/// </summary>
+	private EDialogs dialogOfButton(GUIBuildingButtonsManager.TYPE_BUTTON type, ICommonModel model)
+	{
+		if(type == GUIBuildingButtonsManager.TYPE_BUTTON.INFO && model != null && model.getTID() == TID.TID_BUILDING_ARMY_CAMP)
+		{
+			return EDialogs.ArmyCampDialog;
+		}
+
+		List<GUIDialogManager.GUIDialogManagerInfo> pages = _dialogManager._buttonToDialog;
+		for(int i = 0; pages != null && i < pages.Count; i++)
+		{
+			if(pages[i].button == type)
+			{
+				return pages[i].dialog;
+			}
+		}
+		return EDialogs.SIZE;
 	}
 
 	//---------------------------------------------------------------
@@ -1339,8 +1365,16 @@ public class GUIManager : SingletonMono<GUIManager>
 				}
 
 				Transform page = createChild(contents, CONTENT_TYPES[i].ToString());
+				if(contentClass == typeof(GUIAttackSummaryDialog))
+				{
+					buildAttackSummaryTabs(page);
+				}
 				GUIDialogContent content = (GUIDialogContent)page.gameObject.AddComponent(contentClass);
 				content._type = CONTENT_TYPES[i];
+				if(content is GUIAttackSummaryDialog)
+				{
+					wakeAttackSummary((GUIAttackSummaryDialog)content);
+				}
 				if(content is GUIAchievementDialog)
 				{
 					buildAchievementList((GUIAchievementDialog)content);
@@ -1352,6 +1386,14 @@ public class GUIManager : SingletonMono<GUIManager>
 				if(content is GUICreateClanDialog)
 				{
 					buildClanIconSelectors(content.transform);
+				}
+				if(content is GUIClanDialog)
+				{
+					buildClanLists(content.transform);
+				}
+				if(content is GUIAttackStationDialog)
+				{
+					buildSpellSlots((GUIAttackStationDialog)content);
 				}
 				wirePageButtons(content);
 			}
@@ -1404,6 +1446,45 @@ public class GUIManager : SingletonMono<GUIManager>
 	}
 
 	/// <summary>
+	/// The clan page's two infinite scrolls: the clans found (search tab) and the members of a clan (info tab), each
+	/// with the rows it reuses and the tab's handler that fills a row. The page waits inactive, so the scrolls wake
+	/// with their rows in place.
+	/// </summary>
+	private void buildClanLists(Transform page)
+	{
+		page.gameObject.SetActive(false);
+		Transform tabs = findOrCreateChild(page, "Content");
+		GUISearchClanTab search = addComponent<GUISearchClanTab>(findOrCreateChild(tabs, "TabSearchClan"));
+		buildScrollRows<GUIClanInfoElement>(findOrCreateChild(search.transform, "Bot"), "Clan", CLAN_ROWS).OnNewIndexEvent.AddListener(search.updateClanInfo);
+		GUIClanInfoTab info = addComponent<GUIClanInfoTab>(findOrCreateChild(tabs, "TabMyClan"));
+		buildScrollRows<GUIClanUserInfo>(findOrCreateChild(info.transform, "Bot"), "Member", CLAN_ROWS).OnNewIndexEvent.AddListener(info.updateUserInfo);
+	}
+
+	/// <summary>
+	/// A vertical infinite scroll "Scroll" under the parent whose content holds that many rows of T.
+	/// </summary>
+	private UIInfiniteScroll buildScrollRows<T>(Transform parent, string rowName, int rows) where T : Component
+	{
+		Transform scrollTransform = findOrCreateChild(parent, "Scroll");
+		RectTransform content = addComponent<RectTransform>(findOrCreateChild(scrollTransform, "Content"));
+		for(int i = 0; i < rows; i++)
+		{
+			addComponent<T>(createChild(content, rowName + i));
+		}
+
+		UIInfiniteScroll scroll = addComponent<UIInfiniteScroll>(scrollTransform);
+		scroll.content = content;
+		scroll.vertical = true;
+		scroll.horizontal = false;
+		if(scroll.OnNewIndexEvent == null)
+		{
+			scroll.OnNewIndexEvent = new UIInfiniteScroll.NewIndexEvent();
+		}
+		scroll.OnNewIndexEvent.RemoveAllListeners();
+		return scroll;
+	}
+
+	/// <summary>
 	/// The daily quest board: one register view per quest slot.
 	/// </summary>
 	private void buildQuestBoard(DailyQuestDialog page)
@@ -1414,6 +1495,87 @@ public class GUIManager : SingletonMono<GUIManager>
 		{
 			board.QuestRegisterViews[i] = addComponent<QuestRegisterView>(createChild(board.transform, "QuestRegister" + i));
 		}
+	}
+
+	/// <summary>
+	/// The army summary's tab menu (army, troops, spells, beasts, heroes) and a page for each tab, in place before the
+	/// summary wakes (it takes its pages and menu then). The menu wakes now, with its tabs; the summary waits.
+	/// </summary>
+	private void buildAttackSummaryTabs(Transform page)
+	{
+		Transform menu = createChild(page, SUMMARY_MENU);
+		Type[] tabPages = { typeof(GUIArmyContent), typeof(GUIEquipUnitsContent), typeof(GUIEquipSpellsContent),
+			typeof(GUIEquipBeastContent), typeof(GUIEquipHeroesContent) };
+		for(int i = 0; i < tabPages.Length; i++)
+		{
+			string tab = ((GUIAttackSummaryDialog.SummaryTab)i).ToString();
+			addComponent<GUISimpleTab>(createChild(menu, tab + "Tab"));
+			createChild(page, tab).gameObject.AddComponent(tabPages[i]);
+		}
+		addComponent<GUITabMenu>(menu);
+		page.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// The summary takes the menu built for it, then wakes (the dialogs' start puts the page away again).
+	/// </summary>
+	private void wakeAttackSummary(GUIAttackSummaryDialog summary)
+	{
+		GUITabMenu menu = summary.transform.Find(SUMMARY_MENU).GetComponent<GUITabMenu>();
+		if(summary.menu != null && summary.menu != menu)
+		{
+			DestroyImmediate(summary.menu.gameObject);
+		}
+		summary.menu = menu;
+		summary.gameObject.SetActive(true);
+	}
+
+	/// <summary>
+	/// The spell tab's drop places: its four slots for battle (by index) and the spell book, where a spell
+	/// dropped from a slot is taken out.
+	/// </summary>
+	private void buildSpellSlots(GUIAttackStationDialog page)
+	{
+		Transform selection = page.transform.Find("SpellTab/SpellEquip");
+		GUISpellSelection spells = addComponent<GUISpellSelection>(selection);
+		if(spells._prefab != null)
+		{
+			Destroy(spells._prefab.gameObject);
+		}
+		spells._prefab = buildSpellCard(selection);
+		for(int i = 0; i < SPELL_SLOTS; i++)
+		{
+			GUISpellSlot slot = addComponent<GUISpellSlot>(selection.Find("SpellForBattle/Spells/SpellForBattle0" + (i + 1)));
+			slot._slotType = GUISpellSlot.SlotType.SLOT;
+			slot._indexSlot = i;
+		}
+		addComponent<GUISpellSlot>(selection.Find("SpellPages"))._slotType = GUISpellSlot.SlotType.SPELL_BOOK;
+	}
+
+	/// <summary>
+	/// The card of a spell in the spell book: a spell card and nothing else (a slot for battle is another thing), with
+	/// its labels and images, and draggable.
+	/// </summary>
+	private GUIAttackStationItem buildSpellCard(Transform parent)
+	{
+		GameObject card = new GameObject("SpellCard");
+		card.AddComponent<RectTransform>();
+		card.transform.SetParent(parent, false);
+		GUIAttackStationItem item = card.AddComponent<GUIAttackStationItem>();
+		item._level = createChild(card.transform, "Level").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+		item._bgImage = card.AddComponent<Image>();
+		item._unitImage = createChild(card.transform, "UnitImage").gameObject.AddComponent<Image>();
+		item._heroImage = createChild(card.transform, "HeroImage").gameObject.AddComponent<Image>();
+		item._cards = createChild(card.transform, "Cards").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+		item._cardsBar = createChild(card.transform, "CardsBar").gameObject.AddComponent<Image>();
+		item._cost = createChild(card.transform, "Cost").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+		item._costResource = createChild(card.transform, "CostResource").gameObject.AddComponent<Image>();
+		item._lockText = createChild(card.transform, "LockText").gameObject;
+		item._alreadyEquippedText = createChild(card.transform, "AlreadyEquippedText").gameObject;
+		item._downImage = createChild(card.transform, "DownImage").gameObject;
+		item._maxLevelText = createChild(card.transform, "MaxLevelText").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
+		card.AddComponent<GUISpellElementDraggable>();
+		return item;
 	}
 
 	/// <summary>

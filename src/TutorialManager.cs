@@ -141,7 +141,11 @@ public class TutorialManager : SingletonMono<TutorialManager>
 			return false;
 		}
 
-		return SingletonMono<GUIManager>.Instance.getGUIBuildingButtons() != null;
+		// the building buttons and the pages the steps work with (the shop and the upgrade dialog)
+		GUIManager gui = SingletonMono<GUIManager>.Instance;
+		return gui.getGUIBuildingButtons() != null && gui.getGUIDialogContent(GUIManager.EDialogs.Shop) != null
+			&& gui.getGUIDialogContent(GUIManager.EDialogs.ShopDialog) != null
+			&& gui.getGUIDialogContent(GUIManager.EDialogs.UpgradeDataDialog) != null;
 	}
 
 	private void startStep(TutorialSteps step)

@@ -59,6 +59,35 @@ public static class Program
         {
             new GameObject("TouchController").AddComponent<TouchController>();
         }
+        // The GUI shared by the village and the battles, with the arrows of the player's guides (hidden until a guide
+        // shows one), and the guides' manager, which starts them when the village has loaded (a check every half second)
+        if (Object.FindObjectOfType<BothGUIManager>() == null)
+        {
+            GameObject both = new GameObject("BothGUIManager");
+            both.SetActive(false);
+            BothGUIManager bothGUI = both.AddComponent<BothGUIManager>();
+            bothGUI._elemtnsToInit = new System.Collections.Generic.List<GUIElement>();
+            bothGUI._arrowWorld = guideArrow(both, "ArrowWorld");
+            bothGUI._arrowWorldResearch = guideArrow(both, "ArrowWorldResearch");
+            bothGUI._arrowScreenResearch = guideArrow(both, "ArrowScreenResearch");
+            bothGUI._arrowScreenSpellHouse = guideArrow(both, "ArrowScreenSpellHouse");
+            bothGUI._arrowScreenFirstQuest = guideArrow(both, "ArrowScreenFirstQuest");
+            bothGUI._handSpell = guideArrow(both, "HandSpell");
+            both.SetActive(true);
+        }
+        if (Object.FindObjectOfType<UserHelperManager>() == null)
+        {
+            GameObject helpers = new GameObject("UserHelperManager");
+            helpers.SetActive(false);
+            helpers.AddComponent<UserHelperManager>()._frequency = 0.5f;
+            helpers.SetActive(true);
+        }
+        // The message queues of the chat, the attack and the GUI messages, made by the first scene's AddMessageQueues
+        // (they live as long as the message queue does)
+        if (Object.FindObjectOfType<MessageQueue>() == null)
+        {
+            new GameObject("AddMessageQueues").AddComponent<AddMessageQueues>();
+        }
         GameObject flow = GameObject.Find("StartGameFlow");
         if (flow != null)
         {
@@ -138,7 +167,7 @@ public static class Program
                 retry.onClick.AddListener(underAttackDialog.clickInRetry);
                 break;
             case "VillageScene":
-                named("VillageObjects");
+                villageScene(named("VillageObjects"));
                 break;
             case "AttackScene":
                 attackScene(named("AttackObjects"), false);
@@ -147,6 +176,42 @@ public static class Program
                 attackScene(named("ReplayObjects"), true);
                 break;
         }
+    }
+
+    // The village scene's HUD pieces that the game finds by name (the tutorial shows them and points at them): the shop
+    // button, which opens the shop, and the experience badge with the player's level.
+    static void villageScene(GameObject objects)
+    {
+        GameObject hud = uiChild(objects, "VillageHUD");
+        UnityEngine.UI.Button shopButton = uiChild(hud, "ShopButton").AddComponent<UnityEngine.UI.Button>();
+        shopButton.onClick.AddListener(() => GUIManager.Instance.showShop(null));
+        GameObject expCounter = uiChild(hud, "ExpCounter");
+        uiChild(expCounter, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        uiChild(expCounter, "ExpText").AddComponent<TMPro.TextMeshProUGUI>();
+        uiChild(expCounter, "Bar").AddComponent<UnityEngine.UI.Image>();
+        expCounter.AddComponent<PlayerExpCounter>();
+
+        // the chat (global and clan): two scrolls of reused rows, the half-open one with the last messages and the full
+        // one that shows a message a row as it scrolls; it wakes once its rows are in place
+        GameObject chatObject = blank(hud, "Chat");
+        chatObject.SetActive(false);
+        GUIChat chat = chatObject.AddComponent<GUIChat>();
+        chatRows(chat._chatSmallScroll, "SimpleMessage", 8).ForEach(row => row.AddComponent<GUIChatSimpleMessage>());
+        chatRows(chat._chatFullScroll, "FullMessage", 10).ForEach(row => row.AddComponent<GUIChatFullMessage>());
+        chat._chatFullScroll._downOrRightToTopOrLeft = true;
+        chat._chatFullScroll.OnNewIndexEvent.AddListener(chat.moveScroll);
+        chatObject.SetActive(true);
+    }
+
+    static System.Collections.Generic.List<GameObject> chatRows(UIInfiniteScroll scroll, string name, int count)
+    {
+        scroll.vertical = true;
+        scroll.horizontal = false;
+        scroll.content = scroll.transform.Find("Content").gameObject.GetComponent<RectTransform>() ?? scroll.transform.Find("Content").gameObject.AddComponent<RectTransform>();
+        System.Collections.Generic.List<GameObject> rows = new System.Collections.Generic.List<GameObject>();
+        for (int i = 0; i < count; i++)
+            rows.Add(blank(scroll.content.gameObject, name + i));
+        return rows;
     }
 
     // The attack scene (and the replay scene, the same HUD with the speed button and no end-battle button): the attack bar
@@ -192,6 +257,14 @@ public static class Program
         go.name = name;
         go.transform.SetParent(parent.transform, false);
         return go;
+    }
+
+    static GameObject guideArrow(GameObject parent, string name)
+    {
+        GameObject arrow = new GameObject(name);
+        arrow.transform.SetParent(parent.transform, false);
+        arrow.AddComponent<GUIArrow>();
+        return arrow;
     }
 
     static GameObject uiChild(GameObject parent, string name)

@@ -128,7 +128,7 @@ namespace GameServer
             ["ChangeDefenseArmyTid"] = c => { c.P.DefenseArmy[c.Int(0)] = c.Int(1); return Empty(); },
             ["RemoveUnit"] = RemoveUnit,
             ["KickOutSupportUnits"] = c => { if (!(c.Json(0) is JsonArray)) throw Bad("a list expected"); return Empty(); },
-            ["EquipSpell"] = c => { c.P.Spells.Add(c.Int(0)); return SpellsJson(c.P); },
+            ["EquipSpell"] = c => { c.P.Spells.Add(c.Int(0)); c.P.SpellsSeen.Add(c.Int(0)); return SpellsJson(c.P); },
             ["UnEquipSpell"] = UnEquipSpell,
             ["SetHero"] = SetHero,
 
@@ -618,12 +618,15 @@ namespace GameServer
             return new JsonObject { ["se"] = se };
         }
 
+        // A spell never equipped or taken out here was equipped in the village the game read (taken in, as an unknown id)
         static JsonNode UnEquipSpell(Ctx c)
         {
-            int i = c.P.Spells.LastIndexOf(c.Int(0));
-            if (i < 0)
+            int tid = c.Int(0), i = c.P.Spells.LastIndexOf(tid);
+            if (i >= 0)
+                c.P.Spells.RemoveAt(i);
+            else if (c.P.SpellsSeen.Contains(tid))
                 throw Fail("spell " + c.A[0] + " is not equipped", MISMATCH);
-            c.P.Spells.RemoveAt(i);
+            c.P.SpellsSeen.Add(tid);
             return SpellsJson(c.P);
         }
 

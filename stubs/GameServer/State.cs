@@ -68,6 +68,7 @@ namespace GameServer
         public Dictionary<int, int> Researched = new Dictionary<int, int>();             // tid -> level
         public Dictionary<int, int> DefenseArmy = new Dictionary<int, int>();            // army camp -> unit tid
         public List<int> Spells = new List<int>(), Heroes = new List<int>();
+        public HashSet<int> SpellsSeen = new HashSet<int>();                             // spells equipped or taken out here
         public Dictionary<int, int> Cards = new Dictionary<int, int>();                  // card tid -> change of the count
         public Dictionary<int, long> Bought = new Dictionary<int, long>();               // resource tid -> amount bought/added
         public string ChestsQuality = "", BanditCampaign = "";

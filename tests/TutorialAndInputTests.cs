@@ -1,0 +1,254 @@
+using System;
+using System.IO;
+using System.Net.Http;
+using System.Text;
+using Prot2D.Game;
+using Prot2D.Loading;
+using SimpleJSON;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// The new player's tutorial, the user helpers, touch input on the village and the under-attack wait at log-in, each run
+// from the booted game through what a player presses.
+public class TutorialAndInputTests
+{
+    //--- the tutorial
+
+    // A new account plays the tutorial on its village, from where the village is: the steps whose goal it meets already are
+    // passed (the gold mine, the town hall at level 2; the archer-tower step builds a tower the tables do not have), so it
+    // is led to build a second army camp through the shop, then to give its name (FinishTutorial to the server), and the
+    // closing words end it. The end is kept: the next start plays no tutorial.
+    [Fact]
+    public void aNewPlayerBuildsASecondArmyCampGivesItsNameAndTheTutorialEndsForGood()
+    {
+        using (TestGame game = new TestGame())
+        {
+            resetPlainSingletons();
+            Assert.True(game.boot());
+            TutorialManager tutorial = SingletonMono<TutorialManager>.Instance;
+            Assert.True(SingletonMono<GameInfo>.Instance.playingTutorial);
+            Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.buildArmyCamp_phase));
+            TestGame.frames(10);
+
+            // the shop button, the army category, the army camp, then its place is accepted
+            press(GameObject.Find("ShopButton").GetComponent<Button>());
+            GUIShop shop = SingletonMono<GUIManager>.Instance.getGUIDialogContent<GUIShop>(GUIManager.EDialogs.Shop);
+            Assert.True(shop.gameObject.activeInHierarchy);
+            Assert.False(shop.transform.Search("ResourceCategory").GetComponent<Button>().interactable);   // only the army's page is open
+            press(shop.transform.Search("ArmyCategory").GetComponent<Button>());
+            GUIShopDialog page = SingletonMono<GUIManager>.Instance.getGUIDialogContent<GUIShopDialog>(GUIManager.EDialogs.ShopDialog);
+            GUIShopElement element = Array.Find(page.GetComponentsInChildren<GUIShopElement>(), e => e.getData().getTID() == TID.TID_BUILDING_ARMY_CAMP);
+            press(element.GetComponent<UIButton>());
+            TestGame.frames(60);
+            BattleMapGameEntity camp = Singleton<BuildingManager>.Instance.getCurrentBuilding();
+            Assert.Equal(TID.TID_BUILDING_ARMY_CAMP, camp.getCommonModel().getTID());
+            press(SingletonMono<GUIManager>.Instance._sharedConstruction.transform.Find("ConstructionAcceptSprite").GetComponent<Button>());
+            Assert.True(camp.getController().isCreating());
+
+            // two minutes of building, then the name
+            for (int i = 0; i < 160 && tutorial.getCurrentState() != TutorialManager.TutorialSteps.enterName_phase; i++) TestGame.frames(60);
+            Assert.False(camp.getController().isCreating());
+            Assert.Equal(TutorialManager.TutorialSteps.enterName_phase, tutorial.getCurrentState());
+            TestGame.frames(10);
+            press(tutorial.transform.Find("Tutorial/GUI/BackgroundClick").GetComponent<Button>());
+            TutorialSetNameDialog nameDialog = tutorial.getSetNameDialog();
+            Assert.True(TestGame.runUntil(() => nameDialog.gameObject.activeSelf));
+            nameDialog._text.text = "Ragnhild";
+            press(nameDialog.transform.Find("DoneButton").GetComponent<Button>());
+            Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.tutorialEnd_phase));
+            Assert.Equal("Ragnhild", Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName());
+
+            // the closing words
+            TestGame.frames(10);
+            press(tutorial.transform.Find("Tutorial/GUI/BackgroundClick").GetComponent<Button>());
+            Assert.True(TestGame.runUntil(() => tutorial.isFinished()));
+            Assert.False(SingletonMono<GameInfo>.Instance.playingTutorial);
+            Assert.True(TestGame.runUntil(() => Singleton<SaveSys>.Instance.getString(CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "0", SaveSys.Mode.Local) == "1"));
+
+            // the server took the name; the next start plays no tutorial
+            string uid = Client.GameClient.getID();
+            JSONArray board = JSONNode.Parse(new HttpClient().GetStringAsync(game.server.Url + "/leaderboard/players?n=1000").Result)["players"].AsArray;
+            string named = null;
+            foreach (JSONNode row in board) if (row["pid"].Value == uid) named = row["pn"].Value;
+            Assert.Equal("Ragnhild", named);
+            SingletonMono<GameApplication>.Instance.doReload();
+            Assert.True(TestGame.runStartFlow());
+            TestGame.frames(10);
+            Assert.Null(SingletonMono<TutorialManager>.InstanceNoNCreating);
+            Assert.False(SingletonMono<GameInfo>.Instance.playingTutorial);
+        }
+    }
+
+    static void press(Button button)
+    {
+        Assert.True(button.gameObject.activeInHierarchy && button.interactable, button.name + " cannot be pressed");
+        button.onClick.Invoke();
+        TestGame.frames(3);
+    }
+
+    // The plain managers of an earlier game in this process go, as on a reload.
+    static void resetPlainSingletons()
+    {
+        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
+    }
+
+    // A player past the tutorial (kept on the device).
+    static void pastTheTutorial()
+    {
+        resetPlainSingletons();
+        Singleton<SaveSys>.Instance.setString(CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
+    }
+
+    //--- camera and touch
+
+    // A finger dragged over the village moves the camera the other way, by as much of the map as the finger went over;
+    // two fingers spreading apart zoom in.
+    [Fact]
+    public void aDragPansTheCameraAndASpreadOfTwoFingersZoomsIn()
+    {
+        using (TestGame game = new TestGame())
+        {
+            pastTheTutorial();
+            Assert.True(game.boot());
+            Camera camera = Camera.main;
+            Vector3 start = camera.transform.position;
+            float size = camera.orthographicSize;
+            Vector2 middle = new Vector2(Screen.width / 2, Screen.height / 2);
+
+            Input.enqueueDrag(middle, middle + new Vector2(180f, 0f), 20);
+            TestGame.frames(40);
+            float worldDragged = 180f * size * 2f / Screen.height;
+            Assert.InRange(start.x - camera.transform.position.x, worldDragged * 0.75f, worldDragged);
+            Assert.Equal(start.y, camera.transform.position.y, 3);
+            Assert.Equal(TouchController.TouchState.NONE, SingletonMono<TouchController>.Instance.getState());
+
+            Input.enqueueTouches(new Touch(0, middle - new Vector2(60f, 0f), TouchPhase.Began), new Touch(1, middle + new Vector2(60f, 0f), TouchPhase.Began));
+            for (int i = 1; i <= 10; i++)
+                Input.enqueueTouches(new Touch(0, middle - new Vector2(60f + 6f * i, 0f), TouchPhase.Moved), new Touch(1, middle + new Vector2(60f + 6f * i, 0f), TouchPhase.Moved));
+            TestGame.frames(12);
+            Assert.InRange(camera.orthographicSize, size * 0.55f, size * 0.9f);
+        }
+    }
+
+    // A tap on a building selects it (the GUI takes it as the current building, for its buttons); a tap on open ground
+    // lets it go.
+    [Fact]
+    public void aTapOnABuildingSelectsItAndATapOnTheGroundUnselectsIt()
+    {
+        using (TestGame game = new TestGame())
+        {
+            pastTheTutorial();
+            Assert.True(game.boot());
+            Building cannon = SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_CANNON);
+            TouchOnBattleMapEntity touch = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity();
+
+            Input.enqueueTap(screenPoint(cannon.getBlockingCenter()));
+            TestGame.frames(4);
+            Assert.Same(cannon, touch.getBuildingSelect());
+            Assert.True(cannon.getController().isSelected());
+            Assert.Same(cannon, SingletonMono<GUIManager>.Instance.getCurrentEntity());
+
+            Input.enqueueTap(screenPoint(new Vector2(12f, 30f)));
+            TestGame.frames(4);
+            Assert.Null(touch.getBuildingSelect());
+            Assert.False(cannon.getController().isSelected());
+        }
+    }
+
+    static Vector2 screenPoint(Vector2 world)
+    {
+        Vector3 p = Camera.main.WorldToScreenPoint(world);
+        Assert.InRange(p.x, 0f, Screen.width);
+        Assert.InRange(p.y, 0f, Screen.height);
+        return new Vector2(p.x, p.y);
+    }
+
+    //--- under attack at log-in
+
+    // Another player finds this village as an opponent: the server keeps it under attack for the battle's time. The next
+    // start waits it out with the dialog counting down, then starts again and gets to the village.
+    [Fact]
+    public void aVillageUnderAttackWaitsTheAttackOutThenReloads()
+    {
+        using (TestGame game = new TestGame())
+        {
+            Func<double> realClock = game.server.Clock;
+            try
+            {
+                double now = Math.Floor(realClock());
+                game.server.Clock = () => now;
+                pastTheTutorial();
+                Assert.True(game.boot());
+                string uid = Client.GameClient.getID();
+
+                // the raider asks for opponents (skipping those already seen) until this village comes up
+                Raider raider = new Raider(game.server.Url);
+                JSONArray seen = new JSONArray();
+                JSONNode opponent;
+                do
+                {
+                    JSONClass ask = JSONNode.Parse("{\"dpmin\":0,\"dpmax\":1000000,\"ci\":\"\",\"o\":\"0\"}").AsObject;
+                    ask["oppIds"] = seen;
+                    opponent = raider.command("GetAttackGameState", ask.ToString());
+                    seen.Add(opponent["pi"]["pid"].Value);
+                } while (opponent["pi"]["pid"].Value != uid);
+
+                now += game.server.AttackSec - 5;
+                SingletonMono<GameApplication>.Instance.doReload();
+                GUIUnderAttackDialog dialog = null;
+                Assert.True(TestGame.runUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<GUIUnderAttackDialog>()) != null && dialog.gameObject.activeSelf));
+                StartGameFlow flow = GameObject.Find("StartGameFlow").GetComponent<StartGameFlow>();
+                Assert.Equal(now + 5, flow.underAttackCt);
+                TMP_Text remaining = dialog.transform.Find("Contents/RemainingText").GetComponent<TMP_Text>();
+                TestGame.frames(2);
+                string first = remaining.text;
+                TestGame.frames(120);
+                Assert.NotEqual(first, remaining.text);
+                Assert.Equal(Task.State.Doing, flow.GetTaskById(TaskID.UnderAttackTask).state);
+
+                now += 10;
+                Assert.True(TestGame.runUntil(() => GameObject.Find("StartGameFlow") == null, 60));
+                Assert.True(SingletonMono<SceneManager>.Instance.getCurScene().isVillage());
+                Assert.Equal(17, Singleton<DataPersistent>.Instance.getMainPlayer().getEntitties().getBuildings().Count);
+            }
+            finally
+            {
+                game.server.Clock = realClock;
+            }
+        }
+    }
+
+    // Another account, speaking to the server as its client does.
+    sealed class Raider
+    {
+        readonly HttpClient http = new HttpClient();
+        readonly string url;
+
+        public Raider(string url)
+        {
+            this.url = url;
+            JSONNode credentials = post("/signup", "{\"name\":\"Raider\"}");
+            http.DefaultRequestHeaders.Add("X-Player-Id", credentials["uid"].Value);
+            http.DefaultRequestHeaders.Add("X-Token", credentials["token"].Value);
+        }
+
+        public JSONNode command(string cmd, params string[] args)
+        {
+            JSONArray a = new JSONArray();
+            foreach (string arg in args) a.Add(arg);
+            JSONClass body = new JSONClass();
+            body["a"] = a;
+            return post("/cmd/" + cmd, body.ToString());
+        }
+
+        JSONNode post(string route, string body)
+        {
+            HttpResponseMessage answer = http.PostAsync(url + route, new StringContent(body, Encoding.UTF8, "application/json")).Result;
+            string text = answer.Content.ReadAsStringAsync().Result;
+            Assert.True(answer.IsSuccessStatusCode, route + ": " + text);
+            return JSONNode.Parse(text);
+        }
+    }
+}
