@@ -48,7 +48,21 @@ public class BanditCampaignGUI : MonoBehaviour
 		attackButton.onClick.RemoveAllListeners();
 		attackButton.onClick.AddListener(clickInAttack);
 
-		_banditsCampaign = Singleton<DataPersistent>.Instance.getMainPlayer().getBanditCampaign();
+		bindCampaign();
+	}
+
+	/// <summary>
+	/// The player's campaign and one flag a node; the dialog may be made before the player is loaded, then this waits
+	/// for the first refresh.
+	/// </summary>
+	private void bindCampaign()
+	{
+		Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
+		if (_banditsCampaign != null || player == null)
+		{
+			return;
+		}
+		_banditsCampaign = player.getBanditCampaign();
 		_nodes = new List<BanditNodeGUI>();
 
 		GameObject prefab = Resources.Load<GameObject>(NODE_PREFAB_PATH);
@@ -71,6 +85,7 @@ public class BanditCampaignGUI : MonoBehaviour
 	/// </summary>
 	public void refresh()
 	{
+		bindCampaign();
 		List<BanditNode> nodes = _banditsCampaign.getBanditGraph().getGraph().getNodes();
 		for (int i = 0; i < _nodes.Count && i < nodes.Count; i++)
 		{

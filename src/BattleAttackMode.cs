@@ -133,7 +133,10 @@ public class BattleAttackMode : BattleScoutMode{
 	}
 
 	void startBattle () {
-
+		// a battle against another player costs one attack energy (checked before looking for the opponent)
+		if (Singleton<DataPersistent>.Instance.getOtherPlayer ().getPlayerInfo ().getTID ().isPVP ()) {
+			Singleton<DataPersistent>.Instance.getMainPlayer ().getEnergySystem ().spentEnergy ();
+		}
 	}
 
 	protected override void endBattle () {

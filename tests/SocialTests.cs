@@ -197,6 +197,186 @@ public class SocialTests
                 Assert.Equal(i == band ? Color.gray : Color.white, list.GetChild(i).Find("BG").GetComponent<Image>().color);
         }
     }
+
+    //---------------------------------------------------------------------------------------------
+    // 33. Clans
+
+    static T tab<T>(GUIDialogContent page, string path) where T : Component
+    {
+        return page.transform.Find(path).GetComponent<T>();
+    }
+
+    // The member rows the clan's info tab shows, by player id
+    static GUIClanUserInfo memberRow(GUIClanDialog dialog, string playerId)
+    {
+        Transform rows = dialog.transform.Find("Content/TabMyClan/Bot/Scroll/Content");
+        for (int i = 0; i < rows.childCount; i++)
+        {
+            GUIClanUserInfo row = rows.GetChild(i).GetComponent<GUIClanUserInfo>();
+            if (row.gameObject.activeSelf && row.getUserInfo() != null && row.getUserInfo().id == playerId)
+                return row;
+        }
+        return null;
+    }
+
+    // A press on a member's row opens the menu of what the player may do to him (once the last menu has gone)
+    static void openMenu(GUIPlayerInfoMenu menu, GUIClanUserInfo row)
+    {
+        Assert.True(TestGame.runUntil(() => !menu.isVisible()));
+        row.click();
+        Assert.True(TestGame.runUntil(() => menu.isVisible() && !menu.isHidding()));
+    }
+
+    static JSONNode clanOnServer(Rival asker, string clanId)
+    {
+        return asker.cmd("RequestClanInfo", clanId)["c"];
+    }
+
+    static int roleOnServer(Rival asker, string clanId, string playerId)
+    {
+        foreach (JSONNode member in clanOnServer(asker, clanId)["roster"].AsArray)
+            if (member["pid"].Value == playerId) return member["cro"].AsInt;
+        return -1;
+    }
+
+    [Fact]
+    public void aClanIsCreatedItsLeaderPromotesDemotesAndKicksOutAMemberAndChangesItsSettings()
+    {
+        using (TestGame game = new TestGame())
+        using (Rival rival = new Rival(game, "Squire"))
+        {
+            boot(game);
+            ResourceManager resources = mainPlayer().getResourceManager();
+            int gold = resources.getCurrentValue(EResource.GOLD);
+
+            // Create: from the search tab's button, a name and a free tag, for the clan's gold cost
+            GUIClanDialog clans = page<GUIClanDialog>(GUIManager.EDialogs.ClanDialog);
+            tab<GUISearchClanTab>(clans, "Content/TabSearchClan").clickInCreateClan();
+            GUICreateClanDialog create = (GUICreateClanDialog)SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.CreateClanDialog);
+            create.transform.Find("LeftContent/ClanNameInput").GetComponent<TMPro.TMP_InputField>().text = "Round Table";
+            create.onFinishWriteClanName("Round Table");
+            create.transform.Find("LeftContent/ClanTagInput").GetComponent<TMPro.TMP_InputField>().text = "RT";
+            create.onFinishWriteClanTag("RT");
+            TMPro.TextMeshProUGUI tagCheck = create.transform.Find("LeftContent/ClanTagCheck").GetComponent<TMPro.TextMeshProUGUI>();
+            Assert.True(TestGame.runUntil(() => tagCheck.gameObject.activeSelf));
+            Assert.Equal(Color.green, tagCheck.color);
+            create.clickInCreateClan();
+            ClanSys clan = mainPlayer().getClanSys();
+            Assert.True(TestGame.runUntil(() => clan.hasClan()));
+            string clanId = clan.getClanInfo().id;
+            Assert.Equal(gold - BaseModel<GlobalsModel>.FindByName("CREATE_CLAN_COST").NumberValue, resources.getCurrentValue(EResource.GOLD));
+            Assert.Equal("Round Table", clanOnServer(rival, clanId)["cn"].Value);
+
+            // A player joins; the leader sees him in the clan's tab and promotes, demotes and kicks him out from his menu
+            rival.connect();
+            rival.cmd("JoinClan", clanId, rival.uid, rival.name, "0", "0", "1");
+            SingletonMono<GUIManager>.Instance.hideAllDialogs();
+            TestGame.frames(30);
+            clans = page<GUIClanDialog>(GUIManager.EDialogs.ClanDialog);
+            Assert.True(TestGame.runUntil(() => memberRow(clans, rival.uid) != null));
+            Assert.NotNull(memberRow(clans, mainPlayer().getPlayerInfo().getPlayerID()));
+            GUIPlayerInfoMenu menu = tab<GUIPlayerInfoMenu>(clans, "Content/TabMyClan/Bot/PlayerInfoMenu");
+
+            openMenu(menu, memberRow(clans, rival.uid));
+            menu.clickInPromote();
+            Assert.True(TestGame.runUntil(() => roleOnServer(rival, clanId, rival.uid) == 1));
+            openMenu(menu, memberRow(clans, rival.uid));
+            menu.clickInDemote();
+            Assert.True(TestGame.runUntil(() => roleOnServer(rival, clanId, rival.uid) == 0));
+            openMenu(menu, memberRow(clans, rival.uid));
+            menu.clickInKickOut();
+            accept();
+            JSONNode kicked = rival.waitFor("LeaveClan:RT", data => data["pid"].Value == rival.uid);
+            Assert.NotNull(kicked);
+            Assert.Equal(clanId, kicked["ci"].Value);
+            Assert.Equal(-1, roleOnServer(rival, clanId, rival.uid));
+
+            // Settings: a new description, kept by the server
+            clans.clickInClanSettings();
+            TestGame.frames(2);
+            create.transform.Find("LeftContent/ClanDetailsInput").GetComponent<TMPro.TMP_InputField>().text = "Knights only";
+            create.onFinishWriteDetails("Knights only");
+            create.clickInSettingClan();
+            Assert.True(TestGame.runUntil(() => clanOnServer(rival, clanId)["cd"].Value == "Knights only"));
+        }
+    }
+
+    // The clan element the search tab shows for that clan
+    static GUIClanInfoElement clanRow(GUIClanDialog dialog, string clanId)
+    {
+        Transform rows = dialog.transform.Find("Content/TabSearchClan/Bot/Scroll/Content");
+        for (int i = 0; i < rows.childCount; i++)
+        {
+            GUIClanInfoElement row = rows.GetChild(i).GetComponent<GUIClanInfoElement>();
+            if (row.gameObject.activeSelf && row.getClanInfo() != null && row.getClanInfo().id == clanId)
+                return row;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void aPlayerFindsAClanJoinsItAsksForTroopsDonatesTroopsAndLeaves()
+    {
+        using (TestGame game = new TestGame())
+        using (Rival leader = new Rival(game, "Alpha"))
+        {
+            string clanId = leader.cmd("CreateClan", leader.uid, leader.name, "0", "0", "1", "Wolf Pack", "Hunters", "0", "0", "WOLF",
+                "1", "1", "2", "0")["result"]["ci"].Value;
+            leader.connect();
+            boot(game);
+            string me = mainPlayer().getPlayerInfo().getPlayerID();
+
+            // Search by name, then the clan's row opens its info with the join button
+            GUIClanDialog clans = page<GUIClanDialog>(GUIManager.EDialogs.ClanDialog);
+            GUISearchClanTab search = tab<GUISearchClanTab>(clans, "Content/TabSearchClan");
+            clans.transform.Find("Content/TabSearchClan/Top/Data/FindClan/FindClanInput").GetComponent<TMPro.TMP_InputField>().text = "Wolf";
+            search.onWriteSomething("Wolf");
+            search.clickInSearch();
+            Assert.True(TestGame.runUntil(() => clanRow(clans, clanId) != null));
+            clanRow(clans, clanId).click();
+            GUIClanInfoTab info = tab<GUIClanInfoTab>(clans, "Content/TabMyClan");
+            Assert.True(TestGame.runUntil(() => info.getClanInfo() != null && info.getClanInfo().id == clanId));
+            Assert.True(TestGame.runUntil(() => memberRow(clans, leader.uid) != null));
+            Assert.True(clans.transform.Find("Content/TabMyClan/Top/Data/DescAndButtons/JoinButton").gameObject.activeSelf);
+
+            // Join: the clan is the player's, its chat tells the members
+            info.clickInJoinClan();
+            ClanSys clan = mainPlayer().getClanSys();
+            Assert.True(TestGame.runUntil(() => clan.hasClan()));
+            Assert.Equal(clanId, clan.getClanInfo().id);
+            Assert.NotNull(leader.waitFor("ClanChatMessage", m => m["type"].AsInt == (int)TID.TID_TYPE_CHAT_MSG_CLAN_JOIN && m["playerID"].Value == me));
+            Assert.Equal(0, roleOnServer(leader, clanId, me));
+
+            // Ask the clan for troops (the support camp's button)
+            Assert.True(clan.requestTroops());
+            Assert.NotNull(leader.waitFor("ClanChatMessage", m => m["type"].AsInt == (int)TID.TID_TYPE_CHAT_MSG_DONATION_REQUEST && m["playerID"].Value == me));
+
+            // Donate to the leader's request from the chat: one unit leaves the army for his village
+            GUIChat chat = SingletonMono<GUIManager>.Instance.getChat();
+            chat.clickInDonate(leader.name, leader.uid);
+            TestGame.frames(2);
+            GUIDonateTroopDialog donate = (GUIDonateTroopDialog)SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.DonateTroopDialog);
+            UnitProfiles army = mainPlayer().getAttackSys().getAllProfiles();
+            int units = army.getUnitCount();
+            UnitProfiles.UnitPrototypeData first = army.getPrototypeAt(0);
+            donate.clickInUnit(BaseModel<UnitModel>.getByTID(first.tid, first.level));
+            donate.clickInDonate();
+            Assert.Equal(units - 1, mainPlayer().getAttackSys().getAllProfiles().getUnitCount());
+            Assert.NotNull(leader.waitFor("DebugCreateMove", m => m.ToString().Contains(leader.uid)));
+            Assert.NotNull(leader.waitFor("ClanChatMessage", m => m["type"].AsInt == (int)TID.TID_TYPE_CHAT_MSG_DONATION_DONE && m["playerID"].Value == me));
+
+            // Leave, once confirmed: the members are told
+            SingletonMono<GUIManager>.Instance.hideAllDialogs();
+            TestGame.frames(30);
+            clans = page<GUIClanDialog>(GUIManager.EDialogs.ClanDialog);
+            Assert.True(TestGame.runUntil(() => memberRow(clans, me) != null));
+            info.clickInLeaveClan();
+            accept();
+            Assert.True(TestGame.runUntil(() => !clan.hasClan()));
+            Assert.NotNull(leader.waitFor("LeaveClan:WOLF", data => data["pid"].Value == me));
+            Assert.Equal(-1, roleOnServer(leader, clanId, me));
+        }
+    }
 }
 
 // Another player of the server stand-in: a plain HTTP client of its routes and commands, and a WebSocket client of its

@@ -81,7 +81,7 @@ namespace GameServer
             ERR_RESEARCHING = 130084, ERR_TAG = 130488, ERR_CROWNS = 130531, ERR_LEAVE_FIRST = 130523,
             ERR_LEADER_LEAVE = 130547, ERR_CLAN_FULL = 130577, ERR_CLAN = 130721, ERR_CLAN_CLOSED = 130826,
             ERR_SHOWDOWN_STARTED = 130934;
-        const int ARMY_CAMP = 10019, MAGIC_DUST = 390001, GEMS = 60000, GOLD = 60001, STONES = 60006;
+        const int ARMY_CAMP = 10019, MAGIC_DUST = 390001, GEMS = 60000, GOLD = 60001, STONES = 60006, PVP_NODE = 70000;
         const int LEADER = 4, OFFICER = 3;
 
         public static readonly Dictionary<string, Func<Ctx, JsonNode>> All = new Dictionary<string, Func<Ctx, JsonNode>>
@@ -872,10 +872,12 @@ namespace GameServer
             foreach (Entity e in best.Entities.Values)
                 if (e.Tid > 0 && e.Level >= 0)
                     ((JsonArray)bm[e.Kind]).Add(new JsonObject { ["i"] = e.Id, ["t"] = e.Tid, ["l"] = e.Level, ["x"] = e.X, ["y"] = e.Y, ["ct"] = e.Busy ? e.Ct : 0 });
+            JsonObject pi = PlayerInfo(best);
+            pi["t"] = PVP_NODE;   // a player's base is a PvP node
             JsonObject state = new JsonObject
             {
                 ["meta"] = new JsonObject { ["vp"] = "4.00", ["s"] = c.Now.ToString(), ["sd"] = "0" },
-                ["pi"] = PlayerInfo(best),
+                ["pi"] = pi,
                 ["bm"] = bm
             };
             Clan k = ClanOf(c.W, best.ClanId);
