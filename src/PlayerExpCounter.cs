@@ -64,7 +64,9 @@ public class PlayerExpCounter : MonoBehaviour
 			_listening.addListener(EResource.EXPERIENCE, changeInExperience);
 		}
 
-		showExperience(player.getPlayerInfo().getPlayerLevel(), player.getResourceManager().getCurrentValue(EResource.EXPERIENCE));
+		// the other player of a battle has no resources of his own here: his level only
+		ResourceManager resources = player.getResourceManager();
+		showExperience(player.getPlayerInfo().getPlayerLevel(), resources != null ? resources.getCurrentValue(EResource.EXPERIENCE) : 0);
 	}
 
 	//---------------------------------------------------------------------

@@ -235,6 +235,8 @@ public static class Program
         }
         AttackGUIManager attackGUIManager = hud.AddComponent<AttackGUIManager>();
         attackGUIManager.isReplay = replay;
+        // the showdown's scout bar (rival n of m, next, previous, attack) follows the maps loaded in this scene
+        attackGUIManager.GUIAttackShowdown.isAttackScene = !replay;
         if (replay)
         {
             hud.transform.Find("SpeedButton/Text");

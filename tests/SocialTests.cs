@@ -38,12 +38,12 @@ public class SocialTests
         TestGame.frames(2);
     }
 
-    // The accept button of the confirmation dialog the last press opened
-    static void accept()
+    // The accept (or decline) button of the confirmation dialog the last press opened, once it is up
+    static void accept(bool decline = false)
     {
         GUIConfirmationDialog dialog = SingletonMono<BothGUIManager>.Instance.getConfirmationDialog();
-        Assert.True(dialog.isVisible());
-        press(dialog.transform.Find("Dialog/Content/TwoButtons/ButtonAccept").GetComponent<Button>());
+        Assert.True(TestGame.runUntil(() => dialog.isVisible() && !dialog.isHiding()));
+        press(dialog.transform.Find(decline ? "Dialog/Content/TwoButtons/ButtonDecline" : "Dialog/Content/TwoButtons/ButtonAccept").GetComponent<Button>());
     }
 
     //---------------------------------------------------------------------------------------------
@@ -199,6 +199,180 @@ public class SocialTests
     }
 
     //---------------------------------------------------------------------------------------------
+    // 31. Tournament
+
+    static string rowText(Transform row, string child)
+    {
+        return row.Find(child).GetComponent<TMPro.TextMeshProUGUI>().text;
+    }
+
+    [Fact]
+    public void wonStarsEnterTheLeaguesTournamentWhoseBoardShowsThePlayersAndWhoseEndPaysThePlace()
+    {
+        using (TestGame game = new TestGame())
+        using (Rival self = new Rival(game, "Chief"))
+        using (Rival lancer = new Rival(game, "Lancer"))
+        {
+            long length = game.server.TournamentSec;
+            System.Func<double> clock = game.server.Clock;
+            game.server.TournamentSec = 20;
+            // the tournaments that earlier tests of the run opened take players no longer
+            game.server.Clock = () => clock() + game.server.TournamentOpenSec;
+            try
+            {
+                // Another player of the league has opened its tournament
+                int id = lancer.cmd("TournamentJoin", "409001", "2")["id"].AsInt;
+                Prot2D.Game.Client.GameClient.setCredentials(self.token, self.uid);
+                boot(game);
+
+                // The stars of won battles enter the player
+                Tournament tournament = mainPlayer().Tournament;
+                Assert.Null(tournament.Current);
+                tournament.AddStarsToEnterTournament(Tournament.ENTER_STARS);
+                Assert.True(TestGame.runUntil(() => tournament.Current != null));
+                Assert.Equal(id, tournament.Current.Id);
+
+                // The board: the first to join leads while nobody has scored, the places' gems shown
+                TournamentDialog dialog = page<TournamentDialog>(GUIManager.EDialogs.TournamentDialog);
+                RectTransform rows = dialog.LeaderboardView.ScrollRect.content;
+                Assert.True(TestGame.runUntil(() => rows.childCount >= 2 && rows.GetChild(1).gameObject.activeSelf));
+                Assert.Equal(new[] { "#1", "Lancer" }, new[] { rowText(rows.GetChild(0), "PositionText"), rowText(rows.GetChild(0), "NameText") });
+                Assert.Equal(new[] { "#2", "Chief" }, new[] { rowText(rows.GetChild(1), "PositionText"), rowText(rows.GetChild(1), "NameText") });
+                LeaguesModel league = BaseModel<LeaguesModel>.getByTID(TID.TID_LEAGUE_WOOD, 2);
+                Assert.Equal(league.TournamentGemsRewardSecond.ToString(), rowText(rows.GetChild(1), "GemsRewardText"));
+                SingletonMono<GUIManager>.Instance.hideAllDialogs();
+
+                // The end: second place's gems, and the result shown first by the rank dialog's tournament tab
+                ResourceManager resources = mainPlayer().getResourceManager();
+                int gems = resources.getCurrentValue(EResource.GEMS);
+                Assert.True(TestGame.runUntil(() => tournament.Current == null, 60));
+                Assert.Equal(1, tournament.History[0].Position);
+                Assert.Equal(gems + league.TournamentGemsRewardSecond, resources.getCurrentValue(EResource.GEMS));
+                Assert.True(tournament.IsAnyTournamentFinishDetails);
+                GUIRankDialog rank = page<GUIRankDialog>(GUIManager.EDialogs.RankDialog);
+                rank.clickTournamentTab();
+                TestGame.frames(2);
+                TournamentFinishDialog finish = (TournamentFinishDialog)SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.FinishTournamentDialog);
+                Assert.True(finish.gameObject.activeInHierarchy);
+                Assert.Equal("#2", finish.PositionText.text);
+                Assert.Equal(league.TournamentGemsRewardSecond.ToString(), finish.RewardText.text);
+                Assert.False(tournament.IsAnyTournamentFinishDetails);
+            }
+            finally
+            {
+                game.server.TournamentSec = length;
+                game.server.Clock = clock;
+            }
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // 32. Showdown
+
+    // A village of main_player.json for that player: its town hall at that level, its kind ("t") as given
+    static string writeVillage(string uid, string name, int townHallLevel, TID kind)
+    {
+        string dir = System.IO.Path.Combine(Application.streamingAssetsPath, "level", "gamestates");
+        JSONNode state = JSON.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "main_player.json")));
+        state["pi"]["pid"] = uid;
+        state["pi"]["pn"] = name;
+        state["pi"]["t"] = ((int)kind).ToString();
+        foreach (JSONNode building in state["bm"]["b"].AsArray)
+            if (building["t"].AsInt == (int)TID.TID_BUILDING_TOWN_HALL)
+                building["l"] = townHallLevel.ToString();
+        string file = System.IO.Path.Combine(dir, uid + ".json");
+        System.IO.File.WriteAllText(file, state.ToString());
+        return file;
+    }
+
+    [Fact]
+    public void aShowdownIsJoinedLeftAndJoinedAgainItsBoardAndBattleLogShowTheRivalsWhoAreScoutedInOrder()
+    {
+        using (TestGame game = new TestGame())
+        using (Rival self = new Rival(game, "Chief"))
+        using (Rival duke = new Rival(game, "Duke"))
+        {
+            string village = writeVillage(self.uid, "Chief", 3, TID.TID_BIG_MAP_NODE_PVP);
+            string rivalVillage = writeVillage(duke.uid, "Duke", 3, TID.TID_SHOWDOWN_PVP);
+            try
+            {
+                Prot2D.Game.Client.GameClient.setCredentials(self.token, self.uid);
+                boot(game);
+                Showdown showdown = mainPlayer().Showdown;
+                Assert.True(showdown.ReachesMinTownhallLevelRequired);
+                showdown.AddStarsToEnterShowdown(Showdown.ENTER_STARS);   // won in battles
+
+                // The rank dialog's showdown tab: enter, then leave while it waits for players
+                GUIRankDialog rank = page<GUIRankDialog>(GUIManager.EDialogs.RankDialog);
+                rank.clickShowdownTab();
+                GUIShowdownManagementView management = rank._tabShowdown.ShowdownManagement;
+                Assert.Equal(GUIShowdownManagementView.Section.ShowdownEnter, management.GetSection);
+                Assert.Equal("6/6", management.EnterShowdownView.StartsText.text);
+                press(management.EnterShowdownView.StartButton);
+                Assert.True(TestGame.runUntil(() => management.GetSection == GUIShowdownManagementView.Section.ShowdownPrestart));
+                int size = ShowdownModel.FindByName("Bracket1").MaxShowdownPlayers;
+                Assert.Equal("1/" + size, management.ShowdownPreStartView.NumberPlayersText.text);
+                press(management.ShowdownPreStartView.CancelButton);
+                Assert.True(TestGame.runUntil(() => management.GetSection == GUIShowdownManagementView.Section.ShowdownEnter));
+                Assert.Null(showdown.Current);
+
+                // Joined again; rivals fill it and it starts
+                press(management.EnterShowdownView.StartButton);
+                Assert.True(TestGame.runUntil(() => showdown.Current != null));
+                duke.cmd("ShowdownJoin", "Bracket1");
+                for (int i = 2; i < size; i++)
+                    using (Rival other = new Rival(game, "Knight" + i))
+                        other.cmd("ShowdownJoin", "Bracket1");
+                Assert.True(TestGame.runUntil(() => management.GetSection == GUIShowdownManagementView.Section.ShowdownStarted, 30));
+
+                // The rival's attack on the player leads the board and is in the battle log
+                JSONClass battle = new JSONClass();
+                battle["di"] = self.uid;
+                battle["s"] = "2";
+                battle["d"] = "60";
+                duke.cmd("EndBattle", battle.ToString());
+                press(management.ShowdownStartedView.ShowdownButton);
+                GUIShowdownDialog board = (GUIShowdownDialog)SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.ShowdownDialog);
+                RectTransform rows = board.ShowdownLeaderboardView.ScrollRect.content;
+                Assert.True(TestGame.runUntil(() => rows.childCount >= size && rows.GetChild(size - 1).gameObject.activeSelf));
+                GUIShowdownPlayerRegisterView first = rows.GetChild(0).GetComponent<GUIShowdownPlayerRegisterView>();
+                GUIShowdownPlayerRegisterView second = rows.GetChild(1).GetComponent<GUIShowdownPlayerRegisterView>();
+                Assert.Equal(new[] { "1.", "Duke", "2" }, new[] { first.PositionText.text, first.NameText.text, first.ScoreText.text });
+                Assert.Equal(new[] { "2.", "Chief", "0" }, new[] { second.PositionText.text, second.NameText.text, second.ScoreText.text });
+
+                board.ShowdownLeaderboardView.ClickBattlesLog();
+                TestGame.frames(2);
+                ShowdownBattleLogDialog battles = (ShowdownBattleLogDialog)SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.ShowdownBatteLogDialog);
+                RectTransform logRows = battles.ShowdownBattleLogLeaderboardView.ScrollRect.content;
+                Assert.True(TestGame.runUntil(() => logRows.childCount >= 1 && logRows.GetChild(0).gameObject.activeSelf));
+                GUIShowdownBattleLogRegisterView logged = logRows.GetChild(0).GetComponent<GUIShowdownBattleLogRegisterView>();
+                Assert.Equal(new[] { "Duke", "Chief", "60%" }, new[] { logged.AttackerNameText.text, logged.DefenderNameText.text, logged.DestroyedText.text });
+
+                // Attack: the rivals not attacked yet come first; the first is scouted, then attacked from its map
+                SingletonMono<GUIManager>.Instance.hideAllDialogs();
+                TestGame.frames(30);
+                board = page<GUIShowdownDialog>(GUIManager.EDialogs.ShowdownDialog);
+                Assert.True(TestGame.runUntil(() => board.ShowdownLeaderboardView.AttackButton.interactable));
+                board.ShowdownLeaderboardView.ClickInAttackButton();
+                SceneManager scenes = SingletonMono<SceneManager>.Instance;
+                Assert.True(TestGame.runUntil(() => scenes.isScout() && ((BattleMapScene)scenes.getCurScene()).playerID == duke.uid, 30));
+                Assert.True(TestGame.runUntil(() => UnityEngine.Object.FindObjectOfType<AttackGUIManager>() != null
+                    && UnityEngine.Object.FindObjectOfType<AttackGUIManager>().GUIAttackShowdown.AttackBtnCounterText.text != ""));
+                GUIShowdownAttack scoutBar = UnityEngine.Object.FindObjectOfType<AttackGUIManager>().GUIAttackShowdown;
+                Assert.True(scoutBar.gameObject.activeInHierarchy);
+                Assert.Equal("Enemy 1/" + (size - 1), scoutBar.AttackBtnCounterText.text);
+                press(scoutBar.AttackBtn);
+                Assert.True(TestGame.runUntil(() => scenes.isAttack() && ((BattleMapScene)scenes.getCurScene()).playerID == duke.uid, 30));
+            }
+            finally
+            {
+                System.IO.File.Delete(village);
+                System.IO.File.Delete(rivalVillage);
+            }
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
     // 33. Clans
 
     static T tab<T>(GUIDialogContent page, string path) where T : Component
@@ -219,12 +393,20 @@ public class SocialTests
         return null;
     }
 
-    // A press on a member's row opens the menu of what the player may do to him (once the last menu has gone)
+    // A press on a member's row opens the menu of what the player may do to him, once the last menu has gone (an
+    // answer of the clan's info that comes in later closes the menu again: the player presses again)
     static void openMenu(GUIPlayerInfoMenu menu, GUIClanUserInfo row)
     {
-        Assert.True(TestGame.runUntil(() => !menu.isVisible()));
-        row.click();
-        Assert.True(TestGame.runUntil(() => menu.isVisible() && !menu.isHidding()));
+        for (int tries = 0; tries < 5; tries++)
+        {
+            Assert.True(TestGame.runUntil(() => !menu.isVisible()));
+            row.click();
+            Assert.True(TestGame.runUntil(() => menu.isVisible() && !menu.isHidding()));
+            TestGame.frames(20);
+            if (menu.isVisible() && !menu.isHidding())
+                return;
+        }
+        Assert.Fail("the member's menu does not stay open");
     }
 
     static JSONNode clanOnServer(Rival asker, string clanId)
@@ -375,6 +557,139 @@ public class SocialTests
             Assert.True(TestGame.runUntil(() => !clan.hasClan()));
             Assert.NotNull(leader.waitFor("LeaveClan:WOLF", data => data["pid"].Value == me));
             Assert.Equal(-1, roleOnServer(leader, clanId, me));
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // 34. Chat
+
+    // A chat message as the game builds it (GUIChat.getMsgAlwaysInfo + payload.text and payload.player)
+    static JSONNode chatMessage(Rival from, string text)
+    {
+        JSONNode message = JSON.Parse("{}");
+        message["type"].AsInt = (int)TID.TID_TYPE_CHAT_MSG_NORMAL;
+        message["time"].AsDouble = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+        message["playerID"] = from.uid;
+        message["playerName"] = from.name;
+        message["payload"]["text"] = text;
+        message["payload"]["player"]["playerID"] = from.uid;
+        message["payload"]["player"]["playerName"] = from.name;
+        message["payload"]["player"]["playerLevel"].AsInt = 1;
+        message["payload"]["player"]["league"].AsInt = (int)TID.TID_LEAGUE_WOOD;
+        message["payload"]["player"]["leaguelevel"].AsInt = 1;
+        return message;
+    }
+
+    // The player's own village (main_player.json) with one attack of his in the battle log, read at the start
+    static string writeVillageWithReplay(string uid, string replayId)
+    {
+        string dir = System.IO.Path.Combine(Application.streamingAssetsPath, "level", "gamestates");
+        JSONNode state = JSON.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "main_player.json")));
+        state["pi"]["pid"] = uid;
+        double now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+        JSONNode log = JSON.Parse("{}");
+        log["i"] = replayId;
+        log["ex"] = (now + 7 * 86400).ToString();
+        log["s"] = "1";
+        log["ai"]["pi"]["pid"] = uid; log["ai"]["pi"]["pn"] = "Chief"; log["ai"]["pi"]["l"] = "3"; log["ai"]["pi"]["cr"] = "120"; log["ai"]["pi"]["t"] = "70000";
+        log["dgs"]["pi"]["pid"] = "666"; log["dgs"]["pi"]["pn"] = "Raider"; log["dgs"]["pi"]["l"] = "3"; log["dgs"]["pi"]["cr"] = "100"; log["dgs"]["pi"]["t"] = "70000";
+        log["bi"]["ts"]["st"] = (now - 600).ToString();
+        log["bi"]["ts"]["ct"] = (now - 420).ToString();
+        log["bi"]["d"] = "0.60";
+        log["bi"]["s"] = "2";
+        log["ai"]["pi"]["tl"] = "2";
+        log["dgs"]["pi"]["tl"] = "2";
+        // one archer deployed: command, tid, level, cell x, cell y, army camp level, frame
+        log["bi"]["sq"] = JSON.Parse("[\"1\",\"90000\",\"1\",\"10\",\"10\",\"1\",\"5\"]");
+        JSONArray ry = new JSONArray();
+        ry.Add(log);
+        state["ry"] = ry;
+        string file = System.IO.Path.Combine(dir, uid + ".json");
+        System.IO.File.WriteAllText(file, state.ToString());
+        return file;
+    }
+
+    // The full chat's row that shows the message with that text
+    static GUIChatFullMessage chatRow(GUIChat chat, string text)
+    {
+        for (int i = 0; i < chat._chatFullScroll.content.childCount; i++)
+        {
+            GUIChatFullMessage row = chat._chatFullScroll.content.GetChild(i).GetComponent<GUIChatFullMessage>();
+            if (row.gameObject.activeSelf && row.getMessage() != null && row.getMessage().plainText == text)
+                return row;
+        }
+        return null;
+    }
+
+    [Fact]
+    public void chatMessagesReachTheOtherPlayersOrTheClanAPlayerIsReportedAndAReplayIsShared()
+    {
+        using (TestGame game = new TestGame())
+        using (Rival self = new Rival(game, "Chief"))
+        using (Rival bard = new Rival(game, "Bard"))
+        {
+            string village = writeVillageWithReplay(self.uid, "replay1");
+            List<string> served = new List<string>();
+            Action<string> log = game.server.Log;
+            game.server.Log = line => { lock (served) served.Add(line); };
+            try
+            {
+                string clanId = bard.cmd("CreateClan", bard.uid, bard.name, "0", "0", "1", "Minstrels", "", "0", "0", "MIN",
+                    "1", "1", "2", "0")["result"]["ci"].Value;
+                bard.connect();
+                Prot2D.Game.Client.GameClient.setCredentials(self.token, self.uid);
+                boot(game);
+                GUIChat chat = SingletonMono<GUIManager>.Instance.getChat();
+                Assert.True(TestGame.runUntil(() => chat._init && Prot2D.Game.Client.Socket.IsConnected));
+
+                // Global: the player's message reaches the other player, whose answer shows in the player's full chat
+                chat._textInput.text = "Hello all";
+                chat.clickInSend();
+                Assert.Equal(self.uid, bard.waitFor("ChatMessage", m => m["payload"]["text"].Value == "Hello all")["playerID"].Value);
+                bard.emit("ChatMessage", chatMessage(bard, "Hi Chief"));
+                Assert.True(TestGame.runUntil(() => chat.getChatSys().getAllMessages().Exists(m => m.plainText == "Hi Chief")));
+                chat.clickInDownArrowButton();
+                chat.clickInHalfArea();
+                Assert.Equal(GUIChat.EChatStatus.OPEN_FULL, chat.getChatStatus());
+                GUIChatFullMessage row = chatRow(chat, "Hi Chief");
+                Assert.NotNull(row);
+                Assert.Equal("Hi Chief", row.transform.Find("NormalMsg/RightSize/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+
+                // Report the other player's message
+                chat.clickInReport(row.getMessage());
+                accept();
+                Assert.True(TestGame.runUntil(() => { lock (served) return served.Contains("POST /cmd/ReportBadBehaviour -> 200"); }));
+
+                // Share the attack of the battle log in the global chat
+                GUIBattleLogDialog battleLog = page<GUIBattleLogDialog>(GUIManager.EDialogs.BattleLogDialog);
+                battleLog.clickInAttackTab();
+                battleLog.clickShare();
+                accept(true);   // "Global"
+                JSONNode shared = bard.waitFor("ChatMessage", m => m["type"].AsInt == (int)TID.TID_TYPE_CHAT_MSG_SHARE_REPLAY);
+                Assert.Equal("replay1", shared["payload"]["replayID"].Value);
+                Assert.Equal("Raider", shared["payload"]["enemy"]["playerName"].Value);
+
+                // Clan: joined from the clan shown in the chat, its messages go to its members only, both ways
+                Assert.True(TestGame.runUntil(() => !battleLog.getDialog().isVisible()));
+                chat.clickInViewClan(clanId);
+                GUIClanDialog clans = (GUIClanDialog)SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.ClanDialog);
+                GUIClanInfoTab info = tab<GUIClanInfoTab>(clans, "Content/TabMyClan");
+                Assert.True(TestGame.runUntil(() => info.getClanInfo() != null && info.getClanInfo().id == clanId));
+                info.clickInJoinClan();
+                Assert.True(TestGame.runUntil(() => mainPlayer().getClanSys().hasClan()));
+                chat.clickInClanChat();
+                chat._textInput.text = "For the clan";
+                chat.clickInSend();
+                Assert.NotNull(bard.waitFor("ClanChatMessage", m => m["payload"]["text"].Value == "For the clan"));
+                bard.emit("ClanChatMessage", chatMessage(bard, "Welcome"));
+                Assert.True(TestGame.runUntil(() => chat.getChatSys().getAllClanMessages().Exists(m => m.plainText == "Welcome")));
+                Assert.False(chat.getChatSys().getAllMessages().Exists(m => m.plainText == "Welcome" || m.plainText == "For the clan"));
+            }
+            finally
+            {
+                game.server.Log = log;
+                System.IO.File.Delete(village);
+            }
         }
     }
 }

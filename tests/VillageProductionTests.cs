@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-
 // The village's production jobs from the booted village (main_player.json, the tutorial done), pressed where a player
 // presses: collecting, training in the attack station, mana in the spell house, research, the army set-up.
 public class VillageProductionTests
@@ -234,16 +233,20 @@ public class VillageProductionTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 16. Research
+    // 16. Research (and 17, the army camp's troop)
 
+    // The army camp defends with archers: it takes their new level (the camp's troop is set with ChangeDefenseArmyTid).
     [Fact]
-    public void researchingTheArcherCostsGoldAndLevelsItUpAtTheEnd()
+    public void aResearchCostsGoldAndAtItsEndTheUnitAndTheArmyCampHousingItLevelUp()
     {
         using (TestGame game = start())
         {
             ResearchLab lab = entity<ResearchLab>(RESEARCH_LAB);
             ResearchInfo research = player().getResearchInfo();
+            DefenseArmy camp = entity<DefenseArmy>(ARMY_CAMP);
             Assert.Equal(1, (int)research.getLevel(TID.TID_ARCHER));
+            Assert.Equal(TID.TID_ARCHER, camp.getUnitModel().TID);
+            Assert.Equal(1, camp.getUnitModel().Level);
 
             pressButton(lab, GUIBuildingButtonsManager.TYPE_BUTTON.RESEARCH);
             GUIResearchLabDialog labDialog = page<GUIResearchLabDialog>(GUIManager.EDialogs.ResearchLabDialog);
@@ -260,33 +263,14 @@ public class VillageProductionTests
 
             Assert.False(lab.isResearchingOn());
             Assert.Equal(2, (int)research.getLevel(TID.TID_ARCHER));
-        }
-    }
-
-    //---------------------------------------------------------------------------------------------
-    // 17. Army set-up
-
-    // The army camp's troop follows the research of its unit (the camp defends with archers).
-    [Fact]
-    public void theArmyCampTakesTheArchersNewLevelWhenTheirResearchEnds()
-    {
-        using (TestGame game = start())
-        {
-            DefenseArmy camp = entity<DefenseArmy>(ARMY_CAMP);
-            Assert.Equal(TID.TID_ARCHER, camp.getUnitModel().TID);
-            Assert.Equal(1, camp.getUnitModel().Level);
-
-            pressButton(entity<ResearchLab>(RESEARCH_LAB), GUIBuildingButtonsManager.TYPE_BUTTON.RESEARCH);
-            GUIResearchLabDialog labDialog = page<GUIResearchLabDialog>(GUIManager.EDialogs.ResearchLabDialog);
-            Array.Find(labDialog.GetComponentsInChildren<GUIAttackStationItem>(), i => i.getModel().getTID() == TID.TID_ARCHER).clickInItem();
-            page<GUIUpgradeDataDialog>(GUIManager.EDialogs.UpgradeDataDialog).clickInUpgradeButton();
-            fastForward(300 + 1);
-
             Assert.Equal(2, camp.getUnitModel().Level);
             Assert.Equal(camp.buildingModel.HousingSpace / camp.getUnitModel().HousingSpace, camp.getUnitCount());
             Assert.True(TestGame.runUntil(() => answered("ChangeDefenseArmyTid")));
         }
     }
+
+    //---------------------------------------------------------------------------------------------
+    // 17. Army set-up
 
     // A spell dragged from its slot onto the spell book is taken out; dragged from the book onto a slot, it is put in.
     [Fact]

@@ -1,0 +1,438 @@
+using System.Collections.Generic;
+using Daldevo.CompactVersion;
+using EvtaDor.BanditCampaign;
+using Prot2D.Replay;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The battle jobs from the booted village (tutorial done): the bandit camp attacked from the campaign's attack button,
+// units and a spell dragged from the attack bar onto the map, the battle run frame by frame (60 a second, the simulation's
+// steps on the same frame clock) to its end; the end-battle button; and the rules the battle rests on.
+// The bandit camp (level/gamestates/0.json): town hall, gold storage, gold mine, cannon, three walls.
+public class BattleTests
+{
+    static readonly Point ARCHERS_CELL = new Point(36, 110);   // west of the camp, outside its protected area
+
+    static Player me() { return DataPersistent.Instance.getMainPlayer(); }
+
+    static BattleController battle()
+    {
+        BattleMap map = SingletonMono<BattleMap>.Instance;
+        return map == null || map.getAttackManager() == null ? null : map.getAttackManager().getBattleController();
+    }
+
+    static ViewAttackButtons attackBar()
+    {
+        GameObject bar = GameObject.Find("ViewAttackUnitsButtons");
+        return bar == null ? null : bar.GetComponent<ViewAttackButtons>();
+    }
+
+    static Building defenderBuilding(TID tid)
+    {
+        return DataPersistent.Instance.getDefender().getEntitties().getBuildingByTID(tid);
+    }
+
+    // Boots a player who has played the tutorial (its end is kept on the device).
+    static void boot(TestGame game)
+    {
+        Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
+        Assert.True(game.boot());
+        Assert.False(GameInfo.Instance.playingTutorial);
+    }
+
+    // The attack button of the campaign's selected node (PVE dialog): the bandit camp loads, its pre-battle starts and
+    // the attack bar shows one button a unit, hero or spell of the army.
+    static void attackBanditCamp()
+    {
+        GUIManager gui = SingletonMono<GUIManager>.Instance;
+        Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog) != null));
+        Assert.True(gui.openDialog(GUIManager.EDialogs.PreAttackDialog));
+        TestGame.frames(2);
+        Transform dialog = gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform;
+        dialog.Find("CampaignScene/BanditCampaign/BanditNodeGUIPrefabSelectedPrefab/AttackButton").GetComponent<UIButton>().onClick.Invoke();
+        Assert.True(TestGame.runUntil(() => battle() != null && battle().getBattleState() == BattleController.BattleState.PreBattle
+            && attackBar() != null && attackBar().Buttons != null, 30));
+        Assert.True(SingletonMono<SceneManager>.Instance.isAttack());
+        Assert.Equal(3, attackBar().Buttons.Length);   // the army camp's archers, the hero, the earthquake
+    }
+
+    // A finger drags an attack-bar button from the bar onto the map and lifts it over that cell.
+    static void drag(int button, Point cell)
+    {
+        AttackItemButton item = attackBar().Buttons[button];
+        PointerEventData finger = new PointerEventData(null) { pointerId = 0, position = new Vector2(100f, 20f) };
+        item.OnBeginDrag(finger);
+        finger.position = Camera.main.WorldToScreenPoint(cell.gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
+        item.OnDrag(finger);
+        TestGame.frames(1);
+        item.OnEndDrag(finger);
+    }
+
+    // Frames until the battle has ended, at most the given seconds of game time.
+    static void runToEnd(int seconds)
+    {
+        for (int i = 0; i < seconds * 60 && !battle().isBattleEnded(); i++)
+            TestGame.frames(1);
+        Assert.True(battle().isBattleEnded());
+    }
+
+    static List<string> recordRequests(TestGame game)
+    {
+        List<string> requests = new List<string>();
+        game.server.Log = line => { lock (requests) requests.Add(line); };
+        return requests;
+    }
+
+    static bool sent(List<string> requests, string cmd)
+    {
+        lock (requests) return requests.Contains("POST /cmd/" + cmd + " -> 200");
+    }
+
+    static GameObject hud(string path) { return GameObject.Find("AttackObjects/AttackGUI/" + path); }
+
+    //---------------------------------------------------------------------------------------------
+    // 21. Attack a bandit-campaign node
+
+    [Fact]
+    public void theBanditCampFallsToDraggedArchersAndAnEarthquakeWithThreeStarsKeptAndItsLootTaken()
+    {
+        using (TestGame game = new TestGame())
+        {
+            List<string> requests = recordRequests(game);
+            boot(game);
+            BanditNode node = me().getBanditCampaign().getBanditGraphSelection().getSelected();
+            Assert.Equal(0, node.getStars());
+            int gold = me().getResourceManager().getCurrentValue(EResource.GOLD);
+            attackBanditCamp();
+            BattleInfo info = battle().getBattleInfo();
+            Assert.Equal(990, info.getReward(EResource.GOLD, BattleInfo.ETypeReward.total));   // storage 800, mine 180, hall 10
+
+            // The archers (20 and their captain) land where the finger lifted, and the battle starts
+            drag(0, ARCHERS_CELL);
+            Assert.True(battle().isBattleStarted());
+            Assert.Equal(21, me().getEntitties().getNumUnits());
+            Assert.True(attackBar().Buttons[0].atkItem.hasSpawn());
+            Assert.True(me().getEntitties().getUnits().TrueForAll(u => u.getCell().dist(ARCHERS_CELL) <= 3));
+
+            // The earthquake on the town hall shakes 60 hit points off it and the gold storage next to it; the storage
+            // gives 2 gold a hit point (800 gold, 400 hit points)
+            Building hall = defenderBuilding(TID.TID_BUILDING_TOWN_HALL), storage = defenderBuilding(TID.TID_BUILDING_GOLD_STORAGE);
+            drag(2, hall.getCell() + new Point(2, 2));
+            for (int i = 0; i < 240 && hall.getHitPoints() == 1500; i++)
+                TestGame.frames(1);
+            Assert.Equal(1440, hall.getHitPoints());
+            Assert.Equal(340, storage.getHitPoints());
+            Assert.Equal(120, info.getReward(EResource.GOLD, BattleInfo.ETypeReward.cur));
+            Assert.Equal(300, defenderBuilding(TID.TID_BUILDING_GOLD_MINE).getHitPoints());
+
+            // The archers go for the storage, the cannon, the hall and the mine; the cannon shoots some of them
+            runToEnd(180);
+            Assert.Equal(BattleController.BattleState.BattleEnded_DidStart, battle().getBattleState());
+            Assert.Equal(1f, info.getCurPercentageDestroyed());
+            Assert.Equal(3, info.getCurStars());
+            Assert.True(info.isVictory());
+            Assert.Equal(990, info.getReward(EResource.GOLD, BattleInfo.ETypeReward.cur));
+            Assert.True(me().getEntitties().getNumUnits() < 21);
+            Assert.True(DataPersistent.Instance.getDefender().getEntitties().getBuildings().TrueForAll(
+                b => b.buildingModel.TID == TID.TID_BUILDING_WALL ? b.getHitPoints() == 300 : b.getHitPoints() == 0));
+
+            // The HUD counts it; the end dialog shows it a second later
+            Assert.Equal("100%", hud("StarCounter").GetComponent<StarsCounter>().pcDestroyedText.text);
+            for (int i = 1; i <= 3; i++)
+                Assert.True(hud("StarCounter/Stars/Star0" + i).activeSelf);
+            Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
+            Assert.Equal("100%", hud("EndDialog/Dialog/Percentage").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("990", hud("EndDialog/Dialog/Loot/Gold/Text").GetComponent<TextMeshProUGUI>().text);
+
+            // The node keeps its stars and what is left to steal (sent to the server); the loot is the player's
+            Assert.Equal(3, node.getStars());
+            Assert.Equal(3, me().getBanditCampaign().getStars());
+            Assert.Equal(gold + 990, me().getResourceManager().getCurrentValue(EResource.GOLD));
+            Assert.True(TestGame.runUntil(() => sent(requests, "BanditCampaign") && sent(requests, "EndBattle")));
+            game.server.Log = null;
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // 23. End a battle by hand
+
+    [Fact]
+    public void theEndBattleButtonAsksOnceThenEndsTheBattleWithWhatWasDestroyed()
+    {
+        using (TestGame game = new TestGame())
+        {
+            List<string> requests = recordRequests(game);
+            boot(game);
+            attackBanditCamp();
+            Assert.Null(GameObject.Find("EndBattleButton"));   // shown once the battle has started
+            drag(0, ARCHERS_CELL);
+            BattleInfo info = battle().getBattleInfo();
+            Assert.True(TestGame.runUntil(() => info.getCurPercentageDestroyed() > 0f, 30));   // the gold storage falls
+            Assert.Equal(0.25f, info.getCurPercentageDestroyed());
+
+            GameObject endButton = GameObject.Find("EndBattleButton");
+            Assert.NotNull(endButton);
+            endButton.GetComponent<Button>().onClick.Invoke();
+            TestGame.frames(30);
+            Assert.Equal("Are You Sure?", endButton.GetComponentInChildren<TextMeshProUGUI>().text);
+            Assert.False(battle().isBattleEnded());
+
+            endButton.GetComponent<Button>().onClick.Invoke();
+            Assert.False(endButton.GetComponent<Button>().interactable);
+            TestGame.frames(10);
+            Assert.Equal(BattleController.BattleState.BattleEnded_DidStart, battle().getBattleState());
+            Assert.Equal(0.25f, info.getCurPercentageDestroyed());
+            Assert.Equal(0, info.getCurStars());
+            Assert.Equal(800, info.getReward(EResource.GOLD, BattleInfo.ETypeReward.cur));
+            Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
+            Assert.Equal("25%", hud("EndDialog/Dialog/Percentage").GetComponent<TextMeshProUGUI>().text);
+
+            // No star, but the gold taken is kept on the node
+            BanditNode node = me().getBanditCampaign().getBanditGraphSelection().getSelected();
+            Assert.Equal(0, node.getStars());
+            Assert.True(TestGame.runUntil(() => sent(requests, "BanditCampaign") && sent(requests, "EndBattle")));
+            game.server.Log = null;
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // 24. Replay a recorded battle; mark replays seen
+
+    // Replay 1001 (replays/1001.json, listed in the village's game state) is the battle of the first test as another
+    // player ("Chief", id 1000000) recorded it: archers at (36, 110), the earthquake at (74, 94), both at battle frame 0.
+    // Not the player's own attack, it is listed with the defenses.
+    [Fact]
+    public void theBattleLogMarksItsReplaysSeenAndReplaysTheRecordedBattleToTheSameEndAtEachSpeed()
+    {
+        using (TestGame game = new TestGame())
+        {
+            List<string> requests = recordRequests(game);
+            boot(game);
+            ReplayLog log;
+            Assert.True(me().getReplaySys().findReplay("1001", out log));
+            Assert.Equal(ReplayLog.State.NotSeen, log.getState());
+            Assert.False(log.isAttackReplay());
+
+            // The battle log opens on the defense tab, which marks every replay not seen as seen (the server is told), and
+            // shows its last battle; the view-replay button plays it
+            GUIManager gui = SingletonMono<GUIManager>.Instance;
+            Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.BattleLogDialog) != null));
+            Assert.True(gui.openDialog(GUIManager.EDialogs.BattleLogDialog));
+            TestGame.frames(2);
+            GUIBattleLogDialog dialog = (GUIBattleLogDialog)gui.getGUIDialogContent(GUIManager.EDialogs.BattleLogDialog);
+            Assert.Equal(ReplayLog.State.Seen, log.getState());
+            Assert.True(TestGame.runUntil(() => sent(requests, "SetReplaysState")));
+
+            Transform data = dialog.transform.Find("Common/RightContaint/Data");
+            Assert.Equal("Chief", data.Find("PlayerName").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("100%", data.Find("DamageBg/DamagePercentage").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("990", data.Find("Resources/GoldAmount").GetComponent<TextMeshProUGUI>().text);
+            Assert.True(data.Find("ButtonViewReplay").gameObject.activeSelf);
+            dialog.clickViewReplay();
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isReplay() && battle() != null
+                && battle().getBattleState() == BattleController.BattleState.PreBattle && GameObject.Find("SpeedButton") != null, 30));
+            Media media = DataPersistent.Instance.getMedia();
+            Assert.IsType<MediaReplay>(media);
+            Assert.Equal(2, battle().getAttackItems().getNumItems());   // what the battle deployed
+
+            // The speed button goes x1, x2, x4 and round again
+            Button speed = GameObject.Find("SpeedButton").GetComponent<Button>();
+            TextMeshProUGUI speedText = GameObject.Find("SpeedButton").transform.GetChild(0).GetComponent<TextMeshProUGUI>();
+            Assert.Equal(1f, media.getForwardSpeed());
+            speed.onClick.Invoke();
+            Assert.Equal(2f, media.getForwardSpeed());
+            Assert.Equal("Speed X2", speedText.text);
+            speed.onClick.Invoke();
+            Assert.Equal(4f, media.getForwardSpeed());
+            speed.onClick.Invoke();
+            Assert.Equal(1f, media.getForwardSpeed());
+            Assert.Equal("Speed X1", speedText.text);
+
+            // After the 5 s before the battle, the deploys come back at their frames: the archers and the earthquake
+            Assert.True(TestGame.runUntil(() => battle().isBattleStarted() && me().getEntitties().getNumUnits() == 21, 10));
+            Building hall = defenderBuilding(TID.TID_BUILDING_TOWN_HALL);
+            Assert.True(TestGame.runUntil(() => hall.getHitPoints() < 1500, 10));
+            Assert.Equal(1440, hall.getHitPoints());
+
+            // At x4 the battle runs four frames of its own a frame
+            speed.onClick.Invoke();
+            speed.onClick.Invoke();
+            Assert.Equal(4f, media.getForwardSpeed());
+            int frame = battle().getBattleFrame();
+            TestGame.frames(10);
+            Assert.Equal(frame + 40, battle().getBattleFrame());
+
+            // It ends as the battle did
+            runToEnd(60);
+            BattleInfo info = battle().getBattleInfo();
+            Assert.Equal(log.getStars(), info.getCurStars());
+            Assert.Equal(3, info.getCurStars());
+            Assert.Equal(1f, info.getCurPercentageDestroyed());
+            Assert.Equal(log.getGold(), info.getReward(EResource.GOLD, BattleInfo.ETypeReward.cur));
+            Assert.Equal(990, log.getGold());
+            Assert.True(TestGame.runUntil(() => GameObject.Find("ReplayObjects/AttackGUI/EndDialog") != null, 3));
+            Assert.True(GameObject.Find("ReplayObjects/AttackGUI/EndDialog/Dialog/Buttons/ReplayButton").activeSelf);
+
+            // A replay changes nothing: no battle result is sent
+            Assert.Equal(0, me().getBanditCampaign().getStars());
+            Assert.False(sent(requests, "EndBattle"));
+            game.server.Log = null;
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // 20. Attack another player
+
+    // The multiplayer button of the PVE dialog looks for an opponent (GetAttackGameState): the server serves the nearest
+    // player in crowns within the match-making range of the player's town hall (10 to 90 for level 2) - the rival made
+    // here (a town hall and a gold storage), unless a player of an earlier test is as near. The base served is attacked;
+    // the battle costs an attack energy; the result goes to the server; the crowns won or lost and the loot (with the
+    // league's bonus for stars) are the player's.
+    [Fact]
+    public void anOpponentFoundThroughTheServerIsAttackedAndTheCrownsAndLootAreAdded()
+    {
+        using (TestGame game = new TestGame())
+        {
+            List<string> requests = recordRequests(game);
+            Rival rival = new Rival(game, "Opponent");
+            rival.cmd("BuyBuilding", ((int)TID.TID_BUILDING_TOWN_HALL).ToString(), "72", "92", "0");
+            rival.cmd("BuyBuilding", ((int)TID.TID_BUILDING_GOLD_STORAGE).ToString(), "56", "96", "0");
+            rival.claimQuestCrowns(90);
+            boot(game);
+            int crowns = me().getPlayerInfo().getCrowns(), gold = me().getResourceManager().getCurrentValue(EResource.GOLD);
+            Assert.Equal(5, me().getEnergySystem().getCurrent());
+
+            GUIManager gui = SingletonMono<GUIManager>.Instance;
+            Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog) != null));
+            Assert.True(gui.openDialog(GUIManager.EDialogs.PreAttackDialog));
+            TestGame.frames(2);
+            gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform.Find("CampaignScene").GetComponent<CampaignScene>().clickInMultiplayer();
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isAttack() && battle() != null
+                && battle().getBattleState() == BattleController.BattleState.PreBattle && attackBar() != null && attackBar().Buttons != null, 30));
+            Assert.True(sent(requests, "GetAttackGameState"));
+
+            // The base attacked is the one served
+            SimpleJSON.JSONNode served = me().getFindOpponent().getLastOpponentGameState();
+            Player opponent = DataPersistent.Instance.getDefender();
+            Assert.Equal(me().getFindOpponent().getLastOpponentID(), opponent.getPlayerInfo().getPlayerID());
+            Assert.Equal(served["pi"]["pn"].Value, opponent.getPlayerInfo().getPlayerName());
+            Assert.InRange(served["pi"]["cr"].AsInt, 10, 90);
+            Assert.True(opponent.getPlayerInfo().getTID().isPVP());
+            Assert.Equal(served["bm"]["b"].Count, opponent.getEntitties().getBuildings().Count);
+            Assert.True(TestGame.runUntil(() => sent(requests, "StartScout")));
+
+            // The first drag starts the battle, which costs an attack energy; it ends (all down, or by hand)
+            drag(0, ARCHERS_CELL);
+            Assert.True(TestGame.runUntil(() => sent(requests, "DeductEnergy") && me().getEnergySystem().getCurrent() < 5));
+            for (int i = 0; i < 60 * 60 && !battle().isBattleEnded(); i++)
+                TestGame.frames(1);
+            if (!battle().isBattleEnded())
+                SingletonMono<AttackGUIManager>.Instance.clickInEndBattleHUD();
+            BattleInfo info = battle().getBattleInfo();
+            int stars = info.getCurStars();
+            if (opponent.getPlayerInfo().getPlayerID() == rival.uid)
+                Assert.Equal(3, stars);   // the rival's two buildings fall
+
+            // The crowns that the stakes give for those stars, the loot and the league's bonus for them
+            Assert.Equal(stars > 0, info.getAtkCrownsDiff() > 0);
+            Assert.Equal(crowns + info.getAtkCrownsDiff(), me().getPlayerInfo().getCrowns());
+            LeaguesModel league = BaseModel<LeaguesModel>.getByTID(me().getPlayerInfo().getLeague(), me().getPlayerInfo().getLeagueLevel());
+            int bonus = (int)(league.BattleBonusGold * (stars / 3f));
+            Assert.Equal(bonus, info.getReward(EResource.GOLD, BattleInfo.ETypeReward.extra));
+            Assert.Equal(gold + info.getReward(EResource.GOLD, BattleInfo.ETypeReward.cur) + bonus, me().getResourceManager().getCurrentValue(EResource.GOLD));
+            Assert.True(TestGame.runUntil(() => sent(requests, "EndBattle")));
+            Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
+            Assert.Equal((info.getAtkCrownsDiff() > 0 ? "+" : "") + info.getAtkCrownsDiff(),
+                hud("EndDialog/Dialog/Crowns/Text").GetComponent<TextMeshProUGUI>().text);
+            game.server.Log = null;
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // 22. Scout a base
+
+    // A player of the ranks is scouted from the top-players tab: his base (the main-player base, as every account's)
+    // shows without the attack bar, the star counter or a clock that runs; the home button goes back
+    [Fact]
+    public void aPlayerOfTheRanksIsScoutedWithNoBattleAndTheHomeButtonGoesBack()
+    {
+        using (TestGame game = new TestGame())
+        {
+            Rival rival = new Rival(game, "Scouted");
+            boot(game);
+            GUIManager gui = SingletonMono<GUIManager>.Instance;
+            Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog) != null));
+            Assert.True(gui.openDialog(GUIManager.EDialogs.RankDialog));
+            Transform tab = gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog).transform.Find("Content/TabTopPlayers");
+            GUIRankPlayerInfo entry = null;
+            Assert.True(TestGame.runUntil(() =>
+            {
+                foreach (GUIRankPlayerInfo info in tab.Find("Bot/Scroll/Content").GetComponentsInChildren<GUIRankPlayerInfo>())
+                    if (info._playerName.text == rival.name) entry = info;
+                return entry != null;
+            }));
+            entry.GetComponent<Button>().onClick.Invoke();
+            tab.GetComponent<GUIRankTabTopPlayers>().Scout();
+
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isScout() && battle() != null
+                && battle().getBattleState() == BattleController.BattleState.PreBattle, 30));
+            Player scouted = DataPersistent.Instance.getDefender();
+            Assert.NotSame(me(), scouted);
+            Assert.Equal(17, scouted.getEntitties().getBuildings().Count);
+            TestGame.frames(120);
+            Assert.False(battle().isBattleStarted());
+            Assert.Equal(BattleController.BattleState.PreBattle, battle().getBattleState());
+            Assert.Null(GameObject.Find("ViewAttackUnitsButtons"));
+            Assert.Null(GameObject.Find("EndBattleButton"));
+            Assert.Null(hud("StarCounter"));
+            Assert.Equal(0, me().getEntitties().getNumUnits());
+
+            SingletonMono<AttackGUIManager>.Instance.goHome();
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage()
+                && DataPersistent.Instance.getMainPlayer().getEntitties().getBuildings().Count == 17, 30));
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // The rules
+
+    // A star for half the buildings (walls aside) destroyed, another for all, and one for the town hall
+    [Fact]
+    public void starsComeAtHalfAndAllDestroyedAndForTheTownHall()
+    {
+        BattleInfo info = new BattleInfo(3, 30, 180);
+        StarsController stars = new StarsController(info);
+        Assert.Equal(0, stars.checkStars(25f));
+        Assert.Equal(0, stars.checkStars(49.4f));
+        Assert.Equal(1, stars.checkStars(50f));
+        Assert.Equal(1, info.getCurStars());
+        stars.addStar(1);   // the town hall
+        Assert.Equal(0, stars.checkStars(75f));
+        Assert.Equal(2, info.getCurStars());
+        Assert.Equal(1, stars.checkStars(100f));
+        Assert.Equal(3, info.getCurStars());
+    }
+
+    // Archers dropped north of the camp's wall go round it to get the buildings in range: the camp falls, the walls stand
+    [Fact]
+    public void archersWalkAroundTheWallToTheCamp()
+    {
+        using (TestGame game = new TestGame())
+        {
+            boot(game);
+            attackBanditCamp();
+            Point north = new Point(70, 146);
+            drag(0, north);
+            Assert.Equal(21, me().getEntitties().getNumUnits());
+            runToEnd(180);
+            Assert.Equal(1f, battle().getBattleInfo().getCurPercentageDestroyed());
+            List<Building> walls = DataPersistent.Instance.getDefender().getEntitties().getBuildings().FindAll(
+                b => b.buildingModel.TID == TID.TID_BUILDING_WALL);
+            Assert.Equal(3, walls.Count);
+            Assert.True(walls.TrueForAll(w => w.getHitPoints() == 300));
+        }
+    }
+}
