@@ -37,7 +37,7 @@ public class EnergySystem: Entity
     {
         if (telegramHandler != null)
         {
-            SingletonMono<MessageDispatcher>.Instance.DeleteMsg(telegramHandler);
+            SingletonMono<MessageDispatcher>.Instance.DeleteMsg(telegramHandler, false);
             telegramHandler = null;
         }
 
@@ -137,7 +137,7 @@ public class EnergySystem: Entity
         int time = SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(nextUnitCt);
         if (time > 0)
         {
-            this.telegramHandler = SingletonMono<MessageDispatcher>.Instance.DispatchMsg(time, 0, this.id, MessageType.Msg_CallBack);
+            this.telegramHandler = SingletonMono<MessageDispatcher>.Instance.DispatchMsg(time, 0, this.id, MessageType.Msg_CallBack, null, false, false);
             return true;
         }
         return false;
@@ -183,7 +183,7 @@ public class EnergySystem: Entity
     {
         if (telegramHandler != null)
         {
-            SingletonMono<MessageDispatcher>.Instance.DeleteMsg(telegramHandler);
+            SingletonMono<MessageDispatcher>.Instance.DeleteMsg(telegramHandler, false);
             telegramHandler = null;
         }
 
@@ -199,6 +199,16 @@ public class EnergySystem: Entity
             Init(current, max, this._fullct, lastEnergyTime);
             Client.sendCmd(CMD.FinishNowEnergy, this, timelost + "");
         }
+    }
+
+    /// <summary>
+    /// The energy paid for in gems (GUIRechargeEnergyDialog, which sends RefillEnergy): full now, no recharge pending.
+    /// </summary>
+    public void refill()
+    {
+        int max = player.getResourceManager().getMaxValue(EResource.ENERGY);
+        this._fullct = SingletonMono<GlobalTimePlanner>.Instance.nowSecAsInt();
+        Init(max, max, this._fullct, lastEnergyTime);
     }
     #endregion
 
@@ -264,7 +274,7 @@ public class EnergySystem: Entity
         Singleton<EntityManager>.Instance.removeEntity(this);
         if (telegramHandler != null)
         {
-            SingletonMono<MessageDispatcher>.Instance.DeleteMsg(telegramHandler);
+            SingletonMono<MessageDispatcher>.Instance.DeleteMsg(telegramHandler, false);
             telegramHandler = null;
         }
     }

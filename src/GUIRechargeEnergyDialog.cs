@@ -53,6 +53,7 @@ public class GUIRechargeEnergyDialog : GUIElement
             if (SingletonMono<GUIManager>.Instance.spendGems(refillPrice))
             {
                 Client.sendCmd(CMD.RefillEnergy);
+                energySystem.refill();
                 if (SingletonMono<SceneManager>.Instance.isVillage())
                 {
                     if (SingletonMono<GUIManager>.Instance.checkAttackConditions(false, false)) SingletonMono<GUIManager>.Instance.goToAttack();

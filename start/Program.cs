@@ -201,6 +201,17 @@ public static class Program
         chat._chatFullScroll._downOrRightToTopOrLeft = true;
         chat._chatFullScroll.OnNewIndexEvent.AddListener(chat.moveScroll);
         chatObject.SetActive(true);
+
+        // the edit mode of the village (its button shows from the level LEVEL_REQUIRED_TO_EDIT_MODE on): the scroll that holds
+        // what is taken off the map, and the buttons that keep the new layout or drop it
+        GameObject editButton = uiChild(hud, "LevelEditorButton");
+        GUILevelEditorButton levelEditorButton = editButton.AddComponent<GUILevelEditorButton>();
+        levelEditorButton._whereActive = new System.Collections.Generic.List<EScene> { EScene.Village };
+        editButton.AddComponent<UnityEngine.UI.Button>().onClick.AddListener(levelEditorButton.onClick);
+        GameObject editor = uiChild(hud, "LevelEditor");
+        blank(editor, "LevelEditorScroll").AddComponent<GUILevelEditorScroll>();
+        uiChild(editor, "SaveButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => LevelEditorManager.Instance.saveEdit());
+        uiChild(editor, "CancelButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => LevelEditorManager.Instance.cancelEdit());
     }
 
     static System.Collections.Generic.List<GameObject> chatRows(UIInfiniteScroll scroll, string name, int count)

@@ -352,6 +352,100 @@ public class BattleTests
     }
 
     //---------------------------------------------------------------------------------------------
+    // 25. Attack energy
+
+    // Five attacks' energy spent, the multiplayer button asks to recharge instead of looking for an opponent; the
+    // recharge button costs ATTACK_ENERGY_GEM_COST (10) gems a missing unit: the energy is full at once, and the search
+    // for an opponent is sent. (The server keeps the game's clock, which runs on frame time.)
+    [Fact]
+    public void withNoEnergyLeftTheMultiplayerButtonAsksToRechargeAndTheGemsPaidRefillItForTheAttack()
+    {
+        using (TestGame game = new TestGame())
+        {
+            System.Func<double> realClock = game.server.Clock;
+            try
+            {
+                List<string> requests = recordRequests(game);
+                boot(game);
+                GlobalTimePlanner clock = SingletonMono<GlobalTimePlanner>.Instance;
+                game.server.Clock = () => clock.nowSec();
+                EnergySystem energy = me().getEnergySystem();
+                for (int spent = 1; spent <= 5; spent++)
+                {
+                    energy.spentEnergy();
+                    Assert.True(TestGame.runUntil(() => energy.bDataReceived));
+                    Assert.Equal(5 - spent, energy.getCurrent());
+                }
+
+                GUIManager gui = SingletonMono<GUIManager>.Instance;
+                Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog) != null));
+                Assert.True(gui.openDialog(GUIManager.EDialogs.PreAttackDialog));
+                TestGame.frames(2);
+                gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform.Find("CampaignScene").GetComponent<CampaignScene>().clickInMultiplayer();
+                TestGame.frames(20);
+                GUIElement recharge = SingletonMono<BothGUIManager>.Instance.getOtherGUIByName("RechargeEnergyDialog");
+                Assert.True(recharge.gameObject.activeSelf);
+                Assert.Equal("50", recharge.transform.Find("ImageBg/Button/Text").GetComponent<TextMeshProUGUI>().text);
+                Assert.False(sent(requests, "GetAttackGameState"));
+
+                int gems = me().getResourceManager().getCurrentValue(EResource.GEMS);
+                recharge.transform.Find("ImageBg/Button").GetComponent<Button>().onClick.Invoke();
+                Assert.Equal(5, energy.getCurrent());
+                Assert.Equal(gems - 50, me().getResourceManager().getCurrentValue(EResource.GEMS));
+                Assert.True(TestGame.runUntil(() => sent(requests, "RefillEnergy")));
+                Assert.True(TestGame.runUntil(() => { lock (requests) return requests.Exists(r => r.StartsWith("POST /cmd/GetAttackGameState")); }));
+                Assert.True(TestGame.runUntil(() => !recharge.gameObject.activeSelf));
+            }
+            finally
+            {
+                game.server.Clock = realClock;
+                game.server.Log = null;
+            }
+        }
+    }
+
+    // An attack energy spent comes back once its time (the server's 1800 s a unit) has gone by, one unit after the other;
+    // the server counts them back too (the next spend leaves one less than full).
+    [Fact]
+    public void theEnergySpentComesBackOneUnitEachRechargeTime()
+    {
+        using (TestGame game = new TestGame())
+        {
+            System.Func<double> realClock = game.server.Clock;
+            try
+            {
+                boot(game);
+                GlobalTimePlanner clock = SingletonMono<GlobalTimePlanner>.Instance;
+                game.server.Clock = () => clock.nowSec();
+                EnergySystem energy = me().getEnergySystem();
+                energy.spentEnergy();
+                Assert.True(TestGame.runUntil(() => energy.bDataReceived));
+                energy.spentEnergy();
+                Assert.True(TestGame.runUntil(() => energy.bDataReceived));
+                Assert.Equal(3, energy.getCurrent());
+
+                clock.startWithServerTimeSec(clock.nowSec() + 1790);
+                TestGame.frames(60);
+                Assert.Equal(3, energy.getCurrent());
+                TestGame.frames(11 * 60);
+                Assert.Equal(4, energy.getCurrent());
+                clock.startWithServerTimeSec(clock.nowSec() + 1800);
+                TestGame.frames(60);
+                Assert.Equal(5, energy.getCurrent());
+                Assert.True(energy.isFull());
+
+                energy.spentEnergy();
+                Assert.True(TestGame.runUntil(() => energy.bDataReceived));
+                Assert.Equal(4, energy.getCurrent());
+            }
+            finally
+            {
+                game.server.Clock = realClock;
+            }
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
     // 22. Scout a base
 
     // A player of the ranks is scouted from the top-players tab: his base (the main-player base, as every account's)
@@ -393,6 +487,83 @@ public class BattleTests
             SingletonMono<AttackGUIManager>.Instance.goHome();
             Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage()
                 && DataPersistent.Instance.getMainPlayer().getEntitties().getBuildings().Count == 17, 30));
+        }
+    }
+
+    //---------------------------------------------------------------------------------------------
+    // Heroes and spells on units
+
+    // The hero's button lands the hero (a plain unit in this version, after the captain that leads every squad, a paladin
+    // too) where the finger lifts. Its ability button comes next to its button: a tap while the hero attacks rallies the units near its
+    // target (PaladinRally: speed +20%, damage +30%). The paladins fight as units: the cannon hurts them, the camp falls.
+    [Fact]
+    public void theHeroLandsFromTheBarItsAbilityButtonRalliesThePaladinsAndTheyTakeTheCamp()
+    {
+        using (TestGame game = new TestGame())
+        {
+            boot(game);
+            attackBanditCamp();
+            drag(1, ARCHERS_CELL);
+            UnitItem item = (UnitItem)attackBar().Buttons[1].atkItem;
+            List<Unit> paladins = me().getEntitties().getUnits();
+            Assert.Equal(2, paladins.Count);
+            Assert.True(paladins.TrueForAll(u => u.unitModel.TID == TID.TID_PALADIN && u.getHitPoints() == 500));
+            Unit hero = item.Hero;
+            Assert.Contains(hero, paladins);
+            Assert.False(hero.getPathPlanner().captain);
+
+            Transform abilityButton = null;
+            Assert.True(TestGame.runUntil(() => (abilityButton = attackBar().Buttons[1].transform.parent.Find("AbilityButton1")) != null, 3));
+            Assert.True(TestGame.runUntil(() => hero.isAttacking(), 20));
+            abilityButton.GetComponent<AttackItemAbilityButton>().button.onClick.Invoke();
+            Assert.True(item.abilityAplied);
+            Assert.True(TestGame.runUntil(() => paladins.TrueForAll(u => u.getWeaponSys().getCurrentWeapon().getDamage() == 39), 5));
+            Assert.True(paladins.TrueForAll(u => Mathf.Approximately(u.affectPropsApplier.ap.speed, 0.66f)));
+
+            runToEnd(180);
+            Assert.Equal(1f, battle().getBattleInfo().getCurPercentageDestroyed());
+            Assert.Equal(3, battle().getBattleInfo().getCurStars());
+            Assert.Equal(2, me().getEntitties().getNumUnits());
+            Assert.True(paladins.Exists(u => u.getHitPoints() < 500));
+        }
+    }
+
+    // Heal (researched, and put in the earthquake's slot) dragged onto an archer that a cannon ball has hurt: it touches
+    // the attacker's units in its circle once a second for its 5 seconds, 20 hit points each time, up to their full 25.
+    // The blows in between are healed; after the fifth touch a blow stays.
+    [Fact]
+    public void aHealDraggedOntoAHurtArcherHealsItOnceASecondWhileItLasts()
+    {
+        using (TestGame game = new TestGame())
+        {
+            boot(game);
+            me().getResearchInfo().setLevel(TID.TID_SPELL_HEAL, 1);
+            me().getSpellEquipped().equipSpell(TID.TID_SPELL_HEAL, 0, false);
+            attackBanditCamp();
+            Assert.Equal(TID.TID_SPELL_HEAL, attackBar().Buttons[2].atkItem.getTID());
+
+            drag(0, ARCHERS_CELL);
+            Unit hurt = null;
+            Assert.True(TestGame.runUntil(() => (hurt = me().getEntitties().getUnits().Find(u => u.getHitPoints() < 25)) != null, 20));
+            Assert.Equal(16, hurt.getHitPoints());
+            drag(2, hurt.getCell());
+            Assert.True(TestGame.runUntil(() => hurt.getHitPoints() == 25, 1));
+
+            // Frames (a second is 60) at which its hit points rise, over the next 7 seconds
+            List<int> healed = new List<int>();
+            int hp = hurt.getHitPoints();
+            for (int frame = 1; frame <= 7 * 60 && hurt.getHitPoints() > 0; frame++)
+            {
+                TestGame.frames(1);
+                if (hurt.getHitPoints() > hp)
+                    healed.Add(frame);
+                hp = hurt.getHitPoints();
+            }
+            Assert.True(healed.Count >= 2);
+            for (int i = 1; i < healed.Count; i++)
+                Assert.InRange(healed[i] - healed[i - 1], 58, 5 * 60);
+            Assert.True(healed[healed.Count - 1] < 5 * 60);
+            Assert.True(hp < 25);
         }
     }
 

@@ -25,6 +25,11 @@ public class ClientTests : IDisposable
     public ClientTests()
     {
         EngineLoop.Reset();
+        // the game's plain singletons (players, managers) start empty, as after a reload; its message dispatcher (a scene
+        // object, which the energy's recharge timer uses) has started
+        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+        MessageDispatcher dispatcher = SingletonMono<MessageDispatcher>.Instance;
+        EngineLoop.Step();
         server.Log = line => { lock (requests) requests.Add(line); };
         server.Start(0);
         URL.setServer(server.Url);

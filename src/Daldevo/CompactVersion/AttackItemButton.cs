@@ -172,7 +172,10 @@ namespace Daldevo.CompactVersion
 			obj.transform.localScale = Vector3.one;
 			obj.transform.SetSiblingIndex(transform.GetSiblingIndex() + 1);
 			obj.name = "AbilityButton" + _index;
-			obj.GetComponent<AttackItemAbilityButton>().Init(this);
+			AttackItemAbilityButton abilityButton = obj.GetComponent<AttackItemAbilityButton>();
+			// the prefab's button fires the hero's ability
+			abilityButton.button.onClick.AddListener(abilityButton.onClick);
+			abilityButton.Init(this);
 		}
 
 		//---------------------------------------------------------------------
