@@ -85,10 +85,11 @@ public class UserHelperManager : SingletonMono<UserHelperManager>
 		{
 			this.finishStateMachine(typeof(UserHelperFirstQuest));
 		}
-		// Research listeners are wired only while the tracked unit is unresearched (level 0 or
-		// below). After that, any change in the resource that pays for its level-1 research, in
-		// its card count, or a finished research re-evaluates the research guide.
-		if (Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(this._tidToCheck) <= 0)
+		// Research listeners are wired only while the tracked unit is unresearched (level 1, the
+		// base level: getLevel never gives less). After that, any change in the resource that pays
+		// for its level-1 research, in its card count, or a finished research re-evaluates the
+		// research guide.
+		if (Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(this._tidToCheck) <= 1)
 		{
 			EResource resourceCost = BaseModel<UnitModel>.getByTID(this._tidToCheck, 1).getResourceCost();
 			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().removeListener(resourceCost, new ResourceManager.ResourceListener(this.onResourceChangeForResearchTut));
@@ -259,13 +260,13 @@ public class UserHelperManager : SingletonMono<UserHelperManager>
 	/// <summary>
 	/// Returns true only when the tracked unit is still unresearched, the research lab exists, and
 	/// one of two cases holds: that unit is the one being researched now, or the lab reports it can
-	/// be researched with the player's cards and research info. Example: at level 0 while the lab
+	/// be researched with the player's cards and research info. Example: at level 1 while the lab
 	/// researches a different unit, the result is false, so the guide gets finished.
 	/// </summary>
 	public bool checkForResearhLabTut()
 	{
 		ResearchInfo researchInfo = Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo();
-		if (researchInfo.getLevel(this._tidToCheck) <= 0)
+		if (researchInfo.getLevel(this._tidToCheck) <= 1)
 		{
 			ResearchLab buildingByType = SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(TID.TID_BUILDING_RESEARCH_LAB);
 			// Returning false here when there is no lab means a research guide is only ever built

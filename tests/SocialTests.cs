@@ -395,13 +395,15 @@ public class SocialTests
 
     // A press on a member's row opens the menu of what the player may do to him, once the last menu has gone (an
     // answer of the clan's info that comes in later closes the menu again: the player presses again)
-    static void openMenu(GUIPlayerInfoMenu menu, GUIClanUserInfo row)
+    // (the rows are filled again by each answer, so the member's row is looked up before each press)
+    static void openMenu(GUIPlayerInfoMenu menu, GUIClanDialog clans, string playerId)
     {
         for (int tries = 0; tries < 5; tries++)
         {
             Assert.True(TestGame.runUntil(() => !menu.isVisible()));
-            row.click();
-            Assert.True(TestGame.runUntil(() => menu.isVisible() && !menu.isHidding()));
+            memberRow(clans, playerId).click();
+            if (!TestGame.runUntil(() => menu.isVisible() && !menu.isHidding(), 5))
+                continue;
             TestGame.frames(20);
             if (menu.isVisible() && !menu.isHidding())
                 return;
@@ -459,13 +461,13 @@ public class SocialTests
             Assert.NotNull(memberRow(clans, mainPlayer().getPlayerInfo().getPlayerID()));
             GUIPlayerInfoMenu menu = tab<GUIPlayerInfoMenu>(clans, "Content/TabMyClan/Bot/PlayerInfoMenu");
 
-            openMenu(menu, memberRow(clans, rival.uid));
+            openMenu(menu, clans, rival.uid);
             menu.clickInPromote();
             Assert.True(TestGame.runUntil(() => roleOnServer(rival, clanId, rival.uid) == 1));
-            openMenu(menu, memberRow(clans, rival.uid));
+            openMenu(menu, clans, rival.uid);
             menu.clickInDemote();
             Assert.True(TestGame.runUntil(() => roleOnServer(rival, clanId, rival.uid) == 0));
-            openMenu(menu, memberRow(clans, rival.uid));
+            openMenu(menu, clans, rival.uid);
             menu.clickInKickOut();
             accept();
             JSONNode kicked = rival.waitFor("LeaveClan:RT", data => data["pid"].Value == rival.uid);
