@@ -182,6 +182,8 @@ public class BattleAttackMode : BattleScoutMode{
 				bi.addExtraReward (EResource.STONES, extraStone);
 
 				player.getTriggerSys().trigger(TAction.battle_loot_bonus1, string.Empty, -1, stars);
+				// the stars won fill the daily star chest
+				player.getSingleChestController().addValue(ChestSequenceQuality.dailyChest, stars);
 
 				if (player.Tournament.IsJoininedTournament) {
 					int bonus = player.Tournament.GetWinStreakCrownsBonus(stars);

@@ -303,6 +303,8 @@ public class BattleTests
             rival.claimQuestCrowns(90);
             boot(game);
             int crowns = me().getPlayerInfo().getCrowns(), gold = me().getResourceManager().getCurrentValue(EResource.GOLD);
+            EvtaDor.Chests.QualityChest daily = me().getSingleChestController().getQualityChest(ChestSequenceQuality.dailyChest);
+            int chestStars = daily.getValue();
             Assert.Equal(5, me().getEnergySystem().getCurrent());
 
             GUIManager gui = SingletonMono<GUIManager>.Instance;
@@ -336,7 +338,8 @@ public class BattleTests
             if (opponent.getPlayerInfo().getPlayerID() == rival.uid)
                 Assert.Equal(3, stars);   // the rival's two buildings fall
 
-            // The crowns that the stakes give for those stars, the loot and the league's bonus for them
+            // The stars fill the daily star chest; the crowns that the stakes give for them, the loot and the league's bonus
+            Assert.Equal(System.Math.Min(chestStars + stars, EvtaDor.Chests.ChestsController.TRIGGER_VALUE), daily.getValue());
             Assert.Equal(stars > 0, info.getAtkCrownsDiff() > 0);
             Assert.Equal(crowns + info.getAtkCrownsDiff(), me().getPlayerInfo().getCrowns());
             LeaguesModel league = BaseModel<LeaguesModel>.getByTID(me().getPlayerInfo().getLeague(), me().getPlayerInfo().getLeagueLevel());
