@@ -38,8 +38,7 @@ public class BattleTests
     // Boots a player who has played the tutorial (its end is kept on the device).
     static void boot(TestGame game)
     {
-        Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-        Assert.True(game.boot());
+        Assert.True(game.bootPastTheTutorial());
         Assert.False(GameInfo.Instance.playingTutorial);
     }
 

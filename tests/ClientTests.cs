@@ -25,9 +25,9 @@ public class ClientTests : IDisposable
     public ClientTests()
     {
         EngineLoop.Reset();
-        // the game's plain singletons (players, managers) start empty, as after a reload; its message dispatcher (a scene
-        // object, which the energy's recharge timer uses) has started
-        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+        // the game's plain singletons start empty, as after a reload; its message dispatcher (a scene object, which the
+        // energy's recharge timer uses) has started
+        TestGame.resetPlainSingletons();
         MessageDispatcher dispatcher = SingletonMono<MessageDispatcher>.Instance;
         EngineLoop.Step();
         server.Log = line => { lock (requests) requests.Add(line); };

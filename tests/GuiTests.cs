@@ -426,8 +426,7 @@ public class GuiTests
     // A player past the tutorial (kept on the device) starts in the village.
     static GUIManager bootToVillage(TestGame game)
     {
-        Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-        Assert.True(game.boot());
+        Assert.True(game.bootPastTheTutorial());
         return readyGUI();
     }
 

@@ -18,8 +18,7 @@ public class MapEditorTests
         using (TestGame game = new TestGame())
         {
             game.server.Log = line => { lock (served) served.Add(line); };
-            Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-            Assert.True(game.boot());
+            Assert.True(game.bootPastTheTutorial());
             Assert.True(TestGame.runUntil(() => GUIManager.Instance._dialogManager.hasDialog(GUIManager.EDialogs.ShopDialog)));
             TestGame.frames(10);
             Player player = DataPersistent.Instance.getMainPlayer();

@@ -19,8 +19,7 @@ public class SocialTests
     // A player past the tutorial (its end kept on the device) starts in the village.
     static void boot(TestGame game)
     {
-        Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-        Assert.True(game.boot());
+        Assert.True(game.bootPastTheTutorial());
     }
 
     static T page<T>(GUIManager.EDialogs type) where T : GUIDialogContent

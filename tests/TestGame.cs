@@ -24,10 +24,15 @@ public sealed class TestGame : IDisposable
     public TestGame()
     {
         EngineLoop.Reset();
-        // the game's plain singletons (players, managers, saved values) start empty, as after a reload
-        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+        resetPlainSingletons();
         Application.persistentDataPath = dataDir;
         Prot2D.Game.Client.GameClient.setCredentials(null, null);
+    }
+
+    // The game's plain singletons (players, managers, saved values) start empty, as after a reload.
+    public static void resetPlainSingletons()
+    {
+        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
     }
 
     public void Dispose()
@@ -41,6 +46,13 @@ public sealed class TestGame : IDisposable
     {
         Program.start();
         return runStartFlow();
+    }
+
+    // The same for a player past the tutorial (its end kept on the device): the start goes to the village.
+    public bool bootPastTheTutorial()
+    {
+        Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
+        return boot();
     }
 
     // Answers come from a real server: frames run until the start flow has ended, a minute at most.

@@ -24,7 +24,6 @@ public class TutorialAndInputTests
     {
         using (TestGame game = new TestGame())
         {
-            resetPlainSingletons();
             Assert.True(game.boot());
             TutorialManager tutorial = SingletonMono<TutorialManager>.Instance;
             Assert.True(SingletonMono<GameInfo>.Instance.playingTutorial);
@@ -87,19 +86,6 @@ public class TutorialAndInputTests
         TestGame.frames(3);
     }
 
-    // The plain managers of an earlier game in this process go, as on a reload.
-    static void resetPlainSingletons()
-    {
-        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
-    }
-
-    // A player past the tutorial (kept on the device).
-    static void pastTheTutorial()
-    {
-        resetPlainSingletons();
-        Singleton<SaveSys>.Instance.setString(CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-    }
-
     //--- camera and touch
 
     // A finger dragged over the village moves the camera the other way, by as much of the map as the finger went over;
@@ -109,8 +95,7 @@ public class TutorialAndInputTests
     {
         using (TestGame game = new TestGame())
         {
-            pastTheTutorial();
-            Assert.True(game.boot());
+            Assert.True(game.bootPastTheTutorial());
             Camera camera = Camera.main;
             Vector3 start = camera.transform.position;
             float size = camera.orthographicSize;
@@ -138,8 +123,7 @@ public class TutorialAndInputTests
     {
         using (TestGame game = new TestGame())
         {
-            pastTheTutorial();
-            Assert.True(game.boot());
+            Assert.True(game.bootPastTheTutorial());
             Building cannon = SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_CANNON);
             TouchOnBattleMapEntity touch = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity();
 
@@ -178,8 +162,7 @@ public class TutorialAndInputTests
             {
                 double now = Math.Floor(realClock());
                 game.server.Clock = () => now;
-                pastTheTutorial();
-                Assert.True(game.boot());
+                Assert.True(game.bootPastTheTutorial());
                 string uid = Client.GameClient.getID();
 
                 // the raider asks for opponents (skipping those already seen) until this village comes up

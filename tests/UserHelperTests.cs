@@ -51,9 +51,8 @@ public class UserHelperTests
     {
         using (TestGame game = new TestGame())
         {
-            Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
             Singleton<SaveSys>.Instance.setString("CHEST_COLLECTED", "1", SaveSys.Mode.Local);
-            Assert.True(game.boot());
+            Assert.True(game.bootPastTheTutorial());
             BothGUIManager both = BothGUIManager.Instance;
             ResearchLab lab = (ResearchLab)EntityManager.Instance.getEntityFromID(RESEARCH_LAB);
             Assert.True(TestGame.runUntil(() => guide<UHResearchTut>() != null));

@@ -343,11 +343,7 @@ public class VillageBuildTests
         public Village()
         {
             game.server.Log = line => { lock (serverLog) serverLog.Add(line); };
-            // the plain managers of an earlier game in this process go, as on a reload
-            typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
-            // a player past the tutorial
-            Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-            Assert.True(game.boot());
+            Assert.True(game.bootPastTheTutorial());
             Assert.True(TestGame.runUntil(() => GUIManager.Instance._dialogManager.hasDialog(GUIManager.EDialogs.ShopDialog)
                 && GUIManager.Instance._dialogManager.hasDialog(GUIManager.EDialogs.UpgradeDataDialog)
                 && GUIManager.Instance._dialogManager.hasDialog(GUIManager.EDialogs.RepairDialog)));

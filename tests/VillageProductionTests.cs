@@ -18,11 +18,7 @@ public class VillageProductionTests
     {
         TestGame game = new TestGame();
         game.server.Log = line => served.Enqueue(line);
-        // the plain managers of an earlier game in this process go, as on a reload
-        typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, null);
-        // a player past the tutorial
-        Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-        Assert.True(game.boot());
+        Assert.True(game.bootPastTheTutorial());
         // the dialog pages register over the first frames
         Assert.True(TestGame.runUntil(() => GUIManager.Instance._dialogManager.hasDialog(GUIManager.EDialogs.AttackStationDialog)
             && GUIManager.Instance._dialogManager.hasDialog(GUIManager.EDialogs.ResearchLabDialog)
