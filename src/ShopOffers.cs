@@ -370,6 +370,11 @@ public class ShopOffers
 
 	private void onBattleMapLoaded(GameScene newScene)
 	{
+		if(newScene.isVillage())
+		{
+			checkForNewOffer();
+			checkIfShowDialog();
+		}
 	}
 
 	private void checkIfShowDialog()

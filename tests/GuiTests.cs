@@ -156,6 +156,51 @@ public class GuiTests
         }
     }
 
+    // Back home at zero attack energy a special offer starts (sent to the server); its pop-up opens at a village load once
+    // its interval (an hour) has gone by, and its buy goes to the store, which answers unpaid.
+    [Fact]
+    public void atZeroEnergyASpecialOfferStartsItsPopUpOpensAnHourLaterAndItsBuyAnswersUnpaid()
+    {
+        using (TestGame game = new TestGame())
+        {
+            Func<double> realClock = game.server.Clock;
+            try
+            {
+                List<string> served = serverLog(game);
+                GUIManager gm = bootToVillage(game);
+                GlobalTimePlanner clock = SingletonMono<GlobalTimePlanner>.Instance;
+                game.server.Clock = () => clock.nowSec();
+                EnergySystem energy = DataPersistent.Instance.getMainPlayer().getEnergySystem();
+                for (int spent = 1; spent <= 5; spent++)
+                {
+                    energy.spentEnergy();
+                    Assert.True(TestGame.runUntil(() => energy.bDataReceived));
+                }
+                goHome();
+                Assert.Equal(TID.TID_GEMS_PACK_1_OFFER, ShopOffers.TID_OFFER_SHOWING);
+                Assert.True(TestGame.runUntil(() => count(served, "POST /cmd/OfferEvent -> 200") == 1));
+                Assert.False(gm.getGUIDialogContent(GUIManager.EDialogs.OfferDialog).gameObject.activeSelf);
+
+                clock.startWithServerTimeSec(clock.nowSec() + 3600);
+                goHome();
+                GUIOffersDialog offer = gm.getGUIDialogContent<GUIOffersDialog>(GUIManager.EDialogs.OfferDialog);
+                Assert.True(offer.gameObject.activeSelf);
+                Assert.Equal("160 gems", text(offer, "Top/Right/Packages/Gems/GemsText"));
+
+                ResourceManager resources = DataPersistent.Instance.getMainPlayer().getResourceManager();
+                int gems = resources.getCurrentValue(EResource.GEMS);
+                offer.clickInBuy();
+                TestGame.frames(20);
+                Assert.Equal(gems, resources.getCurrentValue(EResource.GEMS));
+                Assert.Contains("The purchase did not go through.", alertMessages(gm));
+            }
+            finally
+            {
+                game.server.Clock = realClock;
+            }
+        }
+    }
+
     //---------------------------------------------------------------------------------------------
     // 26. Battle log and defense alerts
 
@@ -437,6 +482,14 @@ public class GuiTests
         Assert.True(TestGame.runUntil(() => gm.getGUIDialogContent(GUIManager.EDialogs.ConfigDialog) != null));
         TestGame.frames(30);
         return gm;
+    }
+
+    // The home button: the player's village loads again.
+    static void goHome()
+    {
+        SingletonMono<SceneManager>.Instance.clickInGoHome();
+        Assert.True(TestGame.runUntil(() => !SingletonMono<SceneManager>.Instance.isLoadingScene() && SingletonMono<SceneManager>.Instance.isVillage(), 20));
+        TestGame.frames(30);
     }
 
     static List<Building> village()

@@ -1,7 +1,9 @@
 // Stand-in for the billing plugin's manager vg_IAPManagers and its events (namespace EvtaDor.IAP). No store can be
-// reached here: the catalog is empty, getProductByID finds nothing, and every purchase answers on the next frame
-// through onFailPurchase (never onPurchase): nothing is ever paid for.
+// reached here: the store's catalog is the game's own package table (StreamingAssets/csv/billing_packages.csv, each
+// BillingPackageID at its USD price), and every purchase answers on the next frame through onFailPurchase (never
+// onPurchase): nothing is ever paid for.
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
@@ -49,6 +51,7 @@ namespace EvtaDor.IAP
 
         readonly IStoreController store = new EmptyStore();
         readonly Queue<string> pendingPurchases = new Queue<string>();
+        Dictionary<string, IAPProduct> catalog;
 
         /// <summary>The manager in the scene, or a new object holding one.</summary>
         public static vg_IAPManagers Instance
@@ -70,11 +73,34 @@ namespace EvtaDor.IAP
             return store;
         }
 
-        /// <summary>The product with that store id, or null when the store does not sell it: with no store reached,
-        /// it sells nothing.</summary>
+        /// <summary>The product with that store id and its price, or null when the catalog does not hold it.</summary>
         public IAPProduct getProductByID(string id)
         {
-            return null;
+            if (catalog == null)
+                catalog = readCatalog();
+            IAPProduct product;
+            return id != null && catalog.TryGetValue(id, out product) ? product : null;
+        }
+
+        /// <summary>The package table's rows (a header, a type row, then one package a row): store id and USD price.</summary>
+        static Dictionary<string, IAPProduct> readCatalog()
+        {
+            Dictionary<string, IAPProduct> products = new Dictionary<string, IAPProduct>();
+            string file = Path.Combine(Application.streamingAssetsPath, "csv", "billing_packages.csv");
+            if (!File.Exists(file))
+                return products;
+            string[] lines = File.ReadAllLines(file);
+            List<string> header = new List<string>(lines.Length > 0 ? lines[0].Split(',') : new string[0]);
+            int idColumn = header.IndexOf("BillingPackageID"), priceColumn = header.IndexOf("USD");
+            for (int i = 2; idColumn >= 0 && priceColumn >= 0 && i < lines.Length; i++)
+            {
+                string[] cells = lines[i].Split(',');
+                decimal price;
+                if (cells.Length > System.Math.Max(idColumn, priceColumn) && cells[idColumn] != ""
+                    && decimal.TryParse(cells[priceColumn], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out price))
+                    products[cells[idColumn]] = new IAPProduct { localizedPrice = price, isoCurrencyCode = "USD" };
+            }
+            return products;
         }
 
         /// <summary>Asks the store to sell the product; the answer comes through onFailPurchase on the next frame.</summary>
