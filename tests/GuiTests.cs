@@ -74,6 +74,12 @@ public class GuiTests
             Assert.Equal(townHall.buildingModel.getDescription(), text(info, "Bot/Description"));
             close(gm);
 
+            // the attack station trains at normal speed: no change of the training time
+            Building station = village().Find(b => b.buildingModel.TID == TID.TID_BUILDING_ATTACK_STATION);
+            info = open<GUIInfoDataDialog>(gm, GUIManager.EDialogs.InfoDataDialog, station.buildingModel, station);
+            Assert.Equal("0%", infoRows(info)["Training time change"]);
+            close(gm);
+
             UnitModel archer = BaseModel<UnitModel>.getByTID(TID.TID_ARCHER, 1);
             info = open<GUIInfoDataDialog>(gm, GUIManager.EDialogs.InfoDataDialog, archer);
             rows = infoRows(info);
