@@ -140,6 +140,7 @@ public class VillageBuildTests
             int xp = v.current(EResource.EXPERIENCE);
 
             v.press(v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.UPGRADE).GetComponent<Button>());
+            Assert.Equal("Upgrade the selected walls for 1000 Gold?", v.confirmation().transform.Find("Dialog/Content/Text/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
             v.acceptConfirmation();
 
             Assert.True(walls.TrueForAll(w => w.buildingModel.Level == 2));
