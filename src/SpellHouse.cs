@@ -268,6 +268,7 @@ public class SpellHouse : Building
         Singleton<DataPersistent>.Instance.getMainPlayer().getManaSys().addMana(ca2);
         Client.sendCmd(CMD.FinishNowTrainMana, this, getID().ToString());
         Locator.getEffectSys().playEffect("ManaTrainingFinished", null, false);
+        SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
         _invokeId = -1;
     }
 
