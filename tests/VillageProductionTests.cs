@@ -225,6 +225,11 @@ public class VillageProductionTests
             Assert.Equal(15, resources().getCurrentValue(EResource.MANA));
             Assert.True(resources().getCurrentValue(EResource.GEMS) < gems);
             Assert.True(TestGame.runUntil(() => answered("FinishNowTrainMana")));
+
+            // mana spent afterwards is made again at the same pace
+            resources().modifyCurrentValue(EResource.MANA, -6, null);
+            fastForward(2 * house.buildingModel.ManaTrainingTime + 1);
+            Assert.Equal(9 + 2, resources().getCurrentValue(EResource.MANA));
         }
     }
 
@@ -327,6 +332,38 @@ public class VillageProductionTests
 
             Assert.Equal(TID.TID_SHAMAN, heroes.getHeroByPos(0));
             Assert.True(TestGame.runUntil(() => answered("SetHero")));
+        }
+    }
+
+    // On the army camp's troops tab a unit dragged onto the camp becomes the unit it holds.
+    [Fact]
+    public void aUnitDraggedOntoTheArmyCampOnItsTroopsTabBecomesTheCampsUnit()
+    {
+        using (TestGame game = start())
+        {
+            DefenseArmy camp = entity<DefenseArmy>(ARMY_CAMP);
+            Assert.Equal(TID.TID_ARCHER, camp.getUnitModel().TID);
+
+            pressButton(camp, GUIBuildingButtonsManager.TYPE_BUTTON.BARRACK_TROOPS);
+            GUIAttackSummaryDialog summary = page<GUIAttackSummaryDialog>(GUIManager.EDialogs.AttackSummaryDialog);
+            Assert.Equal((int)GUIAttackSummaryDialog.SummaryTab.Troops, summary.menu.Selected);
+            GUIEquipLayout layout = summary.GetComponentInChildren<GUIEquipUnitsContent>().GetComponent<GUIEquipLayout>();
+            DragInAttackInfoElment campSlot = layout.EquippedTransform.GetChild(0).GetComponent<DragInAttackInfoElment>();
+            DragOutAttackInfoElment footman = null;
+            foreach (Transform row in new[] { layout.Row1Transform, layout.Row2Transform })
+                foreach (Transform choice in row)
+                    if (choice.GetComponent<AttackInfoElementChoice>().Model.getTID() == TID.TID_FOOTMAN)
+                        footman = choice.GetComponent<DragOutAttackInfoElment>();
+
+            PointerEventData data = new PointerEventData(null) { pointerDrag = footman.gameObject };
+            footman.OnBeginDrag(data);
+            campSlot.OnPointerEnter(data);
+            campSlot.OnDrop(data);
+            footman.OnEndDrag(data);
+            TestGame.frames(2);
+
+            Assert.Equal(TID.TID_FOOTMAN, camp.getUnitModel().TID);
+            Assert.True(TestGame.runUntil(() => answered("ChangeDefenseArmyTid")));
         }
     }
 
