@@ -160,7 +160,7 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
         }
 
         _barHelper.update();
-        return Mathf.Max(0f, _barHelper.getRemainingTime());
+        return _barHelper == null ? 0f : Mathf.Max(0f, _barHelper.getRemainingTime());
     }
 
     /// <summary>

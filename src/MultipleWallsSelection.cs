@@ -187,7 +187,7 @@ public class MultipleWallsSelection
         checkWallsAnd(expandSelection);
 
         _lastCorrectPos = new List<Point>();
-        for (int i = _wallsSelected.Count - 1; i >= 0; i--)
+        for (int i = 0; i < _wallsSelected.Count; i++)
         {
             _wallsSelected[i].getController().setSelected(true, 0f);
             _lastCorrectPos.Add(_wallsSelected[i].getCell());

@@ -87,6 +87,27 @@ public class VillageBuildTests
         }
     }
 
+    // The upgrade's time runs out while its finish-now button shows (the button reads the price every second)
+    [Fact]
+    public void anUpgradeEndingWhileItsFinishNowButtonShowsLevelsTheBuildingUpWithoutAnError()
+    {
+        using (Village v = new Village())
+        {
+            Building cannon = v.building(TID.TID_BUILDING_CANNON);
+            v.upgrade(cannon);
+            Assert.True(TestGame.runUntil(() => v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.FINISH_NOW) != null, 3));
+            List<string> errors = new List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message + stack); };
+            Application.logMessageReceived += log;
+            // in frames of 0.6875 s the building's timer ticks every other frame: the time runs out between two ticks
+            try { v.runClock(0.6875f, () => !cannon.getController().isUpgrading()); }
+            finally { Application.logMessageReceived -= log; }
+
+            Assert.Equal(2, cannon.buildingModel.Level);
+            Assert.Empty(errors);
+        }
+    }
+
     [Fact]
     public void aCancelledUpgradeGivesTheCostAndTheBuilderBack()
     {
@@ -119,13 +140,16 @@ public class VillageBuildTests
         return walls;
     }
 
-    // A tap on the middle wall, then "expand" until the row is selected
-    static MultipleWallsSelection selectRow(Village v, List<Building> walls)
+    // A tap on a wall (the middle one), then "expand" until the row is selected
+    static MultipleWallsSelection selectRow(Village v, List<Building> walls, int tapped = 2)
     {
-        v.select(walls[2]);
-        v.press(v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.EXPAND_WALL_SELECTION).GetComponent<Button>());
-        v.press(v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.EXPAND_WALL_SELECTION).GetComponent<Button>());
-        MultipleWallsSelection selection = TouchController.Instance.getTouchOnBattleMapEntity().getWallsSelection();
+        v.select(walls[tapped]);
+        MultipleWallsSelection selection = null;
+        do
+        {
+            v.press(v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.EXPAND_WALL_SELECTION).GetComponent<Button>());
+            selection = TouchController.Instance.getTouchOnBattleMapEntity().getWallsSelection();
+        } while (selection.getWallsSelected().Count < 5 && selection.hasNeighboursUnselected());
         Assert.Equal(5, selection.getWallsSelected().Count);
         return selection;
     }
@@ -168,6 +192,27 @@ public class VillageBuildTests
             }
             Assert.Null(TouchController.Instance.getTouchOnBattleMapEntity().getBuildingSelect());
             Assert.True(v.waitFor("MoveBuilding"));
+        }
+    }
+
+    // Turned around its end wall the row would stand on the research lab: let go, each wall goes back to its place
+    [Fact]
+    public void aRowOfWallsThatCannotTurnThereGoesBackWallForWall()
+    {
+        using (Village v = new Village())
+        {
+            List<Building> walls = wallRow(v);
+            List<Point> from = walls.ConvertAll(w => w.cell);
+            selectRow(v, walls, 0);
+
+            v.press(v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.ROTATE_WALL_SELECTION).GetComponent<Button>());
+            Assert.False(walls[0].getController().canBuild());
+            v.tapGround(new Point(140, 60));
+
+            for (int i = 0; i < walls.Count; i++)
+            {
+                Assert.Equal(from[i], walls[i].cell);
+            }
         }
     }
 
@@ -420,6 +465,15 @@ public class VillageBuildTests
         public Button constructionButton(string name)
         {
             return GUIManager.Instance._sharedConstruction.transform.Find(name).GetComponent<Button>();
+        }
+
+        // Runs the game's clock in frames of that many seconds until done
+        public void runClock(float seconds, Func<bool> done)
+        {
+            float frame = EngineLoop.deltaTime;
+            EngineLoop.deltaTime = seconds;
+            try { Assert.True(TestGame.runUntil(done, 60)); }
+            finally { EngineLoop.deltaTime = frame; }
         }
 
         public Vector2 screenPoint(BattleMapGameEntity entity)
