@@ -477,7 +477,7 @@ public class BattleTests
                 && battle().getBattleState() == BattleController.BattleState.PreBattle, 30));
             Player scouted = DataPersistent.Instance.getDefender();
             Assert.NotSame(me(), scouted);
-            Assert.Equal(17, scouted.getEntitties().getBuildings().Count);
+            Assert.Equal(18, scouted.getEntitties().getBuildings().Count);
             TestGame.frames(120);
             Assert.False(battle().isBattleStarted());
             Assert.Equal(BattleController.BattleState.PreBattle, battle().getBattleState());
@@ -488,7 +488,7 @@ public class BattleTests
 
             SingletonMono<AttackGUIManager>.Instance.goHome();
             Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage()
-                && DataPersistent.Instance.getMainPlayer().getEntitties().getBuildings().Count == 17, 30));
+                && DataPersistent.Instance.getMainPlayer().getEntitties().getBuildings().Count == 18, 30));
         }
     }
 

@@ -28,7 +28,7 @@ public class BootTests
     {
         Player player = DataPersistent.Instance.getMainPlayer();
         List<Building> buildings = player.getEntitties().getBuildings();
-        Assert.Equal(17, buildings.Count);
+        Assert.Equal(18, buildings.Count);
         Assert.Equal(2, buildings.Find(b => b.buildingModel.TID == TID.TID_BUILDING_TOWN_HALL).buildingModel.Level);
         Assert.Equal(5, buildings.FindAll(b => b.buildingModel.TID == TID.TID_BUILDING_WALL).Count);
         Assert.Equal(500, player.getResourceManager().getCurrentValue(EResource.GEMS));

@@ -193,7 +193,7 @@ public class TutorialAndInputTests
                 now += 10;
                 Assert.True(TestGame.runUntil(() => GameObject.Find("StartGameFlow") == null, 60));
                 Assert.True(SingletonMono<SceneManager>.Instance.getCurScene().isVillage());
-                Assert.Equal(17, Singleton<DataPersistent>.Instance.getMainPlayer().getEntitties().getBuildings().Count);
+                Assert.Equal(18, Singleton<DataPersistent>.Instance.getMainPlayer().getEntitties().getBuildings().Count);
             }
             finally
             {
