@@ -168,7 +168,7 @@ public class AffectPropertiesApplier
             {
                 aps.delayApplied = true;
                 aps.handler = SingletonMono<MessageDispatcher>.Instance.DispatchMsg(a, 0, baseOwner.getID(), MessageType.Msg_AffectProperties, aps, true, true);
-                affectPropMemory[aps.apModel.Name] = aps;
+                affectPropMemory[aps.apModel.getNameKey()] = aps;
                 return;
             }
             aps.curCount--;

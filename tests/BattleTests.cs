@@ -152,6 +152,12 @@ public class BattleTests
             Assert.Equal(gold + 990, me().getResourceManager().getCurrentValue(EResource.GOLD));
             Assert.True(TestGame.runUntil(() => sent(requests, "BanditCampaign") && sent(requests, "EndBattle")));
             game.server.Log = null;
+
+            // Home from the end dialog (the earthquake's effect cleared with the map): the village loads, its clock goes on
+            double now = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
+            hud("EndDialog").GetComponent<EndDialog>().clickInHome();
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 17, 30));
+            Assert.True(SingletonMono<GlobalTimePlanner>.Instance.nowSec() >= now);
         }
     }
 
@@ -275,10 +281,12 @@ public class BattleTests
             Assert.True(TestGame.runUntil(() => GameObject.Find("ReplayObjects/AttackGUI/EndDialog") != null, 3));
             Assert.True(GameObject.Find("ReplayObjects/AttackGUI/EndDialog/Dialog/Buttons/ReplayButton").activeSelf);
 
-            // A replay changes nothing: no battle result is sent
+            // A replay changes nothing: no battle result is sent; home goes back to the village
             Assert.Equal(0, me().getBanditCampaign().getStars());
             Assert.False(sent(requests, "EndBattle"));
             game.server.Log = null;
+            GameObject.Find("ReplayObjects/AttackGUI/EndDialog").GetComponent<EndDialog>().clickInHome();
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 17, 30));
         }
     }
 

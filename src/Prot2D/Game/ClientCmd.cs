@@ -416,6 +416,13 @@ namespace Prot2D.Game
 
         protected void onRequestCompleteHandlerForGetPlayerGameState(Response response)
         {
+            if (cmdID == CMD.GetPlayerGameState && response.Succeeded)
+            {
+                // the file stands for the server's answer, which carries the server's time
+                JSONNode gameState = JSONNode.Parse(response.Result);
+                gameState["meta"]["s"].AsDouble = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
+                response.Result = gameState.ToString();
+            }
             setResponseWWW(response);
             onCmdComplete();
         }
