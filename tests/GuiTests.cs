@@ -391,7 +391,7 @@ public class GuiTests
                 GUIPromotionDialog promotion = (GUIPromotionDialog)SingletonMono<BothGUIManager>.Instance.getOtherGUIByName("PromotionDialogOLD");
                 Assert.True(TestGame.runUntil(() => promotion.isVisible()));
                 Assert.Equal("Promoted!", text(promotion, "Dialog/Content/ComplexScreen/HeaderText"));
-                Assert.Equal("Wood League", text(promotion, "Dialog/Content/ComplexScreen/LeagueNameText"));
+                Assert.Equal("Wood League II", text(promotion, "Dialog/Content/ComplexScreen/LeagueNameText"));
                 Assert.Equal(player.getLeagues().getCurrent().BronzeBountyRewardGoldFood.ToString(), text(promotion, "Dialog/Content/ComplexScreen/BattleBonus/Gold/AmountText"));
                 GUIAlertBattleLog alert = gm.getGUIDialogContent<GUIAlertBattleLog>(GUIManager.EDialogs.AlertBattleLogDialog);
                 Assert.False(alert.gameObject.activeSelf);

@@ -194,6 +194,12 @@ public class SocialTests
             int band = Array.IndexOf(bands, HonorPayoutModel.getHonorPayout(place));
             for (int i = 0; i < bands.Length; i++)
                 Assert.Equal(i == band ? Color.gray : Color.white, list.GetChild(i).Find("BG").GetComponent<Image>().color);
+
+            // The leagues dialog: a row a league level, with its name and the crowns it needs
+            Transform leagues = page<GUILeaguesDialog>(GUIManager.EDialogs.LeagueDialog).transform.Find("Bot/Scroll/UIList");
+            Assert.Equal(3, leagues.childCount);
+            Assert.Equal("Wood League III", leagues.GetChild(2).Find("Name").GetComponent<TMPro.TextMeshProUGUI>().text);
+            Assert.Equal("200", leagues.GetChild(2).Find("CrownAmount").GetComponent<TMPro.TextMeshProUGUI>().text);
         }
     }
 
