@@ -59,8 +59,8 @@ public class Leagues
         int lastCrowns = p.getPlayerInfo().getCrowns();
 
         curLeague = BaseModel<LeaguesModel>.getByTID(p.getPlayerInfo().getLeague(), p.getPlayerInfo().getLeagueLevel());
-        leagueAfterBattle = null;
-        state = LeagueState.equal;
+        leagueAfterBattle = getLeagueByCrowns(crownsAfterBattle);
+        state = compareLeagues(curLeague, leagueAfterBattle);
     }
     public void updateState()
     {
