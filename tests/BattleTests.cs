@@ -156,7 +156,7 @@ public class BattleTests
             // Home from the end dialog (the earthquake's effect cleared with the map): the village loads, its clock goes on
             double now = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
             hud("EndDialog").GetComponent<EndDialog>().clickInHome();
-            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 17, 30));
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 18, 30));
             Assert.True(SingletonMono<GlobalTimePlanner>.Instance.nowSec() >= now);
         }
     }
@@ -286,7 +286,7 @@ public class BattleTests
             Assert.False(sent(requests, "EndBattle"));
             game.server.Log = null;
             GameObject.Find("ReplayObjects/AttackGUI/EndDialog").GetComponent<EndDialog>().clickInHome();
-            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 17, 30));
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 18, 30));
         }
     }
 
