@@ -170,7 +170,7 @@ namespace UnityEngine
         internal static void Fill(Component c)
         {
             if (c is Transform || Cloner.IsEngineType(c.GetType())) return;
-            bool deepEnough = Depth(c.go.tr) >= 10;
+            bool deepEnough = Depth(c.go.tr) >= 12;
             foreach (FieldInfo f in Cloner.SerializedFields(c.GetType()))
             {
                 if (Cloner.IsEngineType(f.DeclaringType) || f.GetValue(c) != null) continue;
