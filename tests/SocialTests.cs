@@ -180,6 +180,17 @@ public class SocialTests
             Assert.Equal("Rival", rows.GetChild(rivalPlace - 1).GetComponent<GUIRankPlayerInfo>()._playerName.text);
             Assert.True(rivalPlace < place);
 
+            // Top clans: the first clan's row with its badge, honor payouts, members and crowns
+            rival.cmd("CreateClan", rival.uid, rival.name, "0", "0", "1", "Rival Clan", "", "0", "0", "RIV", "1", "1", "2", "0");
+            JSONNode first = rival.get("/leaderboard/clans?n=1")["clans"][0];
+            rank.clickTopClanTab();
+            Transform clanRow = rank.transform.Find("Content/TabTopClans/Bot/Scroll").GetComponent<ScrollRect>().content.GetChild(0);
+            Assert.True(TestGame.runUntil(() => rowText(clanRow, "Position") == "1."));
+            Assert.EndsWith(first["cn"].Value, clanRow.Find("Clan").GetComponent<GUIClanBadge>()._clanNameText.text);
+            Assert.Equal(HonorPayoutModel.getHonorPayout(1).ClanHonorPayout.ToString(), rowText(clanRow, "HonorAmount1"));
+            Assert.Equal(first["m"].Value + "/" + BaseModel<GlobalsModel>.FindByName("CLAN_MAX_MEMBERS").NumberValue, rowText(clanRow, "MembersAmount"));
+            Assert.Equal(first["ccr"].Value, rowText(clanRow, "RankAmount"));
+
             // My league: the player's crowns
             rank.clickMyLeague();
             Assert.Equal(mainPlayer().getPlayerInfo().getCrowns().ToString(), rank.transform.Find("Content/TabMyLeague/Top/CurrentCrowns/CrownText").GetComponent<TMPro.TextMeshProUGUI>().text);
@@ -600,6 +611,9 @@ public class SocialTests
         log["bi"]["s"] = "2";
         log["ai"]["pi"]["tl"] = "2";
         log["dgs"]["pi"]["tl"] = "2";
+        // the players' leagues, as the shipped replays carry them
+        log["ai"]["pi"]["league"] = log["dgs"]["pi"]["league"] = "409001";
+        log["ai"]["pi"]["leaguelevel"] = log["dgs"]["pi"]["leaguelevel"] = "2";
         // one archer deployed: command, tid, level, cell x, cell y, army camp level, frame
         log["bi"]["sq"] = JSON.Parse("[\"1\",\"90000\",\"1\",\"10\",\"10\",\"1\",\"5\"]");
         JSONArray ry = new JSONArray();
@@ -610,13 +624,13 @@ public class SocialTests
         return file;
     }
 
-    // The full chat's row that shows the message with that text
-    static GUIChatFullMessage chatRow(GUIChat chat, string text)
+    // The full chat's row that shows the message that matches
+    static GUIChatFullMessage chatRow(GUIChat chat, Predicate<ChatMessageInfo> shows)
     {
         for (int i = 0; i < chat._chatFullScroll.content.childCount; i++)
         {
             GUIChatFullMessage row = chat._chatFullScroll.content.GetChild(i).GetComponent<GUIChatFullMessage>();
-            if (row.gameObject.activeSelf && row.getMessage() != null && row.getMessage().plainText == text)
+            if (row.gameObject.activeSelf && row.getMessage() != null && shows(row.getMessage()))
                 return row;
         }
         return null;
@@ -652,7 +666,7 @@ public class SocialTests
                 chat.clickInDownArrowButton();
                 chat.clickInHalfArea();
                 Assert.Equal(GUIChat.EChatStatus.OPEN_FULL, chat.getChatStatus());
-                GUIChatFullMessage row = chatRow(chat, "Hi Chief");
+                GUIChatFullMessage row = chatRow(chat, m => m.plainText == "Hi Chief");
                 Assert.NotNull(row);
                 Assert.Equal("Hi Chief", row.transform.Find("NormalMsg/RightSize/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
 
@@ -669,6 +683,10 @@ public class SocialTests
                 JSONNode shared = bard.waitFor("ChatMessage", m => m["type"].AsInt == (int)TID.TID_TYPE_CHAT_MSG_SHARE_REPLAY);
                 Assert.Equal("replay1", shared["payload"]["replayID"].Value);
                 Assert.Equal("Raider", shared["payload"]["enemy"]["playerName"].Value);
+                // the sharer's own row of it, in the full chat
+                chat.clickInHalfArea();
+                Assert.True(TestGame.runUntil(() => chatRow(chat, m => m.payLoad.replayID == "replay1") != null));
+                Assert.Equal("60%", chatRow(chat, m => m.payLoad.replayID == "replay1").transform.Find("Replay/Percentage").GetComponent<TMPro.TextMeshProUGUI>().text);
 
                 // Clan: joined from the clan shown in the chat, its messages go to its members only, both ways
                 Assert.True(TestGame.runUntil(() => !battleLog.getDialog().isVisible()));
