@@ -204,8 +204,18 @@ public class AttackGUIManager : SingletonMono<AttackGUIManager>
             return;
         }
         else {
-            _endDialog.updateData();
-            _endDialog.show(true);
+            // the crowns of the battle first; then the promotion, if the crowns changed the league, and the end dialog
+            GUIAfterBattleCrownsDialog crowns = getAfterBattleCrownDialog();
+            if (Singleton<DataPersistent>.Instance.getMainPlayer().getLeagues().hasAnyPromoteLeague())
+            {
+                crowns.OnHide += openPromotionDialogOnClose;
+                getPromotiondialog().onPressOk += openEndDialogOnClose;
+            }
+            else
+            {
+                crowns.OnHide += openEndDialogOnClose;
+            }
+            crowns.show(true);
         }
     }
 

@@ -129,6 +129,7 @@ public class GUIManager : SingletonMono<GUIManager>
 	private const float DELAY_VIEW_DETAILS = 0.3f;
 	private const int STALLED_FRAMES = 3;
 	private const string PROMOTION_DIALOG = "PromotionDialogOLD";
+	private const string AFTER_BATTLE_CROWNS_DIALOG = "GUIAfterBattleCrownsDialog";
 	private const string LEVEL_UP_DIALOG = "LevelUpDialog";
 	private const int ACHIEVEMENT_ROWS = 6;
 	private const int CLAN_ROWS = 10;
@@ -1881,6 +1882,13 @@ public class GUIManager : SingletonMono<GUIManager>
 		{
 			Transform dialogTransform = createChild(root, PROMOTION_DIALOG);
 			GUIPromotionDialog dialog = addComponent<GUIPromotionDialog>(dialogTransform);
+			dialogTransform.Find("Dialog/Content/OkButton").GetComponent<Button>().onClick.AddListener(dialog.clickInOk);
+		}
+
+		if(both.getOtherGUIByName(AFTER_BATTLE_CROWNS_DIALOG) == null && FindObjectOfType<GUIAfterBattleCrownsDialog>() == null)
+		{
+			Transform dialogTransform = createChild(root, AFTER_BATTLE_CROWNS_DIALOG);
+			GUIAfterBattleCrownsDialog dialog = addComponent<GUIAfterBattleCrownsDialog>(dialogTransform);
 			dialogTransform.Find("Dialog/Content/OkButton").GetComponent<Button>().onClick.AddListener(dialog.clickInOk);
 		}
 

@@ -92,6 +92,27 @@ public class BattleTests
 
     static GameObject hud(string path) { return GameObject.Find("AttackObjects/AttackGUI/" + path); }
 
+    // The multiplayer button of the attack dialog: an opponent is found and the battle waits for the first drag
+    static void attackAnOpponent()
+    {
+        GUIManager gui = SingletonMono<GUIManager>.Instance;
+        Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog) != null));
+        Assert.True(gui.openDialog(GUIManager.EDialogs.PreAttackDialog));
+        TestGame.frames(2);
+        gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform.Find("CampaignScene").GetComponent<CampaignScene>().clickInMultiplayer();
+        Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isAttack() && battle() != null
+            && battle().getBattleState() == BattleController.BattleState.PreBattle && attackBar() != null && attackBar().Buttons != null, 30));
+    }
+
+    // An attack's end shows its crowns first; their OK opens what comes next (the promotion, or the end dialog)
+    static GUIElement pressCrownsOk()
+    {
+        GUIElement crowns = SingletonMono<BothGUIManager>.Instance.getOtherGUIByName("GUIAfterBattleCrownsDialog");
+        Assert.True(TestGame.runUntil(() => crowns.isVisible(), 3));
+        crowns.transform.Find("Dialog/Content/OkButton").GetComponent<Button>().onClick.Invoke();
+        return crowns;
+    }
+
     //---------------------------------------------------------------------------------------------
     // 21. Attack a bandit-campaign node
 
@@ -142,6 +163,7 @@ public class BattleTests
             Assert.Equal("100%", hud("StarCounter").GetComponent<StarsCounter>().pcDestroyedText.text);
             for (int i = 1; i <= 3; i++)
                 Assert.True(hud("StarCounter/Stars/Star0" + i).activeSelf);
+            pressCrownsOk();
             Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
             Assert.Equal("100%", hud("EndDialog/Dialog/Percentage").GetComponent<TextMeshProUGUI>().text);
             Assert.Equal("990", hud("EndDialog/Dialog/Loot/Gold/Text").GetComponent<TextMeshProUGUI>().text);
@@ -192,6 +214,7 @@ public class BattleTests
             Assert.Equal(0.25f, info.getCurPercentageDestroyed());
             Assert.Equal(0, info.getCurStars());
             Assert.Equal(800, info.getReward(EResource.GOLD, BattleInfo.ETypeReward.cur));
+            pressCrownsOk();
             Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
             Assert.Equal("25%", hud("EndDialog/Dialog/Percentage").GetComponent<TextMeshProUGUI>().text);
 
@@ -314,13 +337,7 @@ public class BattleTests
             int chestStars = daily.getValue();
             Assert.Equal(5, me().getEnergySystem().getCurrent());
 
-            GUIManager gui = SingletonMono<GUIManager>.Instance;
-            Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog) != null));
-            Assert.True(gui.openDialog(GUIManager.EDialogs.PreAttackDialog));
-            TestGame.frames(2);
-            gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform.Find("CampaignScene").GetComponent<CampaignScene>().clickInMultiplayer();
-            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isAttack() && battle() != null
-                && battle().getBattleState() == BattleController.BattleState.PreBattle && attackBar() != null && attackBar().Buttons != null, 30));
+            attackAnOpponent();
             Assert.True(sent(requests, "GetAttackGameState"));
 
             // The base attacked is the one served
@@ -354,10 +371,39 @@ public class BattleTests
             Assert.Equal(bonus, info.getReward(EResource.GOLD, BattleInfo.ETypeReward.extra));
             Assert.Equal(gold + info.getReward(EResource.GOLD, BattleInfo.ETypeReward.cur) + bonus, me().getResourceManager().getCurrentValue(EResource.GOLD));
             Assert.True(TestGame.runUntil(() => sent(requests, "EndBattle")));
+            pressCrownsOk();
             Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
             Assert.Equal((info.getAtkCrownsDiff() > 0 ? "+" : "") + info.getAtkCrownsDiff(),
                 hud("EndDialog/Dialog/Crowns/Text").GetComponent<TextMeshProUGUI>().text);
             game.server.Log = null;
+        }
+    }
+
+    // 37. An attack lost at the lowest crowns of the player's league level: its crowns, then the demotion to the level
+    // below, then the end dialog.
+    [Fact]
+    public void anAttackLostUnderTheLeagueLevelsCrownsShowsTheDemotionBeforeTheEndDialog()
+    {
+        using (TestGame game = new TestGame())
+        {
+            boot(game);
+            me().getPlayerInfo().setCrowns(100);   // Wood League II starts at 100
+            attackAnOpponent();
+            drag(0, ARCHERS_CELL);
+            Assert.True(TestGame.runUntil(() => battle().isBattleStarted()));
+            SingletonMono<AttackGUIManager>.Instance.clickInEndBattleHUD();
+            Assert.True(TestGame.runUntil(() => battle().isBattleEnded()));
+            Assert.Equal(0, battle().getBattleInfo().getCurStars());
+            Assert.True(me().getPlayerInfo().getCrowns() < 100);
+
+            pressCrownsOk();
+            GUIElement promotion = SingletonMono<BothGUIManager>.Instance.getOtherGUIByName("PromotionDialogOLD");
+            Assert.True(TestGame.runUntil(() => promotion.isVisible(), 3));
+            Assert.Null(hud("EndDialog"));
+            Assert.Equal("Demoted", promotion.transform.Find("Dialog/Content/SimpleScreen/HeaderText").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Wood League I", promotion.transform.Find("Dialog/Content/SimpleScreen/LeagueNameText").GetComponent<TextMeshProUGUI>().text);
+            promotion.transform.Find("Dialog/Content/OkButton").GetComponent<Button>().onClick.Invoke();
+            Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
         }
     }
 
