@@ -5,7 +5,9 @@
  * The command follows the scene: a village, a scout or an attack asks GetPlayerGameState for that
  * player's game state, a replay asks GetReplay for the replay. The main player's village is asked for
  * by the player's own id ("" on the first load = the id of the credentials); a player with no game
- * state of his own (village or scout) starts from the main-player base ("main_player"). The id "0" of a
+ * state of his own (village or scout) starts from the main-player base ("main_player"), and so does the
+ * player's own village once the tutorial is played; while the new player plays the tutorial, the own
+ * village starts from the tutorial's village ("starting_tutorial"). The id "0" of a
  * scout or attack is the bandit camp chosen in the campaign (its npcs row's Name); the opponent that
  * FindOpponent found is attacked on the game state that came with it.
  *
@@ -21,6 +23,7 @@ using Warlanders.Networking;
 public class BattleMapRefresh
 {
     public const string MAIN_PLAYER_BASE = "main_player";
+    public const string STARTING_TUTORIAL_BASE = "starting_tutorial";
     public const string BANDIT_CAMP_ID = "0";
 
     public event Action<ClientAction> OnReqArrived;
@@ -89,10 +92,11 @@ public class BattleMapRefresh
             return;
         }
 
-        if ((scene.isVillage() || scene.isScout()) && action.notFound() && mapID != MAIN_PLAYER_BASE)
+        if ((scene.isVillage() || scene.isScout()) && action.notFound() && mapID != MAIN_PLAYER_BASE && mapID != STARTING_TUTORIAL_BASE)
         {
-            Debug.Log("BattleMapRefresh: no game state for player " + mapID + ", starting from the main-player base");
-            send(reqId, scene, MAIN_PLAYER_BASE);
+            string baseID = scene.isVillage() && SingletonMono<GameInfo>.Instance.playingTutorial ? STARTING_TUTORIAL_BASE : MAIN_PLAYER_BASE;
+            Debug.Log("BattleMapRefresh: no game state for player " + mapID + ", starting from the base " + baseID);
+            send(reqId, scene, baseID);
             return;
         }
 

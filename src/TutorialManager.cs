@@ -13,7 +13,8 @@
  * town hall level), and so is a building step whose building the tables do not have; the introduction
  * plays only when no goal is met yet.
  *
- * While it lives, GameInfo.playingTutorial is on. The manager also holds the tutorial GUI (background,
+ * While it lives, GameInfo.playingTutorial is on; its end is kept (CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, on the
+ * device and the server). The manager also holds the tutorial GUI (background,
  * text box, screen characters, arrows, hands, floating text, wave effect, cut scene, name dialog) under an
  * object named "Tutorial" with a child "GUI", and hides or shows named GUI objects for the steps.
  */
@@ -330,6 +331,7 @@ public class TutorialManager : SingletonMono<TutorialManager>
 		}
 
 		SingletonMono<GameInfo>.Instance.playingTutorial = false;
+		Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1", SaveSys.Mode.LocalAndServer);
 	}
 
 	//---------------------------------------------------------------

@@ -179,12 +179,15 @@ public static class Program
     }
 
     // The village scene's HUD pieces that the game finds by name (the tutorial shows them and points at them): the shop
-    // button, which opens the shop, and the experience badge with the player's level.
+    // button, which opens the shop, the attack button, which opens the PVE dialog (the bandit campaign, the multiplayer
+    // search), and the experience badge with the player's level.
     static void villageScene(GameObject objects)
     {
         GameObject hud = uiChild(objects, "VillageHUD");
         UnityEngine.UI.Button shopButton = uiChild(hud, "ShopButton").AddComponent<UnityEngine.UI.Button>();
         shopButton.onClick.AddListener(() => GUIManager.Instance.showShop(null));
+        UnityEngine.UI.Button attackButton = uiChild(hud, "AttackButton").AddComponent<UnityEngine.UI.Button>();
+        attackButton.onClick.AddListener(() => GUIManager.Instance.openDialog(GUIManager.EDialogs.PreAttackDialog));
         GameObject expCounter = uiChild(hud, "ExpCounter");
         uiChild(expCounter, "Text").AddComponent<TMPro.TextMeshProUGUI>();
         uiChild(expCounter, "ExpText").AddComponent<TMPro.TextMeshProUGUI>();

@@ -48,11 +48,15 @@ public sealed class TestGame : IDisposable
         return runStartFlow();
     }
 
-    // The same for a player past the tutorial (its end kept on the device): the start goes to the village.
+    // The same for a player past the tutorial (its end kept on the device): the start goes to the village. The end is
+    // kept on the server too, as the tutorial keeps it, so that the server holds the village this player has.
     public bool bootPastTheTutorial()
     {
         Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1");
-        return boot();
+        if (!boot()) return false;
+        bool kept = false;
+        Singleton<SaveSys>.Instance.setString(Prot2D.Loading.CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "1", SaveSys.Mode.LocalAndServer, ok => kept = ok);
+        return runUntil(() => kept);
     }
 
     // Answers come from a real server: frames run until the start flow has ended, a minute at most.

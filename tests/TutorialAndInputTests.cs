@@ -15,57 +15,94 @@ public class TutorialAndInputTests
 {
     //--- the tutorial
 
-    // A new account plays the tutorial on its village, from where the village is: the steps whose goal it meets already are
-    // passed (the gold mine, the town hall at level 2; the archer-tower step builds a tower the tables do not have), so it
-    // is led to build a second army camp through the shop, then to give its name (FinishTutorial to the server), and the
-    // closing words end it. The end is kept: the next start plays no tutorial.
+    // A new account plays every step of the tutorial on the new player's village (level/gamestates/starting_tutorial.json:
+    // a town hall at level 1, no gold mine, one army camp): the introduction; the attack on the campaign's first bandit
+    // camp from the village's attack button, with its units dragged onto the map, then home; the gold mine, the archer
+    // tower and the second army camp through the shop; the town hall at level 2 from its upgrade button, finished with
+    // gems; its name (FinishTutorial to the server) and the closing words. The end is kept: the next start plays no
+    // tutorial and loads the main-player base.
     [Fact]
-    public void aNewPlayerBuildsASecondArmyCampGivesItsNameAndTheTutorialEndsForGood()
+    public void aNewPlayerPlaysEveryStepOfTheTutorialOnItsOwnVillageAndItEndsForGood()
     {
         using (TestGame game = new TestGame())
         {
             Assert.True(game.boot());
             TutorialManager tutorial = SingletonMono<TutorialManager>.Instance;
             Assert.True(SingletonMono<GameInfo>.Instance.playingTutorial);
-            Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.buildArmyCamp_phase));
-            TestGame.frames(10);
+            Assert.Equal(1, SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_TOWN_HALL).buildingModel.Level);
+            Button background = tutorial.transform.Find("Tutorial/GUI/BackgroundClick").GetComponent<Button>();
 
-            // the shop button, the army category, the army camp, then its place is accepted
-            press(GameObject.Find("ShopButton").GetComponent<Button>());
-            GUIShop shop = SingletonMono<GUIManager>.Instance.getGUIDialogContent<GUIShop>(GUIManager.EDialogs.Shop);
-            Assert.True(shop.gameObject.activeInHierarchy);
-            Assert.False(shop.transform.Search("ResourceCategory").GetComponent<Button>().interactable);   // only the army's page is open
-            press(shop.transform.Search("ArmyCategory").GetComponent<Button>());
-            GUIShopDialog page = SingletonMono<GUIManager>.Instance.getGUIDialogContent<GUIShopDialog>(GUIManager.EDialogs.ShopDialog);
-            GUIShopElement element = Array.Find(page.GetComponentsInChildren<GUIShopElement>(), e => e.getData().getTID() == TID.TID_BUILDING_ARMY_CAMP);
-            press(element.GetComponent<UIButton>());
+            // the introduction: three screens
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(TestGame.runUntil(() => background.gameObject.activeInHierarchy));
+                Assert.Equal(TutorialManager.TutorialSteps.startingTutorial_phase, tutorial.getCurrentState());
+                press(background);
+            }
+
+            // the attack: the attack button opens the campaign, its first camp is attacked, a unit dragged in, then home
+            Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.attack_phase && background.gameObject.activeInHierarchy));
+            press(background);
+            press(GameObject.Find("AttackButton").GetComponent<Button>());
+            Transform campaign = SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform.Find("CampaignScene");
+            Assert.True(campaign.gameObject.activeInHierarchy);
+            campaign.Find("BanditCampaign/BanditNodeGUIPrefabSelectedPrefab/AttackButton").GetComponent<UIButton>().onClick.Invoke();
+            Daldevo.CompactVersion.ViewAttackButtons bar = null;
+            Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isAttack()
+                && (bar = GameObject.Find("ViewAttackUnitsButtons")?.GetComponent<Daldevo.CompactVersion.ViewAttackButtons>()) != null && bar.Buttons != null, 30));
+            Daldevo.CompactVersion.AttackItemButton archers = bar.Buttons[0];
+            UnityEngine.EventSystems.PointerEventData finger = new UnityEngine.EventSystems.PointerEventData(null) { pointerId = 0, position = new Vector2(100f, 20f) };
+            archers.OnBeginDrag(finger);
+            finger.position = Camera.main.WorldToScreenPoint(new Point(36, 110).gridSpaceToWorldSpace(Constants.BATTLE_MAP_GRID_SPACE));
+            archers.OnDrag(finger);
+            TestGame.frames(1);
+            archers.OnEndDrag(finger);
             TestGame.frames(60);
-            BattleMapGameEntity camp = Singleton<BuildingManager>.Instance.getCurrentBuilding();
-            Assert.Equal(TID.TID_BUILDING_ARMY_CAMP, camp.getCommonModel().getTID());
-            press(SingletonMono<GUIManager>.Instance._sharedConstruction.transform.Find("ConstructionAcceptSprite").GetComponent<Button>());
-            Assert.True(camp.getController().isCreating());
+            SingletonMono<AttackGUIManager>.Instance.clickInEndBattleHUD();
+            TestGame.frames(120);
+            SingletonMono<AttackGUIManager>.Instance.goHome();
 
-            // two minutes of building, then the name
-            for (int i = 0; i < 160 && tutorial.getCurrentState() != TutorialManager.TutorialSteps.enterName_phase; i++) TestGame.frames(60);
-            Assert.False(camp.getController().isCreating());
-            Assert.Equal(TutorialManager.TutorialSteps.enterName_phase, tutorial.getCurrentState());
+            // the gold mine, the archer tower and the second army camp, each through the shop and built in its time
+            build(tutorial, TutorialManager.TutorialSteps.buildGoldMine_phase, "ResourceCategory", TID.TID_BUILDING_GOLD_MINE);
+            build(tutorial, TutorialManager.TutorialSteps.buildArcherTower_phase, "DefenseCategory", TID.TID_BUILDING_SHORT_RANGE_TOWER);
+            build(tutorial, TutorialManager.TutorialSteps.buildArmyCamp_phase, "ArmyCategory", TID.TID_BUILDING_ARMY_CAMP);
+
+            // the town hall: selected, its upgrade button, the dialog's upgrade, then finished now with gems
+            Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.upgradeTownHall_phase));
             TestGame.frames(10);
-            press(tutorial.transform.Find("Tutorial/GUI/BackgroundClick").GetComponent<Button>());
+            Building hall = SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_TOWN_HALL);
+            Input.enqueueTap(Camera.main.WorldToScreenPoint(hall.getBlockingCenter()));
+            TestGame.frames(6);
+            press(buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.UPGRADE));
+            press(SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.UpgradeDataDialog).transform.Find("Footer/Button").GetComponent<Button>());
+            Assert.True(hall.getController().isUpgrading());
+            TestGame.frames(10);
+            press(buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.FINISH_NOW));
+            GUIConfirmationDialog gems = BothGUIManager.Instance.getConfirmationDialog();
+            Assert.True(TestGame.runUntil(() => gems.isVisible() && !gems.isHiding(), 3));
+            Transform one = gems.transform.Find("Dialog/Content/OneButton");
+            press((one.gameObject.activeSelf ? one.Find("Button") : gems.transform.Find("Dialog/Content/TwoButtons/ButtonAccept")).GetComponent<Button>());
+            Assert.True(TestGame.runUntil(() => hall.buildingModel.Level == 2));
+            Assert.True(TestGame.runUntil(() => background.gameObject.activeInHierarchy));
+            press(background);
+
+            // the name, then the closing words
+            Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.enterName_phase));
+            TestGame.frames(10);
+            press(background);
             TutorialSetNameDialog nameDialog = tutorial.getSetNameDialog();
             Assert.True(TestGame.runUntil(() => nameDialog.gameObject.activeSelf));
             nameDialog._text.text = "Ragnhild";
             press(nameDialog.transform.Find("DoneButton").GetComponent<Button>());
             Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.tutorialEnd_phase));
             Assert.Equal("Ragnhild", Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName());
-
-            // the closing words
             TestGame.frames(10);
-            press(tutorial.transform.Find("Tutorial/GUI/BackgroundClick").GetComponent<Button>());
+            press(background);
             Assert.True(TestGame.runUntil(() => tutorial.isFinished()));
             Assert.False(SingletonMono<GameInfo>.Instance.playingTutorial);
             Assert.True(TestGame.runUntil(() => Singleton<SaveSys>.Instance.getString(CheckPlayTutorialTask.TUTORIAL_FINISHED_KEY, "0", SaveSys.Mode.Local) == "1"));
 
-            // the server took the name; the next start plays no tutorial
+            // the server took the name; the next start plays no tutorial, on the main-player base
             string uid = Client.GameClient.getID();
             JSONArray board = JSONNode.Parse(new HttpClient().GetStringAsync(game.server.Url + "/leaderboard/players?n=1000").Result)["players"].AsArray;
             string named = null;
@@ -76,7 +113,37 @@ public class TutorialAndInputTests
             TestGame.frames(10);
             Assert.Null(SingletonMono<TutorialManager>.InstanceNoNCreating);
             Assert.False(SingletonMono<GameInfo>.Instance.playingTutorial);
+            Assert.Equal(2, SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_TOWN_HALL).buildingModel.Level);
         }
+    }
+
+    // A build step: the shop button, the building's category, its element, its place accepted, then its build time
+    static void build(TutorialManager tutorial, TutorialManager.TutorialSteps step, string category, TID tid)
+    {
+        Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == step));
+        TestGame.frames(10);
+        press(GameObject.Find("ShopButton").GetComponent<Button>());
+        GUIShop shop = SingletonMono<GUIManager>.Instance.getGUIDialogContent<GUIShop>(GUIManager.EDialogs.Shop);
+        press(shop.transform.Search(category).GetComponent<Button>());
+        GUIShopDialog page = SingletonMono<GUIManager>.Instance.getGUIDialogContent<GUIShopDialog>(GUIManager.EDialogs.ShopDialog);
+        GUIShopElement element = Array.Find(page.GetComponentsInChildren<GUIShopElement>(), e => e.getData().getTID() == tid);
+        press(element.GetComponent<UIButton>());
+        TestGame.frames(60);
+        BattleMapGameEntity building = Singleton<BuildingManager>.Instance.getCurrentBuilding();
+        Assert.Equal(tid, building.getCommonModel().getTID());
+        press(SingletonMono<GUIManager>.Instance._sharedConstruction.transform.Find("ConstructionAcceptSprite").GetComponent<Button>());
+        Assert.True(building.getController().isCreating());
+        for (int i = 0; i < 180 && tutorial.getCurrentState() == step; i++) TestGame.frames(60);
+        Assert.False(building.getController().isCreating());
+        Assert.NotEqual(step, tutorial.getCurrentState());
+    }
+
+    static Button buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON type)
+    {
+        GUIBuildingButton button = null;
+        Assert.True(TestGame.runUntil(() => (button = Array.Find(SingletonMono<GUIManager>.Instance.getGUIBuildingButtons().GetComponentsInChildren<GUIBuildingButton>(),
+            b => b.getTypeButton() == type)) != null, 3), type + " is not shown");
+        return button.GetComponent<Button>();
     }
 
     static void press(Button button)

@@ -821,6 +821,7 @@ namespace GameServer
                 throw Bad("empty name");
             c.P.Name = name;
             c.P.TutorialDone = true;
+            StartVillage(c.S, c.P, Server.MAIN_VILLAGE);
             return Empty();
         }
 
@@ -869,11 +870,24 @@ namespace GameServer
             // the defender's log-in answer reports it meanwhile.
             best.UnderAttackUntil = c.Now + c.S.AttackSec;
             JsonObject bm = new JsonObject { ["b"] = new JsonArray(), ["t"] = new JsonArray(), ["e"] = new JsonArray() };
+            JsonObject village = c.S.Villages[best.Village];
             foreach (Entity e in best.Entities.Values)
                 if (e.Tid > 0 && e.Level >= 0)
-                    ((JsonArray)bm[e.Kind]).Add(new JsonObject { ["i"] = e.Id, ["t"] = e.Tid, ["l"] = e.Level, ["x"] = e.X, ["y"] = e.Y, ["ct"] = e.Busy ? e.Ct : 0 });
+                {
+                    // what the village's own entry says beyond these (a collector's volume, a camp's unit) stays
+                    JsonObject entry = VillageEntry(village, e.Kind, e.Id) ?? new JsonObject();
+                    entry["i"] = e.Id;
+                    entry["t"] = e.Tid;
+                    entry["l"] = e.Level;
+                    entry["x"] = e.X;
+                    entry["y"] = e.Y;
+                    entry["ct"] = e.Busy ? e.Ct : 0;
+                    ((JsonArray)bm[e.Kind]).Add(entry);
+                }
             JsonObject pi = PlayerInfo(best);
             pi["t"] = PVP_NODE;   // a player's base is a PvP node
+            foreach (string resource in new[] { "g", "f", "s" })   // the village's resources, to loot
+                pi[resource] = village["pi"][resource].DeepClone();
             JsonObject state = new JsonObject
             {
                 ["meta"] = new JsonObject { ["vp"] = "4.00", ["s"] = c.Now.ToString(), ["sd"] = "0" },
@@ -884,6 +898,43 @@ namespace GameServer
             if (k != null)
                 state["clan"] = new JsonObject { ["ci"] = k.Id, ["cn"] = k.Name, ["ct"] = k.Tag, ["cbc"] = k.Banner, ["cic"] = k.Symbol, ["cicc"] = k.SymbolColor, ["ch"] = ClanHonor(c.W, k) };
             return state;
+        }
+
+        // The account's village starts from that game state (Server.Villages): its buildings, traps and obstacles take the
+        // place of those of the game state it started from before (what the commands added stays); a new account also
+        // takes its crowns and league
+        public static void StartVillage(Server s, Player p, string name)
+        {
+            if (p.Village == name)
+                return;
+            JsonObject village = s.Villages[name];
+            foreach (string kind in new[] { "b", "t", "e" })
+            {
+                if (p.Village != "")
+                    foreach (JsonNode n in (JsonArray)s.Villages[p.Village]["bm"][kind])
+                        p.Entities.Remove(JInt(n["i"]));
+                foreach (JsonNode n in (JsonArray)village["bm"][kind])
+                    p.Entities[JInt(n["i"])] = new Entity
+                    {
+                        Id = JInt(n["i"]), Kind = kind, Tid = JInt(n["t"]), Level = kind == "e" ? 1 : JInt(n["l"]), X = JInt(n["x"]), Y = JInt(n["y"])
+                    };
+            }
+            if (p.Village == "")
+            {
+                JsonNode pi = village["pi"];
+                p.Crowns = JInt(pi["cr"]);
+                p.League = JInt(pi["league"]);
+                p.LeagueLevel = JInt(pi["leaguelevel"]);
+            }
+            p.Village = name;
+        }
+
+        static JsonObject VillageEntry(JsonObject village, string kind, int id)
+        {
+            foreach (JsonNode n in (JsonArray)village["bm"][kind])
+                if (JInt(n["i"]) == id)
+                    return (JsonObject)n.DeepClone();
+            return null;
         }
 
         public static JsonObject PlayerInfo(Player p)

@@ -28,6 +28,11 @@ namespace GameServer
         public long TournamentSec = 7 * 86400, TournamentOpenSec = 86400, ShowdownSec = 86400;          // open = takes players
         public long AttackSec = 30 + 180;  // a served opponent is under attack this long: the tables' pre-battle + battle time
         public Func<double> Clock = () => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
+        // The villages an account starts from, the game's own game states (src/StreamingAssets/level/gamestates): the new
+        // player's until the tutorial is finished (FinishTutorial, or its end kept in the saved values), then the
+        // main-player base; what the account's commands change is kept on top
+        public const string STARTING_VILLAGE = "starting_tutorial", MAIN_VILLAGE = "main_player", TUTORIAL_FINISHED = "TUTORIAL_FINISHED";
+        internal readonly Dictionary<string, JsonObject> Villages = new Dictionary<string, JsonObject>();
         public Action<string> Log;
 
         public int Port { get; private set; }
@@ -64,6 +69,8 @@ namespace GameServer
                 port = ((IPEndPoint)probe.LocalEndpoint).Port;
                 probe.Stop();
             }
+            foreach (string name in new[] { STARTING_VILLAGE, MAIN_VILLAGE })
+                Villages[name] = LoadVillage(name);
             HttpListener l = new HttpListener();
             l.Prefixes.Add("http://127.0.0.1:" + port + "/");
             l.Start();
@@ -224,7 +231,12 @@ namespace GameServer
                         return method == "GET" ? FindCredentials(req) : LinkCredentials(method, Auth(req, now), Body(body));
                     case "save":
                     case "savesys":
-                        return SaveValues(method, Auth(req, now), Body(body));
+                        Player saver = Auth(req, now);
+                        JsonNode saved = SaveValues(method, saver, Body(body));
+                        string finished;
+                        if (saver.Save.TryGetValue(TUTORIAL_FINISHED, out finished) && finished == "1")
+                            Commands.StartVillage(this, saver, MAIN_VILLAGE);
+                        return saved;
                     case "leaderboard":
                         Only(method, "GET");
                         if (parts.Length == 2 && parts[1] == "players")
@@ -242,6 +254,19 @@ namespace GameServer
             throw new CmdError(404, "no route " + path);
         }
 
+        // src/StreamingAssets/level/gamestates/<name>.json, looked for from the current folder and the program's folder upwards
+        static JsonObject LoadVillage(string name)
+        {
+            foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
+                for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+                {
+                    string path = Path.Combine(d.FullName, "src", "StreamingAssets", "level", "gamestates", name + ".json");
+                    if (File.Exists(path))
+                        return (JsonObject)JsonNode.Parse(File.ReadAllText(path));
+                }
+            throw new FileNotFoundException("no game state " + name + ".json under src/StreamingAssets/level/gamestates");
+        }
+
         Player NewPlayer(long now, int level, string name)
         {
             Player p = new Player
@@ -250,6 +275,7 @@ namespace GameServer
                 Name = name, Level = level, League = StartLeague, Created = now, LastSeen = now,
                 EnergyCap = EnergyCapacity, EnergySec = EnergySecPerUnit
             };
+            Commands.StartVillage(this, p, STARTING_VILLAGE);
             world.Players[p.Uid] = p;
             return p;
         }

@@ -74,6 +74,7 @@ namespace GameServer
         public string ChestsQuality = "", BanditCampaign = "";
         public List<string> Offers = new List<string>();
         public bool TutorialDone;
+        public string Village = "";                                                      // the game state the village started from
         public HashSet<string> Achievements = new HashSet<string>();
         public Dictionary<string, long> DailyClaims = new Dictionary<string, long>();    // name -> day number of the claim
         public Dictionary<string, int> Replays = new Dictionary<string, int>();          // replay id -> state

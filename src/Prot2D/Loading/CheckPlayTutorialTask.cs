@@ -8,7 +8,7 @@ namespace Prot2D.Loading
     /// on the device whether the tutorial may have to be played (it has not been finished here); the
     /// task, once the player's values came from the server, decides with them: when the tutorial is
     /// not finished, it loads the tutorial's scene and starts the TutorialManager, which plays it on
-    /// the village. Its end is kept (TUTORIAL_FINISHED, on the device and the server).
+    /// the village. Its end is kept by the TutorialManager (TUTORIAL_FINISHED, on the device and the server).
     /// </summary>
     public class CheckPlayTutorialTask : Task
     {
@@ -59,22 +59,11 @@ namespace Prot2D.Loading
             if (GameApplication.reLoading)
                 yield break;
 
-            TutorialManager tutorial = SingletonMono<TutorialManager>.Instance;
-            tutorial.StartCoroutine(keepTutorialEnd(tutorial));
+            SingletonMono<TutorialManager>.Instance.enabled = true;   // it starts, and plays from the village on
             Debug.Log("CheckPlayTutorialTask: the tutorial starts");
 
             setProgress(1);
             state = Task.State.ReadyToComplete;
-        }
-
-        static IEnumerator keepTutorialEnd(TutorialManager tutorial)
-        {
-            while (!tutorial.isFinished())
-            {
-                yield return null;
-            }
-
-            Singleton<SaveSys>.Instance.setString(TUTORIAL_FINISHED_KEY, "1", SaveSys.Mode.LocalAndServer);
         }
     }
 }
