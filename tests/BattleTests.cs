@@ -286,20 +286,18 @@ public class BattleTests
     // 20. Attack another player
 
     // The multiplayer button of the PVE dialog looks for an opponent (GetAttackGameState): the server serves the nearest
-    // player in crowns within the match-making range of the player's town hall (10 to 90 for level 2) - the rival made
-    // here (a town hall and a gold storage), unless a player of an earlier test is as near. The base served is attacked;
-    // the battle costs an attack energy; the result goes to the server; the crowns won or lost and the loot (with the
-    // league's bonus for stars) are the player's.
+    // player in crowns within the match-making range of the player's points (120 +- 40 for a town hall at level 2) - every
+    // account starts with the crowns of its village, 120. The base served is that player's village (the new player's
+    // village of the rival made here, or an earlier test's), with its resources to loot; it is attacked; the battle costs
+    // an attack energy; the result goes to the server; the crowns won or lost and the loot (with the league's bonus for
+    // stars) are the player's.
     [Fact]
     public void anOpponentFoundThroughTheServerIsAttackedAndTheCrownsAndLootAreAdded()
     {
         using (TestGame game = new TestGame())
         {
             List<string> requests = recordRequests(game);
-            Rival rival = new Rival(game, "Opponent");
-            rival.cmd("BuyBuilding", ((int)TID.TID_BUILDING_TOWN_HALL).ToString(), "72", "92", "0");
-            rival.cmd("BuyBuilding", ((int)TID.TID_BUILDING_GOLD_STORAGE).ToString(), "56", "96", "0");
-            rival.claimQuestCrowns(90);
+            new Rival(game, "Opponent");
             boot(game);
             int crowns = me().getPlayerInfo().getCrowns(), gold = me().getResourceManager().getCurrentValue(EResource.GOLD);
             EvtaDor.Chests.QualityChest daily = me().getSingleChestController().getQualityChest(ChestSequenceQuality.dailyChest);
@@ -320,9 +318,12 @@ public class BattleTests
             Player opponent = DataPersistent.Instance.getDefender();
             Assert.Equal(me().getFindOpponent().getLastOpponentID(), opponent.getPlayerInfo().getPlayerID());
             Assert.Equal(served["pi"]["pn"].Value, opponent.getPlayerInfo().getPlayerName());
-            Assert.InRange(served["pi"]["cr"].AsInt, 10, 90);
+            Assert.InRange(served["pi"]["cr"].AsInt, 80, 160);
             Assert.True(opponent.getPlayerInfo().getTID().isPVP());
             Assert.Equal(served["bm"]["b"].Count, opponent.getEntitties().getBuildings().Count);
+            Assert.True(served["bm"]["b"].Count >= 16);
+            Assert.NotNull(opponent.getEntitties().getBuildingByTID(TID.TID_BUILDING_TOWN_HALL));
+            Assert.True(battle().getBattleInfo().getReward(EResource.GOLD, BattleInfo.ETypeReward.total) > 0);
             Assert.True(TestGame.runUntil(() => sent(requests, "StartScout")));
 
             // The first drag starts the battle, which costs an attack energy; it ends (all down, or by hand)
@@ -334,8 +335,6 @@ public class BattleTests
                 SingletonMono<AttackGUIManager>.Instance.clickInEndBattleHUD();
             BattleInfo info = battle().getBattleInfo();
             int stars = info.getCurStars();
-            if (opponent.getPlayerInfo().getPlayerID() == rival.uid)
-                Assert.Equal(3, stars);   // the rival's two buildings fall
 
             // The stars fill the daily star chest; the crowns that the stakes give for them, the loot and the league's bonus
             Assert.Equal(System.Math.Min(chestStars + stars, EvtaDor.Chests.ChestsController.TRIGGER_VALUE), daily.getValue());

@@ -177,6 +177,7 @@ public class SocialTests
             }
             Assert.True(rows.childCount == board.Count || !rows.GetChild(board.Count).gameObject.activeSelf);
             Assert.Equal(place + ".", own._position.text);
+            Assert.Equal(mainPlayer().getPlayerInfo().getCrowns().ToString(), rows.GetChild(place - 1).GetComponent<GUIRankPlayerInfo>()._rankAmount.text);
             Assert.Equal("Rival", rows.GetChild(rivalPlace - 1).GetComponent<GUIRankPlayerInfo>()._playerName.text);
             Assert.True(rivalPlace < place);
 
