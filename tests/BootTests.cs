@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Xunit;
 
 // The start flow against the game server stand-in: the first start signs up, the next (a reload) logs in with the kept
-// credentials, and both build the player's village from its game state.
+// credentials, and both build the player's village from its game state (a player past the tutorial: main_player.json).
 public class BootTests
 {
     [Fact]
@@ -11,7 +11,7 @@ public class BootTests
         using (TestGame game = new TestGame())
         {
             Assert.False(Prot2D.Game.Client.hasCredentials());
-            Assert.True(game.boot());
+            Assert.True(game.bootPastTheTutorial());
             Assert.True(Prot2D.Game.Client.hasCredentials());
             checkVillage();
 
