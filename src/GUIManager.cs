@@ -133,6 +133,7 @@ public class GUIManager : SingletonMono<GUIManager>
 	private const int ACHIEVEMENT_ROWS = 6;
 	private const int CLAN_ROWS = 10;
 	private const int SPELL_SLOTS = 4;
+	private const int AVAILABLE_ROWS = 10;
 	private const string SUMMARY_MENU = "Menu";
 
 	//---------------------------------------------------------------
@@ -1369,6 +1370,11 @@ public class GUIManager : SingletonMono<GUIManager>
 				{
 					buildAttackSummaryTabs(page);
 				}
+				if(contentClass == typeof(DailyQuestDialog) || contentClass == typeof(GUIRankDialog) || contentClass == typeof(GUIShowdownDialog))
+				{
+					// their views count down once the page opens and sets them up: till then they wait inactive, as a prefab's would
+					page.gameObject.SetActive(false);
+				}
 				GUIDialogContent content = (GUIDialogContent)page.gameObject.AddComponent(contentClass);
 				content._type = CONTENT_TYPES[i];
 				if(content is GUIAttackSummaryDialog)
@@ -1378,6 +1384,10 @@ public class GUIManager : SingletonMono<GUIManager>
 				if(content is GUIAchievementDialog)
 				{
 					buildAchievementList((GUIAchievementDialog)content);
+				}
+				if(content is GUIHeroAltarDialog || content is GUISpellHouseDialog)
+				{
+					buildAvailableList(page);
 				}
 				if(content is DailyQuestDialog)
 				{
@@ -1432,6 +1442,19 @@ public class GUIManager : SingletonMono<GUIManager>
 		}
 		scroll.OnNewIndexEvent.RemoveAllListeners();
 		scroll.OnNewIndexEvent.AddListener(page.updateScroll);
+	}
+
+	/// <summary>
+	/// The bottom list of the hero altar and the spell house, with the rows of the prefab: the page makes each row its
+	/// hero or spell element and drops the rows it does not need.
+	/// </summary>
+	private void buildAvailableList(Transform page)
+	{
+		Transform list = findOrCreateChild(findOrCreateChild(page, "Bot"), "List");
+		for(int i = 0; i < AVAILABLE_ROWS; i++)
+		{
+			createChild(list, "Available" + i);
+		}
 	}
 
 	/// <summary>

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using EvtaDor.Messages;
 using UnityEngine;
 
-public class HouseBuilding : DefenseBuilding
+public class HouseBuilding : DefenseBuilding, IUnitHolder
 {
     public delegate void ListenersDependencies();
     public event ListenersDependencies OnRegisterListenersHandler;

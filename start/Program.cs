@@ -59,22 +59,7 @@ public static class Program
         {
             new GameObject("TouchController").AddComponent<TouchController>();
         }
-        // The GUI shared by the village and the battles, with the arrows of the player's guides (hidden until a guide
-        // shows one), and the guides' manager, which starts them when the village has loaded (a check every half second)
-        if (Object.FindObjectOfType<BothGUIManager>() == null)
-        {
-            GameObject both = new GameObject("BothGUIManager");
-            both.SetActive(false);
-            BothGUIManager bothGUI = both.AddComponent<BothGUIManager>();
-            bothGUI._elemtnsToInit = new System.Collections.Generic.List<GUIElement>();
-            bothGUI._arrowWorld = guideArrow(both, "ArrowWorld");
-            bothGUI._arrowWorldResearch = guideArrow(both, "ArrowWorldResearch");
-            bothGUI._arrowScreenResearch = guideArrow(both, "ArrowScreenResearch");
-            bothGUI._arrowScreenSpellHouse = guideArrow(both, "ArrowScreenSpellHouse");
-            bothGUI._arrowScreenFirstQuest = guideArrow(both, "ArrowScreenFirstQuest");
-            bothGUI._handSpell = guideArrow(both, "HandSpell");
-            both.SetActive(true);
-        }
+        // The guides' manager, which starts them when the village has loaded (a check every half second)
         if (Object.FindObjectOfType<UserHelperManager>() == null)
         {
             GameObject helpers = new GameObject("UserHelperManager");
@@ -156,8 +141,24 @@ public static class Program
                 battleMap.grids = new SpriteRenderer[] {
                     named("BattleMapGrid1").AddComponent<SpriteRenderer>(), named("BattleMapGrid2").AddComponent<SpriteRenderer>() };
                 break;
-            case "LoadingScene":
-                // The under-attack wait's dialog (its countdown text, header and retry button)
+            case "StartScene":
+                // The GUI shared by the village and the battles, with the arrows of the player's guides (hidden until a guide
+                // shows one); the scenes' transition, whose clouds it listens to, is in place by then
+                if (Object.FindObjectOfType<BothGUIManager>() == null)
+                {
+                    GameObject both = new GameObject("BothGUIManager");
+                    both.SetActive(false);
+                    BothGUIManager bothGUI = both.AddComponent<BothGUIManager>();
+                    bothGUI._elemtnsToInit = new System.Collections.Generic.List<GUIElement>();
+                    bothGUI._arrowWorld = guideArrow(both, "ArrowWorld");
+                    bothGUI._arrowWorldResearch = guideArrow(both, "ArrowWorldResearch");
+                    bothGUI._arrowScreenResearch = guideArrow(both, "ArrowScreenResearch");
+                    bothGUI._arrowScreenSpellHouse = guideArrow(both, "ArrowScreenSpellHouse");
+                    bothGUI._arrowScreenFirstQuest = guideArrow(both, "ArrowScreenFirstQuest");
+                    bothGUI._handSpell = guideArrow(both, "HandSpell");
+                    both.SetActive(true);
+                }
+                // The under-attack wait's dialog (its countdown text, header and retry button); it wakes once the tables are loaded
                 GameObject underAttack = named("UnderAttackDialog");
                 underAttack.AddComponent<CanvasGroup>();
                 uiChild(uiChild(underAttack, "Contents"), "RemainingText").AddComponent<TMPro.TextMeshProUGUI>();

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Xunit;
 
-// The start flow against the game server stand-in: the first start signs up, the next (a reload) logs in with the kept
-// credentials, and both build the player's village from its game state.
+// The start flow against the game server stand-in: the first start signs up (logging no exception), the next (a reload)
+// logs in with the kept credentials, and both build the player's village from its game state.
 public class BootTests
 {
     [Fact]
@@ -11,7 +11,13 @@ public class BootTests
         using (TestGame game = new TestGame())
         {
             Assert.False(Prot2D.Game.Client.hasCredentials());
+            List<string> exceptions = new List<string>();
+            UnityEngine.Application.LogCallback onLog = (message, stackTrace, type) => { if (type == UnityEngine.LogType.Exception) exceptions.Add(message + "\n" + stackTrace); };
+            UnityEngine.Application.logMessageReceived += onLog;
             Assert.True(game.boot());
+            UnityEngine.Application.logMessageReceived -= onLog;
+            // the boot logs no exception (the leagues table's duplicate name aside, mended with that table)
+            Assert.All(exceptions, e => Assert.Contains("GUILeaguesDialog.generateLeagueInfo", e));
             Assert.True(Prot2D.Game.Client.hasCredentials());
             checkVillage();
 

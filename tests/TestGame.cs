@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
@@ -33,6 +34,16 @@ public sealed class TestGame : IDisposable
     public static void resetPlainSingletons()
     {
         typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+    }
+
+    // As in a new process: no table loaded (the next start flow loads them all).
+    public static void unloadTables()
+    {
+        BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+        typeof(Prot2D.Loading.LoadCSVAssetsTask).GetField("csvLoaded", statics).SetValue(null, false);
+        foreach (ExcelMaster.ExcelInfo table in new ExcelMaster().excelTypes.Values)
+            foreach (string cache in new[] { "cacheSeqLevels", "cacheNonSeqLevels", "typeLevelCount", "rowsDoc" })
+                table.type.GetField(cache, statics).SetValue(null, null);
     }
 
     public void Dispose()

@@ -151,7 +151,8 @@ public class TutorialAndInputTests
     //--- under attack at log-in
 
     // Another player finds this village as an opponent: the server keeps it under attack for the battle's time. The next
-    // start waits it out with the dialog counting down, then starts again and gets to the village.
+    // start, cold (no tables yet, as in a new process), waits it out with the dialog counting down, then starts again and
+    // gets to the village.
     [Fact]
     public void aVillageUnderAttackWaitsTheAttackOutThenReloads()
     {
@@ -178,10 +179,15 @@ public class TutorialAndInputTests
                 } while (opponent["pi"]["pid"].Value != uid);
 
                 now += game.server.AttackSec - 5;
+                TestGame.unloadTables();
                 SingletonMono<GameApplication>.Instance.doReload();
-                GUIUnderAttackDialog dialog = null;
-                Assert.True(TestGame.runUntil(() => (dialog = UnityEngine.Object.FindObjectOfType<GUIUnderAttackDialog>()) != null && dialog.gameObject.activeSelf));
+                // the first wait (the one that starts cold) shows the dialog
+                Task wait = null;
+                Assert.True(TestGame.runUntil(() => GameObject.Find("StartGameFlow") != null
+                    && (wait = GameObject.Find("StartGameFlow").GetComponent<StartGameFlow>().GetTaskById(TaskID.UnderAttackTask)) != null && wait.isDoing()));
                 StartGameFlow flow = GameObject.Find("StartGameFlow").GetComponent<StartGameFlow>();
+                GUIUnderAttackDialog dialog = UnityEngine.Object.FindObjectOfType<GUIUnderAttackDialog>();
+                Assert.True(dialog.gameObject.activeSelf);
                 Assert.Equal(now + 5, flow.underAttackCt);
                 TMP_Text remaining = dialog.transform.Find("Contents/RemainingText").GetComponent<TMP_Text>();
                 TestGame.frames(2);
