@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using Xunit;
 
-// The start flow against the game server stand-in: the first start signs up, the next (a reload) logs in with the kept
-// credentials, and both build the player's village from its game state (a player past the tutorial: main_player.json).
+// The start flow against the game server stand-in: the first start signs up (logging no exception), the next (a reload)
+// logs in with the kept credentials, and both build the player's village from its game state (a player past the tutorial:
+// main_player.json).
 public class BootTests
 {
     [Fact]
@@ -11,7 +12,12 @@ public class BootTests
         using (TestGame game = new TestGame())
         {
             Assert.False(Prot2D.Game.Client.hasCredentials());
+            List<string> exceptions = new List<string>();
+            UnityEngine.Application.LogCallback onLog = (message, stackTrace, type) => { if (type == UnityEngine.LogType.Exception) exceptions.Add(message + "\n" + stackTrace); };
+            UnityEngine.Application.logMessageReceived += onLog;
             Assert.True(game.bootPastTheTutorial());
+            UnityEngine.Application.logMessageReceived -= onLog;
+            Assert.Empty(exceptions);
             Assert.True(Prot2D.Game.Client.hasCredentials());
             checkVillage();
 
