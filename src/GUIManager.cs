@@ -1402,6 +1402,10 @@ public class GUIManager : SingletonMono<GUIManager>
 				{
 					buildClanLists(content.transform);
 				}
+				if(content is GUIRankDialog)
+				{
+					buildTopClansList(content.transform);
+				}
 				if(content is GUIAttackStationDialog)
 				{
 					buildSpellSlots((GUIAttackStationDialog)content);
@@ -1482,6 +1486,15 @@ public class GUIManager : SingletonMono<GUIManager>
 		buildScrollRows<GUIClanInfoElement>(findOrCreateChild(search.transform, "Bot"), "Clan", CLAN_ROWS).OnNewIndexEvent.AddListener(search.updateClanInfo);
 		GUIClanInfoTab info = addComponent<GUIClanInfoTab>(findOrCreateChild(tabs, "TabMyClan"));
 		buildScrollRows<GUIClanUserInfo>(findOrCreateChild(info.transform, "Bot"), "Member", CLAN_ROWS).OnNewIndexEvent.AddListener(info.updateUserInfo);
+	}
+
+	/// <summary>
+	/// The rank page's top clans: the rows of its infinite scroll, in place before the page (waiting inactive) wakes.
+	/// </summary>
+	private void buildTopClansList(Transform page)
+	{
+		Transform tab = findOrCreateChild(findOrCreateChild(page, "Content"), "TabTopClans");
+		buildScrollRows<GUIRankClanInfo>(findOrCreateChild(tab, "Bot"), "Clan", CLAN_ROWS).OnNewIndexEvent.AddListener(addComponent<GUIRankTabTopClans>(tab).updateRankInfo);
 	}
 
 	/// <summary>
