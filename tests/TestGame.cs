@@ -25,6 +25,7 @@ public sealed class TestGame : IDisposable
     public TestGame()
     {
         EngineLoop.Reset();
+        dropPendingAnswers();
         resetPlainSingletons();
         Application.persistentDataPath = dataDir;
         Prot2D.Game.Client.GameClient.setCredentials(null, null);
@@ -34,6 +35,15 @@ public sealed class TestGame : IDisposable
     public static void resetPlainSingletons()
     {
         typeof(GameApplication).GetMethod("resetPlainSingletons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+    }
+
+    // As in a new process: the answers that the last game's requests posted for its next frame never reach this game.
+    static void dropPendingAnswers()
+    {
+        BindingFlags statics = BindingFlags.NonPublic | BindingFlags.Static;
+        object queueLock = typeof(Warlanders.Networking.GameClientDispatcher).GetField("queueLock", statics).GetValue(null);
+        lock (queueLock)
+            ((System.Collections.IList)typeof(Warlanders.Networking.GameClientDispatcher).GetField("queue", statics).GetValue(null)).Clear();
     }
 
     // As in a new process: no table loaded (the next start flow loads them all).
