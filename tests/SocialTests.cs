@@ -476,6 +476,7 @@ public class SocialTests
             clans = page<GUIClanDialog>(GUIManager.EDialogs.ClanDialog);
             Assert.True(TestGame.runUntil(() => memberRow(clans, rival.uid) != null));
             Assert.NotNull(memberRow(clans, mainPlayer().getPlayerInfo().getPlayerID()));
+            TestGame.runUntil(() => false, 0.5);   // the page's other refresh (the dialog shown again after the creation) lands first
             GUIPlayerInfoMenu menu = tab<GUIPlayerInfoMenu>(clans, "Content/TabMyClan/Bot/PlayerInfoMenu");
 
             openMenu(menu, clans, rival.uid);
