@@ -316,23 +316,29 @@ public class VillageProductionTests
             GUIAttackSummaryDialog summary = page<GUIAttackSummaryDialog>(GUIManager.EDialogs.AttackSummaryDialog);
             Assert.Equal((int)GUIAttackSummaryDialog.SummaryTab.Heroes, summary.menu.Selected);
             GUIEquipLayout layout = summary.GetComponentInChildren<GUIEquipHeroesContent>().GetComponent<GUIEquipLayout>();
-            DragInAttackInfoElment paladinSlot = layout.EquippedTransform.GetChild(0).GetComponent<DragInAttackInfoElment>();
-            DragOutAttackInfoElment shaman = null;
-            foreach (Transform row in new[] { layout.Row1Transform, layout.Row2Transform })
-                foreach (Transform choice in row)
-                    if (choice.GetComponent<AttackInfoElementChoice>().Model.getTID() == TID.TID_SHAMAN)
-                        shaman = choice.GetComponent<DragOutAttackInfoElment>();
-
-            PointerEventData data = new PointerEventData(null) { pointerDrag = shaman.gameObject };
-            shaman.OnBeginDrag(data);
-            paladinSlot.OnPointerEnter(data);
-            paladinSlot.OnDrop(data);
-            shaman.OnEndDrag(data);
-            TestGame.frames(2);
+            dragChoiceOntoFirstSlot(layout, TID.TID_SHAMAN);
 
             Assert.Equal(TID.TID_SHAMAN, heroes.getHeroByPos(0));
             Assert.True(TestGame.runUntil(() => answered("SetHero")));
         }
+    }
+
+    // The choice of that model dragged from the layout's rows onto its first equipped slot.
+    static void dragChoiceOntoFirstSlot(GUIEquipLayout layout, TID tid)
+    {
+        DragInAttackInfoElment slot = layout.EquippedTransform.GetChild(0).GetComponent<DragInAttackInfoElment>();
+        DragOutAttackInfoElment dragged = null;
+        foreach (Transform row in new[] { layout.Row1Transform, layout.Row2Transform })
+            foreach (Transform choice in row)
+                if (choice.GetComponent<AttackInfoElementChoice>().Model.getTID() == tid)
+                    dragged = choice.GetComponent<DragOutAttackInfoElment>();
+
+        PointerEventData data = new PointerEventData(null) { pointerDrag = dragged.gameObject };
+        dragged.OnBeginDrag(data);
+        slot.OnPointerEnter(data);
+        slot.OnDrop(data);
+        dragged.OnEndDrag(data);
+        TestGame.frames(2);
     }
 
     // On the army camp's troops tab a unit dragged onto the camp becomes the unit it holds.
@@ -348,19 +354,7 @@ public class VillageProductionTests
             GUIAttackSummaryDialog summary = page<GUIAttackSummaryDialog>(GUIManager.EDialogs.AttackSummaryDialog);
             Assert.Equal((int)GUIAttackSummaryDialog.SummaryTab.Troops, summary.menu.Selected);
             GUIEquipLayout layout = summary.GetComponentInChildren<GUIEquipUnitsContent>().GetComponent<GUIEquipLayout>();
-            DragInAttackInfoElment campSlot = layout.EquippedTransform.GetChild(0).GetComponent<DragInAttackInfoElment>();
-            DragOutAttackInfoElment footman = null;
-            foreach (Transform row in new[] { layout.Row1Transform, layout.Row2Transform })
-                foreach (Transform choice in row)
-                    if (choice.GetComponent<AttackInfoElementChoice>().Model.getTID() == TID.TID_FOOTMAN)
-                        footman = choice.GetComponent<DragOutAttackInfoElment>();
-
-            PointerEventData data = new PointerEventData(null) { pointerDrag = footman.gameObject };
-            footman.OnBeginDrag(data);
-            campSlot.OnPointerEnter(data);
-            campSlot.OnDrop(data);
-            footman.OnEndDrag(data);
-            TestGame.frames(2);
+            dragChoiceOntoFirstSlot(layout, TID.TID_FOOTMAN);
 
             Assert.Equal(TID.TID_FOOTMAN, camp.getUnitModel().TID);
             Assert.True(TestGame.runUntil(() => answered("ChangeDefenseArmyTid")));
