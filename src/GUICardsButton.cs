@@ -38,7 +38,8 @@ public class GUICardsButton : GUISceneActivation
 	}
 
 	public void onClick() {
-		SingletonMono<GUIManager>.Instance.openDialog (GUIManager.EDialogs.AttackStationDialog, null, null);
+		// The page is about the building it is opened on: the player's attack station
+		SingletonMono<GUIManager>.Instance.openDialog (GUIManager.EDialogs.AttackStationDialog, null, Singleton<DataPersistent>.Instance.getMainPlayer ().getEntitties ().getBuildingByTID (TID.TID_BUILDING_ATTACK_STATION));
 	}
 
 	protected override void OnDestroy () {

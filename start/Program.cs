@@ -181,7 +181,8 @@ public static class Program
 
     // The village scene's HUD pieces that the game finds by name (the tutorial shows them and points at them): the shop
     // button, which opens the shop, the attack button, which opens the PVE dialog (the bandit campaign, the multiplayer
-    // search), and the experience badge with the player's level.
+    // search), and the experience badge with the player's level; the chat, the edit mode, and the HUD's buttons of their
+    // own classes (clan, achievements, star chest, cards, settings, special offer, card shop), each shown by its class.
     static void villageScene(GameObject objects)
     {
         GameObject hud = uiChild(objects, "VillageHUD");
@@ -216,6 +217,27 @@ public static class Program
         blank(editor, "LevelEditorScroll").AddComponent<GUILevelEditorScroll>();
         uiChild(editor, "SaveButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => LevelEditorManager.Instance.saveEdit());
         uiChild(editor, "CancelButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => LevelEditorManager.Instance.cancelEdit());
+
+        // the buttons that show in the village only (and where their class says so: from a level, with a badge), each pressed
+        // into its handler or, for a class without one, the dialog it stands for; the star chest's claim is a button of its own
+        hudButton<GUIClanButton>(hud, "ClanButton", b => b.onClick());
+        hudButton<GUIAchievementButton>(hud, "AchievementsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.AchievementDialog));
+        GUIChestButton chestButton = hudButton<GUIChestButton>(hud, "ChestButton", b => b.clickInInfo());
+        chestButton.transform.Find("ClaimButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(chestButton.clickInClaim);
+        hudButton<GUICardsButton>(hud, "CardsButton", b => b.onClick());
+        hudButton<GUISettingButton>(hud, "SettingsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.SettingsDialog));
+        hudButton<GUIOfferButton>(hud, "OfferButton", b => b.onClickInOfferButton());
+        hudButton<GUISceneActivationCardShopButton>(hud, "CardShopButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.CardShopDialog));
+    }
+
+    // A HUD button of its own class on a blank (its badge, texts and star slots are found as the class asks for them)
+    static T hudButton<T>(GameObject hud, string name, System.Action<T> click) where T : GUISceneActivation
+    {
+        GameObject go = blank(hud, name);
+        T button = go.AddComponent<T>();
+        button._whereActive = new System.Collections.Generic.List<EScene> { EScene.Village };
+        go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => click(button));
+        return button;
     }
 
     static System.Collections.Generic.List<GameObject> chatRows(UIInfiniteScroll scroll, string name, int count)
