@@ -95,15 +95,18 @@ public class GUIManager : SingletonMono<GUIManager>
 	public BHUDRepairBarParent[] _sharedRepairBars;
 
 	//---------------------------------------------------------------
-	// Page classes by dialog type (the page objects carry the type's name).
+	// Page classes by dialog type (the page objects carry the type's name). GUIDialogManager starts two pages a frame
+	// and the first village loads a few frames after the map: the defense alert's page, which waits for that load while
+	// the game starts, comes first, so that it is started before the load.
 	private static readonly EDialogs[] CONTENT_TYPES = {
+		EDialogs.AlertBattleLogDialog,
 		EDialogs.InfoDataDialog, EDialogs.UpgradeDataDialog, EDialogs.ArmyCampDialog, EDialogs.SupportCampDialog,
 		EDialogs.RepairDialog, EDialogs.AttackStationDialog, EDialogs.ResearchLabDialog, EDialogs.AttackSummaryDialog,
 		EDialogs.BarrackDialog, EDialogs.BeastDialog, EDialogs.HeroAltarDialog, EDialogs.SpellHouseDialog,
 		EDialogs.DefenseArmyDialog, EDialogs.Shop, EDialogs.ShopDialog, EDialogs.EnterShopDialog, EDialogs.OfferDialog,
 		EDialogs.CardShopDialog, EDialogs.ChestDialog, EDialogs.ChestInfoDialog, EDialogs.AchievementDialog,
 		EDialogs.DailyQuestDialog, EDialogs.QuestDialog, EDialogs.ClanDialog, EDialogs.CreateClanDialog,
-		EDialogs.DonateTroopDialog, EDialogs.BattleLogDialog, EDialogs.AlertBattleLogDialog, EDialogs.RankDialog,
+		EDialogs.DonateTroopDialog, EDialogs.BattleLogDialog, EDialogs.RankDialog,
 		EDialogs.LeagueDialog, EDialogs.HonorPayoutDialog, EDialogs.ClanHonorPayoutDialog, EDialogs.TournamentDialog,
 		EDialogs.FinishTournamentDialog, EDialogs.ShowdownDialog, EDialogs.ShowdownBrackets,
 		EDialogs.ShowdownBatteLogDialog, EDialogs.FinishShowdownDialog, EDialogs.PreAttackDialog,
@@ -111,13 +114,14 @@ public class GUIManager : SingletonMono<GUIManager>
 	};
 
 	private static readonly string[] CONTENT_CLASSES = {
+		"GUIAlertBattleLog",
 		"GUIInfoDataDialog", "GUIUpgradeDataDialog", "GUIArmyCampDataDialog", "GUISupportCampDataDialog",
 		"GUIRepairDialog", "GUIAttackStationDialog", "GUIResearchLabDialog", "GUIAttackSummaryDialog",
 		"GUIBarrackDialog", "GUIBeastDialog", "GUIHeroAltarDialog", "GUISpellHouseDialog",
 		"GUIDefenseArmyDialog", "GUIShop", "GUIShopDialog", "GUIEnterShopDialog", "GUIOffersDialog",
 		"GUIChestShop", "GUIChestDialog", "GUIChestInfoDialog", "GUIAchievementDialog",
 		"DailyQuestDialog", "EvtaDor.Quest.GUIQuestDialog", "GUIClanDialog", "GUICreateClanDialog",
-		"GUIDonateTroopDialog", "GUIBattleLogDialog", "GUIAlertBattleLog", "GUIRankDialog",
+		"GUIDonateTroopDialog", "GUIBattleLogDialog", "GUIRankDialog",
 		"GUILeaguesDialog", "GUIHonorPayoutDialog", "GUIClanHonorPayoutDialog", "TournamentDialog",
 		"TournamentFinishDialog", "GUIShowdownDialog", "GUIBracketDialog",
 		"ShowdownBattleLogDialog", "ShowdownFinishDialog", "GUIPreAttackDialog",

@@ -61,6 +61,10 @@ public class Leagues
         curLeague = BaseModel<LeaguesModel>.getByTID(p.getPlayerInfo().getLeague(), p.getPlayerInfo().getLeagueLevel());
         leagueAfterBattle = getLeagueByCrowns(crownsAfterBattle);
         state = compareLeagues(curLeague, leagueAfterBattle);
+        if (state != LeagueState.equal)
+        {
+            p.getPlayerInfo().setLeague(leagueAfterBattle.TID, leagueAfterBattle.Level);
+        }
     }
     public void updateState()
     {

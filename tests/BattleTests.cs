@@ -100,6 +100,11 @@ public class BattleTests
         Assert.True(gui.openDialog(GUIManager.EDialogs.PreAttackDialog));
         TestGame.frames(2);
         gui.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform.Find("CampaignScene").GetComponent<CampaignScene>().clickInMultiplayer();
+        waitForTheOpponent();
+    }
+
+    static void waitForTheOpponent()
+    {
         Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isAttack() && battle() != null
             && battle().getBattleState() == BattleController.BattleState.PreBattle && attackBar() != null && attackBar().Buttons != null, 30));
     }
@@ -379,12 +384,14 @@ public class BattleTests
     }
 
     // 37. An attack lost at the lowest crowns of the player's league level: its crowns, then the demotion to the level
-    // below, then the end dialog.
+    // below, then the end dialog; the player is in that level now, so the next attack lost shows no demotion again.
     [Fact]
     public void anAttackLostUnderTheLeagueLevelsCrownsShowsTheDemotionBeforeTheEndDialog()
     {
         using (TestGame game = new TestGame())
         {
+            new Rival(game, "Opponent");   // one for each attack: the game skips the opponents it has seen
+            new Rival(game, "Next");
             boot(game);
             me().getPlayerInfo().setCrowns(100);   // Wood League II starts at 100
             attackAnOpponent();
@@ -403,6 +410,20 @@ public class BattleTests
             Assert.Equal("Wood League I", promotion.transform.Find("Dialog/Content/SimpleScreen/LeagueNameText").GetComponent<TextMeshProUGUI>().text);
             promotion.transform.Find("Dialog/Content/OkButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
+            Assert.Equal(TID.TID_LEAGUE_WOOD, me().getPlayerInfo().getLeague());
+            Assert.Equal(1, me().getPlayerInfo().getLeagueLevel());
+
+            int crowns = me().getPlayerInfo().getCrowns();
+            hud("EndDialog").GetComponent<EndDialog>().clickInBattleAgain();
+            waitForTheOpponent();
+            drag(0, ARCHERS_CELL);
+            Assert.True(TestGame.runUntil(() => battle().isBattleStarted()));
+            SingletonMono<AttackGUIManager>.Instance.clickInEndBattleHUD();
+            Assert.True(TestGame.runUntil(() => battle().isBattleEnded()));
+            Assert.True(me().getPlayerInfo().getCrowns() < crowns);
+            pressCrownsOk();
+            Assert.True(TestGame.runUntil(() => hud("EndDialog") != null, 3));
+            Assert.False(promotion.isVisible());
         }
     }
 

@@ -408,6 +408,7 @@ public class GuiTests
     {
         using (TestGame game = new TestGame())
         {
+            List<string> served = serverLog(game);
             bootToVillage(game);
             Player player = DataPersistent.Instance.getMainPlayer();
 
@@ -423,7 +424,7 @@ public class GuiTests
             Assert.True(TestGame.runUntil(() => fade.alpha == 1f, 2));
             Assert.True(TestGame.runUntil(() => fade.alpha == 0f, 5));
 
-            // two lost attacks on the village gave it crowns enough for the next league level
+            // two lost attacks on the village gave it crowns enough for the next league level; the game starts cold
             double now = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
             string uid = Prot2D.Game.Client.GameClient.getID();
             string file = writeOwnGameState(uid, (JSONArray ry) =>
@@ -433,8 +434,7 @@ public class GuiTests
             });
             try
             {
-                SingletonMono<GameApplication>.Instance.doReload();
-                Assert.True(TestGame.runStartFlow());
+                Assert.True(game.restart());
                 GUIManager gm = readyGUI();
                 player = DataPersistent.Instance.getMainPlayer();
                 Assert.True(player.getReplaySys().getCrownsLostInDefenderBattles() > 20);
@@ -451,6 +451,9 @@ public class GuiTests
                 promotion.clickInOk();
                 Assert.True(TestGame.runUntil(() => alert.gameObject.activeSelf && !promotion.isVisible()));
                 Assert.Equal(new[] { "Rogue", "Raider" }, texts(alert.transform.Find("ListContainer/Scroll/List"), "PlayerNameText"));
+                alert.clickInOk();
+                Assert.Equal(0, player.getReplaySys().getReplaysStateCount(Prot2D.Replay.ReplayLog.State.Alert));
+                Assert.True(TestGame.runUntil(() => count(served, "POST /cmd/SetReplaysState -> 200") == 1));
             }
             finally
             {

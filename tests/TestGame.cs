@@ -69,6 +69,17 @@ public sealed class TestGame : IDisposable
         return runStartFlow();
     }
 
+    // A new process on this device: nothing of the last game is left but what the device keeps (credentials, saved
+    // values), and the start program boots again, cold (no tables yet).
+    public bool restart()
+    {
+        EngineLoop.Reset();
+        dropPendingAnswers();
+        resetPlainSingletons();
+        unloadTables();
+        return boot();
+    }
+
     // The same for a player past the tutorial (its end kept on the device): the start goes to the village. The end is
     // kept on the server too, as the tutorial keeps it, so that the server holds the village this player has.
     public bool bootPastTheTutorial()
