@@ -34,7 +34,7 @@ public class BuildingFactory
 	{
 		GameObject obj = Object.Instantiate(buildingRef);
 		obj.transform.SetParent(container);
-		obj.name = model.Name + "  Lvl: " + model.Level;
+		obj.name = model.Name;
 		obj.SetActive(true);
 
 		Transform sprite = prepareSprite(obj, model.TID);

@@ -3,7 +3,7 @@ using Xunit;
 
 // The start flow against the game server stand-in: the first start signs up (logging no exception), the next (a reload)
 // logs in with the kept credentials, and both build the player's village from its game state (a player past the tutorial:
-// main_player.json).
+// main_player.json); a start in a maintenance break stops at its dialog.
 public class BootTests
 {
     [Fact]
@@ -26,6 +26,33 @@ public class BootTests
             Assert.True(TestGame.runStartFlow());
             Assert.Equal(uid, Prot2D.Game.Client.GameClient.getID());
             checkVillage();
+        }
+    }
+
+    // In a maintenance break the start stops at the break's dialog, and waiting on it (past the touch controller's half-second
+    // check of open pop-ups) logs no exception.
+    [Fact]
+    public void aStartInAMaintenanceBreakWaitsOnItsDialogWithoutAnException()
+    {
+        using (TestGame game = new TestGame())
+        {
+            game.server.MaintenanceEndSec = (long)game.server.Clock() + 3600;
+            List<string> exceptions = new List<string>();
+            UnityEngine.Application.LogCallback onLog = (message, stackTrace, type) => { if (type == UnityEngine.LogType.Exception) exceptions.Add(message + "\n" + stackTrace); };
+            UnityEngine.Application.logMessageReceived += onLog;
+            try
+            {
+                Program.start();
+                Assert.True(TestGame.runUntil(() => SingletonMono<ModalPanel>.InstanceNoNCreating != null && SingletonMono<ModalPanel>.InstanceNoNCreating.isOpen()));
+                TestGame.frames(60);
+                Assert.Equal("Maintenance", SingletonMono<ModalPanel>.Instance._title.text);
+                Assert.Empty(exceptions);
+            }
+            finally
+            {
+                UnityEngine.Application.logMessageReceived -= onLog;
+                game.server.MaintenanceEndSec = 0;
+            }
         }
     }
 

@@ -388,7 +388,13 @@ public class GuiTests
             Assert.Equal("Small chest", text(toOpen, "CanvasGroup/ChestNameText"));
             TestGame.frames(30);
             int cardsBefore = countCards(cards);
-            toOpen.onClickInOpen();
+            // the opening shows each new card with its effect, logging no error
+            List<string> errors = new List<string>();
+            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message + stack); };
+            Application.logMessageReceived += log;
+            try { toOpen.onClickInOpen(); TestGame.frames(300); }
+            finally { Application.logMessageReceived -= log; }
+            Assert.Empty(errors);
 
             Assert.Equal(1, chests.getSequenceIndex());
             Assert.False(daily.isReady());

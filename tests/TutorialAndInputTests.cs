@@ -67,10 +67,12 @@ public class TutorialAndInputTests
             build(tutorial, TutorialManager.TutorialSteps.buildArcherTower_phase, "DefenseCategory", TID.TID_BUILDING_SHORT_RANGE_TOWER);
             build(tutorial, TutorialManager.TutorialSteps.buildArmyCamp_phase, "ArmyCategory", TID.TID_BUILDING_ARMY_CAMP);
 
-            // the town hall: selected, its upgrade button, the dialog's upgrade, then finished now with gems
+            // the town hall: its instruction and arrow; selected, its upgrade button, the dialog's upgrade, finished now with gems
             Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.upgradeTownHall_phase));
             TestGame.frames(10);
             Building hall = SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_TOWN_HALL);
+            Assert.Equal("Tap the Town Hall and upgrade it.", tutorial.transform.Find("Tutorial/GUI/TextBox/Text").GetComponent<TextMeshProUGUI>().text);
+            Assert.True(tutorial.transform.Find("Tutorial/World/Arrow").GetComponent<TutorialGUIArrowScreen>().isVisible());
             Input.enqueueTap(Camera.main.WorldToScreenPoint(hall.getBlockingCenter()));
             TestGame.frames(6);
             press(buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.UPGRADE));

@@ -66,6 +66,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             components.Add(c);
+            Cloner.EmptyLists(c);
             if (fill) Placeholders.Fill(c);
             if (activate) EngineLoop.Sync(c);
             return c;

@@ -1,5 +1,6 @@
 // Stand-in for the engine's object copying and asset filling: Instantiate's deep copy of a GameObject tree (serialized fields
-// copied, references into the copied tree remapped to the copies) and the blank placeholders that stand for missing prefabs.
+// copied, references into the copied tree remapped to the copies), the empty lists and arrays an added component starts with, and
+// the blank placeholders that stand for missing prefabs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -75,6 +76,18 @@ namespace UnityEngine
                     if (!engine && (f.IsInitOnly || !(f.IsPublic || HasAttribute(f, "SerializeField")) || !Serializable(f.FieldType))) continue;
                     yield return f;
                 }
+            }
+        }
+
+        // A component that is added gets empty values for its null serialized lists and arrays, as the engine gives them.
+        internal static void EmptyLists(Component c)
+        {
+            foreach (FieldInfo f in SerializedFields(c.GetType()))
+            {
+                Type t = f.FieldType;
+                if (IsEngineType(f.DeclaringType) || f.GetValue(c) != null) continue;
+                if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
             }
         }
 
