@@ -286,7 +286,11 @@ public static class Program
         {
             starsCounter._stars[i] = hud.transform.Find("StarCounter/Stars/Star0" + (i + 1)).GetComponent<UnityEngine.UI.Image>();
         }
-        hud.transform.Find("EndDialog").gameObject.AddComponent<EndDialog>();
+        // the end dialog's buttons: home, battle again (an attack) and replay (a replay)
+        EndDialog endDialog = hud.transform.Find("EndDialog").gameObject.AddComponent<EndDialog>();
+        hud.transform.Find("EndDialog/Dialog/Buttons/HomeButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endDialog.clickInHome);
+        hud.transform.Find("EndDialog/Dialog/Buttons/BattleAgainButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endDialog.clickInBattleAgain);
+        hud.transform.Find("EndDialog/Dialog/Buttons/ReplayButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endDialog.clickInReplay);
     }
 
     // A scene object whose inner objects are not written: like a missing prefab, it answers Find and GetComponent with blanks.

@@ -182,7 +182,7 @@ public class BattleTests
 
             // Home from the end dialog (the earthquake's effect cleared with the map): the village loads, its clock goes on
             double now = SingletonMono<GlobalTimePlanner>.Instance.nowSec();
-            hud("EndDialog").GetComponent<EndDialog>().clickInHome();
+            hud("EndDialog/Dialog/Buttons/HomeButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 18, 30));
             Assert.True(SingletonMono<GlobalTimePlanner>.Instance.nowSec() >= now);
         }
@@ -313,7 +313,7 @@ public class BattleTests
             Assert.Equal(0, me().getBanditCampaign().getStars());
             Assert.False(sent(requests, "EndBattle"));
             game.server.Log = null;
-            GameObject.Find("ReplayObjects/AttackGUI/EndDialog").GetComponent<EndDialog>().clickInHome();
+            GameObject.Find("ReplayObjects/AttackGUI/EndDialog/Dialog/Buttons/HomeButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage() && me().getEntitties().getBuildings().Count == 18, 30));
         }
     }
@@ -414,7 +414,7 @@ public class BattleTests
             Assert.Equal(1, me().getPlayerInfo().getLeagueLevel());
 
             int crowns = me().getPlayerInfo().getCrowns();
-            hud("EndDialog").GetComponent<EndDialog>().clickInBattleAgain();
+            hud("EndDialog/Dialog/Buttons/BattleAgainButton").GetComponent<Button>().onClick.Invoke();
             waitForTheOpponent();
             drag(0, ARCHERS_CELL);
             Assert.True(TestGame.runUntil(() => battle().isBattleStarted()));
