@@ -149,7 +149,6 @@ public static class Program
                     GameObject both = new GameObject("BothGUIManager");
                     both.SetActive(false);
                     BothGUIManager bothGUI = both.AddComponent<BothGUIManager>();
-                    bothGUI._elemtnsToInit = new System.Collections.Generic.List<GUIElement>();
                     bothGUI._arrowWorld = guideArrow(both, "ArrowWorld");
                     bothGUI._arrowWorldResearch = guideArrow(both, "ArrowWorldResearch");
                     bothGUI._arrowScreenResearch = guideArrow(both, "ArrowScreenResearch");
