@@ -12,12 +12,7 @@ public class BootTests
         using (TestGame game = new TestGame())
         {
             Assert.False(Prot2D.Game.Client.hasCredentials());
-            List<string> exceptions = new List<string>();
-            UnityEngine.Application.LogCallback onLog = (message, stackTrace, type) => { if (type == UnityEngine.LogType.Exception) exceptions.Add(message + "\n" + stackTrace); };
-            UnityEngine.Application.logMessageReceived += onLog;
-            Assert.True(game.bootPastTheTutorial());
-            UnityEngine.Application.logMessageReceived -= onLog;
-            Assert.Empty(exceptions);
+            Assert.Empty(TestGame.logsDuring(() => Assert.True(game.bootPastTheTutorial()), UnityEngine.LogType.Exception));
             Assert.True(Prot2D.Game.Client.hasCredentials());
             checkVillage();
 
@@ -37,20 +32,18 @@ public class BootTests
         using (TestGame game = new TestGame())
         {
             game.server.MaintenanceEndSec = (long)game.server.Clock() + 3600;
-            List<string> exceptions = new List<string>();
-            UnityEngine.Application.LogCallback onLog = (message, stackTrace, type) => { if (type == UnityEngine.LogType.Exception) exceptions.Add(message + "\n" + stackTrace); };
-            UnityEngine.Application.logMessageReceived += onLog;
             try
             {
-                Program.start();
-                Assert.True(TestGame.runUntil(() => SingletonMono<ModalPanel>.InstanceNoNCreating != null && SingletonMono<ModalPanel>.InstanceNoNCreating.isOpen()));
-                TestGame.frames(60);
+                Assert.Empty(TestGame.logsDuring(() =>
+                {
+                    Program.start();
+                    Assert.True(TestGame.runUntil(() => SingletonMono<ModalPanel>.InstanceNoNCreating != null && SingletonMono<ModalPanel>.InstanceNoNCreating.isOpen()));
+                    TestGame.frames(60);
+                }, UnityEngine.LogType.Exception));
                 Assert.Equal("Maintenance", SingletonMono<ModalPanel>.Instance._title.text);
-                Assert.Empty(exceptions);
             }
             finally
             {
-                UnityEngine.Application.logMessageReceived -= onLog;
                 game.server.MaintenanceEndSec = 0;
             }
         }

@@ -389,12 +389,7 @@ public class GuiTests
             TestGame.frames(30);
             int cardsBefore = countCards(cards);
             // the opening shows each new card with its effect, logging no error
-            List<string> errors = new List<string>();
-            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception || type == LogType.Error) errors.Add(message + stack); };
-            Application.logMessageReceived += log;
-            try { toOpen.onClickInOpen(); TestGame.frames(300); }
-            finally { Application.logMessageReceived -= log; }
-            Assert.Empty(errors);
+            Assert.Empty(TestGame.logsDuring(() => { toOpen.onClickInOpen(); TestGame.frames(300); }, LogType.Exception, LogType.Error));
 
             Assert.Equal(1, chests.getSequenceIndex());
             Assert.False(daily.isReady());

@@ -24,9 +24,7 @@ public sealed class TestGame : IDisposable
 
     public TestGame()
     {
-        EngineLoop.Reset();
-        dropPendingAnswers();
-        resetPlainSingletons();
+        newProcess();
         Application.persistentDataPath = dataDir;
         Prot2D.Game.Client.GameClient.setCredentials(null, null);
     }
@@ -73,11 +71,28 @@ public sealed class TestGame : IDisposable
     // values), and the start program boots again, cold (no tables yet).
     public bool restart()
     {
+        newProcess();
+        unloadTables();
+        return boot();
+    }
+
+    // No object, frame, pending answer or plain singleton of the last game is left.
+    static void newProcess()
+    {
         EngineLoop.Reset();
         dropPendingAnswers();
         resetPlainSingletons();
-        unloadTables();
-        return boot();
+    }
+
+    // What the game logs of those types (exceptions, errors) while the action runs.
+    public static System.Collections.Generic.List<string> logsDuring(Action run, params LogType[] types)
+    {
+        System.Collections.Generic.List<string> logged = new System.Collections.Generic.List<string>();
+        Application.LogCallback log = (message, stackTrace, type) => { if (Array.IndexOf(types, type) >= 0) logged.Add(message + "\n" + stackTrace); };
+        Application.logMessageReceived += log;
+        try { run(); }
+        finally { Application.logMessageReceived -= log; }
+        return logged;
     }
 
     // The same for a player past the tutorial (its end kept on the device): the start goes to the village. The end is

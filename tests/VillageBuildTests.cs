@@ -96,12 +96,8 @@ public class VillageBuildTests
             Building cannon = v.building(TID.TID_BUILDING_CANNON);
             v.upgrade(cannon);
             Assert.True(TestGame.runUntil(() => v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.FINISH_NOW) != null, 3));
-            List<string> errors = new List<string>();
-            Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) errors.Add(message + stack); };
-            Application.logMessageReceived += log;
             // in frames of 0.6875 s the building's timer ticks every other frame: the time runs out between two ticks
-            try { v.runClock(0.6875f, () => !cannon.getController().isUpgrading()); }
-            finally { Application.logMessageReceived -= log; }
+            List<string> errors = TestGame.logsDuring(() => v.runClock(0.6875f, () => !cannon.getController().isUpgrading()), LogType.Exception);
 
             Assert.Equal(2, cannon.buildingModel.Level);
             Assert.Empty(errors);
