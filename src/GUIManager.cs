@@ -96,34 +96,35 @@ public class GUIManager : SingletonMono<GUIManager>
 
 	//---------------------------------------------------------------
 	// Page classes by dialog type (the page objects carry the type's name). GUIDialogManager starts two pages a frame
-	// and the first village loads a few frames after the map: the defense alert's page, which waits for that load while
-	// the game starts, comes first, so that it is started before the load.
+	// and the first village loads a few frames after the map: the pages that wait for that load while the game starts
+	// (the defense alert, the battle log, the rank page's tabs, the leagues, the honor payouts, the brackets) come first,
+	// so that they are started before the load.
 	private static readonly EDialogs[] CONTENT_TYPES = {
-		EDialogs.AlertBattleLogDialog,
+		EDialogs.AlertBattleLogDialog, EDialogs.BattleLogDialog, EDialogs.RankDialog, EDialogs.LeagueDialog,
+		EDialogs.HonorPayoutDialog, EDialogs.ClanHonorPayoutDialog, EDialogs.ShowdownBrackets,
 		EDialogs.InfoDataDialog, EDialogs.UpgradeDataDialog, EDialogs.ArmyCampDialog, EDialogs.SupportCampDialog,
 		EDialogs.RepairDialog, EDialogs.AttackStationDialog, EDialogs.ResearchLabDialog, EDialogs.AttackSummaryDialog,
 		EDialogs.BarrackDialog, EDialogs.BeastDialog, EDialogs.HeroAltarDialog, EDialogs.SpellHouseDialog,
 		EDialogs.DefenseArmyDialog, EDialogs.Shop, EDialogs.ShopDialog, EDialogs.EnterShopDialog, EDialogs.OfferDialog,
 		EDialogs.CardShopDialog, EDialogs.ChestDialog, EDialogs.ChestInfoDialog, EDialogs.AchievementDialog,
 		EDialogs.DailyQuestDialog, EDialogs.QuestDialog, EDialogs.ClanDialog, EDialogs.CreateClanDialog,
-		EDialogs.DonateTroopDialog, EDialogs.BattleLogDialog, EDialogs.RankDialog,
-		EDialogs.LeagueDialog, EDialogs.HonorPayoutDialog, EDialogs.ClanHonorPayoutDialog, EDialogs.TournamentDialog,
-		EDialogs.FinishTournamentDialog, EDialogs.ShowdownDialog, EDialogs.ShowdownBrackets,
+		EDialogs.DonateTroopDialog, EDialogs.TournamentDialog,
+		EDialogs.FinishTournamentDialog, EDialogs.ShowdownDialog,
 		EDialogs.ShowdownBatteLogDialog, EDialogs.FinishShowdownDialog, EDialogs.PreAttackDialog,
 		EDialogs.SettingsDialog, EDialogs.ConfigDialog
 	};
 
 	private static readonly string[] CONTENT_CLASSES = {
-		"GUIAlertBattleLog",
+		"GUIAlertBattleLog", "GUIBattleLogDialog", "GUIRankDialog", "GUILeaguesDialog",
+		"GUIHonorPayoutDialog", "GUIClanHonorPayoutDialog", "GUIBracketDialog",
 		"GUIInfoDataDialog", "GUIUpgradeDataDialog", "GUIArmyCampDataDialog", "GUISupportCampDataDialog",
 		"GUIRepairDialog", "GUIAttackStationDialog", "GUIResearchLabDialog", "GUIAttackSummaryDialog",
 		"GUIBarrackDialog", "GUIBeastDialog", "GUIHeroAltarDialog", "GUISpellHouseDialog",
 		"GUIDefenseArmyDialog", "GUIShop", "GUIShopDialog", "GUIEnterShopDialog", "GUIOffersDialog",
 		"GUIChestShop", "GUIChestDialog", "GUIChestInfoDialog", "GUIAchievementDialog",
 		"DailyQuestDialog", "EvtaDor.Quest.GUIQuestDialog", "GUIClanDialog", "GUICreateClanDialog",
-		"GUIDonateTroopDialog", "GUIBattleLogDialog", "GUIRankDialog",
-		"GUILeaguesDialog", "GUIHonorPayoutDialog", "GUIClanHonorPayoutDialog", "TournamentDialog",
-		"TournamentFinishDialog", "GUIShowdownDialog", "GUIBracketDialog",
+		"GUIDonateTroopDialog", "TournamentDialog",
+		"TournamentFinishDialog", "GUIShowdownDialog",
 		"ShowdownBattleLogDialog", "ShowdownFinishDialog", "GUIPreAttackDialog",
 		"GUISettings", "GUIConfigDialog"
 	};
