@@ -180,8 +180,9 @@ public static class Program
 
     // The village scene's HUD pieces that the game finds by name (the tutorial shows them and points at them): the shop
     // button, which opens the shop, the attack button, which opens the PVE dialog (the bandit campaign, the multiplayer
-    // search), and the experience badge with the player's level; the chat, the edit mode, and the HUD's buttons of their
-    // own classes (clan, achievements, star chest, cards, settings, special offer, card shop), each shown by its class.
+    // search), and the experience badge with the player's level; the chat, the edit mode, the HUD's buttons of their own
+    // classes (clan, achievements, star chest, cards, settings, special offer, card shop), each shown by its class, the crowns
+    // counter and the battle log button.
     static void villageScene(GameObject objects)
     {
         GameObject hud = uiChild(objects, "VillageHUD");
@@ -227,6 +228,24 @@ public static class Program
         hudButton<GUISettingButton>(hud, "SettingsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.SettingsDialog));
         hudButton<GUIOfferButton>(hud, "OfferButton", b => b.onClickInOfferButton());
         hudButton<GUISceneActivationCardShopButton>(hud, "CardShopButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.CardShopDialog));
+        crownsCounter(hud);
+        battleLogButton(hud);
+    }
+
+    // The crowns counter (from the multiplayer attack's level): pressed, the leagues; its ranking button, the rank dialog
+    static void crownsCounter(GameObject hud)
+    {
+        GUICrownCounter counter = hudButton<GUISceneActivationCrownCounter>(hud, "CrownsCounter", b => b.GetComponent<GUICrownCounter>().clickInInfo()).gameObject.AddComponent<GUICrownCounter>();
+        counter.transform.Find("RankingButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(counter.clickInRankingButton);
+    }
+
+    // The battle log button (shown while the player has replays) and its badge, which the battle log's page sets
+    static void battleLogButton(GameObject hud)
+    {
+        Transform button = hudButton<GUISceneActivationBattleLog>(hud, "BattleLogButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.BattleLogDialog)).transform;
+        GUIBattleLogDialog page = GUIManager.Instance._dialogManager.transform.Find("Dialogs/Contents/" + GUIManager.EDialogs.BattleLogDialog).GetComponent<GUIBattleLogDialog>();
+        page._buttonNotificationBadge = button.Find("NotificationBadge").gameObject;
+        page._buttonNotificationBadgeText = button.Find("NotificationBadge/NotificationBadgeText").GetComponent<TMPro.TextMeshProUGUI>();
     }
 
     // A HUD button of its own class on a blank (its badge, texts and star slots are found as the class asks for them)

@@ -486,7 +486,7 @@ public class GuiTests
     }
 
     // The dialog pages register over the first frames of the village.
-    static GUIManager readyGUI()
+    internal static GUIManager readyGUI()
     {
         GUIManager gm = SingletonMono<GUIManager>.Instance;
         Assert.True(TestGame.runUntil(() => gm.getGUIDialogContent(GUIManager.EDialogs.ConfigDialog) != null));
@@ -618,7 +618,7 @@ public class GuiTests
     }
 
     // The player's own game state (the village every account starts from) with these replays, read at the next start.
-    static string writeOwnGameState(string uid, Action<JSONArray> addReplays)
+    internal static string writeOwnGameState(string uid, Action<JSONArray> addReplays)
     {
         string dir = Path.Combine(Application.streamingAssetsPath, "level", "gamestates");
         JSONNode state = JSON.Parse(File.ReadAllText(Path.Combine(dir, "main_player.json")));
@@ -631,7 +631,7 @@ public class GuiTests
         return file;
     }
 
-    static JSONNode replayLog(string id, string attacker, string attackerName, string defender, string defenderName, double completed,
+    internal static JSONNode replayLog(string id, string attacker, string attackerName, string defender, string defenderName, double completed,
         int stars, float damage, Prot2D.Replay.ReplayLog.State state, int attackerCrowns = 130, int defenderCrowns = 120)
     {
         JSONNode log = JSON.Parse("{}");

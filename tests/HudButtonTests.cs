@@ -98,7 +98,7 @@ public class HudButtonTests
     // Helpers
 
     // A player past the tutorial in the village, its dialog pages registered: the village HUD
-    static Transform boot(TestGame game)
+    internal static Transform boot(TestGame game)
     {
         Assert.True(game.bootPastTheTutorial());
         Assert.True(TestGame.runUntil(() => GUIManager.Instance.getGUIDialogContent(GUIManager.EDialogs.ConfigDialog) != null));
@@ -106,7 +106,7 @@ public class HudButtonTests
         return GameObject.Find("VillageObjects/VillageHUD").transform;
     }
 
-    static void press(Button button)
+    internal static void press(Button button)
     {
         Assert.True(button.gameObject.activeInHierarchy && button.enabled && button.interactable, button.name + " is not pressable");
         button.onClick.Invoke();
