@@ -181,7 +181,10 @@ public class LevelEditorManager : SingletonMono<LevelEditorManager>
             _scroll.startEdit();
         }
 
-        _wallConfirmation = UnityEngine.Object.FindObjectOfType<GUILevelEditorConfirmationWall>();
+        if (_wallConfirmation == null) // found while shown: it hides itself from the first edit on
+        {
+            _wallConfirmation = UnityEngine.Object.FindObjectOfType<GUILevelEditorConfirmationWall>();
+        }
         if (_wallConfirmation != null)
         {
             _wallConfirmation.init(this);
@@ -389,7 +392,6 @@ public class LevelEditorManager : SingletonMono<LevelEditorManager>
         moveTo(entity, cell);
 
         bool canBuild = Singleton<BuildingManager>.Instance.checkIfCanBuild(entity);
-        entity.getController().setCanBuild(canBuild);
 
         if (isWall(entity) && _wallConfirmation != null)
         {
@@ -404,6 +406,7 @@ public class LevelEditorManager : SingletonMono<LevelEditorManager>
             SingletonMono<BattleMap>.Instance.place(entity);
             _buildingsManagement.updateLastValidPosition(entity);
         }
+        entity.getController().setCanBuild(canBuild); // after spawnWall: the confirmation learns whether it can accept
 
         TouchOnBattleMapEntity touch = getTouch();
         if (touch != null)

@@ -207,7 +207,7 @@ public static class Program
         chatObject.SetActive(true);
 
         // the edit mode of the village (its button shows from the level LEVEL_REQUIRED_TO_EDIT_MODE on): the scroll that holds
-        // what is taken off the map, and the buttons that keep the new layout or drop it
+        // what is taken off the map, the buttons that keep the new layout or drop it, and a wall's accept or decline
         GameObject editButton = uiChild(hud, "LevelEditorButton");
         GUILevelEditorButton levelEditorButton = editButton.AddComponent<GUILevelEditorButton>();
         levelEditorButton._whereActive = new System.Collections.Generic.List<EScene> { EScene.Village };
@@ -216,6 +216,7 @@ public static class Program
         blank(editor, "LevelEditorScroll").AddComponent<GUILevelEditorScroll>();
         uiChild(editor, "SaveButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => LevelEditorManager.Instance.saveEdit());
         uiChild(editor, "CancelButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => LevelEditorManager.Instance.cancelEdit());
+        levelEditorConfirmationWall(editor);
 
         // the buttons that show in the village only (and where their class says so: from a level, with a badge), each pressed
         // into its handler or, for a class without one, the dialog it stands for; the star chest's claim is a button of its own
@@ -227,6 +228,16 @@ public static class Program
         hudButton<GUISettingButton>(hud, "SettingsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.SettingsDialog));
         hudButton<GUIOfferButton>(hud, "OfferButton", b => b.onClickInOfferButton());
         hudButton<GUISceneActivationCardShopButton>(hud, "CardShopButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.CardShopDialog));
+    }
+
+    // The edit mode's accept and decline of a wall taken from the scroll (the edit mode finds it when it starts; it hides itself)
+    static void levelEditorConfirmationWall(GameObject editor)
+    {
+        GameObject go = blank(editor, "LevelEditorConfirmationWall");
+        GUILevelEditorConfirmationWall confirmation = go.AddComponent<GUILevelEditorConfirmationWall>();
+        confirmation._acceptImage = go.transform.Find("AcceptButton").GetComponent<UnityEngine.UI.Image>();
+        go.transform.Find("AcceptButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(confirmation.clickInAccept);
+        go.transform.Find("DeclineButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(confirmation.clickInDecline);
     }
 
     // A HUD button of its own class on a blank (its badge, texts and star slots are found as the class asks for them)
