@@ -73,6 +73,7 @@ public static class Program
         {
             new GameObject("AddMessageQueues").AddComponent<AddMessageQueues>();
         }
+        ambientEffect();
         GameObject flow = GameObject.Find("StartGameFlow");
         if (flow != null)
         {
@@ -82,6 +83,15 @@ public static class Program
         startGameFlow.logoAndLoadingScreenCamera = new GameObject("LogoAndLoadingScreenCamera");
         startGameFlow.logoAndLoadingScreenCamera.AddComponent<Camera>();
         return startGameFlow;
+    }
+
+    // The ambient music (village, pre-battle, battle): in place before the game loads, since it waits for that load
+    static void ambientEffect()
+    {
+        if (Object.FindObjectOfType<AmbientEffect>() == null)
+        {
+            new GameObject("AmbientEffect").AddComponent<AmbientEffect>();
+        }
     }
 
     // The named objects of the game's scenes.
