@@ -181,10 +181,7 @@ public class LevelEditorManager : SingletonMono<LevelEditorManager>
             _scroll.startEdit();
         }
 
-        if (_wallConfirmation == null) // found while shown: it hides itself from the first edit on
-        {
-            _wallConfirmation = UnityEngine.Object.FindObjectOfType<GUILevelEditorConfirmationWall>();
-        }
+        _wallConfirmation = UnityEngine.Object.FindObjectOfType<GUILevelEditorConfirmationWall>(true); // hidden from the first edit on
         if (_wallConfirmation != null)
         {
             _wallConfirmation.init(this);

@@ -42,14 +42,15 @@ namespace UnityEngine
 
         // --- Find
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object { Object[] all = FindObjectsOfType(typeof(T), true, includeInactive); return all.Length > 0 ? (T)all[0] : null; }
         public static Object FindObjectOfType(Type type) { Object[] all = FindObjectsOfType(type, true); return all.Length > 0 ? all[0] : null; }
         public static Object[] FindObjectsOfType(Type type) { return FindObjectsOfType(type, false); }
-        static Object[] FindObjectsOfType(Type type, bool firstOnly)
+        static Object[] FindObjectsOfType(Type type, bool firstOnly, bool includeInactive = false)
         {
             List<Object> found = new List<Object>();
             foreach (GameObject go in EngineLoop.SceneObjects())
             {
-                if (!go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy && !includeInactive) continue;
                 if (type.IsInstanceOfType(go)) found.Add(go);
                 foreach (Component c in go.components)
                     if (type.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
