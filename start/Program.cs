@@ -180,8 +180,9 @@ public static class Program
 
     // The village scene's HUD pieces that the game finds by name (the tutorial shows them and points at them): the shop
     // button, which opens the shop, the attack button, which opens the PVE dialog (the bandit campaign, the multiplayer
-    // search), and the experience badge with the player's level; the chat, the edit mode, and the HUD's buttons of their
-    // own classes (clan, achievements, star chest, cards, settings, special offer, card shop), each shown by its class.
+    // search), and the experience badge with the player's level; the chat, the edit mode, the HUD's buttons of their own
+    // classes (clan, achievements, cards, settings, special offer, card shop), each shown by its class, and the star
+    // chest's panel.
     static void villageScene(GameObject objects)
     {
         GameObject hud = uiChild(objects, "VillageHUD");
@@ -218,11 +219,10 @@ public static class Program
         uiChild(editor, "CancelButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(() => LevelEditorManager.Instance.cancelEdit());
 
         // the buttons that show in the village only (and where their class says so: from a level, with a badge), each pressed
-        // into its handler or, for a class without one, the dialog it stands for; the star chest's claim is a button of its own
+        // into its handler or, for a class without one, the dialog it stands for
         hudButton<GUIClanButton>(hud, "ClanButton", b => b.onClick());
         hudButton<GUIAchievementButton>(hud, "AchievementsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.AchievementDialog));
-        GUIChestButton chestButton = hudButton<GUIChestButton>(hud, "ChestButton", b => b.clickInInfo());
-        chestButton.transform.Find("ClaimButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(chestButton.clickInClaim);
+        starChest(hud);
         hudButton<GUICardsButton>(hud, "CardsButton", b => b.onClick());
         hudButton<GUISettingButton>(hud, "SettingsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.SettingsDialog));
         hudButton<GUIOfferButton>(hud, "OfferButton", b => b.onClickInOfferButton());
@@ -237,6 +237,25 @@ public static class Program
         button._whereActive = new System.Collections.Generic.List<EScene> { EScene.Village };
         go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => click(button));
         return button;
+    }
+
+    // The star chest's panel (ChestsControllerGUI, which reads the player's chest at each load of the main player): the
+    // daily chest's five stars in their row over the bar and, once all are in, the claim button instead, which opens the
+    // chest; the cool-down's time; a press on the panel shows the chest's info. The chest data has one quality, the daily
+    // chest (index 0): the lists of the other qualities' chests stay empty.
+    static void starChest(GameObject hud)
+    {
+        GameObject go = blank(hud, "ChestButton");
+        EvtaDor.Chests.ChestsControllerGUI panel = go.AddComponent<EvtaDor.Chests.ChestsControllerGUI>();
+        panel.stars = new UnityEngine.UI.Image[EvtaDor.Chests.ChestsController.TRIGGER_VALUE];
+        for (int i = 0; i < panel.stars.Length; i++)
+            panel.stars[i] = go.transform.Find("Stars/Stars0" + (i + 1) + "BG/Stars0" + (i + 1)).GetComponent<UnityEngine.UI.Image>();
+        panel.starsGroupGo = new[] { go.transform.Find("Stars").gameObject };
+        panel.bgBarImage = new[] { go.transform.Find("BarBG").GetComponent<UnityEngine.UI.Image>() };
+        panel.claimBtns = new[] { go.transform.Find("ClaimButton").gameObject };
+        panel.claimBtns[0].GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => panel.claim(0));
+        panel.coldDownTimeText = go.transform.Find("ColdDownTimeText").GetComponent<TMPro.TextMeshProUGUI>();
+        go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(panel.clickInInfo);
     }
 
     static System.Collections.Generic.List<GameObject> chatRows(UIInfiniteScroll scroll, string name, int count)

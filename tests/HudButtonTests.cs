@@ -69,10 +69,11 @@ public class HudButtonTests
         {
             Transform hud = boot(game);
 
-            // the star chest: its stars (none yet) instead of the claim, and its info
+            // the star chest's panel: the daily chest's row of stars (none lit yet) over its bar instead of the claim, and its info
             Transform chest = hud.Find("ChestButton");
             Assert.True(chest.Find("Stars").gameObject.activeSelf);
-            Assert.False(chest.Find("Stars/Stars01BG/Stars01").gameObject.activeSelf);
+            Assert.True(chest.Find("BarBG").gameObject.activeSelf);
+            Assert.False(chest.Find("Stars/Stars01BG/Stars01").GetComponent<Image>().enabled);
             Assert.False(chest.Find("ClaimButton").gameObject.activeSelf);
             opens(chest.GetComponent<Button>(), GUIManager.EDialogs.ChestInfoDialog);
 
