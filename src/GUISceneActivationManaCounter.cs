@@ -59,7 +59,7 @@ public class GUISceneActivationManaCounter : GUISceneActivation
 
     protected override void OnDestroy() {
         base.OnDestroy();
-        if (SingletonMono<BattleMap>.Instance != null)
+        if (SingletonMono<BattleMap>.InstanceNoNCreating != null)
         {
             ResearchLab lab = SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(TID.TID_BUILDING_RESEARCH_LAB);
             if (lab != null)

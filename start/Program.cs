@@ -180,9 +180,9 @@ public static class Program
 
     // The village scene's HUD pieces that the game finds by name (the tutorial shows them and points at them): the shop
     // button, which opens the shop, the attack button, which opens the PVE dialog (the bandit campaign, the multiplayer
-    // search), and the experience badge with the player's level; the chat, the edit mode, the HUD's buttons of their own
-    // classes (clan, achievements, cards, settings, special offer, card shop), each shown by its class, and the star
-    // chest's panel.
+    // search), the experience badge with the player's level and the counters of the player's resources; the chat, the edit
+    // mode, the HUD's buttons of their own classes (clan, achievements, cards, settings, special offer, card shop), each
+    // shown by its class, and the star chest's panel.
     static void villageScene(GameObject objects)
     {
         GameObject hud = uiChild(objects, "VillageHUD");
@@ -195,6 +195,7 @@ public static class Program
         uiChild(expCounter, "ExpText").AddComponent<TMPro.TextMeshProUGUI>();
         uiChild(expCounter, "Bar").AddComponent<UnityEngine.UI.Image>();
         expCounter.AddComponent<PlayerExpCounter>();
+        villageCounters(hud);
 
         // the chat (global and clan): two scrolls of reused rows, the half-open one with the last messages and the full
         // one that shows a message a row as it scrolls; it wakes once its rows are in place
@@ -256,6 +257,42 @@ public static class Program
         panel.claimBtns[0].GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => panel.claim(0));
         panel.coldDownTimeText = go.transform.Find("ColdDownTimeText").GetComponent<TMPro.TextMeshProUGUI>();
         go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(panel.clickInInfo);
+    }
+
+    // The village counters, each following its resource from the main player's load on: gold, gems, stones (shown once the
+    // player can store them), mana (shown, with its background, once a spell is researched), the attack energy, the
+    // population of the army, the builders (free/all, with the shortcut to the shop's builder offer and its badge) and the
+    // shield's time
+    static void villageCounters(GameObject hud)
+    {
+        resourceCounter<ResourceCounter>(hud, "GoldCounter", EResource.GOLD);
+        resourceCounter<ResourceCounter>(hud, "GemsCounter", EResource.GEMS);
+        resourceCounter<ResourceCounter>(hud, "StonesCounter", EResource.STONES).gameObject.AddComponent<GUISceneActivationStonesCounter>()._whereActive =
+            new System.Collections.Generic.List<EScene> { EScene.Village };
+        uiChild(hud, "BackgroundMana");
+        resourceCounter<ResourceCounter>(hud, "ManaCounter", EResource.MANA).gameObject.AddComponent<GUISceneActivationManaCounter>()._whereActive =
+            new System.Collections.Generic.List<EScene> { EScene.Village };
+        resourceCounter<ResourceCounter>(hud, "EnergyCounter", EResource.ENERGY);
+        resourceCounter<ResourceCounter>(hud, "PoblationCounter", EResource.POBLATION);
+        GUIBuilderCounter builders = resourceCounter<GUIBuilderCounter>(hud, "BuilderCounter", EResource.BUILDER, "AddBuilderSignal", "NotificationBadge");
+        builders.transform.Find("AddBuilderSignal").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(builders.clickInAddBuilder);
+        GameObject shield = blank(hud, "ShieldCounter");
+        uiChild(shield, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        shield.AddComponent<GUIShieldCounter>();
+    }
+
+    // A counter of one resource on a blank (its text and bar are found as the class asks; the parts that it searches for
+    // are in place, and its resource set, before it wakes)
+    static T resourceCounter<T>(GameObject hud, string name, EResource resource, params string[] parts) where T : ResourceCounter
+    {
+        GameObject go = blank(hud, name);
+        go.SetActive(false);
+        foreach (string part in parts)
+            go.transform.Find(part);
+        T counter = go.AddComponent<T>();
+        counter._resource = resource;
+        go.SetActive(true);
+        return counter;
     }
 
     static System.Collections.Generic.List<GameObject> chatRows(UIInfiniteScroll scroll, string name, int count)

@@ -3,10 +3,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The village HUD's star chest panel, made by the start program, from the booted village (main_player.json, a level-3 player
-// past the tutorial): the chest's claim once its five stars are in.
+// The village HUD's star chest panel and counters, made by the start program, from the booted village (main_player.json, a
+// level-3 player past the tutorial): the chest's claim once its five stars are in, and the counters of the player's
+// resources after a collect, with the builder counter's shortcut to the shop's builder offer.
 public class CounterTests
 {
+    const int GOLD_MINE = 3;
+
     [Fact]
     public void fiveStarsWonBringTheStarChestsClaimWhichOpensTheChest()
     {
@@ -38,6 +41,50 @@ public class CounterTests
         }
     }
 
+    [Fact]
+    public void theCountersShowTheAmountsAndTheGoldCollectedAndTheBuilderShortcutOpensTheShopsBuilderOffer()
+    {
+        using (TestGame game = new TestGame())
+        {
+            Transform hud = boot(game);
+            ResourceManager resources = DataPersistent.Instance.getMainPlayer().getResourceManager();
+
+            // from the main player's load each counter shows its amount (stones and mana too: the player stores stones and
+            // has a spell researched), the builders free of all, and no shield
+            string[] counters = { "GoldCounter", "GemsCounter", "StonesCounter", "ManaCounter", "EnergyCounter", "PoblationCounter" };
+            EResource[] kinds = { EResource.GOLD, EResource.GEMS, EResource.STONES, EResource.MANA, EResource.ENERGY, EResource.POBLATION };
+            for (int i = 0; i < counters.Length; i++)
+            {
+                Assert.True(hud.Find(counters[i]).gameObject.activeSelf, counters[i] + " is hidden");
+                Assert.Equal(resources.getCurrentValue(kinds[i]).ToString(), text(hud, counters[i] + "/Text"));
+            }
+            Assert.True(hud.Find("BackgroundMana").gameObject.activeSelf);
+            Assert.Equal("2/2", text(hud, "BuilderCounter/Text"));
+            Assert.Equal("No shield", text(hud, "ShieldCounter/Text"));
+
+            // the gold mine's gold collected (a tap on it): the gold counter shows the new amount
+            BuildingResource mine = (BuildingResource)EntityManager.Instance.getEntityFromID(GOLD_MINE);
+            int gold = resources.getCurrentValue(EResource.GOLD), inMine = mine.getMainStorage().get();
+            Assert.True(inMine > 0);
+            Input.enqueueTap(Camera.main.WorldToScreenPoint(mine.getBlockingCenter()));
+            TestGame.frames(6);
+            Assert.Equal((gold + inMine).ToString(), text(hud, "GoldCounter/Text"));
+
+            // the builder counter's shortcut opens the shop's treasure scrolled to the builder offer (the scroll's row is
+            // given a width here, as nothing lays it out)
+            GUIShopDialog shop = GUIManager.Instance.getGUIDialogContent<GUIShopDialog>(GUIManager.EDialogs.ShopDialog);
+            ((RectTransform)shop.transform.Find("Scroll/Content")).sizeDelta = new Vector2(900f, 100f);
+            press(hud.Find("BuilderCounter/AddBuilderSignal").GetComponent<Button>());
+            TestGame.frames(20);
+            Assert.True(shop.gameObject.activeSelf);
+            Transform list = shop.transform.Find("Scroll/List");
+            Transform offer = list.Find("Extra builder Shop");
+            Assert.Equal("2/5", text(offer, "Content/Builders"));
+            Assert.Equal((float)offer.GetSiblingIndex() / (list.childCount - 1), shop.transform.Find("Scroll").GetComponent<ScrollRect>().horizontalNormalizedPosition, 3);
+            Assert.True(offer.GetSiblingIndex() > 0);
+        }
+    }
+
     //---------------------------------------------------------------------------------------------
     // Helpers
 
@@ -55,5 +102,10 @@ public class CounterTests
         Assert.True(button.gameObject.activeInHierarchy && button.enabled && button.interactable, button.name + " is not pressable");
         button.onClick.Invoke();
         TestGame.frames(2);
+    }
+
+    static string text(Transform root, string path)
+    {
+        return root.Find(path).GetComponent<TextMeshProUGUI>().text;
     }
 }
