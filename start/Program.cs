@@ -190,9 +190,9 @@ public static class Program
 
     // The village scene's HUD pieces that the game finds by name (the tutorial shows them and points at them): the shop
     // button, which opens the shop, the attack button, which opens the PVE dialog (the bandit campaign, the multiplayer
-    // search), and the experience badge with the player's level; the chat, the edit mode, the HUD's buttons of their own
-    // classes (clan, achievements, star chest, cards, settings, special offer, card shop), each shown by its class, the crowns
-    // counter and the battle log button.
+    // search), the experience badge with the player's level and the counters of the player's resources; the chat, the edit
+    // mode, the HUD's buttons of their own classes (clan, achievements, cards, settings, special offer, card shop), each
+    // shown by its class, the star chest's panel, the crowns counter and the battle log button.
     static void villageScene(GameObject objects)
     {
         GameObject hud = uiChild(objects, "VillageHUD");
@@ -205,6 +205,7 @@ public static class Program
         uiChild(expCounter, "ExpText").AddComponent<TMPro.TextMeshProUGUI>();
         uiChild(expCounter, "Bar").AddComponent<UnityEngine.UI.Image>();
         expCounter.AddComponent<PlayerExpCounter>();
+        villageCounters(hud);
 
         // the chat (global and clan): two scrolls of reused rows, the half-open one with the last messages and the full
         // one that shows a message a row as it scrolls; it wakes once its rows are in place
@@ -230,11 +231,10 @@ public static class Program
         levelEditorConfirmationWall(editor);
 
         // the buttons that show in the village only (and where their class says so: from a level, with a badge), each pressed
-        // into its handler or, for a class without one, the dialog it stands for; the star chest's claim is a button of its own
+        // into its handler or, for a class without one, the dialog it stands for
         hudButton<GUIClanButton>(hud, "ClanButton", b => b.onClick());
         hudButton<GUIAchievementButton>(hud, "AchievementsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.AchievementDialog));
-        GUIChestButton chestButton = hudButton<GUIChestButton>(hud, "ChestButton", b => b.clickInInfo());
-        chestButton.transform.Find("ClaimButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(chestButton.clickInClaim);
+        starChest(hud);
         hudButton<GUICardsButton>(hud, "CardsButton", b => b.onClick());
         hudButton<GUISettingButton>(hud, "SettingsButton", b => GUIManager.Instance.openDialog(GUIManager.EDialogs.SettingsDialog));
         hudButton<GUIOfferButton>(hud, "OfferButton", b => b.onClickInOfferButton());
@@ -277,6 +277,61 @@ public static class Program
         button._whereActive = new System.Collections.Generic.List<EScene> { EScene.Village };
         go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => click(button));
         return button;
+    }
+
+    // The star chest's panel (ChestsControllerGUI, which reads the player's chest at each load of the main player): the
+    // daily chest's five stars in their row over the bar and, once all are in, the claim button instead, which opens the
+    // chest; the cool-down's time; a press on the panel shows the chest's info. The chest data has one quality, the daily
+    // chest (index 0): the lists of the other qualities' chests stay empty.
+    static void starChest(GameObject hud)
+    {
+        GameObject go = blank(hud, "ChestButton");
+        EvtaDor.Chests.ChestsControllerGUI panel = go.AddComponent<EvtaDor.Chests.ChestsControllerGUI>();
+        panel.stars = new UnityEngine.UI.Image[EvtaDor.Chests.ChestsController.TRIGGER_VALUE];
+        for (int i = 0; i < panel.stars.Length; i++)
+            panel.stars[i] = go.transform.Find("Stars/Stars0" + (i + 1) + "BG/Stars0" + (i + 1)).GetComponent<UnityEngine.UI.Image>();
+        panel.starsGroupGo = new[] { go.transform.Find("Stars").gameObject };
+        panel.bgBarImage = new[] { go.transform.Find("BarBG").GetComponent<UnityEngine.UI.Image>() };
+        panel.claimBtns = new[] { go.transform.Find("ClaimButton").gameObject };
+        panel.claimBtns[0].GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() => panel.claim(0));
+        panel.coldDownTimeText = go.transform.Find("ColdDownTimeText").GetComponent<TMPro.TextMeshProUGUI>();
+        go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(panel.clickInInfo);
+    }
+
+    // The village counters, each following its resource from the main player's load on: gold, gems, stones (shown once the
+    // player can store them), mana (shown, with its background, once a spell is researched), the attack energy, the
+    // population of the army, the builders (free/all, with the shortcut to the shop's builder offer and its badge) and the
+    // shield's time
+    static void villageCounters(GameObject hud)
+    {
+        resourceCounter<ResourceCounter>(hud, "GoldCounter", EResource.GOLD);
+        resourceCounter<ResourceCounter>(hud, "GemsCounter", EResource.GEMS);
+        resourceCounter<ResourceCounter>(hud, "StonesCounter", EResource.STONES).gameObject.AddComponent<GUISceneActivationStonesCounter>()._whereActive =
+            new System.Collections.Generic.List<EScene> { EScene.Village };
+        uiChild(hud, "BackgroundMana");
+        resourceCounter<ResourceCounter>(hud, "ManaCounter", EResource.MANA).gameObject.AddComponent<GUISceneActivationManaCounter>()._whereActive =
+            new System.Collections.Generic.List<EScene> { EScene.Village };
+        resourceCounter<ResourceCounter>(hud, "EnergyCounter", EResource.ENERGY);
+        resourceCounter<ResourceCounter>(hud, "PoblationCounter", EResource.POBLATION);
+        GUIBuilderCounter builders = resourceCounter<GUIBuilderCounter>(hud, "BuilderCounter", EResource.BUILDER, "AddBuilderSignal", "NotificationBadge");
+        builders.transform.Find("AddBuilderSignal").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(builders.clickInAddBuilder);
+        GameObject shield = blank(hud, "ShieldCounter");
+        uiChild(shield, "Text").AddComponent<TMPro.TextMeshProUGUI>();
+        shield.AddComponent<GUIShieldCounter>();
+    }
+
+    // A counter of one resource on a blank (its text and bar are found as the class asks; the parts that it searches for
+    // are in place, and its resource set, before it wakes)
+    static T resourceCounter<T>(GameObject hud, string name, EResource resource, params string[] parts) where T : ResourceCounter
+    {
+        GameObject go = blank(hud, name);
+        go.SetActive(false);
+        foreach (string part in parts)
+            go.transform.Find(part);
+        T counter = go.AddComponent<T>();
+        counter._resource = resource;
+        go.SetActive(true);
+        return counter;
     }
 
     static System.Collections.Generic.List<GameObject> chatRows(UIInfiniteScroll scroll, string name, int count)
