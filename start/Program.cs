@@ -250,9 +250,10 @@ public static class Program
         return rows;
     }
 
-    // The attack scene (and the replay scene, the same HUD with the speed button and no end-battle button): the attack bar
-    // (one button a unit, hero or spell) and the HUD that AttackGUIManager finds by name when it wakes (end-battle button,
-    // pre-battle and battle texts), its star counter and end dialog. Their inner widgets are blanks.
+    // The attack scene (a scout loads it too; the replay scene is the same HUD with the speed button and no end-battle
+    // button): the attack bar (one button a unit, hero or spell) and the HUD that AttackGUIManager finds by name when it wakes
+    // (end-battle button, pre-battle and battle texts), its star counter and end dialog, and the HUD pieces of their own
+    // classes (attackHudPieces). Their inner widgets are blanks.
     static void attackScene(GameObject root, bool replay)
     {
         blank(root, "ViewAttackUnitsButtons").AddComponent<ViewAttackButtons>();
@@ -290,6 +291,17 @@ public static class Program
         hud.transform.Find("EndDialog/Dialog/Buttons/HomeButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endDialog.clickInHome);
         hud.transform.Find("EndDialog/Dialog/Buttons/BattleAgainButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endDialog.clickInBattleAgain);
         hud.transform.Find("EndDialog/Dialog/Buttons/ReplayButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(endDialog.clickInReplay);
+        attackHudPieces(root, hud);
+    }
+
+    // The HUD pieces of their own classes, each hiding where it has no part: hints, mana counter, item boxes, scout's troop list
+    static void attackHudPieces(GameObject root, GameObject hud)
+    {
+        blank(hud, "AttackHints").AddComponent<AttackHints>();
+        blank(hud, "SpawnHints").AddComponent<SpawnHints>();
+        blank(hud, "ManaCounter").AddComponent<BattleManaCounter>();
+        blank(root, "AttackItemBoxes").AddComponent<AttackItemBoxes>();
+        blank(root, "ScoutUnitsButtons").AddComponent<ScoutUnitsButtonsManager>();
     }
 
     // A scene object whose inner objects are not written: like a missing prefab, it answers Find and GetComponent with blanks.
