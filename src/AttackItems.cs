@@ -163,10 +163,12 @@ public class AttackItems
 
     public void setCurrentMana(int mana)
     {
+        _curMana = mana;
     }
 
     public void addMana(int mana)
     {
+        _curMana += mana;
     }
 
     public int getCurrentMana()

@@ -23,6 +23,7 @@ public class PrepareForBattle
 
         this.isAttack = isAttack;
         loadAttackItems();
+        prepareMana();
 
         battleMap.getTPS().initQueryLibrary();
 

@@ -49,13 +49,14 @@ public class AttackHudTests
             Assert.True(TestGame.runUntil(() => battle() != null && battle().getBattleState() == BattleController.BattleState.PreBattle
                 && attackBar() != null && attackBar().Buttons != null, 30));
 
-            // the camp's hint (npcs.csv), and the mana that the battle has (the earthquake is equipped)
+            // the camp's hint (npcs.csv), and the mana that the battle has: the player's (the earthquake is equipped)
             Assert.True(attackObjects("AttackGUI/AttackHints").gameObject.activeInHierarchy);
             Assert.Equal("Hint", text("AttackGUI/AttackHints/HintText/HintHeader"));
             Assert.Equal("Destroy the cannon first.", text("AttackGUI/AttackHints/HintText"));
-            AttackItems items = battle().getAttackItems();
+            ResourceManager resources = DataPersistent.Instance.getMainPlayer().getResourceManager();
             Assert.True(attackObjects("AttackGUI/ManaCounter").gameObject.activeInHierarchy);
-            Assert.Equal(items.getCurrentMana() + "/" + items.getTotalMana(), text("AttackGUI/ManaCounter/Text"));
+            Assert.True(resources.getCurrentValue(EResource.MANA) > 0);
+            Assert.Equal(resources.getCurrentValue(EResource.MANA) + "/" + resources.getMaxValue(EResource.MANA), text("AttackGUI/ManaCounter/Text"));
             Assert.False(attackObjects("AttackGUI/SpawnHints").gameObject.activeSelf);   // from level 3 on, no spawn hint
             Assert.False(attackObjects("ScoutUnitsButtons").gameObject.activeSelf);
 
