@@ -82,10 +82,8 @@ public class HudButtonTests
             Assert.Equal(TID.TID_BUILDING_ATTACK_STATION, station.getEntity().getCommonModel().getTID());
             Assert.Contains(station.transform.Find("TrainTab").GetComponent<GUITrainTab>().getElements(), i => i.getModel().getTID() == TID.TID_FOOTMAN);
 
-            // the settings, with the music switch
-            GUISettings settings = opens(hud.Find("SettingsButton").GetComponent<Button>(), GUIManager.EDialogs.SettingsDialog).GetComponent<GUISettings>();
-            settings.clickInMusicButton();
-            Assert.False(Locator.getAudioSys().isAmbientOn());
+            // the settings (its music switch: EditWallAndAmbientTests)
+            opens(hud.Find("SettingsButton").GetComponent<Button>(), GUIManager.EDialogs.SettingsDialog);
 
             // the card shop, from the level of the multiplayer attack (LEVEL_REQUIRED_TO_MULTIPLAYER_ATTACK, 2) on, with its chests
             Assert.Equal(3, opens(hud.Find("CardShopButton").GetComponent<Button>(), GUIManager.EDialogs.CardShopDialog).transform.Find("Chests").childCount);
