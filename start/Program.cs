@@ -259,10 +259,11 @@ public static class Program
         page._buttonNotificationBadgeText = button.Find("NotificationBadge/NotificationBadgeText").GetComponent<TMPro.TextMeshProUGUI>();
     }
 
-    // The edit mode's accept and decline of a wall taken from the scroll (the edit mode finds it when it starts; it hides itself)
+    // The edit mode's accept and decline of a wall taken from the scroll, hidden until then (the edit mode finds it when it starts)
     static void levelEditorConfirmationWall(GameObject editor)
     {
         GameObject go = blank(editor, "LevelEditorConfirmationWall");
+        go.SetActive(false);
         GUILevelEditorConfirmationWall confirmation = go.AddComponent<GUILevelEditorConfirmationWall>();
         confirmation._acceptImage = go.transform.Find("AcceptButton").GetComponent<UnityEngine.UI.Image>();
         go.transform.Find("AcceptButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(confirmation.clickInAccept);
