@@ -10,7 +10,8 @@ using Xunit;
 
 // The battle jobs from the booted village (tutorial done): the bandit camp attacked from the campaign's attack button,
 // units and a spell dragged from the attack bar onto the map, the battle run frame by frame (60 a second, the simulation's
-// steps on the same frame clock) to its end; the end-battle button; and the rules the battle rests on.
+// steps on the same frame clock) to its end; the end-battle button; the attack HUD's pieces (the camp's hint, the mana
+// counter, the item boxes, the scout's troop list); and the rules the battle rests on.
 // The bandit camp (level/gamestates/0.json): town hall, gold storage, gold mine, cannon, three walls.
 public class BattleTests
 {
@@ -91,6 +92,11 @@ public class BattleTests
     }
 
     static GameObject hud(string path) { return GameObject.Find("AttackObjects/AttackGUI/" + path); }
+
+    // An object of the attack scene, shown or hidden
+    static Transform attackObjects(string path) { return GameObject.Find("AttackObjects").transform.Find(path); }
+
+    static string text(string path) { return attackObjects(path).GetComponent<TextMeshProUGUI>().text; }
 
     // The multiplayer button of the attack dialog: an opponent is found and the battle waits for the first drag
     static void attackAnOpponent()
@@ -560,9 +566,81 @@ public class BattleTests
             Assert.Null(hud("StarCounter"));
             Assert.Equal(0, me().getEntitties().getNumUnits());
 
+            // the player's own troops (his attack units: 10 guardians of level 2, 5 archers) and spells (the earthquake, its
+            // mana cost), the last first; the battle's pieces hide
+            Transform list = attackObjects("ScoutUnitsButtons");
+            Assert.True(list.gameObject.activeSelf);
+            SpawnUnitButton[] troops = list.Find("SquadsScroll/Squads").GetComponentsInChildren<SpawnUnitButton>();
+            Assert.Equal(new[] { "X5", "X10" }, System.Array.ConvertAll(troops, b => b.transform.Find("Text").GetComponent<TextMeshProUGUI>().text));
+            Assert.Equal(new[] { "1", "2" }, System.Array.ConvertAll(troops, b => b.transform.Find("LevelText").GetComponent<TextMeshProUGUI>().text));
+            SpawnSpellButton spell = Assert.Single(list.Find("Spells").GetComponentsInChildren<SpawnSpellButton>());
+            Assert.Equal("2", spell.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("1", spell.transform.Find("LevelText").GetComponent<TextMeshProUGUI>().text);
+            Assert.False(attackObjects("AttackGUI/AttackHints").gameObject.activeSelf);
+            Assert.False(attackObjects("AttackGUI/ManaCounter").gameObject.activeSelf);
+            Assert.False(attackObjects("AttackItemBoxes").gameObject.activeSelf);
+
             SingletonMono<AttackGUIManager>.Instance.goHome();
             Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage()
                 && DataPersistent.Instance.getMainPlayer().getEntitties().getBuildings().Count == 18, 30));
+        }
+    }
+
+    // The attack HUD's pieces made by the start program: the camp's hint (it fades once the battle starts), the battle's mana
+    // counter, and the boxes that a tap on an attack bar item shows to switch it for another.
+    [Fact]
+    public void theCampsHintFadesAsTheBattleStartsTheManaCounterShowsTheBattlesManaAndTheArchersAreSwitchedForGuardians()
+    {
+        using (TestGame game = new TestGame())
+        {
+            List<string> requests = recordRequests(game);
+            boot(game);
+            attackBanditCamp();
+
+            // the camp's hint (npcs.csv), and the mana that the battle has: the player's (the earthquake is equipped)
+            Assert.True(attackObjects("AttackGUI/AttackHints").gameObject.activeInHierarchy);
+            Assert.Equal("Hint", text("AttackGUI/AttackHints/HintText/HintHeader"));
+            Assert.Equal("Destroy the cannon first.", text("AttackGUI/AttackHints/HintText"));
+            ResourceManager resources = me().getResourceManager();
+            Assert.True(attackObjects("AttackGUI/ManaCounter").gameObject.activeInHierarchy);
+            Assert.True(resources.getCurrentValue(EResource.MANA) > 0);
+            Assert.Equal(resources.getCurrentValue(EResource.MANA) + "/" + resources.getMaxValue(EResource.MANA), text("AttackGUI/ManaCounter/Text"));
+            Assert.False(attackObjects("AttackGUI/SpawnHints").gameObject.activeSelf);   // from level 3 on, no spawn hint
+            Assert.False(attackObjects("ScoutUnitsButtons").gameObject.activeSelf);
+
+            // a tap on the archers (their switch icon shows) opens the boxes: the guardians (level 2, 20 of them fill the camp)
+            AttackItemButton archers = attackBar().Buttons[0];
+            Assert.Equal(TID.TID_ARCHER, archers.atkItem.getTID());
+            Assert.True(archers.SwitchIcon.activeSelf);
+            Transform boxes = attackObjects("AttackItemBoxes");
+            Assert.False(boxes.gameObject.activeSelf);
+            archers.OnPointerClick(new PointerEventData(null));
+            Assert.True(boxes.gameObject.activeSelf);
+            List<Transform> shown = new List<Transform>();
+            foreach (Transform box in boxes.Find("ContentList"))
+                if (box.gameObject.activeSelf) shown.Add(box);
+            Assert.Single(shown);
+            Assert.Equal("x20", shown[0].Find("Text").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("2", shown[0].Find("Bg/LevelText").GetComponent<TextMeshProUGUI>().text);
+
+            // the guardians' box: the item is theirs, the boxes close, the army camp keeps them (sent to the server)
+            shown[0].Find("WhiteImage").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(TID.TID_FOOTMAN, archers.atkItem.getTID());
+            Assert.Equal(2, archers.atkItem.getLevel());
+            Assert.Equal("x20", archers.AmountText.text);
+            Assert.False(boxes.gameObject.activeSelf);
+            Assert.True(TestGame.runUntil(() => sent(requests, "ChangeDefenseArmyTid")));
+            game.server.Log = null;
+
+            // the guardians dragged onto the map start the battle; the hint fades out from ATTACK_HINT_DELAYED_TIME (2.5 s) on
+            drag(0, ARCHERS_CELL);
+            Assert.True(battle().isBattleStarted());
+            Assert.True(me().getEntitties().getUnits().TrueForAll(u => u.unitModel.TID == TID.TID_FOOTMAN));
+            CanvasGroup hint = attackObjects("AttackGUI/AttackHints").GetComponent<CanvasGroup>();
+            TestGame.frames(120);
+            Assert.Equal(1f, hint.alpha);
+            TestGame.frames(180);
+            Assert.Equal(0f, hint.alpha);
         }
     }
 

@@ -5,8 +5,8 @@ using Xunit;
 
 // The village HUD's buttons of their own classes, made by the start program, from the booted village (main_player.json, a
 // level-3 player past the tutorial): the clan page (its level gating and badge), the achievements (their badge), and the
-// star chest, the cards (attack station), the settings, the card shop and the special offer, each pressed where a player
-// presses it.
+// star chest, the cards (attack station), the settings (the music switch), the card shop and the special offer, each pressed
+// where a player presses it.
 public class HudButtonTests
 {
     [Fact]
@@ -63,7 +63,7 @@ public class HudButtonTests
     }
 
     [Fact]
-    public void theChestCardsSettingsAndCardShopButtonsOpenTheirDialogsAndTheOfferButtonStaysHidden()
+    public void theChestCardsSettingsAndCardShopButtonsOpenTheirDialogsTheMusicSwitchMutesTheMusicAndTheOfferButtonStaysHidden()
     {
         using (TestGame game = new TestGame())
         {
@@ -82,8 +82,15 @@ public class HudButtonTests
             Assert.Equal(TID.TID_BUILDING_ATTACK_STATION, station.getEntity().getCommonModel().getTID());
             Assert.Contains(station.transform.Find("TrainTab").GetComponent<GUITrainTab>().getElements(), i => i.getModel().getTID() == TID.TID_FOOTMAN);
 
-            // the settings (its music switch: EditWallAndAmbientTests)
-            opens(hud.Find("SettingsButton").GetComponent<Button>(), GUIManager.EDialogs.SettingsDialog);
+            // the settings: the village's music loops from the game's load on (AmbientEffect), and the music switch mutes it
+            Assert.True(Locator.getEffectSys().hasAnyEffect("Village"));
+            AudioSource music = System.Array.Find((SXSoundEffectComponent[])UnityEngine.Object.FindObjectsOfType(typeof(SXSoundEffectComponent)),
+                c => c.State == EState.Running && c.Parent.EffectName == "Village").AudioSource;
+            Assert.Equal("village", music.clip.name);
+            Assert.True(music.loop);
+            Assert.False(music.mute);
+            opens(hud.Find("SettingsButton").GetComponent<Button>(), GUIManager.EDialogs.SettingsDialog).GetComponent<GUISettings>().clickInMusicButton();
+            Assert.True(music.mute);
 
             // the card shop, from the level of the multiplayer attack (LEVEL_REQUIRED_TO_MULTIPLAYER_ATTACK, 2) on, with its chests
             Assert.Equal(3, opens(hud.Find("CardShopButton").GetComponent<Button>(), GUIManager.EDialogs.CardShopDialog).transform.Find("Chests").childCount);
