@@ -348,8 +348,8 @@ public static class Program
 
     // The attack scene (a scout loads it too; the replay scene is the same HUD with the speed button and no end-battle
     // button): the attack bar (one button a unit, hero or spell) and the HUD that AttackGUIManager finds by name when it wakes
-    // (end-battle button, pre-battle and battle texts), its star counter and end dialog, and the HUD pieces of their own
-    // classes (attackHudPieces). Their inner widgets are blanks.
+    // (end-battle button, pre-battle and battle texts), its home button, star counter and end dialog, and the HUD pieces of
+    // their own classes (attackHudPieces). Their inner widgets are blanks.
     static void attackScene(GameObject root, bool replay)
     {
         blank(root, "ViewAttackUnitsButtons").AddComponent<ViewAttackButtons>();
@@ -368,6 +368,9 @@ public static class Program
         }
         AttackGUIManager attackGUIManager = hud.AddComponent<AttackGUIManager>();
         attackGUIManager.isReplay = replay;
+        // the HUD's own home button (a scout's way back; a plain UI button, which the manager hides by disabling it), made
+        // before the end dialog so that the manager's Search meets it first
+        uiChild(hud, "HomeButton").AddComponent<UnityEngine.UI.Button>().onClick.AddListener(attackGUIManager.goHome);
         // the showdown's scout bar (rival n of m, next, previous, attack) follows the maps loaded in this scene
         attackGUIManager.GUIAttackShowdown.isAttackScene = !replay;
         if (replay)

@@ -170,7 +170,8 @@ public class BattleTests
             Assert.True(DataPersistent.Instance.getDefender().getEntitties().getBuildings().TrueForAll(
                 b => b.buildingModel.TID == TID.TID_BUILDING_WALL ? b.getHitPoints() == 300 : b.getHitPoints() == 0));
 
-            // The HUD counts it; the end dialog shows it a second later
+            // The HUD counts it (its home button, a scout's, hides in an attack); the end dialog shows it a second later
+            Assert.False(hud("HomeButton").GetComponent<Button>().enabled);
             Assert.Equal("100%", hud("StarCounter").GetComponent<StarsCounter>().pcDestroyedText.text);
             for (int i = 1; i <= 3; i++)
                 Assert.True(hud("StarCounter/Stars/Star0" + i).activeSelf);
@@ -580,7 +581,8 @@ public class BattleTests
             Assert.False(attackObjects("AttackGUI/ManaCounter").gameObject.activeSelf);
             Assert.False(attackObjects("AttackItemBoxes").gameObject.activeSelf);
 
-            SingletonMono<AttackGUIManager>.Instance.goHome();
+            Assert.True(hud("HomeButton").GetComponent<Button>().enabled);
+            hud("HomeButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isVillage()
                 && DataPersistent.Instance.getMainPlayer().getEntitties().getBuildings().Count == 18, 30));
         }
