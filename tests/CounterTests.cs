@@ -1,4 +1,3 @@
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,7 +14,7 @@ public class CounterTests
     {
         using (TestGame game = new TestGame())
         {
-            Transform chest = boot(game).Find("ChestButton");
+            Transform chest = HudButtonTests.boot(game).Find("ChestButton");
             EvtaDor.Chests.ChestsController chests = DataPersistent.Instance.getMainPlayer().getSingleChestController();
             Assert.False(chest.Find("ClaimButton").gameObject.activeSelf);
 
@@ -29,10 +28,10 @@ public class CounterTests
             Assert.True(chest.Find("Stars/Stars05BG/Stars05").GetComponent<Image>().enabled);
 
             // the claim opens the chest of the sequence; once it is opened the chest starts again, and the claim is gone
-            press(chest.Find("ClaimButton").GetComponent<Button>());
+            MapEditorTests.press(chest.Find("ClaimButton").GetComponent<Button>());
             GUIChestToOpen toOpen = GUIManager.Instance.getGUIDialogContent(GUIManager.EDialogs.ChestDialog).transform.Find("ChestToOpen").GetComponent<GUIChestToOpen>();
             Assert.True(TestGame.runUntil(() => toOpen.gameObject.activeSelf));
-            Assert.Equal("Small chest", toOpen.transform.Find("CanvasGroup/ChestNameText").GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal("Small chest", GuiTests.text(toOpen, "CanvasGroup/ChestNameText"));
             TestGame.frames(30);
             toOpen.onClickInOpen();
             TestGame.frames(300);
@@ -46,7 +45,7 @@ public class CounterTests
     {
         using (TestGame game = new TestGame())
         {
-            Transform hud = boot(game);
+            Transform hud = HudButtonTests.boot(game);
             ResourceManager resources = DataPersistent.Instance.getMainPlayer().getResourceManager();
 
             // from the main player's load each counter shows its amount (stones and mana too: the player stores stones and
@@ -56,11 +55,11 @@ public class CounterTests
             for (int i = 0; i < counters.Length; i++)
             {
                 Assert.True(hud.Find(counters[i]).gameObject.activeSelf, counters[i] + " is hidden");
-                Assert.Equal(resources.getCurrentValue(kinds[i]).ToString(), text(hud, counters[i] + "/Text"));
+                Assert.Equal(resources.getCurrentValue(kinds[i]).ToString(), GuiTests.text(hud, counters[i] + "/Text"));
             }
             Assert.True(hud.Find("BackgroundMana").gameObject.activeSelf);
-            Assert.Equal("2/2", text(hud, "BuilderCounter/Text"));
-            Assert.Equal("No shield", text(hud, "ShieldCounter/Text"));
+            Assert.Equal("2/2", GuiTests.text(hud, "BuilderCounter/Text"));
+            Assert.Equal("No shield", GuiTests.text(hud, "ShieldCounter/Text"));
 
             // the gold mine's gold collected (a tap on it): the gold counter shows the new amount
             BuildingResource mine = (BuildingResource)EntityManager.Instance.getEntityFromID(GOLD_MINE);
@@ -68,44 +67,20 @@ public class CounterTests
             Assert.True(inMine > 0);
             Input.enqueueTap(Camera.main.WorldToScreenPoint(mine.getBlockingCenter()));
             TestGame.frames(6);
-            Assert.Equal((gold + inMine).ToString(), text(hud, "GoldCounter/Text"));
+            Assert.Equal((gold + inMine).ToString(), GuiTests.text(hud, "GoldCounter/Text"));
 
             // the builder counter's shortcut opens the shop's treasure scrolled to the builder offer (the scroll's row is
             // given a width here, as nothing lays it out)
             GUIShopDialog shop = GUIManager.Instance.getGUIDialogContent<GUIShopDialog>(GUIManager.EDialogs.ShopDialog);
             ((RectTransform)shop.transform.Find("Scroll/Content")).sizeDelta = new Vector2(900f, 100f);
-            press(hud.Find("BuilderCounter/AddBuilderSignal").GetComponent<Button>());
+            MapEditorTests.press(hud.Find("BuilderCounter/AddBuilderSignal").GetComponent<Button>());
             TestGame.frames(20);
             Assert.True(shop.gameObject.activeSelf);
             Transform list = shop.transform.Find("Scroll/List");
             Transform offer = list.Find("Extra builder Shop");
-            Assert.Equal("2/5", text(offer, "Content/Builders"));
+            Assert.Equal("2/5", GuiTests.text(offer, "Content/Builders"));
             Assert.Equal((float)offer.GetSiblingIndex() / (list.childCount - 1), shop.transform.Find("Scroll").GetComponent<ScrollRect>().horizontalNormalizedPosition, 3);
             Assert.True(offer.GetSiblingIndex() > 0);
         }
-    }
-
-    //---------------------------------------------------------------------------------------------
-    // Helpers
-
-    // A player past the tutorial in the village, its dialog pages registered: the village HUD
-    static Transform boot(TestGame game)
-    {
-        Assert.True(game.bootPastTheTutorial());
-        Assert.True(TestGame.runUntil(() => GUIManager.Instance.getGUIDialogContent(GUIManager.EDialogs.ConfigDialog) != null));
-        TestGame.frames(30);
-        return GameObject.Find("VillageObjects/VillageHUD").transform;
-    }
-
-    static void press(Button button)
-    {
-        Assert.True(button.gameObject.activeInHierarchy && button.enabled && button.interactable, button.name + " is not pressable");
-        button.onClick.Invoke();
-        TestGame.frames(2);
-    }
-
-    static string text(Transform root, string path)
-    {
-        return root.Find(path).GetComponent<TextMeshProUGUI>().text;
     }
 }

@@ -522,7 +522,7 @@ public class GuiTests
         TestGame.frames(30);
     }
 
-    static string text(Component root, string path)
+    internal static string text(Component root, string path)
     {
         Transform t = root.transform.Find(path);
         Assert.NotNull(t);

@@ -24,7 +24,7 @@ public class HudButtonTests
             Assert.True(button.gameObject.activeSelf);
             Assert.Equal(Color.gray, button.GetComponent<Image>().color);
             Assert.False(badge.gameObject.activeSelf);
-            press(button);
+            MapEditorTests.press(button);
             Assert.Contains("Clans open at level 3.", alertMessages());
             Assert.False(GUIManager.Instance.getGUIDialogContent(GUIManager.EDialogs.ClanDialog).gameObject.activeSelf);
 
@@ -32,7 +32,7 @@ public class HudButtonTests
             info.setPlayerLevel(3);
             Assert.Equal(Color.white, button.GetComponent<Image>().color);
             Assert.True(badge.gameObject.activeSelf);
-            press(button);
+            MapEditorTests.press(button);
             GUIClanDialog clans = GUIManager.Instance.getGUIDialogContent<GUIClanDialog>(GUIManager.EDialogs.ClanDialog);
             Assert.True(clans.gameObject.activeSelf);
             clans.clickInCreateClan();
@@ -52,7 +52,7 @@ public class HudButtonTests
             Assert.True(badge.gameObject.activeSelf);
             Assert.Equal("1", badge.Find("NotificationText").GetComponent<TextMeshProUGUI>().text);
 
-            press(button);
+            MapEditorTests.press(button);
             GUIAchievementDialog dialog = GUIManager.Instance.getGUIDialogContent<GUIAchievementDialog>(GUIManager.EDialogs.AchievementDialog);
             Assert.True(dialog.gameObject.activeSelf);
             foreach (Transform row in dialog.transform.Find("Bot/Scroll/Content"))
@@ -112,19 +112,12 @@ public class HudButtonTests
         return GameObject.Find("VillageObjects/VillageHUD").transform;
     }
 
-    internal static void press(Button button)
-    {
-        Assert.True(button.gameObject.activeInHierarchy && button.enabled && button.interactable, button.name + " is not pressable");
-        button.onClick.Invoke();
-        TestGame.frames(2);
-    }
-
     // The button pressed opens its dialog page (over the others closed first)
     static GUIDialogContent opens(Button button, GUIManager.EDialogs type)
     {
         GUIManager.Instance.hideAllDialogs();
         TestGame.frames(30);
-        press(button);
+        MapEditorTests.press(button);
         TestGame.frames(20);
         GUIDialogContent page = GUIManager.Instance.getGUIDialogContent(type);
         Assert.True(page.gameObject.activeSelf, type + " is not open");

@@ -118,7 +118,7 @@ public class MapEditorTests
         }
     }
 
-    static void press(Button button)
+    internal static void press(Button button)
     {
         Assert.True(button.gameObject.activeInHierarchy && button.enabled && button.interactable, button.name + " is not pressable");
         button.onClick.Invoke();

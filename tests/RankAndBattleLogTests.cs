@@ -21,7 +21,7 @@ public class RankAndBattleLogTests
 
             // the ranking button: the rank dialog on its top players; its tabs lead to the tournament (the stars to enter it)
             // and the showdown (the level-2 town hall is under the one it asks for)
-            HudButtonTests.press(counter.Find("RankingButton").GetComponent<Button>());
+            MapEditorTests.press(counter.Find("RankingButton").GetComponent<Button>());
             GUIRankDialog rank = GUIManager.Instance.getGUIDialogContent<GUIRankDialog>(GUIManager.EDialogs.RankDialog);
             Assert.True(rank.gameObject.activeSelf);
             Assert.True(rank.transform.Find("Content/TabTopPlayers").gameObject.activeSelf);
@@ -34,7 +34,7 @@ public class RankAndBattleLogTests
             TestGame.frames(30);
 
             // the counter itself: the leagues, a row a league level
-            HudButtonTests.press(counter.GetComponent<Button>());
+            MapEditorTests.press(counter.GetComponent<Button>());
             GUILeaguesDialog leagues = GUIManager.Instance.getGUIDialogContent<GUILeaguesDialog>(GUIManager.EDialogs.LeagueDialog);
             Assert.True(leagues.gameObject.activeSelf);
             Assert.Equal(BaseModel<LeaguesModel>.getAllExcelRows().Length, leagues.transform.Find("Bot/Scroll/UIList").childCount);
@@ -75,7 +75,7 @@ public class RankAndBattleLogTests
                 Assert.Equal("1", badge.Find("NotificationBadgeText").GetComponent<TextMeshProUGUI>().text);
 
                 // pressed: the battle log on the defenses, which become seen, and the badge goes
-                HudButtonTests.press(button.GetComponent<Button>());
+                MapEditorTests.press(button.GetComponent<Button>());
                 GUIBattleLogDialog log = GUIManager.Instance.getGUIDialogContent<GUIBattleLogDialog>(GUIManager.EDialogs.BattleLogDialog);
                 Assert.True(log.gameObject.activeSelf);
                 Assert.Equal(2, log.transform.Find("Common/LeftContaint/ScrollDefense/List").childCount);
