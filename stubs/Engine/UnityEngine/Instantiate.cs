@@ -197,8 +197,6 @@ namespace UnityEngine
         static object Blank(Type t, string name, Component owner, bool deepEnough)
         {
             if (t == typeof(string)) return "";
-            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
             if (t.IsAbstract || t.IsInterface) return null;
             if (t == typeof(GameObject)) return deepEnough ? null : Child(owner.go.tr, name).go;
             if (typeof(Component).IsAssignableFrom(t)) return deepEnough ? null : Child(owner.go.tr, name).go.AddComponent(t);
