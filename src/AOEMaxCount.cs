@@ -81,6 +81,10 @@ public class AOEMaxCount : AOE
                 {
                     result = -1;
                 }
+                if (result == 0)
+                {
+                    result = x.entity.getID().CompareTo(y.entity.getID());
+                }
                 return result;
             }
         }
