@@ -174,6 +174,7 @@ public class AchievementSys
         {
             // create the current achievements
             calculateCurrentAchievement();
+            _player.getPlayerInfo().OnPlayerLevelChanged -= onPlayerLevelUp;
             _player.getPlayerInfo().OnPlayerLevelChanged += onPlayerLevelUp;
         }
     }
@@ -963,6 +964,7 @@ public class AchievementSys
         onClaimAchievement = null;
         onFinishLoad = null;
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
+        _player.getPlayerInfo().OnPlayerLevelChanged -= onPlayerLevelUp;
     }
 
 
