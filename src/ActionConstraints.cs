@@ -93,7 +93,7 @@ public class ActionConstraints {
 
 			int byteArray = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().getCurrentValue(EResource.MANA);
 			int byteSize = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().getMaxValue(EResource.MANA);
-			float curPercentage = byteArray / byteSize * 100;
+			float curPercentage = byteSize > 0 ? (float)byteArray / byteSize * 100f : 0f;
 
 			isTrue = curPercentage >= MIN_MANA_PERCENTAGE_CHARGED;
 		}
