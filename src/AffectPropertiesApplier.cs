@@ -73,6 +73,11 @@ public class AffectPropertiesApplier
                 EntityBuff apm1;
                 if (this.affectPropMemory.TryGetValue(api, out apm1))
                 {
+                    if (apm1.handler != null)
+                    {
+                        SingletonMono<MessageDispatcher>.Instance.DeleteMsg(apm1.handler, true);
+                        apm1.handler = null;
+                    }
                     apm1.curCount = 0;
                     applyOnceAffectProps(apm1);
                 }
@@ -282,6 +287,7 @@ public class AffectPropertiesApplier
         {
             ap.speed -= aps.apModel.Speed * (aps.maxCount - aps.curCount);
         }
+        awakeOrSleep(ap.speed, wasZero);
     }
 
     protected virtual void speedMultFunc(EntityBuff aps, bool apply)
@@ -369,7 +375,7 @@ public class AffectPropertiesApplier
         }
         else
         {
-            ap.stealth--;
+            ap.stealth -= (aps.maxCount - aps.curCount);
         }
     }
 
