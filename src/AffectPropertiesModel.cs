@@ -29,7 +29,7 @@ public class AffectPropertiesModel : BaseModel<AffectPropertiesModel>
 
     public string getNameKey()
     {
-        if(Group.Length > 0)
+        if(!string.IsNullOrEmpty(Group))
         {
             return Group;
         }
