@@ -123,7 +123,7 @@ public class ArmyCamp : Building, IUnitHolder
 			{
 				this._registered = true;
 			}
-			int cap = this.getCapacity();
+			int cap = this.getMaxCapacity();
 			capacity.setMaxCapacity(this.buildingModel.HousingSpace);
 			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().modifyMaxValue(EResource.POBLATION, this.getMaxCapacity() - cap);
 		}
