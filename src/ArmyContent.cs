@@ -134,6 +134,12 @@ public class GUIArmyEnergyComplement : MonoBehaviour {
 		NotFullContent.enabled = false;
 	}
 
+	private void OnDisable()
+	{
+		Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
+		if (player != null) player.getResourceManager().removeListener(EResource.ENERGY, onEnergyChange);
+	}
+
 	public virtual void updateData() {
 		Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
 		EnergySystem es = player.getEnergySystem();
@@ -150,6 +156,7 @@ public class GUIArmyEnergyComplement : MonoBehaviour {
 		} else {
 			NotFullContent.Parent2 = this;
 			NotFullContent.updateData();
+			rm.removeListener(EResource.ENERGY, onEnergyChange);
 			rm.addListener(EResource.ENERGY, onEnergyChange);
 		}
 	}
