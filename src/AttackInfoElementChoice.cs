@@ -42,7 +42,7 @@ public class AttackInfoElementChoice : AttackInfoElement {
 			SetBlockColor();
 			SetLevelReqText(TID.TID_SPELL_HOUSE_DIALOG_SPELL_HOUSE_LEVEL_REQUIRED, levelReq);
 		}
-		if(IsBlock) {
+		else if(IsBlock) {
 			SetBlockColor();
 		}
 	}
