@@ -153,7 +153,7 @@ public class AttackItems
     public void clear()
     {
         items.Clear();
-        selected = 0;
+        selected = NO_SELECTION;
     }
 
     public void setTotalMana(int mana)
