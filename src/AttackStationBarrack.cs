@@ -36,6 +36,7 @@ public class AttackStationBarrack
 	public void init()
 	{
 		_resource = EResource.POBLATION;
+		_productionCapacity = new CapacityResource(0);
 
 		if (SingletonMono<SceneManager>.Instance.isVillage())
 		{
@@ -43,7 +44,6 @@ public class AttackStationBarrack
 
 			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().addListener(_resource, onChangeInPoblation);
 
-			_productionCapacity = new CapacityResource(0);
 			checkCapacity();
 		}
 
@@ -100,7 +100,7 @@ public class AttackStationBarrack
 
 		JSONNode jsonUnitInfo = null;
 		_prodMan.removePartOfTheProduction(getAttackStation().getID(), index, unitInfo.getTID(), unitInfo.getLevel(), numUnits);
-		_productionCapacity.take(unitInfo.getHousingSpace());
+		_productionCapacity.take(unitInfo.getHousingSpace() * numUnits);
 
 		if (OnCapacityChange != null)
 			OnCapacityChange.Invoke();
@@ -290,6 +290,7 @@ public class AttackStationBarrack
 
 	public void destroy()
 	{
+		ListenersDependencies unregisterHandler = OnUnRegisterListenersHandler;
 		OnRegisterListenersHandler = null;
 		OnUnRegisterListenersHandler = null;
 		OnCapacityChange = null;
@@ -298,9 +299,9 @@ public class AttackStationBarrack
 			return;
 		}
 		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
-		if (OnUnRegisterListenersHandler != null)
+		if (unregisterHandler != null)
 		{
-			OnUnRegisterListenersHandler.Invoke();
+			unregisterHandler.Invoke();
 		}
 		UnitProductionManager.Instance.OnProduceAUnit -= onProduceAUnitHandler;
 		UnitProductionManager.Instance.OnProductionChanged -= onProductionChanged;
