@@ -159,13 +159,17 @@ public class AttackStationSpellHouse
         Client.sendCmd(CMD.FinishNowTrainMana, _attackStation, new String[] {_attackStation.getID().ToString()});
 		Locator.getEffectSys().playEffect("ManaTrainingFinished");
 
+		if (_invokeId > 0)
+		{
+			SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
+		}
 		_invokeId = -1;
+		_soundPerMana = true;
     }
 
 	public void destroy()
 	{
 		OnRegisterListenersHandler = null;
-        OnUnRegisterListenersHandler = null;
         if (GameApplication.reLoading || GameApplication.quitting)
         {
             return;
@@ -174,6 +178,7 @@ public class AttackStationSpellHouse
         {
             OnUnRegisterListenersHandler.Invoke();
         }
+        OnUnRegisterListenersHandler = null;
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
         if (_invokeId != -1)
         {
