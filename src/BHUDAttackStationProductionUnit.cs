@@ -120,6 +120,9 @@ public class BHUDAttackStationProductionUnit : BHUD {
     transform.Find("UnitImage").GetComponent<Image>().sprite = image;
     float alpha = 0.5f;
     _bgImage = GetComponent<Image>();
+    Color bgColor = _bgImage.color;
+    bgColor.a = alpha;
+    _bgImage.color = bgColor;
   }
 
   private void updateTime() {
