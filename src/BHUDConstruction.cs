@@ -31,6 +31,9 @@ public class BHUDConstruction : BHUD
     }
 
     public void setupWith(BattleMapGameEntity battleMapEntity,bool selected){
+        if(_bmEntity != null && _bmEntity != battleMapEntity){
+            _bmEntity.getListenersInterface().removeCanBuildListener(updateCanBuild);
+        }
         _bmEntity = battleMapEntity;
         
         if(selected){
