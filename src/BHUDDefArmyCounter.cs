@@ -55,4 +55,13 @@ public class BHUDDefArmyCounter : BHUD
                 _currentText = _text.text = text;
         }
     }
+
+    protected override void OnDestroy(){
+        if(GameApplication.reLoading || GameApplication.quitting){ return; }
+        base.OnDestroy();
+        DefenseArmy defenseArmy = _bmEntity as DefenseArmy;
+        if(defenseArmy != null){
+            defenseArmy.OnHousingSpaceChange -= changeInCapacity;
+        }
+    }
 }
