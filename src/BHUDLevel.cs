@@ -207,6 +207,8 @@ public class BHUDLevel : BHUD
     {
         if (!_setted)
             moveUp();
+        else
+            SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdLevel);
     }
 
     /// <summary>
@@ -365,6 +367,7 @@ public class BHUDLevel : BHUD
 			return;
 
 		base.OnDestroy();
+		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdLevel);
 		// Detaches the entity, army camp and lab listeners added in registerAllListeners.
 		IListener listenersInterface = _bmEntity.getListenersInterface();
         listenersInterface.removeCanBuildListener(moveBuilding);
