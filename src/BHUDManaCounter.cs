@@ -209,6 +209,7 @@ public class BHUDManaCounter : BHUD
 			return;
 
 		base.OnDestroy();
+		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdName);
 		_bmEntity.getListenersInterface().removeSelectedListener(selectBuilding);
         _bmEntity.getListenersInterface().removeStartUpgradeListener(moveUp);
         _bmEntity.getListenersInterface().removeStartRemoveListener(moveUp);
