@@ -84,6 +84,12 @@ public class BHUDManaProductionProduce : BHUD
 		if (GameApplication.reLoading || GameApplication.quitting)
 			return;
 
+        SpellHouse spellHouse = _bmEntity as SpellHouse;
+        if (spellHouse != null)
+        {
+            spellHouse.OnRegisterListenersHandler -= onRegisterListenersHandler;
+            spellHouse.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+        }
         onRemoveListenersHandler();
         // Cancels a pending flag reset so it cannot fire after this object is gone.
         SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdProducotion);
