@@ -125,7 +125,7 @@ public class BHUDManaProductionTimeBar : BHUD
 			}
 			else
 			{
-				enabled = true;
+				enabled = _manaProduction != null;
 				show();
 			}
 		}
