@@ -117,14 +117,17 @@ public class BHUDManaProductionTrain : BHUD
 		
 	public void onChangeInResource(int currentMana, int maxMana)
 	{
-		// Only a drop below maximum re-runs the idle check; reaching full mana does not hide the
-		// prompt here.
+		// A drop below maximum re-runs the idle check; reaching full mana hides the prompt.
 		if(currentMana < maxMana)
 		{
 			if(_bmEntity.getController().isSelected() == false)
 			{
 				setSelected(false);
 			}
+		}
+		else
+		{
+			setShow(false);
 		}
 	}
 
