@@ -163,7 +163,7 @@ public class BHUDManaProductionUnitImage : BHUD
 			// it.
 			if(production != null)
 			{
-				if(production.isCompleted() == false)
+				if(production.isCompleted() == false && production.isPaused() == false)
 				{
 					show();
 				}
