@@ -183,6 +183,7 @@ public class BHUDName : BHUD
 
 	private void onResearchStart(TID tid, TimePlanner plan)
 	{
+		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdName);
 		if(_setted == false)
 		{
 			moveUp();
@@ -318,6 +319,7 @@ public class BHUDName : BHUD
 			return;
 		}
 
+		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdName);
 		base.OnDestroy();
 		IListener building = _bmEntity.getListenersInterface();
 		building.removeCanBuildListener(moveBuilding);
