@@ -187,6 +187,9 @@ public class BHUDResearchLabResearchImage : BHUD
       return;
 
     onRemoveListenersHandler();
+    ResearchLab researchBuilding = (ResearchLab)_bmEntity;
+    researchBuilding.OnRegisterListenersHandler -= onRegisterListenersHandler;
+    researchBuilding.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
     SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
   }
 }
