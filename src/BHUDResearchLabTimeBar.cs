@@ -211,7 +211,9 @@ public class BHUDResearchLabTimeBar : BHUD
 
     _researchBuilding.OnResearchStart -= onResearchStart;
     _researchBuilding.OnResearchFinish -= onResearchFinish;
-    _researchBuilding.OnRegisterListenersHandler -= refreshWithoutScene;
+    onRemoveListenersHandler();
+    _researchBuilding.OnRegisterListenersHandler -= onRegisterListenersHandler;
+    _researchBuilding.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
     SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
   }
 
