@@ -20,11 +20,18 @@ public class BHUDResourceCollectNumber : BHUD
     // The as-cast gives null for a non-resource entity, and the subscription then throws
     // NullReferenceException.
     BuildingResource buildingResource = _bmEntity as BuildingResource;
+    buildingResource.OnCollect -= handleCollect;
     buildingResource.OnCollect += handleCollect;
   }
 
   public void handleCollect(int amount)
   {
+    if (this == null)
+    {
+      (_bmEntity as BuildingResource).OnCollect -= handleCollect;
+      return;
+    }
+
     FloatingElementInfo floatingElement = new FloatingElementInfo();
     floatingElement.text = amount.ToString();
     floatingElement.lifeTime = 1;
