@@ -278,6 +278,7 @@ public class BHUDStorageImage : BHUD
 		{
 			return;
 		}
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= new SceneManager.Loading(this.SceneManager_Instance_OnBattleMapSceneWasLoaded);
 		this.unRegisterAllListeners();
 	}
 }
