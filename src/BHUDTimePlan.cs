@@ -75,6 +75,10 @@ public class BHUDTimePlan : BHUD
 
     public void unTrackPlanner()
     {
+        if (this.timePlanner != null)
+        {
+            this.timePlanner.onTimeChanged -= new TimePlanner.TimeChanged(this.updateGUI);
+        }
         this.timePlanner = null;
         base.transform.setVisibleRecursive(false);
         base.enabled = false;
