@@ -11,6 +11,7 @@ public class BHUDUpgradeBarTimeText : BHUD{
 	
 	private TextMeshProUGUI _text;
 	private bool _upgrading;
+	private Coroutine _updateTimeCo;
     public BHUDUpgradeBarTimeText()
         : base()
     {
@@ -98,7 +99,10 @@ public class BHUDUpgradeBarTimeText : BHUD{
 	public override void hide()
 	{
 		if (_bmEntity != null && _bmEntity.getCommonModel ().getTotalUpgradeInSec () <= 0) {
-			StopCoroutine ( updateTimeCo ());
+			if (_updateTimeCo != null) {
+				StopCoroutine (_updateTimeCo);
+				_updateTimeCo = null;
+			}
 			forceHide ();
 		} else {
 			base.hide ();
@@ -109,7 +113,7 @@ public class BHUDUpgradeBarTimeText : BHUD{
 	public void OnEnable() {
 		base.OnEnable ();
 		if (_upgrading) {
-			StartCoroutine (updateTimeCo ());
+			_updateTimeCo = StartCoroutine (updateTimeCo ());
 		}
 	}
 
