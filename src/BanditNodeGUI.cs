@@ -73,7 +73,7 @@ public class BanditNodeGUI : MonoBehaviour
         float nativeHeight = 72;
         int rows = 15;
 
-        float stepY = UnityEngine.Screen.height / rows;
+        float stepY = (float)UnityEngine.Screen.height / rows;
         float factor = stepY / nativeHeight;
         float stepX = worldHeight * factor;
 
