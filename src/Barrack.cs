@@ -38,7 +38,7 @@ public class Barrack : Building {
 
     private void onBattleMapSceneWasLoaded(GameScene gameScene) {
         if (gameScene.isVillage() && OnRegisterListenersHandler != null) {
-            OnUnRegisterListenersHandler();
+            OnUnRegisterListenersHandler?.Invoke();
             OnRegisterListenersHandler();
         }
         checkCapacity();
@@ -126,7 +126,7 @@ public class Barrack : Building {
     }
 
     public void checkCapacity() {
-        _productionCapacity.clear();
+        _productionCapacity?.clear();
     }
 
     public bool canAddToProduction(int housingSpace) {
@@ -140,6 +140,7 @@ public class Barrack : Building {
     public override void destroy() {
         base.destroy();
 
+        ListenersDependencies unRegisterListeners = OnUnRegisterListenersHandler;
         OnRegisterListenersHandler = null;
         OnUnRegisterListenersHandler = null;
         OnCapacityChange = null;
@@ -149,7 +150,7 @@ public class Barrack : Building {
 
         SceneManager.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
 
-        if (OnUnRegisterListenersHandler != null) OnUnRegisterListenersHandler();
+        if (unRegisterListeners != null) unRegisterListeners();
 
         Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().removeListener(EResource.POBLATION, onChangeInPoblation);
         getController().getListeners().removeStartUpgradeListener(handleStartUpgrade);
