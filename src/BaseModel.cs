@@ -218,8 +218,7 @@ public abstract class BaseModel<T> where T : BaseModel<T>
             else
             {
 
-                int lineNumber = text[i].IndexOf("Name");
-                if (lineNumber != -1 && text[lineNumber + 1].Equals(','))
+                if (nameIndx != -1 && nameIndx < row.Length && row[nameIndx].Equals("Name"))
                 {
                     i = i + 1;
                 }
@@ -246,8 +245,9 @@ public abstract class BaseModel<T> where T : BaseModel<T>
                         bool useDefaultRow = (typeof(T) != typeof(AbilityModel) && typeof(T) != typeof(EffectModel));
                         populateItem(emptyItem, props, types, row, currentDefaultRow, ignoreIndices, actualLevel, useDefaultRow);
                         //seteo el nombre en la posicion deseada
-                        object itemName = namePrefix + (String)typeof(T).GetField("Name").GetValue(emptyItem);
-                        if (itemName.Equals(string.Empty))
+                        String rawName = (String)typeof(T).GetField("Name").GetValue(emptyItem);
+                        object itemName = namePrefix + rawName;
+                        if (String.IsNullOrEmpty(rawName))
                         {
                             itemName = namePrefix + currentDefaultRow[nameIndx];
                         }
@@ -519,7 +519,11 @@ public abstract class BaseModel<T> where T : BaseModel<T>
 
             if (cacheNonSeqLevels.ContainsKey(prop))
             {
-                IDictionary<Object, T> property = cacheNonSeqLevels[prop][value];
+                Dictionary<Object, T> property;
+                if (!cacheNonSeqLevels[prop].TryGetValue(value, out property))
+                {
+                    return null;
+                }
                 result = new List<T>(property.Count);
 
                 foreach (T item in property.Values)
@@ -614,6 +618,17 @@ public abstract class BaseModel<T> where T : BaseModel<T>
 
     private static T[] getItems(string prop, object value)
     {
+        if (associativeLevels)
+        {
+            Dictionary<Object, T> levelsByNumber;
+            if (cacheNonSeqLevels[prop].TryGetValue(value, out levelsByNumber))
+            {
+                return levelsByNumber.Values.ToArray();
+            }
+
+            return null;
+        }
+
         T[] levels;
         if (cacheSeqLevels[prop].TryGetValue(value, out levels))
         {
@@ -661,6 +676,11 @@ public abstract class BaseModel<T> where T : BaseModel<T>
     public static int getLevelCount(TID TID)
     {
         int val = 0;
+        if (associativeLevels)
+        {
+            IList<T> levels = getAllLevelsByTID(TID);
+            return (levels == null || levels.Count == 0) ? -1 : levels.Count;
+        }
         if (!typeLevelCount.TryGetValue(TID.ToString(), out val))
         {
             val = -1;
