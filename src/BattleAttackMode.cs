@@ -346,6 +346,7 @@ public class BattleAttackMode : BattleScoutMode{
 
 		if (battleCtrl != null) {
 			battleCtrl.OnStartBattle -= startBattle;
+			battleCtrl.OnCurStarsChanged -= onCurStarsChanged;
 
 			BattleMapGameEntity.ResourceStolenEvent -= onResourceStolenHandler;
 			BattleMapGameEntity.BuildingDestroyedEvent -= onBuildingDestroyed;
