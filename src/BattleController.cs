@@ -608,6 +608,7 @@ public class BattleController : Entity
         BattleMapGameEntity.ResourceStolenEvent -= onResourceStolenHandler;
 
 		BattleMapGameEntity.BuildingDestroyedEvent -= onBuildingDestroyed;
+		BattleMapGameEntity.UnitPostSpawnEvent -= onUnitSpawnHandler;
 		Singleton<DataPersistent>.Instance.getMainPlayer().getEntitties().OnUnitRemoved -= onAtkUnitRemovedHandler;
         BattleMapGameEntity.UnitDiedEvent -= onUnitDied;
         BattleMapGameEntity.ProjectileDied -= onProjectileDied;
