@@ -11,7 +11,7 @@ public class BattleCrownCounter : MonoBehaviour {
         if(enabled)
         {
             enabled = !GameInfo.Instance.playingTutorial;
-            enabled = Singleton<DataPersistent>.Instance.getDefender().getPlayerInfo().getTID().isPVP_or_FakePVP() || showdown;
+            enabled = enabled && (Singleton<DataPersistent>.Instance.getDefender().getPlayerInfo().getTID().isPVP_or_FakePVP() || showdown);
         }
 
         if (!enabled)
