@@ -122,9 +122,9 @@ public class BattleInfo {
         int resIndex = this.getResourceIndex(res);
         this.rewards[resIndex, rewardType] += amount;
         
-        if (this.rewards[resIndex, rewardType] > this.rewards[resIndex, rewardType])
+        if (this.rewards[resIndex, rewardType] > this.rewards[resIndex, (int)ETypeReward.total])
         {
-            this.rewards[resIndex, rewardType] = this.rewards[resIndex, rewardType];
+            this.rewards[resIndex, rewardType] = this.rewards[resIndex, (int)ETypeReward.total];
         }
     }
 
