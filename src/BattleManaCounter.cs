@@ -24,9 +24,9 @@ public class BattleManaCounter : MonoBehaviour
 
     private void updateScoutCounter()
     {
-        bool isAttack = SingletonMono<SceneManager>.Instance.isAttack();
+        bool isScout = SingletonMono<SceneManager>.Instance.isScout();
 
-        if (isAttack && Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().haveSpellsEquipped())
+        if (isScout && Singleton<DataPersistent>.Instance.getMainPlayer().getSpellEquipped().haveSpellsEquipped())
         {
             this.gameObject.SetActive(true);
 

@@ -568,7 +568,7 @@ public class BattleTests
             Assert.Equal(0, me().getEntitties().getNumUnits());
 
             // the player's own troops (his attack units: 10 guardians of level 2, 5 archers) and spells (the earthquake, its
-            // mana cost), the last first; the battle's pieces hide
+            // mana cost), the last first, and his mana; the battle's pieces hide
             Transform list = attackObjects("ScoutUnitsButtons");
             Assert.True(list.gameObject.activeSelf);
             SpawnUnitButton[] troops = list.Find("SquadsScroll/Squads").GetComponentsInChildren<SpawnUnitButton>();
@@ -578,7 +578,8 @@ public class BattleTests
             Assert.Equal("2", spell.transform.Find("Text").GetComponent<TextMeshProUGUI>().text);
             Assert.Equal("1", spell.transform.Find("LevelText").GetComponent<TextMeshProUGUI>().text);
             Assert.False(attackObjects("AttackGUI/AttackHints").gameObject.activeSelf);
-            Assert.False(attackObjects("AttackGUI/ManaCounter").gameObject.activeSelf);
+            Assert.True(attackObjects("AttackGUI/ManaCounter").gameObject.activeSelf);
+            Assert.Equal(me().getResourceManager().getCurrentValue(EResource.MANA) + "/" + me().getResourceManager().getMaxValue(EResource.MANA), text("AttackGUI/ManaCounter/Text"));
             Assert.False(attackObjects("AttackItemBoxes").gameObject.activeSelf);
 
             Assert.True(hud("HomeButton").GetComponent<Button>().enabled);
