@@ -336,7 +336,7 @@ public class BattleMapEditor : MonoBehaviour
 			if (this.clickInGUI)
 			{
 				this.clickInGUI = false;
-				if (this.exampePrefab == null)
+				if (this.exampePrefab == null && this.itemIndx >= 0)
 				{
 					this.createExamplePrefab();
 				}
@@ -374,7 +374,7 @@ public class BattleMapEditor : MonoBehaviour
 		if (this.midleMouseHold)
 		{
 			Vector2 vector = (this.mouseScreenPos - this.oldMouseScreenPos) * -0.01f;
-			(Camera.main).transform.position += new Vector3(vector.x, vector.y, (Camera.main).transform.position.z);
+			(Camera.main).transform.position += new Vector3(vector.x, vector.y, 0f);
 		}
 		this.checkArrowButtons();
 	}
@@ -541,7 +541,9 @@ public class BattleMapEditor : MonoBehaviour
 		if (this.exampePrefab != null)
 		{
 			this.moveExamplePrefab(this.mouseWorldPos);
+			bool flag0 = this.leftMouseHold;
 			this.crossSprite.SetActive(!this.canAddPrefabHere());
+			this.leftMouseHold = flag0;
 			CSTransform.setPosition(this.crossSprite.transform, this.mouseWorldPos);
 		}
 		if (this.leftMouseHold)
@@ -1137,6 +1139,7 @@ public class BattleMapEditor : MonoBehaviour
 			return;
 		}
 		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= new SceneManager.Loading(this.onBattleMapWasLoaded);
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= new SceneManager.Loading(this.onSceneWasLoaded);
 	}
 
 	public enum BattleMapEditorState
