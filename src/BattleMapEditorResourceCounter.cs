@@ -18,10 +18,10 @@ public class BattleMapEditorResourceCounter:MonoBehaviour {
 
 
     /// <summary>
-    /// Static and computed once when the class is first used, so it does not follow later screen
+    /// Static and its width is computed in Awake, so it does not follow later screen
     /// resizes; the width is the screen width minus 500, e.g. 1920 gives 1420.
     /// </summary>
-    public static Rect menuBarRectExtraHeight = new Rect(0,20,Screen.width-100-150-100-150,20);
+    public static Rect menuBarRectExtraHeight = new Rect(0,20,0,20);
     /// <summary>
     /// Hidden template that prepareLbl clones for every building label.
     /// </summary>
@@ -52,6 +52,7 @@ public class BattleMapEditorResourceCounter:MonoBehaviour {
     void Awake(){
         // The template is hidden so only its clones appear, and the component stays disabled so
         // Update does nothing until open() is called.
+        menuBarRectExtraHeight.width = Screen.width-100-150-100-150;
         defaultLabel = transform.Search("DefaultLabel").gameObject;
         defaultLabel.SetActive(false);
         enabled = false;
