@@ -75,7 +75,8 @@ public class BattleMapSceneLoader
             battleMapRefresh.OnReqArrived -= handleOnReqArrived;
         }
 
-        battleMapRefresh.cancel(reqId);
+        if (battleMapRefresh != null)
+            battleMapRefresh.cancel(reqId);
 
         setState(State.LoadCancel);
     }
