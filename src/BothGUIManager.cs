@@ -137,6 +137,7 @@ public class BothGUIManager : SingletonMono<BothGUIManager>
                 // The request is parked and replayed by showConfirmationDialogDelayed once the
                 // visible dialog raises OnHide.
                 _newData = data;
+                _confirDialog.OnHide -= showConfirmationDialogDelayed;
                 _confirDialog.OnHide += showConfirmationDialogDelayed;
                 return;
             }
