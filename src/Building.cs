@@ -92,8 +92,6 @@ public class Building : BattleMapGameEntity
         base.Awake();
 
         {
-            base.Awake();
-
             var s = base.transform.Search<Transform>("Sprite");
             animSys = new BuildingAnimatorSystem(s);
             animSys.setTransform(s);
@@ -237,9 +235,9 @@ public class Building : BattleMapGameEntity
             return false;
 
         if (base.handleMessage(msg))
-            return false;
+            return true;
         if (affectPropsApplier.handleMessage(msg))
-            return false;
+            return true;
         switch (msg.msg)
         {
             case MessageType.Msg_TakeHitPoints:
@@ -300,7 +298,7 @@ public class Building : BattleMapGameEntity
             if (spInfo.animationsDic.TryGetValue(buildingName_anim, out anim))
             {
 
-                allResult = loadAnimation(buildingName_anim, buildingAnims[i], spInfo);
+                allResult &= loadAnimation(buildingName_anim, buildingAnims[i], spInfo);
                 atLeastOne = true;
             }
         }
