@@ -62,7 +62,7 @@ public class BuildingControllerListeners : IListener
 
         if (priority > this._canBuildListeners.Count)
         {
-            priority = this._canBuildListeners.Count - 1;
+            priority = this._canBuildListeners.Count;
         }
 
         this._canBuildListeners.Insert(priority, newListener);
@@ -101,7 +101,7 @@ public class BuildingControllerListeners : IListener
         new Timer(delegate (object obj)
             {
                 this.executeCBL();
-            }, null, (int)1000.0, -1);
+            }, null, (int)(time * 1000.0f), -1);
     }
 
     private void executeCBL()
@@ -129,6 +129,11 @@ public class BuildingControllerListeners : IListener
         if (this._selectedListeners.Count == 0)
         {
             priority = 0;
+        }
+
+        if (priority > this._selectedListeners.Count)
+        {
+            priority = this._selectedListeners.Count;
         }
 
         this._selectedListeners.Insert(priority, newListener);
@@ -168,7 +173,7 @@ public class BuildingControllerListeners : IListener
         new Timer(delegate (object obj)
             {
                 this.executeSL();
-            }, null, (int)1000.0, -1);
+            }, null, (int)(time * 1000.0f), -1);
     }
 
     private void executeSL()
@@ -299,6 +304,11 @@ public class BuildingControllerListeners : IListener
         if (this._buildingLeftInARightPosition == null)
         {
             this._buildingLeftInARightPosition = new List<BuildingLeftInARightPosition>();
+            priority = 0;
+        }
+
+        if (this._buildingLeftInARightPosition.Count == 0)
+        {
             priority = 0;
         }
 
