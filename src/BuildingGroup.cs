@@ -52,7 +52,7 @@ public class BuildingGroup
 		for(int i=0;i<buildings.Count;i++)
 		{
 			HousingSpaceHolder b = (HousingSpaceHolder)buildings[i];
-			numFounds += b.getHousingSpaceAvaliable ();
+			numFounds = b.getHousingSpaceAvaliable ();
 			if(numFounds >= hs)
 				return i;
 		}
