@@ -192,13 +192,13 @@ public class BuildingManager : Singleton<BuildingManager>
         {
             GUIManager.Instance.updateShopData();
             GUIManager.Instance.hideButtons();
-        }
 
-        GUIManager.Instance.showSharedBuildingMoveArrow(null, false);
-        GUIManager.Instance.showSharedConfirmationButtons(battleMapEntity, false);
-        GUIManager.Instance.showSharedNameText(battleMapEntity, false);
-        GUIManager.Instance.showSharedLevelText(battleMapEntity, false);
-        GUIManager.Instance.showSharedUpgradeBar(battleMapEntity, false);
+            GUIManager.Instance.showSharedBuildingMoveArrow(null, false);
+            GUIManager.Instance.showSharedConfirmationButtons(battleMapEntity, false);
+            GUIManager.Instance.showSharedNameText(battleMapEntity, false);
+            GUIManager.Instance.showSharedLevelText(battleMapEntity, false);
+            GUIManager.Instance.showSharedUpgradeBar(battleMapEntity, false);
+        }
         BattleMap.Instance.remove(battleMapEntity);
         UnityEngine.Object.Destroy(battleMapEntity.gameObject);
         TouchController.Instance.getTouchOnBattleMapEntity().movingEntity(null, false);
@@ -496,7 +496,7 @@ public class BuildingManager : Singleton<BuildingManager>
 
         if (!Requirements.Instance.thereAreFreeBuilder())
         {
-            notFreeBuilder(null);
+            notFreeBuilder(walls[0]);
             return false;
         }
 
@@ -998,7 +998,7 @@ public class BuildingManager : Singleton<BuildingManager>
     {
         if (collectors.Count > 0)
         {
-            int townHallLevel = BattleMap.Instance.getAllBuildingsByTypeLink<Building>(TID.TID_BUILDING_TOWN_HALL).First.Value.buildingModel.Level;
+            int townHallLevel = 0;
             LinkedListNode<BuildingResource> k = collectors.First;
             int resourceAllready = 0;
 
@@ -1012,6 +1012,15 @@ public class BuildingManager : Singleton<BuildingManager>
 
             if (effectiveStolenOn)
             {
+                if (BattleMap.Instance.getAllBuildingsByTypeLink<Building>(TID.TID_BUILDING_TOWN_HALL).Count > 0)
+                {
+                    townHallLevel = BattleMap.Instance.getAllBuildingsByTypeLink<Building>(TID.TID_BUILDING_TOWN_HALL).First.Value.buildingModel.Level;
+                }
+                else
+                {
+                    townHallLevel = BattleMap.Instance.getAllBuildingsByTypeLink<Building>(TID.TID_BUILDING_MONSTER).First.Value.buildingModel.Level;
+                }
+
                 TownHallLevelModel.getStealResourceMax(res, resourceAllready, true, getMainBaseLevel(), townHallLevel, DataPersistent.Instance.getDefender().getPlayerInfo().getPlayerLevel(), out stolenPercentage);
                 Constants.COLLECTOR_EFFECTIVE_STOLEN = stolenPercentage;
             }

@@ -374,6 +374,33 @@ public class VillageBuildTests
         }
     }
 
+    // With every builder busy, a selected row of walls is upgraded once the busy builders' dialog finishes the shortest work
+    [Fact]
+    public void withEveryBuilderBusyASelectedRowOfWallsFinishesTheShortestWorkForGemsAndIsUpgraded()
+    {
+        using (Village v = new Village())
+        {
+            EnvironmentEntity tree = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_TREE_SMALL_1);
+            EnvironmentEntity stone = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_STONE_BIG_1);
+            v.pressBuildingButton(stone, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
+            v.pressBuildingButton(tree, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
+            Assert.Equal(0, v.current(EResource.BUILDER));
+            int gems = tree.getController().getCostToFinishNow();
+
+            List<Building> walls = wallRow(v);
+            selectRow(v, walls);
+            v.press(v.buildingButton(GUIBuildingButtonsManager.TYPE_BUTTON.UPGRADE).GetComponent<Button>());
+            v.acceptConfirmation();
+            v.acceptConfirmation();
+
+            Assert.DoesNotContain(tree, v.player.getEntitties().getEnv());
+            Assert.True(walls.TrueForAll(w => w.buildingModel.Level == 2));
+            Assert.Equal(500 - gems, v.current(EResource.GEMS));
+            Assert.Equal(2000 - 250 - 100 - 5 * 200, v.current(EResource.GOLD));
+            Assert.True(v.waitFor("UpgradeMultipleBuildings"));
+        }
+    }
+
     //---------------------------------------------------------------------------------------------
     // The village driven from a test: boot, presses, and the server's log of commands
 
