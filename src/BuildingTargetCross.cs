@@ -50,6 +50,10 @@ public class BuildingTargetCross : BaseGameEntity
         else
         {
             idKey = entity.getID();
+            for (int i = 0; i < scaleTo.Length; i++)
+            {
+                scaleTo[i].InitWithDuration(0.12f);
+            }
             setPos(entity.getBlockingCenter());
             SingletonMono<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle += onCompleteOrEndBattle;
             Singleton<CCActionManager>.Instance.AddAction(seq, transform, false);
