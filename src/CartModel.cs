@@ -63,7 +63,7 @@ public class CartModel : BaseModel<CartModel>
         {
             cart = BaseModel<CartModel>.getByTID(TID.TID_RESOURCE_KART);
         }
-        else if (stonesReward > 0)
+        else if (stonesReward > 0 || gemsReward > 0)
         {
             cart = BaseModel<CartModel>.getByTID(TID.TID_RESOURCE_KART);
         }
