@@ -50,8 +50,8 @@ public class ClanHonorModel : BaseModel<ClanHonorModel>
             {
                 if (i == 0)
                 {
-                    //No honor model found
-                    return null;
+                    //Below the first level, the first honor model is next
+                    return models[i];
                 }
                 else
                 {
