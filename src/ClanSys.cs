@@ -118,7 +118,7 @@ public class ClanSys
 
             }
 
-            if (!_firtsTimeJoin && _clanInfo != null && !String.IsNullOrEmpty(_clanInfo.id))
+            if (!_firtsTimeJoin && clanInfo != null && !String.IsNullOrEmpty(clanInfo.id))
             {
                 Singleton<SaveSys>.Instance.setString("JOIN_CLAN_FIRST_TIME", "1", SaveSys.Mode.LocalAndServer, null);
                 _firtsTimeJoin = true;
