@@ -59,12 +59,12 @@ namespace Cocos2D
 
         public override object Copy(ICCCopyable zone)
         {
-            if (zone != null)
+            CCResizeTo action = zone as CCResizeTo;
+            if (action != null)
             {
-                CCResizeTo action = zone as CCResizeTo;
                 base.Copy(zone);
-                m_fEndSizeW = action.m_fEndSizeW;
-                m_fEndSizeH = action.m_fEndSizeH;
+                action.m_fEndSizeW = m_fEndSizeW;
+                action.m_fEndSizeH = m_fEndSizeH;
                 return action;
             }
             return new CCResizeTo(this);
