@@ -51,7 +51,7 @@ namespace Cocos2D
         }
 
         //反转
-        public virtual CCFiniteTimeAction Reverse()
+        public override CCFiniteTimeAction Reverse()
         {
             // Returns the same kind of fade with the alphas swapped, so a 0 to 1 fade becomes 1 to
             // 0.
