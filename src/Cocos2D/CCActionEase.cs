@@ -62,7 +62,7 @@ namespace Cocos2D
             }
             else
             {
-                return new CCActionEase(this);
+                return new CCActionEase((CCActionInterval)inner.Copy(null));
             }
         }
 
@@ -97,7 +97,7 @@ namespace Cocos2D
 
         public override CCFiniteTimeAction Reverse()
         {
-            return new CCActionEase(inner);
+            return new CCActionEase((CCActionInterval)inner.Reverse());
         }
     }
 
@@ -112,7 +112,7 @@ namespace Cocos2D
 
         public override CCFiniteTimeAction Reverse()
         {
-            return new CCEaseBackOut(inner);
+            return new CCEaseBackOut((CCActionInterval)inner.Reverse());
         }
     }
 
@@ -127,7 +127,7 @@ namespace Cocos2D
 
         public override CCFiniteTimeAction Reverse()
         {
-            return new CCEaseBackIn(inner);
+            return new CCEaseBackIn((CCActionInterval)inner.Reverse());
         }
     }
 
@@ -190,11 +190,12 @@ namespace Cocos2D
                 //in case of being called at sub class
                 base.Copy(zone);
                 pCopy.InitWithDuration(m_fDuration);
+                pCopy.SetRate(rate);
                 return pCopy;
             }
             else
             {
-                return new CCEaseRateAction(this, rate);
+                return new CCEaseRateAction((CCActionInterval)inner.Copy(null), rate);
             }
         }
 
@@ -229,7 +230,7 @@ namespace Cocos2D
 
         public override CCFiniteTimeAction Reverse()
         {
-            return new CCActionEase(inner);
+            return new CCActionEase((CCActionInterval)inner.Reverse());
         }
     }
 }
