@@ -42,7 +42,7 @@ public class Collector : ITask {
                 // floor(1.5) = 2.
                 int collectAmount = 1 + Mathf.Max(0, Mathf.FloorToInt((float)-diffSec * _resourcePerSec - 1));
                 // Non-positive carry that the next timestamp below absorbs.
-                double remainingTS = diffSec * _resourcePerSec + (collectAmount - 1);
+                double remainingTS = diffSec + (collectAmount - 1) / _resourcePerSec;
                 add(collectAmount);
 
                 _nextCollectTimeStamp = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + 1f / _resourcePerSec + remainingTS;
