@@ -19,25 +19,21 @@ public class CustomStringComparer : IEqualityComparer<String>
 	{
 		int xIndex =0;
 		int yIndex=0;
-		// Example: "a-b" against "ab" skips the dash and returns true. An empty string is never
-		// equal to anything, and a null argument throws.
+		// Example: "a-b" against "ab" skips the dash and returns true. An empty string equals
+		// only strings made of dashes, and a null argument throws.
 		while (true) {
-			if (xIndex >= x.Length){
-				return false;
-			}
-			
-			if (yIndex >= y.Length){
-				return false;
-			}
-			
-			if (x[xIndex] == '-'){
+			if (xIndex < x.Length && x[xIndex] == '-'){
 				xIndex++;
 				continue;
 			}
 			
-			if (y[yIndex] == '-'){
+			if (yIndex < y.Length && y[yIndex] == '-'){
 				yIndex++;
 				continue;
+			}
+			
+			if (xIndex >= x.Length || yIndex >= y.Length){
+				return xIndex >= x.Length && yIndex >= y.Length;
 			}
 			
 			if (x[xIndex] != y[yIndex]){
