@@ -158,6 +158,7 @@ namespace Daldevo.CompactVersion
         private void OnDestroy()
         {
             SingletonMono<GlobalAttackState>.Instance.OnAGlobalAttackEvent -= HandleOnAGlobalAttackEvent;
+            SingletonMono<SceneManager>.Instance.OnBattleMapSceneStartLoading -= SceneManager_Instance_OnBattleMapSceneStartLoading;
         }
     }
 
