@@ -20,9 +20,9 @@ public class DebugSquads : SingletonMono<DebugSquads>
     public override void Awake()
     {
         base.Awake();
-        // Only the regular counter is set here; the hero counter keeps its default zero until
-        // reset runs.
+        // Both counters start from their configured capacities.
         foodCounter = initalFood;
+        foodHeroCounter = initalHeroFood;
     }
 
     private void OnGUI()
