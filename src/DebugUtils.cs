@@ -237,7 +237,7 @@ public class DebugUtils
 
         float delta = 1.0f / npoints;
 
-        float time = delta * (npoints + 1);
+        float time = delta * (npoints + 0.5f);
 
         float t = 0;
         while(t <= time) {
