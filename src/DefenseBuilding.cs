@@ -364,7 +364,7 @@ public class DefenseBuilding : Building, ITMemoryStream, ITask
                 }
             }
         }
-        return false;
+        return ret;
     }
 
     protected override void takeHitPoints( int val, int senderId )
@@ -401,7 +401,7 @@ public class DefenseBuilding : Building, ITMemoryStream, ITask
 
 	    getListenersInterface().removeStartUpgradeListener( new BuildingControllerListeners.StartUpgradeListener( startUpgrade ) );
 	    getListenersInterface().removeFinishUpgradeListener( new BuildingControllerListeners.FinishUpgradeListener( finishUpgrade ) );
-		if ( SceneManager.Instance.isVillage() || SceneManager.Instance.isScout() )
+		if ( SceneManager.Instance.isVillage() || SceneManager.Instance.isScout() || SceneManager.Instance.isAttack() )
 			getListenersInterface().removeSelectedListener( new BuildingControllerListeners.SelectedListener( setSelected ) );
 
 		if ( defenseActive )
