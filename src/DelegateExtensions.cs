@@ -22,7 +22,7 @@ public class DelegateExtensions
 
                         if(repeatedMsg) {
                             repeatedMsg = false;
-                            sb.AppendLine( "Delegate Repeaded: " + dlist[0].Method.Name );
+                            sb.AppendLine( "Delegate Repeaded: " + dlist[i].Method.Name );
                         }
 
                         sb.AppendLine( "Target: " + dlist[i].Target );
