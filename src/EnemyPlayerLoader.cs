@@ -214,12 +214,13 @@ public class EnemyPlayerLoader
                 LinkedListNode<BuildingResource> buildingResourceNode = storageAndCollectors[0, (int)eresTypes[resType]].Last;
                 while (buildingResourceNode != null)
                 {
+                    LinkedListNode<BuildingResource> previousNode = buildingResourceNode.Previous;
                     if (buildingResourceNode.Value.buildingModel.TID == TID.TID_BUILDING_TOWN_HALL || buildingResourceNode.Value.buildingModel.TID == TID.TID_BUILDING_MONSTER)
                     {
                         thsAndMonster.AddLast(buildingResourceNode.Value);
                         storageAndCollectors[0, (int)eresTypes[resType]].Remove(buildingResourceNode);
                     }
-                    buildingResourceNode = buildingResourceNode.Previous;
+                    buildingResourceNode = previousNode;
                 }
 
                 resTypes[resType] = buildingManager.distributeResourcesAmoungStorages(eresTypes[resType], resTypes[resType], thsAndMonster, true, pvp);
