@@ -117,7 +117,7 @@ public class EnergySystem: Entity
 
             if (remainingRecalculatedDiff == 0)
             {
-                remainingRecalculatedDiff = remainingRecalculatedInt;
+                remainingRecalculatedDiff = 1;
             }
 
             int remainingRecalculatedDiffInt = Mathf.FloorToInt(remainingRecalculatedDiff * lastBuildingEnergyTime);
