@@ -283,8 +283,8 @@ public class EntityExtensions {
             break;
         case Utils.Orientation.Or_N:
             ps[0] = Side.bottom_side;
-            ps[1] = Side.top_right_side;
-            ps[2] = Side.top_left_side;
+            ps[1] = Side.bottom_left_side;
+            ps[2] = Side.bottom_right_side;
             break;
         case Utils.Orientation.Or_NW:
             ps[0] = Side.bottom_right_side;
@@ -294,7 +294,7 @@ public class EntityExtensions {
         case Utils.Orientation.Or_W:
             ps[0] = Side.right_side;
             ps[1] = Side.top_right_side;
-            ps[2] = Side.bottom_left_side;
+            ps[2] = Side.bottom_right_side;
             break;
         case Utils.Orientation.Or_SW:
             ps[0] = Side.top_right_side;
