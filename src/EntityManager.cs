@@ -56,7 +56,10 @@ public class EntityManager : Singleton<EntityManager>
 		if(entityMap.TryGetValue(oldId, out entity))
 		{
 			entityMap.Remove(oldId);
-			entityMap.Add(newId, entity);			
+			entityMap[newId] = entity;
+			String ccName;
+			if(entityMapCC.TryGetValue(oldId, out ccName))
+				entityMapCC[newId] = ccName;
 		}
 
 		return entity;
