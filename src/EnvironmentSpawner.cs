@@ -70,7 +70,7 @@ public class EnvironmentSpawner
 
 			int availableCells = buildingPos.Count;
 			if (availableCells > 0) {
-				int positionIndex = UnityEngine.Random.Range(0, availableCells -1);
+				int positionIndex = UnityEngine.Random.Range(0, availableCells);
 				battleMap.addEnvEntity(EntityProcessor.EntityState.Bottom, pickedEnvs[i], Singleton<DataPersistent>.Instance.getMainPlayer(), 
 									   buildingPos[positionIndex], AdminID.getNextValidID());
 				buildingPos.Clear();
