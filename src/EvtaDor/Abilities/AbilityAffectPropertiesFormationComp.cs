@@ -39,6 +39,7 @@ namespace EvtaDor.Abilities {
       if (model.Childs) {
         var units = unit.player.getEntitties().getUnits();
         for (int i = 0; i < units.Count; i++) {
+          if (model.Self && units[i].getID() == unit.getID()) continue;
           if (units[i].getPathPlanner().formationId == unit.getPathPlanner().formationId || (units[i].Parent != null && units[i].Parent.getID() == unit.getID())) {
             SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0, 0, units[i].getID(), MessageType.Msg_NewAffectProperties,
               new EntityBuff(apModel, model, units[i].getID()), true);
