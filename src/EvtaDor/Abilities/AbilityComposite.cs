@@ -56,7 +56,7 @@ namespace EvtaDor.Abilities {
 				AbilityStatus  s = subAbilities[count].process();
 				if(s == AbilityStatus.completed || s == AbilityStatus.failed) {
 					subAbilities[count].terminate();
-				}else{
+				}else if(s != AbilityStatus.terminated){
 					completedAll = false;
 				}
 					
