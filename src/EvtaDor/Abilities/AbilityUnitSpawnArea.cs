@@ -96,6 +96,12 @@ namespace EvtaDor.Abilities {
     }
 
     public override void terminate() {
+      if (gameTrigger != null) {
+        gameTrigger.OnTrigger -= onTriggerHandler;
+        gameTrigger.OnRemoveTrigger -= onRemoveTrigger;
+        gameTrigger.setToBeRemovedFromGame();
+        gameTrigger = null;
+      }
       triggerCompleted = false;
       spawnCells.Clear();
       status = AbilityStatus.terminated;
