@@ -71,7 +71,10 @@ namespace EvtaDor.Abilities {
       if (model.SpawnUnitFixedPos) {
         state = unitSpawnerHelper.spawnUnit(out unit2, Time.deltaTime);
         if (hasSecondUnit) {
-          state = unitSpawnerHelper2.spawnUnit(out unit2, Time.deltaTime);
+          var state2 = unitSpawnerHelper2.spawnUnit(out unit2, Time.deltaTime);
+          if (state == UnitSpawnerHelper.State.Done) {
+            state = state2;
+          }
         }
 
       } else {
@@ -83,7 +86,13 @@ namespace EvtaDor.Abilities {
         
         state = unitSpawnerHelper.spawnUnit(out unit2, Time.deltaTime, cell);
         if (hasSecondUnit) {
-          state = unitSpawnerHelper2.spawnUnit(out unit2, Time.deltaTime, cell);
+          if (hasStartEffect && unit2 != null) {
+            unit2.spriteActionTool.addAction(model.UnitSpawnStartEffect, args);
+          }
+          var state2 = unitSpawnerHelper2.spawnUnit(out unit2, Time.deltaTime, cell);
+          if (state == UnitSpawnerHelper.State.Done) {
+            state = state2;
+          }
         }
 
         
