@@ -21,6 +21,9 @@ namespace EvtaDor.Chests
         // watchdog de los chest que necesitan colddown
         private IPriorityQueueHandle<Telegram> telegramHandler = null;
 
+        // watchdogs pendientes por indice de chest
+        private System.Collections.Generic.Dictionary<int, IPriorityQueueHandle<Telegram>> telegramHandlers = new System.Collections.Generic.Dictionary<int, IPriorityQueueHandle<Telegram>>();
+
         // tamaño de la lista
         private int qualityAllowLen;
 
@@ -49,6 +52,8 @@ namespace EvtaDor.Chests
             this.p = p;
             if (!Constants.COC_VERSION)
                 load(qualityQuestNode);
+            else
+                init();
         }
         #endregion
 
@@ -80,6 +85,7 @@ namespace EvtaDor.Chests
         {
             double remainingSec = SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(chest.getColdDownCT());
             if (remainingSec > 0) // seteo el evento si y solo si el CT es positivo
+            {
                 this.telegramHandler = SingletonMono<MessageDispatcher>.Instance.DispatchMsg(
                                             (int)remainingSec,
                                             0,
@@ -88,6 +94,8 @@ namespace EvtaDor.Chests
                                             (int)chest.getQuality(),
                                             false,
                                             false);
+                this.telegramHandlers[(int)chest.getQuality()] = this.telegramHandler;
+            }
         }
 
         public override bool handleMessage(Telegram telegram)
@@ -101,6 +109,7 @@ namespace EvtaDor.Chests
                         {
                             this.telegramHandler = null;
                             int chestCalledIndex = (int)telegram.extraInfo;
+                            this.telegramHandlers.Remove(chestCalledIndex);
                             this.qualityChests[chestCalledIndex].setState(QChestState.Active);
 
                             // Si hay alguien observando .. etc
@@ -119,6 +128,11 @@ namespace EvtaDor.Chests
         #region Dispose methods
         public void dispose()
         {
+            foreach (IPriorityQueueHandle<Telegram> handle in this.telegramHandlers.Values)
+                if (handle != this.telegramHandler)
+                    SingletonMono<MessageDispatcher>.Instance.DeleteMsg(handle, false);
+            this.telegramHandlers.Clear();
+
             if (this.telegramHandler != null)
             {
                 SingletonMono<MessageDispatcher>.Instance.DeleteMsg(this.telegramHandler, false);
