@@ -37,6 +37,16 @@ namespace EvtaDor.Chests
             }
         }
 
+        private void OnDestroy()
+        {
+            SingletonMono<SceneManager>.Instance.OnBattleMapStartClosing -= HandleOnBattleMapStartClosing;
+            Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= HandleOnPlayerWasLoaded;
+            if (chestsController != null)
+            {
+                chestsController.OnChestQualityStatusChanged -= HandleOnChestQualityStatusChanged;
+            }
+        }
+
         private void HandleOnPlayerWasLoaded(Player p, bool mainP)
         {
             if (mainP)
@@ -83,7 +93,7 @@ namespace EvtaDor.Chests
 
                 setObjects(readyToClaim, qItemIdx, qualityIsInactive);
 
-                hasRunorSomething = readyToClaim;
+                hasRunorSomething = hasRunorSomething || readyToClaim;
 
                 if (qualityChest.allowsColdDownCT())
                 {
@@ -102,6 +112,7 @@ namespace EvtaDor.Chests
 
             if (hasRunorSomething)
             {
+                chestsController.OnChestQualityStatusChanged -= HandleOnChestQualityStatusChanged;
                 chestsController.OnChestQualityStatusChanged += HandleOnChestQualityStatusChanged;
             }
         }
