@@ -16,8 +16,9 @@ namespace EvtaDor.Effects
         
         public static CCFiniteTimeAction ogre_stat_boost_color(EffectArgs args, CCFiniteTimeAction callback)
         {
-            Color c = new Color();
-            return new CCTintTo(0.8f, c.r, c.g, c.b, 1f);
+            Color c = AEL.colors[(int)args[EffKey.color_id]];
+            var c1 = new CCTintTo(0.8f, c.r, c.g, c.b, 1f);
+            return new CCSequence(c1, callback);
         }
         
         public static CCFiniteTimeAction hero_scale(EffectArgs args, CCFiniteTimeAction callback)
