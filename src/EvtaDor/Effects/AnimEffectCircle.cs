@@ -108,6 +108,7 @@ namespace EvtaDor.Effects
         {
             CCCallFunc f = new CCCallFunc(effectComplete);
             Singleton<CCActionManagerBattle>.Instance.AddAction(new CCSequence(
+                new CCDelayTime(duration),
                 new CCFadeTo(1, 0),
                 f    
             ), spR);
