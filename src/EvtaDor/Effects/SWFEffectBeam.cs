@@ -71,6 +71,7 @@ namespace EvtaDor.Effects
         protected float fadeOutTS;
         protected float fadeOutSec;
         protected float startVolume;
+        protected float pauseTS;
 
         public SWFEffectFadeOut(int id, EffectModel effectModel, AudioSource audioSource, EffectArgs args, bool paused) : base(id, effectModel, args, paused)
         {
@@ -83,6 +84,7 @@ namespace EvtaDor.Effects
         public override void activate()
         {
             startVolume = audioSource.volume;
+            fadeOutTS = Time.realtimeSinceStartup + fadeOutSec;
 
             status = EffectStatus.active;
         }
@@ -112,6 +114,15 @@ namespace EvtaDor.Effects
 
         public override void onEffectPause(bool pause)
         {
+            if (pause)
+            {
+                pauseTS = Time.realtimeSinceStartup;
+            }
+            else if (pauseTS > 0)
+            {
+                fadeOutTS += Time.realtimeSinceStartup - pauseTS;
+                pauseTS = 0;
+            }
         }
 
         public override void onEffectArgsPairUpdated(EffectArgsPair argsPair)
