@@ -92,8 +92,12 @@ namespace EvtaDor.Effects
 
         public void removeAllEffectByName(string name, EffectArgs args = null)
         {
-            int indx = nameIndxOf(name);
-            removeAt(indx, args);
+            int i = effects.Count;
+            while (i-- > 0)
+            {
+                if (effects[i].EffectName == name)
+                    removeAt(i, args);
+            }
         }
 
         private void removeAt(int index, EffectArgs args = null)
@@ -124,6 +128,8 @@ namespace EvtaDor.Effects
         public void updateEffectArgs(int id, EffectArgs args)
         {
             int indx = idIndxOf(id);
+            if (indx == -1)
+                return;
             var effect = effects[indx];
             effect.UpdateEffectArgs(args);
         }
@@ -131,12 +137,16 @@ namespace EvtaDor.Effects
         public void resumeEffect(int id)
         {
             int indx = idIndxOf(id);
+            if (indx == -1)
+                return;
             effects[indx].PauseEffect(false);
         }
 
         public void pauseEffect(int id)
         {
             int indx = idIndxOf(id);
+            if (indx == -1)
+                return;
             effects[indx].PauseEffect(true);
         }
 
