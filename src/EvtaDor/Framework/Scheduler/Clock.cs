@@ -61,7 +61,7 @@ namespace EvtaDor.Framework.Scheduler
 
             if (m_thisTime < m_lastTime)
             {
-                delta = m_lastTime - m_thisTime;
+                delta = 0;
             }
             else
             {
