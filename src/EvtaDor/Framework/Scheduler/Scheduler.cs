@@ -175,9 +175,9 @@ namespace EvtaDor.Framework.Scheduler
 				TaskInfo pInfo = new TaskInfo();
 				if (pInfo != null)
 				{
-					if ((period == 0) && (duration == 0))
+					if (period == 0)
 					{
-						throw new ArgumentException("Period= 0 and duration = 0 not allowed(endless loop)");
+						throw new ArgumentException("Period= 0 not allowed(endless loop)");
 					}
 	
 					pInfo.pTask = pTask;
