@@ -65,7 +65,7 @@ namespace EvtaDor.Framework.TriggerSys {
                 }
             }
 
-            return true;
+            return !hasChild || childRes;
         }
 
         private bool or(int action, string entityName, int actionDataLvl, int value) {
