@@ -146,6 +146,7 @@ public class UnitProduction : Production
             if (isUntiCompleteById) 
 			{
 				unitPrototypeChangedThisFrame = true;
+				takeProductionTime (train_time);
 				train_time = 0;
 
                 ObscuredDouble completeTimeFirstUnitForGivenPrototype = timePrototypeHelper.getPrototypeAt(index).completeTimeFirstUnit;
