@@ -42,6 +42,7 @@ public class TutorialAndInputTests
 
             // the attack: the attack button opens the campaign, its first camp is attacked, a unit dragged in, then home
             Assert.True(TestGame.runUntil(() => tutorial.getCurrentState() == TutorialManager.TutorialSteps.attack_phase && background.gameObject.activeInHierarchy));
+            Assert.Null(GameObject.Find("CrownsCounter")); // the step hides the village HUD's crowns counter too
             press(background);
             press(GameObject.Find("AttackButton").GetComponent<Button>());
             Transform campaign = SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.PreAttackDialog).transform.Find("CampaignScene");
