@@ -39,7 +39,7 @@ namespace EvtaDor.Tutorial
 
         public void close()
         {
-            this.gameObject.SetActive(false);
+            this.gameObject.SetActive(true);
             reset(true);
             curTBY = new Vector2(topBar.anchoredPosition.x,
                                            topBar.anchoredPosition.y);
