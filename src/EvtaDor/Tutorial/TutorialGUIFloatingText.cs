@@ -7,6 +7,7 @@ namespace EvtaDor.Tutorial
 
         Vector3 _originalScale;
         Cocos2D.CCAction _action;
+        float _textAlpha = 1f;
 
         public Vector3 _originalPos;
 
@@ -20,6 +21,7 @@ namespace EvtaDor.Tutorial
         {
             _originalPos = transform.position;
             _originalScale = transform.localScale;
+            _textAlpha = GetComponent<TMPro.TextMeshProUGUI>().color.a;
             base.init();
         }
 
@@ -75,6 +77,7 @@ namespace EvtaDor.Tutorial
             {
                 textComponent.color = Color.white;
             }
+            _textAlpha = textComponent.color.a;
             _action = action;
         }
 
@@ -87,6 +90,11 @@ namespace EvtaDor.Tutorial
         public override void startAnimation()
         {
             transform.position = _originalPos;
+            TMPro.TextMeshProUGUI textComponent = GetComponent<TMPro.TextMeshProUGUI>();
+            Cocos2D.CCActionManager.Instance.RemoveAllActionsFromTarget(textComponent);
+            Color textColor = textComponent.color;
+            textColor.a = _textAlpha;
+            textComponent.color = textColor;
             if (_action != null)
             {
                 Cocos2D.CCActionManager.Instance.AddAction(_action, transform, false);
