@@ -93,6 +93,9 @@ public class GUIAchievementButton : GUISceneActivation
 	}
 
 	private void initNotificationFlickering() {
+		if (CCActionManager.Instance.NumberOfRunningActionsInTarget (_notificationBadgeImage.transform) > 0) {
+			return;
+		}
 		float flickerDuration = 0.5f;
 		float flickerScale = 1.2f;
 		CCScaleTo scaleUp = new CCScaleTo (flickerDuration, flickerScale);
