@@ -134,6 +134,16 @@ public class GUIAlertBattleLog : GUIDialogContent
 	{
 		_elementShowing = new List<Prot2D.Replay.IShortReplayLog>();
 
+		for(int i = _list.transform.childCount - 1; i >= 0; --i)
+		{
+			Transform child = _list.transform.GetChild(i);
+			if(child.GetComponent<GUIBattleLogElement>() != null)
+			{
+				child.SetParent(null);
+				GameObject.Destroy(child.gameObject);
+			}
+		}
+
 		IList<Prot2D.Replay.IShortReplayLog>	replayList = null;
 
 		//get the attacks I have
