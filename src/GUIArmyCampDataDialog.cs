@@ -116,10 +116,10 @@ public class GUIArmyCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
     {
         if (_list.transform.childCount > 0)
         {
-            for (int i = _list.transform.childCount - 1; i >= 0; i--)
+            for (int i = 0, heroCount = 0; i < _list.transform.childCount; i++)
             {
                 if (_list.transform.GetChild(i).GetComponent<GUIItemAtInfo>().getTID().isHero())
-                    _list.transform.GetChild(i).SetAsFirstSibling();
+                    _list.transform.GetChild(i).SetSiblingIndex(heroCount++);
             }
         }
     }
