@@ -137,6 +137,8 @@ public class GUIAttackStationItem : MonoBehaviour {
         updataDataGeneral(researchInfo);
         
         checkLockByLevel(researchInfo, building, false);
+        if(_draggable != null)
+            _draggable.enabled = !_block;
 
         // An equipped spell can't be dragged again. This relies on setDraggrable having found the
         // draggable component.
@@ -290,10 +292,12 @@ public class GUIAttackStationItem : MonoBehaviour {
 			if (research) {
 				ResearchInfo researchInfo = Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo();
 				int level = (int)researchInfo.getLevel(_model.getTID());
+				ICommonModel model = _model;
 				// A TID that is being researched right now counts one level ahead, so the cost
 				// shown is for the step after the one in progress.
 				if(researchInfo.getResearchingTID() == _model.getTID()){
 					level++;
+					model = _model.getCMLevel(level);
 				}
 				er = _model.getResourceCost ();
 				// Level 0 takes the cost and resource from the model's UpgradeCost and
@@ -308,8 +312,8 @@ public class GUIAttackStationItem : MonoBehaviour {
 						er = ParseUtils.parseEnum((((SpellModel)_model).UpgradeResource.ToUpper()), er);
 					}
 				} else {
-					val = _model.getUpgradeCost ();
-					er = _model.getResourceCost ();
+					val = model.getUpgradeCost ();
+					er = model.getResourceCost ();
 				}
 			}
 
