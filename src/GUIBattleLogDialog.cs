@@ -138,6 +138,7 @@ public class GUIBattleLogDialog : GUIDialogContent
         {
             _currentCanvas.ignoreParentGroups = true;
         }
+        _lastTab = (int)EBattleLogTab.ATTACK;
         clickInDefenseTab();
         _alreadyClickInView = false;
     }
@@ -315,7 +316,7 @@ public class GUIBattleLogDialog : GUIDialogContent
             GUIBattleLogUnitUsed unitboxElement = Instantiate(_battleLogUnitPrefab);
             unitboxElement.init(tid, ai.getModel(), ai.getCount());
             mono = unitboxElement;
-            mono.transform.SetParent(_unitList);
+            mono.transform.SetParent(isUnit ? _unitList : _spellList.transform);
             mono.transform.localScale = Vector3.one;
             _toDelete.Add(mono.gameObject);
         }
