@@ -152,6 +152,7 @@ public class GUIBuildingButton : MonoBehaviour
             // it to keep a single subscription.
             supportSys.OnUnitChange -= updataDataSupportButtonListener;
             supportSys.OnUnitChange += updataDataSupportButtonListener;
+            CancelInvoke("updataDataSupportButtonRepeating");
             // While support housing has room, a 0.5 s poll shows the request cooldown; when it is
             // full, the label shows the uppercase "full" word instead.
             if(supportSys.getHousingSpaceAllUnits() < supportSys.getMaxHousingSpace()){
@@ -225,7 +226,7 @@ public class GUIBuildingButton : MonoBehaviour
 
         addResourceListener(type);
 
-        if(_text2.gameObject.activeSelf){
+        if(_text2 != null && _text2.gameObject.activeSelf){
             _text2.gameObject.SetActive(false);    
         }
     }
@@ -283,7 +284,7 @@ public class GUIBuildingButton : MonoBehaviour
 
         addResourceListener(type);
 
-        if (_text2.gameObject.activeSelf)
+        if (_text2 != null && _text2.gameObject.activeSelf)
         {
             _text2.gameObject.SetActive(false);
         }
@@ -408,6 +409,9 @@ public class GUIBuildingButton : MonoBehaviour
 
         CancelInvoke();
         removeResourceListener(_lastRes);
+        if(DataPersistent.Instance != null && DataPersistent.Instance.getMainPlayer() != null && DataPersistent.Instance.getMainPlayer().getSupportSys() != null){
+            DataPersistent.Instance.getMainPlayer().getSupportSys().OnUnitChange -= updataDataSupportButtonListener;
+        }
     }
 
 }
