@@ -210,6 +210,8 @@ public class GUIBuildingButtonsManager : MonoBehaviour {
 				
 				if(!wallsHasNeighbours()){
 					_buttons[TYPE_BUTTON.EXPAND_WALL_SELECTION].GetComponent<Image>().color = Color.gray;
+				}else{
+					_buttons[TYPE_BUTTON.EXPAND_WALL_SELECTION].GetComponent<Image>().color = Color.white;
 				}
 				
 			}
