@@ -198,7 +198,8 @@ public void show()
 {
 	if (this._fading)
 	{
-		this._invokeIdShow = SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), this._timeAnimation, new InvokeTimeFinish(this.show), this._timeAnimation, 1f).id;
+		this._invokeIdShow = SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), this._timeAnimation, new InvokeTimeFinish(() => this.updateData(this._messageClicked)), this._timeAnimation, 1f).id;
+		return;
 	}
 	this._canClick = true;
 	Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(this._canvas);
@@ -209,7 +210,7 @@ public void show()
 
 public void hide()
 {
-	this._canClick = true;
+	this._canClick = false;
 	this._fading = true;
 	Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(this._canvas);
 	Singleton<CCActionManager>.Instance.AddAction(new CCActionFadeOutCanvasGroup(this._timeAnimation, 1f, 0f), this._canvas, false);
