@@ -569,12 +569,12 @@ public class GUIChatFullMessage : MonoBehaviour
 	{
 		setCleanHeaderMsg();
 
-		if (_mainText.gameObject.activeSelf == false)
+		if (_mainTextSimple.gameObject.activeSelf == false)
 		{
-			_mainText.gameObject.SetActive(true);
+			_mainTextSimple.gameObject.SetActive(true);
 		}
 
-		_mainText.text = _message.plainText;
+		_mainTextSimple.text = _message.plainText;
 
 		if (_button.isActiveAndEnabled)
 		{
@@ -586,12 +586,12 @@ public class GUIChatFullMessage : MonoBehaviour
 	{
 		setCleanHeaderMsg();
 
-		if (_mainText.gameObject.activeSelf == false)
+		if (_mainTextSimple.gameObject.activeSelf == false)
 		{
-			_mainText.gameObject.SetActive(true);
+			_mainTextSimple.gameObject.SetActive(true);
 		}
 
-		_mainText.text = _message.plainText;
+		_mainTextSimple.text = _message.plainText;
 
 		if (_button.isActiveAndEnabled)
 		{
