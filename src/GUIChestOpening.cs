@@ -295,7 +295,7 @@ public class GUIChestOpening : MonoBehaviour {
     	float dustToAdd = 0f;
     	int lastDustSent = 0;
     	while(timeStamp <= _dustTime) {
-    		dustToAdd = Mathf.Clamp01(timeStamp / _movingBarTime) * dustGet;
+    		dustToAdd = Mathf.Clamp01(timeStamp / _dustTime) * dustGet;
     		_dustText.text = _dustBeforeChest + " + " + Mathf.FloorToInt(_dustAcum + dustToAdd);
     		
     		timeStamp += Time.deltaTime;
