@@ -321,16 +321,26 @@ public class GUIChestToOpen : MonoBehaviour
 
     public void onClickInOpenPayingGems()
     {
+        if (!_canClickButton)
+        {
+            return;
+        }
         if (GUIManager.Instance.spendGems(_chestCost))
         {
+            _canClickButton = false;
             buyChestWithGems();
         }
     }
     
     public void onClickInOpenPayingMagicDust()
     {
+        if (!_canClickButton)
+        {
+            return;
+        }
         if (DataPersistent.Instance.getMainPlayer().getChestCardSystem().getCurrentCards(TID.TID_MAGIC_DUST) >= _chestCost)
         {
+            _canClickButton = false;
             buyChestWithMagicDust();
         }
         else

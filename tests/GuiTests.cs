@@ -355,6 +355,8 @@ public class GuiTests
             gems = resources.getCurrentValue(EResource.GEMS);
             int cardsBefore = countCards(cards);
             toOpen.onClickInOpenPayingGems();
+            // a second tap while the chest fades out pays nothing more
+            toOpen.onClickInOpenPayingGems();
             Assert.Equal(gems - chest.getModel().GemCost, resources.getCurrentValue(EResource.GEMS));
             Assert.True(cards.getCurrentCards(TID.TID_MAGIC_DUST) >= chest.getModel().MagicDust);
             Assert.True(countCards(cards) > cardsBefore);
