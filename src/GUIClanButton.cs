@@ -108,7 +108,7 @@ public class GUIClanButton : GUISceneActivation
 
 	public void onClick() {
 		// Clicks are ignored while the clan dialog reports a request in progress.
-		if (getClanDialog().isRequesting()) {
+		if (getClanDialog() != null && getClanDialog().isRequesting()) {
 			return;
 		}
 		
@@ -140,6 +140,9 @@ public class GUIClanButton : GUISceneActivation
 		base.OnDestroy ();
 
 		Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerLoad;
+		if (Singleton<DataPersistent>.Instance.getMainPlayer () != null) {
+			Singleton<DataPersistent>.Instance.getMainPlayer ().getPlayerInfo ().OnPlayerLevelChanged -= onPlayerLevelUp;
+		}
 		if (Singleton<DataPersistent>.Instance.getMainPlayer () != null && Singleton<DataPersistent>.Instance.getMainPlayer ().getClanSys () != null) {
 			Singleton<DataPersistent>.Instance.getMainPlayer ().getClanSys ().OnClanInfoChangeEvent -= clanChange;
 		}
