@@ -98,6 +98,7 @@ public class GUIClanHonorPayoutDialog : GUIDialogContent
         {
             if (_lastRank != null)
                 _honorPayouts[_lastRank].updateData();
+            _lastRank = null;
         }
     }
 
