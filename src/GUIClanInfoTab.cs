@@ -157,6 +157,11 @@ public class GUIClanInfoTab : MonoBehaviour
             updateTopInfo();
             updatePlayerListInfo();
         }
+        else
+        {
+            setLoading(false);
+            SingletonMono<BothGUIManager>.Instance.showMessage(TID.TID_CLAN_REQUEST_FAILED, Color.red);
+        }
     }
 
     private int sortByRoleAndCrown(ClanInfo.ClanMemberInfo u1, ClanInfo.ClanMemberInfo u2)
@@ -422,6 +427,10 @@ public class GUIClanInfoTab : MonoBehaviour
             SingletonMono<GUIManager>.Instance.getChat().openHalf(false);
             SingletonMono<GUIManager>.Instance.getChat().clickInClanChat(false);
         }
+        else
+        {
+            setLoading(false);
+        }
         _clanDialog.setRequesting(false);
     }
 
@@ -590,8 +599,6 @@ public class GUIClanInfoTab : MonoBehaviour
 
         _clanDialog.setRequesting(true);
 
-        SingletonMono<BothGUIManager>.Instance.showMessage(TID.TID_CLAN_CONFIRMATION_KICK, Color.white, "<current>", _clanMemberTemp.name);
-
         _playerInfoMenu.hide();
     }
 
@@ -600,6 +607,7 @@ public class GUIClanInfoTab : MonoBehaviour
         if (cl.success())
         {
             SingletonMono<GUIManager>.Instance.getChat().specialMsgKickOutClan(_clanMemberTemp.name);
+            SingletonMono<BothGUIManager>.Instance.showMessage(TID.TID_CLAN_CONFIRMATION_KICK, Color.white, "<current>", _clanMemberTemp.name);
 
             _clanDialog.forceUpdate();
         }
