@@ -104,7 +104,7 @@ public class GUICreateClanDialog : GUIDialogContent
             GameObject b = all.GetChild(i).gameObject;
             b.GetComponentInChildren<TextMeshProUGUI>().text = countries[i];
         }
-        _selectionCountry.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(count + 1);
+        _selectionCountry.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(count);
     }
 
     public void initClanTypeSelections()
@@ -140,6 +140,7 @@ public class GUICreateClanDialog : GUIDialogContent
 
     private void updateDataCreating()
     {
+        _clanInfo = new ClanInfo();
         transform.Find("RightContent/IconSelector/FlagColorSelector").GetComponent<GUICreateClanSelector>().initElements(1, false);
         transform.Find("RightContent/IconSelector/IconSelector").GetComponent<GUICreateClanSelector>().initElements(1, false);
         transform.Find("RightContent/IconSelector/IconColorSelector").GetComponent<GUICreateClanSelector>().initElements(5, false);
@@ -312,7 +313,7 @@ public class GUICreateClanDialog : GUIDialogContent
     {
         _clanInfo.name = _clanNameInput.text;
         _clanInfo.tag = _clanTagInput.text;
-        _clanInfo.description = _clanDetailsInput.text;
+        _clanInfo.description = _filter.replaceBadWordsIfNecesary(_clanDetailsInput.text);
     }
 
     //CreateClan
@@ -436,6 +437,7 @@ public class GUICreateClanDialog : GUIDialogContent
                 _clanTagCheck.text = TextModel.findByNameAndReplaceLbs(TID.TID_CLAN_TAG_NOT_VALID);
                 _clanTagCheck.color = Color.red;
                 _clanInfo.tag = string.Empty;
+                _clanCreateLoading.hide();
                 setRequesting(false);
             }
             else
@@ -445,6 +447,7 @@ public class GUICreateClanDialog : GUIDialogContent
         }
         else
         {
+            _clanCreateLoading.hide();
             setRequesting(false);
         }
     }
