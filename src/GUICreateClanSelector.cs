@@ -14,6 +14,7 @@ public class GUICreateClanSelector : MonoBehaviour
 	
 	protected int _currentIndex = 1;
 	private int _invokeId;
+	private Vector3 _startPosition;
 
 	protected int _totalElements;
 
@@ -38,6 +39,7 @@ public class GUICreateClanSelector : MonoBehaviour
 			return;
 		}
 		
+		_startPosition = _listObjects.position;
 		Singleton<CCActionManager>.Instance.AddAction(new CCMoveBy(_animDuration, Vector2.right * _distanceX * transform.lossyScale.x), _listObjects, false);
 		_moving = true;
 		_toLeft = false;
@@ -58,6 +60,7 @@ public class GUICreateClanSelector : MonoBehaviour
 			return;
 		}
 		
+		_startPosition = _listObjects.position;
 		Singleton<CCActionManager>.Instance.AddAction(new CCMoveBy(_animDuration, Vector2.right * -_distanceX * transform.lossyScale.x), _listObjects, false);
 		_moving = true;
 		_toLeft = true;
@@ -97,5 +100,10 @@ public class GUICreateClanSelector : MonoBehaviour
 	{
 		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
 		Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(_listObjects);
+		if (_moving)
+		{
+			_listObjects.position = _startPosition + Vector3.right * (_toLeft ? -_distanceX : _distanceX) * transform.lossyScale.x;
+			finishMove();
+		}
 	}
 }
