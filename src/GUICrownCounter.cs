@@ -25,6 +25,16 @@ public class GUICrownCounter : MonoBehaviour
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += sceneloaded;
     }
 
+    private void OnDestroy()
+    {
+        if (GameApplication.reLoading || GameApplication.quitting) return;
+        SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= sceneloaded;
+        if (_tour != null)
+        {
+            _tour.PropertyChanged -= Tournament_PropertyChanged;
+        }
+    }
+
     virtual protected void sceneloaded(GameScene gameScene)
     {
 
@@ -63,7 +73,10 @@ public class GUICrownCounter : MonoBehaviour
 
         LeaguesModel model = BaseModel<LeaguesModel>.getByTID(league, leagueLevel);
 
-        this._text.text = TextModel.findByNameAndReplaceLbs(model.LeagueName);
+        if (model != null)
+        {
+            this._text.text = TextModel.findByNameAndReplaceLbs(model.LeagueName);
+        }
 
     }
 
