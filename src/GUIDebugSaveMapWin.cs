@@ -281,7 +281,7 @@ public class GUIDebugSaveMapWin : MonoBehaviour
 		if( nodeModelSel == null)
         {
 
-            mapName = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName();
+            this.mapName = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerName();
             TID playerTID = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getTID();
             if (playerTID == TID.Empty)
             {
