@@ -17,6 +17,7 @@ public class GUIGemSystemArrow : MonoBehaviour
 	private Vector2 _originalPos;
 	
 	private bool _init;
+	private bool _showPending;
 	private GUIGenericDialog _dialog;
 
 	/// <summary>
@@ -39,6 +40,7 @@ public class GUIGemSystemArrow : MonoBehaviour
 			init();
 		}
 			
+		_showPending = true;
 		SingletonMono<GUIManager>.Instance.StartCoroutine(showCo());
 	}
 
@@ -53,6 +55,11 @@ public class GUIGemSystemArrow : MonoBehaviour
 		while(Singleton<CCActionManager>.Instance.NumberOfRunningActionsInTarget(_dialog.transform) > 0)
 		{
 			yield return new WaitForEndOfFrame();
+		}
+		
+		if(!_showPending)
+		{
+			yield break;
 		}
 		
 		// Reset positions
@@ -70,6 +77,7 @@ public class GUIGemSystemArrow : MonoBehaviour
 	/// </summary>
 	public void hide()
 	{
+		_showPending = false;
 		gameObject.SetActive(false);		
 		_twinArrow.gameObject.SetActive(false);
 		
