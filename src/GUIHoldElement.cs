@@ -166,6 +166,11 @@ public class GUIHoldElement : MonoBehaviour, IPointerClickHandler, IPointerDownH
         }
     }
 
+    private void OnDestroy()
+    {
+        onDestroy();
+    }
+
     private void onDestroy()
     {
         if (GameApplication.reLoading || GameApplication.quitting)
