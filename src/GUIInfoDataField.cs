@@ -330,7 +330,7 @@ public class GUIInfoDataField : MonoBehaviour {
                                 dataField = dataFloat.ToString();
                                 if (isUpgrading) {
                                     am = BaseModel<AffectPropertiesModel>.FindByName(umh.getBMNextLevel(umh.TID).AffectProperties, 1);
-                                    dataFloatUpgrade = am.Hitpoints;
+                                    dataFloatUpgrade = (am.Hitpoints / umh.getBMNextLevel(umh.TID).TriggerPerSec);
                                 }
                             }
                         }
@@ -902,7 +902,7 @@ public class GUIInfoDataField : MonoBehaviour {
                         abdh = BaseModel<AbilityModel>.FindByName(umdh.OnHit, 1);
                         apdh = BaseModel<AffectPropertiesModel>.FindByName(abdh.AffectProperties, 1);
                         dataFloatUpgrade = apdh.Hitpoints;
-                        showCurrentData = false;
+                        showCurrentData = true;
                         Debug.Log("dataFloatUpgrade: " + dataFloatUpgrade);
                     }
                     break;
@@ -1252,7 +1252,7 @@ public class GUIInfoDataField : MonoBehaviour {
                 case EINFO_DATA_FIELD.ABILITY_IGNITER_FIRE_POWER_DURATION:
                     var umipd = model as UnitModel;
                     var abipd = BaseModel<AbilityModel>.FindByName(umipd.OnClick, 1);
-                    dataPercentileChar = "%"; ;
+                    dataPercentileChar = "s";
 
                     dataFloat = abipd.BuffTime;
                     dataField = dataFloat.ToString();
