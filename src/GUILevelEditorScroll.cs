@@ -53,7 +53,7 @@ public class GUILevelEditorScroll : MonoBehaviour
         }
         _scrollElements.Clear();
         _scrollElements = null;
-        for (int i = _bgElements.Count-1; i > _minElements && i>=0; i--)
+        for (int i = _bgElements.Count-1; i >= _minElements && i>=0; i--)
         {
             Destroy(_bgElements[i].gameObject);
         }
@@ -155,6 +155,10 @@ public class GUILevelEditorScroll : MonoBehaviour
         if (x.getEnitites()[0].getCommonModel().getLevel() > y.getEnitites()[0].getCommonModel().getLevel())
         {
             return -1;
+        }
+        if (x.getEnitites()[0].getCommonModel().getLevel() == y.getEnitites()[0].getCommonModel().getLevel())
+        {
+            return 0;
         }
         return 1;
     }
