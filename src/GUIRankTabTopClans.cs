@@ -210,7 +210,7 @@ public class GUIRankTabTopClans : MonoBehaviour
          }
 
   
-         _scroll.SetNumElements(listClansLength + 2);
+         _scroll.SetNumElements(exit ? listClansLength + 2 : 0);
 
 
         _scroll.moveTop(Vector2.zero);
