@@ -185,6 +185,8 @@ public class GUIRankTabTopPlayers : MonoBehaviour
         }
 
         _registerClick = index;
+        _playerSelected = entry;
+        _clickInBubble = false;
         RectTransform content = _scroll.content;
         Transform  child = content.GetChild(index);
         _leaderBoardMenu.transform.position = child.position;
@@ -228,6 +230,11 @@ public class GUIRankTabTopPlayers : MonoBehaviour
         {
             _rankText.gameObject.SetActive(false);
             _rankImage.gameObject.SetActive(false);
+        }
+        else
+        {
+            _rankText.gameObject.SetActive(true);
+            _rankImage.gameObject.SetActive(true);
         }
 
         InvokeRepeating("updateTime", 0.0f, 1.0f);

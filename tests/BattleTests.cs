@@ -589,6 +589,33 @@ public class BattleTests
         }
     }
 
+    // The scout button of the menu that a row of the top players opens scouts that row's player
+    [Fact]
+    public void theScoutButtonOfARowOfTheRanksScoutsItsPlayer()
+    {
+        using (TestGame game = new TestGame())
+        {
+            Rival rival = new Rival(game, "ScoutedByButton");
+            boot(game);
+            GUIManager gui = SingletonMono<GUIManager>.Instance;
+            Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog) != null));
+            Assert.True(gui.openDialog(GUIManager.EDialogs.RankDialog));
+            Transform tab = gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog).transform.Find("Content/TabTopPlayers");
+            GUIRankPlayerInfo entry = null;
+            Assert.True(TestGame.runUntil(() =>
+            {
+                foreach (GUIRankPlayerInfo info in tab.Find("Bot/Scroll/Content").GetComponentsInChildren<GUIRankPlayerInfo>())
+                    if (info._playerName.text == rival.name) entry = info;
+                return entry != null;
+            }));
+            entry.GetComponent<Button>().onClick.Invoke();
+            SceneManager scenes = SingletonMono<SceneManager>.Instance;
+            Assert.True(TestGame.runUntil(() => !scenes.getTransition().isTransitionOn()));
+            tab.GetComponent<GUIRankTabTopPlayers>().clickInScoutButton();
+            Assert.True(TestGame.runUntil(() => scenes.isScout() && ((BattleMapScene)scenes.getCurScene()).playerID == rival.uid, 30));
+        }
+    }
+
     // The attack HUD's pieces made by the start program: the camp's hint (it fades once the battle starts), the battle's mana
     // counter, and the boxes that a tap on an attack bar item shows to switch it for another.
     [Fact]
