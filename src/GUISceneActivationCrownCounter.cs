@@ -25,6 +25,11 @@ public class GUISceneActivationCrownCounter : GUISceneActivation {
 
     private void onLevelUp(int level)
     {
+        if (this == null)
+        {
+            Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnPlayerLevelChanged -= this.onLevelUp;
+            return;
+        }
         this.sceneLoaded(SceneManager.Instance.getCurScene());
     }
 }
