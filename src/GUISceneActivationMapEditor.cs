@@ -27,4 +27,11 @@ public class GUISceneActivationMapEditor : GUISceneActivation {
     {
         this.sceneLoaded(SceneManager.Instance.getCurScene());
     }
+
+    protected override void OnDestroy()
+    {
+        if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+            Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnPlayerLevelChanged -= this.onLevelUp;
+        base.OnDestroy();
+    }
 }
