@@ -66,6 +66,8 @@ public class GUISceneActivationStonesCounter : GUISceneActivation
 
     protected override void OnDestroy()
     {
+        if (Singleton<DataPersistent>.Instance != null)
+            Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerLoaded;
         if(Singleton<DataPersistent>.Instance != null && Singleton<DataPersistent>.Instance.getMainPlayer() != null)
             Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().removeListener(EResource.STONES, onChangeInStones);
         base.OnDestroy();
