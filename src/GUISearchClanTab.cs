@@ -168,6 +168,15 @@ public class GUISearchClanTab : MonoBehaviour
                 _botText.color = Color.red;
             }
         }
+        else
+        {
+            _clanDialog.showLoading(false);
+            _botData.SetActive(true);
+            _clanList = new List<ClanInfo>();
+            updateClanListInfo();
+            _botText.text = TextModel.findByNameAndReplaceLbs(TID.TID_FAILED_CLAN_SEARCH);
+            _botText.color = Color.red;
+        }
     }
 
     private void updateClanListInfo()
