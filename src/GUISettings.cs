@@ -341,6 +341,8 @@ public class GUISettings : GUIDialogContent
     {
         if (SingletonMono<HelpshiftManager>.Instance != null)
             SingletonMono<HelpshiftManager>.Instance.OnNumberUnreadMessages -= onChangeUnreadConversationsNumber;
+        if (SingletonMono<SocialPlatform>.Instance != null)
+            SingletonMono<SocialPlatform>.Instance.OnStateChanged -= HandleStateChanged;
     }
 
 }
