@@ -66,6 +66,11 @@ public class GUIShieldCounter : MonoBehaviour
         {
             return;
         }
+        if (timePlanner != null)
+        {
+            SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(timePlanner.id);
+            timePlanner = null;
+        }
         if (Singleton<DataPersistent>.Instance != null && Singleton<DataPersistent>.Instance.getMainPlayer() != null)
         {
             Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnShieldTimeChanged -= handleOnShieldTimeChanged;
