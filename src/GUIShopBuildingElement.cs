@@ -238,6 +238,7 @@ public class GUIShopBuildingElement : GUIShopElement
 	/// </summary>
 	public void startFlipAnimation()
 	{
+		_doingAnimation = true;
 		float time = 0.2f;
 		GlobalTimePlanner timePlanner = SingletonMono<GlobalTimePlanner>.Instance;
 		timePlanner.createAndRegisterTimePlanerNow(AdminID.getNextValidID(),
@@ -269,5 +270,6 @@ public class GUIShopBuildingElement : GUIShopElement
 	public void finishFlipAnimation()
 	{
 		_showingInfo = !_showingInfo;
+		_doingAnimation = false;
 	}
 }
