@@ -21,6 +21,8 @@ public class GUIShowdownBattleLogRegisterView : MonoBehaviour
 
     public void Init(ShowdownBattleLog showdownBattleLog)
     {
+        if (_showdownBattleLog != null)
+            _showdownBattleLog.PropertyChanged -= ShowdownBattleLog_PropertyChanged;
         _showdownBattleLog = showdownBattleLog;
         _showdownBattleLog.PropertyChanged += ShowdownBattleLog_PropertyChanged;
 
