@@ -340,7 +340,7 @@ public class GUIShowdownLeaderboardView : MonoBehaviour
             return;
         }
 
-        if (_registerClick == index)
+        if (_registerClick == index && LeaderboardMenu.activeSelf)
         {
             LeaderboardMenu.SetActive(false);
             _registerClick = -1;
