@@ -73,6 +73,7 @@ public class GUIShowdownManagementView : MonoBehaviour
 		this.ShowdownPreStartView.Close();
 
 		// Registering
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= SceneManager_Instance_OnBattleMapSceneWasLoaded;
 		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += SceneManager_Instance_OnBattleMapSceneWasLoaded;
 		_section = Section.None;
 	}
@@ -286,5 +287,10 @@ public class GUIShowdownManagementView : MonoBehaviour
 	private void OnDisable()
 	{
 		Close();
+	}
+
+	private void OnDestroy()
+	{
+		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= SceneManager_Instance_OnBattleMapSceneWasLoaded;
 	}
 }
