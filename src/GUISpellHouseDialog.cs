@@ -217,7 +217,7 @@ public class GUISpellHouseDialog : GUIDialogContent
             // Saves the spell into the player's equipped set at that position, then redraws the
             // slot with the new spell while keeping its spell house.
             p.getSpellEquipped().equipSpell(_availableElementBeingDragged.getSpellModel().TID, index, true);
-            _spHouseElementSelected.updateData(_spHouseElementSelected.SpellHouse, _availableElementBeingDragged.getSpellModel());
+            _spHouseElementSelected.updateData(getSpellHouse(_spHouseElementSelected), _availableElementBeingDragged.getSpellModel());
             Locator.getEffectSys().playEffect("GUIButtonEffect");
         }
 
@@ -247,11 +247,12 @@ public class GUISpellHouseDialog : GUIDialogContent
 
         _spHouseElementSelected = spellHouseSelected;
 
-        int armyCampLevel = _spHouseElementSelected.SpellHouse.getCommonModel().getLevel();
+        SpellHouse spellHouse = getSpellHouse(_spHouseElementSelected);
+        int armyCampLevel = spellHouse.getCommonModel().getLevel();
         SpellModel spellModelSelected = _availableElementBeingDragged.getSpellModel();
 
         _dragabbleSpellHElement.gameObject.SetActive(true);
-        _dragabbleSpellHElement.updateData(_spHouseElementSelected.SpellHouse, spellModelSelected);
+        _dragabbleSpellHElement.updateData(spellHouse, spellModelSelected);
         _dragabbleSpellHElement.setVisibleSelectedArea(true);
         _dragabbleSpellHElement.transform.position = _spHouseElementSelected.transform.position;
     }
@@ -264,5 +265,14 @@ public class GUISpellHouseDialog : GUIDialogContent
     {
         _spHouseElementSelected = null;
         _dragabbleSpellHElement.gameObject.SetActive(false);
+    }
+
+    private SpellHouse getSpellHouse(GUISpellHouseElement element)
+    {
+        if (element.SpellHouse != null)
+        {
+            return element.SpellHouse;
+        }
+        return (SpellHouse)SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_SPELL_HOUSE);
     }
 }
