@@ -116,6 +116,21 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 			this._unitInfos.Add(keyValuePair.Key, item);
 		}
 
+		List<string> staleKeys = new List<string>();
+		foreach (string key in this._unitInfos.Keys)
+		{
+			if (!dictionary.ContainsKey(key))
+			{
+				staleKeys.Add(key);
+			}
+		}
+		foreach (string key in staleKeys)
+		{
+			this._unitInfos[key].transform.SetParent(null);
+			UnityEngine.Object.Destroy(this._unitInfos[key].gameObject);
+			this._unitInfos.Remove(key);
+		}
+
 		this._list.Reposition(true);
 		this._list.resize(0f, 0f);
 	}
