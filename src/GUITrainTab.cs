@@ -196,6 +196,17 @@ public class GUITrainTab : MonoBehaviour {
     {
     }
 
+    private void OnDestroy()
+    {
+        Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onLoadPlayer;
+        Player p = Singleton<DataPersistent>.Instance.getMainPlayer();
+        if (p != null)
+        {
+            p.getResourceManager().removeListener(EResource.GOLD, changeInResource);
+            p.getResourceManager().removeListener(EResource.FOOD, changeInResource);
+        }
+    }
+
     private void updateTime(){
        
     }
