@@ -98,6 +98,7 @@ public class GUITrainTabBarrackProduction {
 	public void updateData() {
 		_lastUnitModel = null;
 		if (_barrack != null) {
+			removeListener();
 			clearProduction();
 		}
 		_barrack = (Singleton<EntityManager>.Instance.getEntityFromID(_guiTrainTab.getAttackStationDialog().getEntity().getID()) as AttackStation).getAttackStationUnitBarrack();
