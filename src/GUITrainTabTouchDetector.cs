@@ -11,6 +11,7 @@ public class GUITrainTabTouchDetector {
     private Camera _camera;
     private Vector3 _originalScreenPosition;
     private Vector3 _newClickPosition;
+    private Coroutine _detectionCoroutine;
 	
 	//----------------------------
 	// Public Methods
@@ -21,12 +22,15 @@ public class GUITrainTabTouchDetector {
 
     public void startDetection(float rangeDetection) {
         _rangeDetection = rangeDetection;
-        _trainTab.StartCoroutine(detectionCo(_rangeDetection));
+        _detectionCoroutine = _trainTab.StartCoroutine(detectionCo(_rangeDetection));
         _trainTab.setClickableButton(true);
     }
 
     public void stopDetection() {
-        _trainTab.StopCoroutine(detectionCo(_rangeDetection));
+        if (_detectionCoroutine != null) {
+            _trainTab.StopCoroutine(_detectionCoroutine);
+            _detectionCoroutine = null;
+        }
         _trainTab.setClickableButton(true);
     }
 
