@@ -60,6 +60,11 @@ public abstract class GUIUnitsDialog : GUIDialogContent
 					_armyCampElements.Add(gUIBarrackArmyCampElement);
 				}
 			}
+			while (_armyCampElements.Count > allBuildingsByType.Count)
+			{
+				Object.Destroy(_armyCampElements[_armyCampElements.Count - 1].gameObject);
+				_armyCampElements.RemoveAt(_armyCampElements.Count - 1);
+			}
 		}
 		for (int num = _armyCampElements.Count - 1; num >= 0; num--)
 		{
