@@ -14,8 +14,8 @@ internal class GameTriggerRegionRectangle : GameTriggerRegion
     {
         if (EntityRadius != 0)
         {
-            Vector2 rectPos = new Vector2(pos.x - EntityRadius*.5f, pos.y - EntityRadius*.5f);
-            Rectangle rectToTest = new Rectangle(rectPos, EntityRadius, EntityRadius);
+            Vector2 rectPos = new Vector2(pos.x - EntityRadius, pos.y - EntityRadius);
+            Rectangle rectToTest = new Rectangle(rectPos, EntityRadius*2f, EntityRadius*2f);
             return rect.Overlap(rectToTest,true);
         }
         else
