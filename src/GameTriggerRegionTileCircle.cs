@@ -39,9 +39,9 @@ public class GameTriggerRegionTileCircle : GameTriggerRegion
     public override void render()
     {
         Point lowerLeftOfRange = new Point(-tileRangeMax*4, -tileRangeMax*4);
-        for(int j = 0 ; j < tileRangeMax*6; j ++)
+        for(int j = 0 ; j < tileRangeMax*8 + height; j ++)
         {
-            for(int i = 0 ; i < tileRangeMax*6; i ++)
+            for(int i = 0 ; i < tileRangeMax*8 + width; i ++)
             {
                 Point testMap = lowerLeftOfRange + new Point(i,j) + lowerLeft;
                 if(TileUtils.insideRangeEllipse(lowerLeft, width, height, testMap,1, 1,tileRangeMax, Comparation.lessOrEqual))
