@@ -29,6 +29,7 @@ namespace Prot2D.Replay
         public Media(byte maxPlayFoward)
         {
             maxPlayForward = maxPlayFoward;
+            forwardSpeed = 1;
         }
         void ITask.Execute(int id, long time, object arg)
         {
