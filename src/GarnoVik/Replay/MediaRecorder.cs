@@ -18,6 +18,7 @@ namespace Prot2D.Replay
 		{
 			if( MediaReplay.USE_DT_REPLAY_ON ){//just for performance analisys(don't delete)
 				new ReplayMemoryStream();
+				cmdQueue	= new Queue<BattleCMD>(10);
 			}else{//tactic
 				cmdQueue	= new Queue<BattleCMD>(10);		
 			}
