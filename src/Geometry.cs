@@ -430,7 +430,7 @@ public class Geometry
 		
 		// Without include, the start is never added and the last added cell is removed. That last
 		// cell is to whenever the walk reached it.
-		if (!include) {
+		if (!include && group.Count > 0) {
 			group.RemoveAt(group.Count-1);
 		}
 		
@@ -442,6 +442,7 @@ public class Geometry
 	/// its sides this way.
 	/// </summary>
 	public static void insertLine(IList<Point> group, Point from, Point to, bool include, int max = int.MaxValue){
+		int startCount = group.Count;
 		if (include) {
 			group.Add(from);
 		}
@@ -469,7 +470,7 @@ public class Geometry
 			}
 		}
 		
-		if (!include) {
+		if (!include && group.Count > startCount) {
 			group.RemoveAt(group.Count-1);
 		}
 	}
