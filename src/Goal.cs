@@ -106,7 +106,7 @@ public abstract class Goal : Prot2D.MemStream.ITMemoryStream
 
     public virtual void RestoreState(Prot2D.MemStream.TMemoryStream memStream)
     {
-        memStream.ReadInt();
+        memStream.ReadString();
     }
 
     public virtual void AssertState(Prot2D.MemStream.TMemoryStream memStream)
