@@ -74,6 +74,6 @@ public class GoalAffectedByMoveToAreaSpell : GoalComposite
 	public override bool handleMessage(Telegram msg)
 	{
 		bool handled = forwardMessageToFrontMostSubgoal(msg);
-		return false;
+		return handled;
 	}
 }
