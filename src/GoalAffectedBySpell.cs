@@ -58,6 +58,6 @@ public class GoalAffectedBySpell : global::GoalComposite
 			this.owner.getSpellSys().clearSpell();
 			return true;
 		}
-		return false;
+		return true;
 	}
 }
