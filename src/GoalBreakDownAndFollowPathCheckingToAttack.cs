@@ -17,9 +17,9 @@ public class GoalBreakDownAndFollowPathCheckingToAttack : global::GoalComposite
 		int count = path.Count;
 		if(count > 1)
 		{
-			while(path.Count > 0)
+			foreach(global::PathEdge pathEdge in path)
 			{
-				global::Point point = global::GridExtensions.worldSpaceToGridSpace(path.Pop().destination, global::Constants.BATTLE_MAP_GRID_SPACE);
+				global::Point point = global::GridExtensions.worldSpaceToGridSpace(pathEdge.destination, global::Constants.BATTLE_MAP_GRID_SPACE);
 				this.pathToBuildingInPoints.Add(point);
 			}
 			return;
