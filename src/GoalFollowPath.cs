@@ -21,6 +21,8 @@ public class GoalFollowPath : global::GoalComposite
 			float yOffset = this.edge.destination.y - this.edge.source.y;
 			this.owner.face(num, yOffset);
 			this.owner.getAnimSys().setAnim(this.owner.orientation, 0);
+			base.removeAllSubgoals();
+			base.addSubgoal(this.goalTraverseEdge);
 			this.goalTraverseEdge.init(this.owner, this.edge, this.path.Count == 0);
 		}
 		else
