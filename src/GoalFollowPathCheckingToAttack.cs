@@ -37,7 +37,7 @@ public class GoalFollowPathCheckingToAttack : global::GoalComposite
 			this.edge = this.path.Pop();
 			float num = this.edge.destination.x - this.edge.source.x;
 			float num2 = this.edge.destination.y - this.edge.source.y;
-			if(num != this.lastDirX && num2 != this.lastDirY)
+			if(num != this.lastDirX || num2 != this.lastDirY)
 			{
 				this.owner.face(num, num2);
 				this.owner.getAnimSys().setAnim(this.owner.orientation, 0);
@@ -45,6 +45,10 @@ public class GoalFollowPathCheckingToAttack : global::GoalComposite
 				this.lastDirY = num2;
 			}
 			this.goalTraverseEdge.init(this.owner, this.edge, this.path.Count == 0);
+			if(this.subGoal == null)
+			{
+				base.addSubgoal(this.goalTraverseEdge);
+			}
 		}
 		else
 		{
