@@ -97,6 +97,6 @@ public class GoalImObstructed : GoalComposite
 
     public override void terminate()
     {
-        owner.getSteering().isMoveToOn();
+        owner.getSteering().moveToOff();
     }
 }
