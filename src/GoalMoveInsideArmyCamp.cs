@@ -83,7 +83,7 @@ public class GoalMoveInsideArmyCamp : GoalComposite
 			if (owner.cell.distSq(cell) < 16)
 			{
 				status = GoalResults.completed;
-			} else if (oldCell.x != owner.cell.x && oldCell.y != owner.cell.y)
+			} else if (oldCell.x != owner.cell.x || oldCell.y != owner.cell.y)
 			{
 				oldCell.x = owner.cell.x;
 				oldCell.y = owner.cell.y;
