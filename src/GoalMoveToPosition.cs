@@ -40,7 +40,7 @@ public class GoalMoveToPosition : global::GoalComposite
 				return true;
 			case global::EvtaDor.Messages.MessageType.Msg_NoPathAvailable:
 				base.removeAllSubgoals();
-				base.addSubgoal(new global::GoalFollowPath(this.owner, this.owner.getPathPlanner().getPath()));
+				this.status = global::Goal.GoalResults.failed;
 				return true;
 			default:
 				return false;
