@@ -7,6 +7,7 @@ public class GoalTraverseEdge : Goal
 	public GoalTraverseEdge(global::Unit pUnit, global::PathEdge edge, bool LastEdge) : base(pUnit, GoalType.goal_traverse_edge)
 	{
 		this.edge = edge;
+		this.lastEdge = LastEdge;
 	}
 
 	public GoalTraverseEdge(global::Unit pUnit) : base(pUnit, GoalType.goal_traverse_edge)
