@@ -50,6 +50,6 @@ public class GoalWaitUntilWallDestroyed : GoalComposite
 			}
 		}
 		// handled by subgoals
-		return false;
+		return true;
 	}	
 }
