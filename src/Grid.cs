@@ -119,7 +119,7 @@ public class Grid {
 	public Point getOppositeQuadCell (int ty, int tx, int tHeigh, int tWidth, int cy, int cx, int heigh, int width)
 	{
 		if (cy <= ty && cx <= tx) {
-			return new Point (tx + tWidth, ty + tWidth);
+			return new Point (tx + tWidth, ty + tHeigh);
 		}
 		else if (cy >= ty && cx >= tx) {
 			return new Point (tx - width, ty - heigh);
