@@ -200,12 +200,12 @@ public class GridExtensions
     {
         byte tidValue = grid[cy, cx];
 
-        while (grid[cy - 1, cx] == tidValue)
+        while (cy > 0 && grid[cy - 1, cx] == tidValue)
         {
             cy--;
         }
 
-        while (grid[cy, cx - 1] == tidValue)
+        while (cx > 0 && grid[cy, cx - 1] == tidValue)
         {
             cx--;
         }
@@ -217,7 +217,7 @@ public class GridExtensions
     {
         int tidValue = grid[cy, cx];
 
-        while (grid[cy, cx - 1] == tidValue)
+        while (cx > 0 && grid[cy, cx - 1] == tidValue)
         {
             cx--;
         }
@@ -228,7 +228,7 @@ public class GridExtensions
     {
         int tidValue = grid[cy, cx];
 
-        while (grid[cy - 1, cx] == tidValue)
+        while (cy > 0 && grid[cy - 1, cx] == tidValue)
         {
             cy--;
         }
