@@ -8,6 +8,19 @@ public class HPBar : MonoBehaviour
     public string hpbarType;
     protected byte fadeState;
     private float valueF;
+    private BattleMapGameEntity boundEntity;
+
+    private void unbindEntity()
+    {
+        if (boundEntity != null)
+            boundEntity.OnHitPointsChanged -= onHPChanged;
+        boundEntity = null;
+    }
+
+    private void OnDestroy()
+    {
+        unbindEntity();
+    }
 
 
     protected void setValue(int cur, int max)
@@ -43,6 +56,8 @@ public class HPBar : MonoBehaviour
     {
         reset(entity);
         hide();
+        unbindEntity();
+        boundEntity = entity;
         entity.OnHitPointsChanged += onHPChanged;
     }
 
@@ -157,6 +172,7 @@ public class HPBar : MonoBehaviour
 
     public void finalize()
     {
+        unbindEntity();
         hide();
         fadeState = 0;
     }
