@@ -19,15 +19,13 @@ public class LoadPoolsAsync : Singleton<LoadPoolsAsync> {
 
 		while (priorityQ.Count > 0) {
 			PoolPriority poolPriority = priorityQ.FindMax();
-			if (!poolPriority.prefPool.isFull()) {
-				if (poolPriority.numStartObj-- > 0) {
-					poolPriority.prefPool.add(1);
-					if (poolPriority.prefPool.isFull() || poolPriority.numStartObj == 0) {
-						priorityQ.DeleteMax();
-						if (priorityQ.Count == 0) {
-							Singleton<LoadPoolsAsync>._instance = null;
-						}
-					}
+			if (!poolPriority.prefPool.isFull() && poolPriority.numStartObj-- > 0) {
+				poolPriority.prefPool.add(1);
+			}
+			if (poolPriority.prefPool.isFull() || poolPriority.numStartObj <= 0) {
+				priorityQ.DeleteMax();
+				if (priorityQ.Count == 0) {
+					Singleton<LoadPoolsAsync>._instance = null;
 				}
 			}
 			yield return null;
