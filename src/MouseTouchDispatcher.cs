@@ -454,8 +454,8 @@ public partial class MouseTouchDispatcher : SingletonMono<MouseTouchDispatcher>
         if (handler.getPriority() != nPriority)
         {
             handler.setPriority(nPriority);
-            rearrangeHandlers((List<MouseTouchHandler>)targetedHandlers);
-            rearrangeHandlers((List<MouseTouchHandler>)standardHandlers);
+            ((List<TargetedMouseTouchHandler>)targetedHandlers).Sort((a, b) => a.getPriority().CompareTo(b.getPriority()));
+            ((List<StandardMouseTouchHandler>)standardHandlers).Sort((a, b) => a.getPriority().CompareTo(b.getPriority()));
         }
     }
 
