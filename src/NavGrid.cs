@@ -118,7 +118,7 @@ public class NavGrid : Grid
 		{
 			for(int i = 0; i < heigh; i++)
 			{
-				if(!isValidCell(row + i, col + width) || !isWalkable(row + i, col + width, tidImAvoiding)) 
+				if(isValidCell(row + i, col + width) && !isWalkable(row + i, col + width, tidImAvoiding)) 
 				{ return nodes[row + i, col + width]; }
 			}
 		}
@@ -127,7 +127,7 @@ public class NavGrid : Grid
 		{
 			for(int i = 0; i < heigh; i++)
 			{
-				if(!isValidCell(row + i, col - 1) || !isWalkable(row + i, col - 1, tidImAvoiding)) 
+				if(isValidCell(row + i, col - 1) && !isWalkable(row + i, col - 1, tidImAvoiding)) 
 				{ return nodes[row + i, col - 1]; }
 			}
 		}
@@ -136,7 +136,7 @@ public class NavGrid : Grid
 		{
 			for(int i = 0; i < width; i++)
 			{
-				if(!isValidCell(row + heigh, col + i) || !isWalkable(row + heigh, col + i, tidImAvoiding)) 
+				if(isValidCell(row + heigh, col + i) && !isWalkable(row + heigh, col + i, tidImAvoiding)) 
 				{ return nodes[row + heigh, col + i]; }
 			}
 		}
@@ -145,7 +145,7 @@ public class NavGrid : Grid
 		{
 			for(int i = 0; i < width; i++)
 			{
-				if(!isValidCell(row - 1, col + i) || !isWalkable(row - 1, col + i, tidImAvoiding)) 
+				if(isValidCell(row - 1, col + i) && !isWalkable(row - 1, col + i, tidImAvoiding)) 
 				{ return nodes[row - 1, col + i]; }
 			}
 		}
@@ -368,7 +368,7 @@ public class NavGrid : Grid
 		int size = (width << 1) + (heigh << 1);
 		Point[] points = new Point[size]; //NOTE Alocation
 		int i = cy - 1;
-		int j = cy + heigh + 1;
+		int j = cy + heigh;
 		int k = cx;
 		int indx = 0;
 		for(; k < cx + width; k++)
@@ -378,7 +378,7 @@ public class NavGrid : Grid
 		}
 		i = cy;
 		k = cx - 1;
-		int l = cx + width + 1;
+		int l = cx + width;
 		for(; i < cy + heigh; i++)
 		{
 			points[indx++] = new Point(k, i);
