@@ -46,11 +46,11 @@ public static class ParseUtils
     {
         const string trueString = "TRUE";
         int size = ob.Length;
-        // Returns true only when ob is "true" in any letter case, such as "True". Empty or other
-        // text gives false, and a null ob throws.
+        // Returns true only when ob is "true" in any letter case, such as "True". Empty text gives
+        // defaultValue, other text gives false, and a null ob throws.
         if (size > 0 && size == trueString.Length && string.Equals(ob, trueString, StringComparison.OrdinalIgnoreCase))
             return true;
-        return false;
+        return size == 0 && defaultValue;
     }
 
     public static bool parseBool(string ob, string defaultValue)
@@ -117,12 +117,15 @@ public static class ParseUtils
         try
         {
             // Any parse failure is logged, and the name TID_NONE is then parsed against the
-            // requested type.
+            // requested type, or the type's default value is returned when it has no such name.
             return System.Enum.Parse(type, ParseUtils.parseString(ob, defaultValue));
         }
         catch (Exception e)
         {
             Debug.LogError(type.ToString() + " - " + ob + " NOT FOUND " + e.ToString());
+
+            if (!System.Enum.IsDefined(type, TID.TID_NONE.ToString()))
+                return System.Activator.CreateInstance(type);
 
             return System.Enum.Parse(type, ParseUtils.parseString(string.Empty, TID.TID_NONE.ToString()));
            
