@@ -32,6 +32,8 @@ public class PathSaver
         pathInfo.path = path;
         pathInfo.target = target;
         pathInfo.cost = cost;
+        pathInfos[idx] = pathInfo;
+        idx++;
 
     }
 }
