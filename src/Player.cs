@@ -304,6 +304,7 @@ public class Player
 		if (attackSys != null)
 		{
 			attackSys.dispose ();
+			attackSys = null;
 		}
 
 		if (clanSys != null)
