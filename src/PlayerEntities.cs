@@ -636,7 +636,7 @@ public class PlayerEntities
 		{
 			Point buildingCell = buildings[i].cell;
 
-			bool cellInBuilding = TileUtils.cellInCellGroupEqual (cell.x, cell.y, buildingCell.x, buildingCell.y, buildings[i].buildingModel.Width, buildings[i].buildingModel.Height);
+			bool cellInBuilding = TileUtils.cellInCellGroupEqual (cell.x, cell.y, buildingCell.x, buildingCell.y, buildings[i].buildingModel.Width - 1, buildings[i].buildingModel.Height - 1);
 
 			if (cellInBuilding)
 			{
