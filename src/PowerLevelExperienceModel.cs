@@ -69,7 +69,7 @@ public class PowerLevelExperienceModel : BaseModel<PowerLevelExperienceModel>
         //if player crowns is less this that the target use this crowns as his value
         if (playerCrowns <= powerleves[playerLevel - 1].TargetCrowns)
         {
-            if (playerLevel <= 0)//not enough crowns in his level and there is no other lower level
+            if (playerLevel - 1 - 2 < 0)//not enough crowns in his level and there is no other lower level
                 return playerCrowns;//use is regular crowns
 
             //over level 0
