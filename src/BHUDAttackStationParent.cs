@@ -72,6 +72,7 @@ public class BHUDAttackStationParent : BHUD {
     }
 
     base.OnDestroy();
+    SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdName);
 
     IListener listener = _bmEntity.getListenersInterface();
     listener.removeStartUpgradeListener(moveUp);
