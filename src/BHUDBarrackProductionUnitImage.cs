@@ -168,6 +168,11 @@ public class BHUDBarrackProductionUnitImage : BHUD
         // production events are removed directly, not through the barrack event.
         if(GameApplication.reLoading || GameApplication.quitting){ return; }
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
+        Barrack barrack = _bmEntity as Barrack;
+        if(barrack != null){
+            barrack.OnRegisterListenersHandler -= onRegisterListenersHandler;
+            barrack.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+        }
         onRemoveListenersHandler();
         base.OnDestroy();
     }
