@@ -175,6 +175,7 @@ public class BHUDSupportInfo : BHUD
 			return;
 		}
 		base.OnDestroy();
+		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(this._invokeIdName);
 		this._bmEntity.getListenersInterface().removeSelectedListener(new BuildingControllerListeners.SelectedListener(this.selectBuilding));
 		this._bmEntity.getListenersInterface().removeStartUpgradeListener(new BuildingControllerListeners.StartUpgradeListener(this.moveUp));
 		this._bmEntity.getListenersInterface().removeStartRemoveListener(new BuildingControllerListeners.StartRemoveListener(this.moveUp));
