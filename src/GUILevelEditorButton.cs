@@ -28,6 +28,13 @@ public class GUILevelEditorButton : GUISceneActivation {
         this.sceneLoaded(SceneManager.Instance.getCurScene());
     }
 
+    protected override void OnDestroy()
+    {
+        if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+            Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().OnPlayerLevelChanged -= this.onLevelUp;
+        base.OnDestroy();
+    }
+
     public void onClick()
     {
         if (SingletonMono<TouchController>.Instance.getState() == TouchController.TouchState.NONE)
