@@ -103,6 +103,7 @@ public class GUIShopShieldElement : GUIShopElement
 	/// </summary>
 	public void startFlipAnimation()
 	{
+		_doingAnimation = true;
 		float time = 0.2f;
 		GlobalTimePlanner timePlanner = SingletonMono<GlobalTimePlanner>.Instance;
 		timePlanner.createAndRegisterTimePlanerNow(AdminID.getNextValidID(),
@@ -133,5 +134,6 @@ public class GUIShopShieldElement : GUIShopElement
 	public void finishFlipAnimation()
 	{
 		_showingInfo = !_showingInfo;
+		_doingAnimation = false;
 	}
 }
