@@ -22,6 +22,8 @@ public class GUIShowdownLogRegisterView : MonoBehaviour
 	public void Init(ShowdownLog showdownLog, GUIShowdownHistoryView parent, int index)
 	{
 		_parent = parent;
+		if (_showdownLog != null)
+			_showdownLog.PropertyChanged -= ShowdownLog_PropertyChanged;
 		_showdownLog = showdownLog;
 		_showdownLog.PropertyChanged += ShowdownLog_PropertyChanged;
 		_index = index;
