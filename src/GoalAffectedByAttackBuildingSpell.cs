@@ -47,7 +47,6 @@ public class GoalAffectedByAttackBuildingSpell : global::GoalComposite
 
 	public override bool handleMessage(global::Telegram msg)
 	{
-		base.forwardMessageToFrontMostSubgoal(msg);
-        return false;
+		return base.forwardMessageToFrontMostSubgoal(msg);
     }
 }
