@@ -14,6 +14,7 @@ public class HeroHPBar : HPBar
     {
         reset(entity);
         showNow();
+        entity.OnHitPointsChanged -= onHPChanged;
         entity.OnHitPointsChanged += onHPChanged;
         setColor(ColorExtensions.getHpBarColorOfHero(0));
     }
