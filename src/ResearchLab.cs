@@ -268,7 +268,6 @@ public class ResearchLab : Building
     void OnDestroy()
     {
         OnRegisterListenersHandler = null;
-        OnUnRegisterListenersHandler = null;
         OnResearchStart = null;
         OnResearchPause = null;
         OnResearchFinish = null;
@@ -280,6 +279,7 @@ public class ResearchLab : Building
         {
             OnUnRegisterListenersHandler();
         }
+        OnUnRegisterListenersHandler = null;
     }
 
     /// <summary>
