@@ -270,6 +270,7 @@ public class SpellHouse : Building
         Locator.getEffectSys().playEffect("ManaTrainingFinished", null, false);
         SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
         _invokeId = -1;
+        _soundPerMana = true;
     }
 
     public override void destroy()
@@ -277,7 +278,6 @@ public class SpellHouse : Building
         base.destroy();
 
         OnRegisterListenersHandler = null;
-        OnUnRegisterListenersHandler = null;
 
         if (GameApplication.reLoading || GameApplication.quitting) return;
 
@@ -285,6 +285,7 @@ public class SpellHouse : Building
         {
             OnUnRegisterListenersHandler();
         }
+        OnUnRegisterListenersHandler = null;
 
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
         if (getController() != null)
