@@ -49,6 +49,7 @@ public class TimePlanGUI : MonoBehaviour {
     }
 
     public void unTrackPlanner() {
+        if (timePlanner != null) timePlanner.onTimeChanged -= updateGUI;
         timePlanner = null;
 
         transform.setVisibleRecursive( false );
