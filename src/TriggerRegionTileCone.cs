@@ -36,9 +36,9 @@ public class TriggerRegionTileCone : GameTriggerRegionTileCircle
     public override void render()
     {
         Point lowerLeftOfRange = new Point(-tileRangeMax*2, -tileRangeMax*2);
-        for(int j = 0 ; j < tileRangeMax*4; j ++)
+        for(int j = 0 ; j < tileRangeMax*4 + height; j ++)
         {
-            for(int i = 0 ; i < tileRangeMax*4; i ++)
+            for(int i = 0 ; i < tileRangeMax*4 + width; i ++)
             {
                 Point testMap = lowerLeftOfRange + new Point(i,j) + lowerLeft;
                 if(isTouching(testMap, 1, 1))
