@@ -35,7 +35,7 @@ namespace EvtaDor.Tutorial
 	        SingletonMono<TutorialManager>.Instance.hideGUIElement("Chat");
 	        SingletonMono<GUIManager>.Instance.getGUIBuildingButtons().showButtonsForAllBuildings(false);
 	        SingletonMono<GUIManager>.Instance.getGUIBuildingButtons().enableAllButtonFuncionality(false);
-			SingletonMono<TutorialManager>.Instance.hideGUIElement("AchievementsButton");
+			SingletonMono<TutorialManager>.Instance.hideGUIElement("CrownsCounter");
 		}
 	}
 }
