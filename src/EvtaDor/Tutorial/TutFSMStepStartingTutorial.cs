@@ -46,7 +46,7 @@ namespace EvtaDor.Tutorial
             SingletonMono<GUIManager>.Instance.getGUIBuildingButtons().showButtonsForAllBuildings(false);
             SingletonMono<GUIManager>.Instance.getGUIBuildingButtons().enableAllButtonFuncionality(false);
 
-            SingletonMono<TutorialManager>.Instance.hideGUIElement("AchievementsButton");
+            SingletonMono<TutorialManager>.Instance.hideGUIElement("CrownsCounter");
         }
 
         public override void finish() {
