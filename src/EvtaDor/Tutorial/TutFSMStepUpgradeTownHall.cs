@@ -164,7 +164,7 @@ namespace EvtaDor.Tutorial
             SingletonMono<GUIManager>.Instance.getGUIBuildingButtons().showButtonsForAllBuildings(false);
             SingletonMono<GUIManager>.Instance.getGUIBuildingButtons().enableAllButtonFuncionality(false);
 
-            SingletonMono<TutorialManager>.Instance.hideGUIElement("AchievementsButton");
+            SingletonMono<TutorialManager>.Instance.hideGUIElement("CrownsCounter");
         }
     }
 }
