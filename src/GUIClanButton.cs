@@ -160,6 +160,9 @@ public class GUIClanButton : GUISceneActivation
 
 	private void initAnim() {
 		_notification.gameObject.SetActive(true);
+		if (CCActionManager.Instance.NumberOfRunningActionsInTarget (_notification.transform) > 0) {
+			return;
+		}
 		// The scale is reset to 1 before the pulse is added, so each 1.5-to-1 cycle starts from
 		// rest.
 		_notification.transform.localScale = Vector3.one;
