@@ -176,6 +176,12 @@ public class BHUDManaProductionTimeBar : BHUD
 			return;
 		}
 
+		SpellHouse spellHouse = _bmEntity as SpellHouse;
+		if(spellHouse != null)
+		{
+			spellHouse.OnRegisterListenersHandler -= onRegisterListenersHandler;
+			spellHouse.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+		}
 		onRemoveListenersHandler();
 	}
 		
