@@ -201,6 +201,12 @@ public class BHUDManaProductionUnitImage : BHUD
 			return;
 		}
 		
+		SpellHouse spellHouse = _bmEntity as SpellHouse;
+		if(spellHouse != null)
+		{
+			spellHouse.OnRegisterListenersHandler -= onRegisterListenersHandler;
+			spellHouse.OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+		}
 		onRemoveListenersHandler();
 
 		base.OnDestroy();
