@@ -147,6 +147,11 @@ public class BHUDAttackStationProductionUnit : BHUD {
     }
 
     SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
+    AttackStation attackStation = _bmEntity as AttackStation;
+    if (attackStation != null) {
+      attackStation.getAttackStationUnitBarrack().OnRegisterListenersHandler -= onRegisterListenersHandler;
+      attackStation.getAttackStationUnitBarrack().OnUnRegisterListenersHandler -= onRemoveListenersHandler;
+    }
     onRemoveListenersHandler();
 
     base.OnDestroy();
