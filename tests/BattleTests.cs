@@ -540,19 +540,8 @@ public class BattleTests
         {
             Rival rival = new Rival(game, "Scouted");
             boot(game);
-            GUIManager gui = SingletonMono<GUIManager>.Instance;
-            Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog) != null));
-            Assert.True(gui.openDialog(GUIManager.EDialogs.RankDialog));
-            Transform tab = gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog).transform.Find("Content/TabTopPlayers");
-            GUIRankPlayerInfo entry = null;
-            Assert.True(TestGame.runUntil(() =>
-            {
-                foreach (GUIRankPlayerInfo info in tab.Find("Bot/Scroll/Content").GetComponentsInChildren<GUIRankPlayerInfo>())
-                    if (info._playerName.text == rival.name) entry = info;
-                return entry != null;
-            }));
-            entry.GetComponent<Button>().onClick.Invoke();
-            tab.GetComponent<GUIRankTabTopPlayers>().Scout();
+            GUIRankTabTopPlayers tab = clickTopPlayersRow(rival);
+            tab.Scout();
 
             Assert.True(TestGame.runUntil(() => SingletonMono<SceneManager>.Instance.isScout() && battle() != null
                 && battle().getBattleState() == BattleController.BattleState.PreBattle, 30));
@@ -597,23 +586,30 @@ public class BattleTests
         {
             Rival rival = new Rival(game, "ScoutedByButton");
             boot(game);
-            GUIManager gui = SingletonMono<GUIManager>.Instance;
-            Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog) != null));
-            Assert.True(gui.openDialog(GUIManager.EDialogs.RankDialog));
-            Transform tab = gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog).transform.Find("Content/TabTopPlayers");
-            GUIRankPlayerInfo entry = null;
-            Assert.True(TestGame.runUntil(() =>
-            {
-                foreach (GUIRankPlayerInfo info in tab.Find("Bot/Scroll/Content").GetComponentsInChildren<GUIRankPlayerInfo>())
-                    if (info._playerName.text == rival.name) entry = info;
-                return entry != null;
-            }));
-            entry.GetComponent<Button>().onClick.Invoke();
+            GUIRankTabTopPlayers tab = clickTopPlayersRow(rival);
             SceneManager scenes = SingletonMono<SceneManager>.Instance;
             Assert.True(TestGame.runUntil(() => !scenes.getTransition().isTransitionOn()));
-            tab.GetComponent<GUIRankTabTopPlayers>().clickInScoutButton();
+            tab.clickInScoutButton();
             Assert.True(TestGame.runUntil(() => scenes.isScout() && ((BattleMapScene)scenes.getCurScene()).playerID == rival.uid, 30));
         }
+    }
+
+    // Opens the ranks on the top-players tab and clicks the rival's row, which opens its menu
+    static GUIRankTabTopPlayers clickTopPlayersRow(Rival rival)
+    {
+        GUIManager gui = SingletonMono<GUIManager>.Instance;
+        Assert.True(TestGame.runUntil(() => gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog) != null));
+        Assert.True(gui.openDialog(GUIManager.EDialogs.RankDialog));
+        Transform tab = gui.getGUIDialogContent(GUIManager.EDialogs.RankDialog).transform.Find("Content/TabTopPlayers");
+        GUIRankPlayerInfo entry = null;
+        Assert.True(TestGame.runUntil(() =>
+        {
+            foreach (GUIRankPlayerInfo info in tab.Find("Bot/Scroll/Content").GetComponentsInChildren<GUIRankPlayerInfo>())
+                if (info._playerName.text == rival.name) entry = info;
+            return entry != null;
+        }));
+        entry.GetComponent<Button>().onClick.Invoke();
+        return tab.GetComponent<GUIRankTabTopPlayers>();
     }
 
     // The attack HUD's pieces made by the start program: the camp's hint (it fades once the battle starts), the battle's mana

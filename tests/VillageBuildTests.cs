@@ -351,11 +351,8 @@ public class VillageBuildTests
     {
         using (Village v = new Village())
         {
-            EnvironmentEntity tree = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_TREE_SMALL_1);
-            EnvironmentEntity stone = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_STONE_BIG_1);
-            v.pressBuildingButton(stone, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
-            v.pressBuildingButton(tree, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
-            Assert.Equal(0, v.current(EResource.BUILDER));
+            EnvironmentEntity tree, stone;
+            busyEveryBuilder(v, out tree, out stone);
             int gems = tree.getController().getCostToFinishNow();
 
             Building cannon = v.building(TID.TID_BUILDING_CANNON);
@@ -374,17 +371,24 @@ public class VillageBuildTests
         }
     }
 
+    // Both builders start clearing: the big stone, then the small tree (the shortest work)
+    static void busyEveryBuilder(Village v, out EnvironmentEntity tree, out EnvironmentEntity stone)
+    {
+        tree = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_TREE_SMALL_1);
+        stone = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_STONE_BIG_1);
+        v.pressBuildingButton(stone, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
+        v.pressBuildingButton(tree, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
+        Assert.Equal(0, v.current(EResource.BUILDER));
+    }
+
     // With every builder busy, a selected row of walls is upgraded once the busy builders' dialog finishes the shortest work
     [Fact]
     public void withEveryBuilderBusyASelectedRowOfWallsFinishesTheShortestWorkForGemsAndIsUpgraded()
     {
         using (Village v = new Village())
         {
-            EnvironmentEntity tree = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_TREE_SMALL_1);
-            EnvironmentEntity stone = v.player.getEntitties().getEnv().Find(e => e.envModel.TID == TID.TID_ENV_STONE_BIG_1);
-            v.pressBuildingButton(stone, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
-            v.pressBuildingButton(tree, GUIBuildingButtonsManager.TYPE_BUTTON.REMOVE);
-            Assert.Equal(0, v.current(EResource.BUILDER));
+            EnvironmentEntity tree, stone;
+            busyEveryBuilder(v, out tree, out stone);
             int gems = tree.getController().getCostToFinishNow();
 
             List<Building> walls = wallRow(v);
