@@ -179,10 +179,10 @@ namespace Prot2D.Ai.TPS
             {
                 public int Compare(CombatData x, CombatData y)
                 {
-                    // Returns -1 when x has the larger or equal range, so sorting puts larger
+                    // Returns -1 when x has the larger range and 0 when ranges match, so sorting puts larger
                     // ranges first. For ranges 2 and 5, Compare(2, 5) is 1, which places 5 before
                     // 2.
-                    return x.ownerRange >= y.ownerRange ? -1 : 1;
+                    return y.ownerRange.CompareTo(x.ownerRange);
                 }
             }
         } //...Combat stuct
