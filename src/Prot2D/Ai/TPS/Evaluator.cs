@@ -149,6 +149,11 @@ namespace Prot2D.Ai.TPS
 					staringIndx = getStartingIndx (pointMTDs, side, neighboursAtCorner, entityRequester.cell, entityWidth, entityHeight, 
 						targetCellIndx, pointTarget, targetWidth, targetHeight, offSets > 0 ? (--offSets) : (++offSets));
 					pointMTD = pointMTDs [staringIndx % pointMTDs.Count];
+					GridExtensions.indxToCell (ref cell, pointMTD.normalizedIndx + targetCellIndx, Constants.BATTLE_MAP_GRID_SPACE);
+					pointHrchyCell = GridExtensions.gridSpaceToGridSpace (cell, Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
+					obstructedSearchSelectedSide = GridExtensions.validCell (pointHrchyCell.x, pointHrchyCell.y, 40, 45) &&
+					(SingletonMono<BattleMap>.Instance.map.hrchyNavGrid.isValue (pointHrchyCell.x, pointHrchyCell.y, 10010) ||
+					SingletonMono<BattleMap>.Instance.map.hrchyNavGrid.isValue (pointHrchyCell.x, pointHrchyCell.y, 10063));
 				}
 			}
 
@@ -232,7 +237,7 @@ namespace Prot2D.Ai.TPS
 									break;
 								} else {
 									foundSamePackIdRight = true;
-									if (backupPiontMTD != null) {
+									if (backupPiontMTD == null) {
 										backupPiontMTD = selectedPointMTD;
 										rangeOffsetLimit = 10;
 									}
@@ -254,7 +259,7 @@ namespace Prot2D.Ai.TPS
 								break;
 							} else {
 								foundSamePackIdLeft = true;
-								if (backupPiontMTD != null) {
+								if (backupPiontMTD == null) {
 									backupPiontMTD = selectedPointMTD;
 									rangeOffsetLimit = 10;
 								}
