@@ -175,7 +175,7 @@ namespace Prot2D.Ai.TPS
                 /// if need ballistic curve
                 if (!string.IsNullOrEmpty(model.Projectile)){
                     ProjectileModel projModel = BaseModel<ProjectileModel>.FindByName(model.Projectile);
-                    if (projModel.IsBallistic)
+                    if (projModel != null && projModel.IsBallistic)
                     {
                         generateAndSaveBezierCurvesForProjectile(projModel, 1, model.AttackRange + maxBuildingSize / 2 + 6 + offset);
                     }
@@ -184,7 +184,7 @@ namespace Prot2D.Ai.TPS
                 if (!string.IsNullOrEmpty(model.Projectile2))
                 {
                     ProjectileModel projModel = BaseModel<ProjectileModel>.FindByName(model.Projectile2);
-                    if (projModel.IsBallistic)
+                    if (projModel != null && projModel.IsBallistic)
                     {
                         generateAndSaveBezierCurvesForProjectile(projModel, 1, model.AttackRange + maxBuildingSize / 2 + 6);
                     }
@@ -439,7 +439,10 @@ namespace Prot2D.Ai.TPS
                         break;
                     }
                 }
-                setPointsStates(targetID, points, pointId, ownerSize, state);
+                if (pointId < points.Count)
+                {
+                    setPointsStates(targetID, points, pointId, ownerSize, state);
+                }
             }
             else
             {
@@ -478,7 +481,7 @@ namespace Prot2D.Ai.TPS
             GUIStyle style = new GUIStyle(GUI.skin.label);
             style.normal.textColor = Color.red;
 
-            if (SingletonMono<DebugConstants>.Instance.drawBuildingTacticalPointsIDs || SingletonMono<DebugConstants>.Instance.drawBuildingTacticalPointsNormIndexes)
+            if (this.combatCombination != null && (SingletonMono<DebugConstants>.Instance.drawBuildingTacticalPointsIDs || SingletonMono<DebugConstants>.Instance.drawBuildingTacticalPointsNormIndexes))
             {
                 List<PointMetadata> normalizedPointsMetadata = null;
                 Player[] players = Singleton<DataPersistent>.Instance.getPlayers();
@@ -496,8 +499,8 @@ namespace Prot2D.Ai.TPS
                         {
                             /// Check if its the same settings we are look for, otherwise skip (continue).
                             if (combatData[k].ownerSize != SingletonMono<DebugConstants>.Instance.ownerSize && SingletonMono<DebugConstants>.Instance.ownerSize != 0 ||
-                                (combatData[k].ownerRange != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.ownerSize != 0 ||
-                                combatData[k].targetSize != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.targetSize != 0))
+                                (combatData[k].ownerRange != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.ownerRange != 0 ||
+                                combatData[k].targetSize != SingletonMono<DebugConstants>.Instance.targetSize && SingletonMono<DebugConstants>.Instance.targetSize != 0))
                             {
                                 continue;
                             }
@@ -544,7 +547,7 @@ namespace Prot2D.Ai.TPS
                 }
             }
 
-            if (SingletonMono<DebugConstants>.Instance.drawUnitsTacticalPointsIDs || SingletonMono<DebugConstants>.Instance.drawUnitsTacticalPointsNormIndexes)
+            if (this.combatCombination != null && (SingletonMono<DebugConstants>.Instance.drawUnitsTacticalPointsIDs || SingletonMono<DebugConstants>.Instance.drawUnitsTacticalPointsNormIndexes))
             {
                 List<PointMetadata> normalizedPointsMetadata = null;
                 IList<CombatCombination.CombatData> combatData = this.combatCombination.getUnitVsUnitCombatData();
@@ -559,8 +562,8 @@ namespace Prot2D.Ai.TPS
                         {
                             /// Check if its the same settings we are look for, otherwise skip (continue).
                             if (combatData[k].ownerSize != SingletonMono<DebugConstants>.Instance.ownerSize && SingletonMono<DebugConstants>.Instance.ownerSize != 0 ||
-                                (combatData[k].ownerRange != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.ownerSize != 0 ||
-                                combatData[k].targetSize != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.targetSize != 0))
+                                (combatData[k].ownerRange != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.ownerRange != 0 ||
+                                combatData[k].targetSize != SingletonMono<DebugConstants>.Instance.targetSize && SingletonMono<DebugConstants>.Instance.targetSize != 0))
                             {
                                 continue;
                             }
@@ -593,7 +596,7 @@ namespace Prot2D.Ai.TPS
                                 Vector3 position = Camera.main.WorldToScreenPoint(coordinates);
 
                                 /// On UI show points numbers
-                                if (SingletonMono<DebugConstants>.Instance.drawBuildingTacticalPointsIDs)
+                                if (SingletonMono<DebugConstants>.Instance.drawUnitsTacticalPointsIDs)
                                 {
                                     GUI.Label(new Rect(position.x, Screen.height - position.y, 100 + position.x, 20), normalizedPointsMetadata[indx].pointID.ToString(), style);
                                 }
@@ -617,8 +620,8 @@ namespace Prot2D.Ai.TPS
 
                 /// Check if its the same settings we are look for, otherwise skip (continue).
                 if (combatData[k].ownerSize != SingletonMono<DebugConstants>.Instance.ownerSize && SingletonMono<DebugConstants>.Instance.ownerSize != 0 ||
-                    (combatData[k].ownerRange != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.ownerSize != 0 ||
-                    combatData[k].targetSize != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.targetSize != 0))
+                    (combatData[k].ownerRange != SingletonMono<DebugConstants>.Instance.ownerRange && SingletonMono<DebugConstants>.Instance.ownerRange != 0 ||
+                    combatData[k].targetSize != SingletonMono<DebugConstants>.Instance.targetSize && SingletonMono<DebugConstants>.Instance.targetSize != 0))
                 {
                     continue;
                 }
