@@ -183,9 +183,9 @@ namespace Prot2D.Game
 			
 			for(int i=0; i < serverResearchQueue.Count; i++)
 			{
-				serverResearchLabData = serverResearchQueue[i];
-				if(serverResearchLabData["i"].AsInt == entity.getID())
+				if(serverResearchQueue[i]["i"].AsInt == entity.getID())
 				{
+					serverResearchLabData = serverResearchQueue[i];
 					break;
 				}
 			}
