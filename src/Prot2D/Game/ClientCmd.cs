@@ -409,6 +409,7 @@ namespace Prot2D.Game
                         }
                     };
                     setResponseWWW(response);
+                    onCmdComplete();
                     break;
                 }
             }
