@@ -23,6 +23,8 @@ public class RangeController : MonoBehaviour {
     
     #region methods
     void Awake() {
+        if (didDoAwake)
+            return;
         useGUILayout = false;
         enabled = false;
         minRangeSpRend = transform.Find("MinRange").GetComponent<SpriteRenderer>();
