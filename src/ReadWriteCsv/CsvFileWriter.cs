@@ -143,10 +143,18 @@ namespace ReadWriteCsv
 				while (pos < row.LineText.Length && row.LineText [pos] != ',') {
 					pos++;
 				}
-				// For a line that ends in a comma, pos ends up at the end here, so no empty last
-				// field is added.
+				// For a line that ends in a comma, pos ends up at the end here, so the empty last
+				// field is added here.
 				if (pos < row.LineText.Length) {
 					pos++;
+					if (pos == row.LineText.Length) {
+						if (rows < row.Count) {
+							row [rows] = string.Empty;
+						} else {
+							row.Add (string.Empty);
+						}
+						rows++;
+					}
 				}
 			}
 
