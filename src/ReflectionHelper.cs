@@ -52,12 +52,12 @@ public static class ReflectionHelper {
             // nothing to the total.
             try
             {
-                if (field.GetType() == typeof(Object))
+                if (field.FieldType == typeof(Object))
                     continue;
                 
                 result += Utils.getObjectSize(field.GetValue(p));
 
-                if (field.GetType() == typeof(List<int>))
+                if (field.FieldType == typeof(List<int>))
                 {
                     if (debugCounter-- > 0)
                         Debug.Log("Serializing: " + field.Name);
