@@ -159,7 +159,7 @@ public class ResearchLab : Building
         {
             upgradeSpell();
         }
-        else if (getElementResearching().getTIDType() == TID.TID_TYPE_SPELL)
+        else
         {
             upgradeMisc();
         }
