@@ -235,7 +235,7 @@ public class SXEffect : MonoBehaviour
 		{
 		case "SWF":
 			created = this.Parent.EffectMaster.createSoundEffect(effectModel, parent, out outEffect);
-			return true;
+			break;
 		case "Effect":
 			created = this.Parent.EffectMaster.createAnimationEffect(effectModel, parent, out outEffect);
 			break;
