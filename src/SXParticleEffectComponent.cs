@@ -76,9 +76,12 @@ public abstract class SXParticleEffectComponent : SXEffectComponent
         base.PauseEffect(pause);
 
         if (pause)
-            partSys.Stop();
+            partSys.Pause();
         else
+        {
             partSys.Play();
+            if (isStopped) partSys.Stop();
+        }
     }
 
     public override void ResetNEffectComponent()

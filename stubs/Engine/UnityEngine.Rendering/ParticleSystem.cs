@@ -9,6 +9,7 @@ namespace UnityEngine
 
         bool playing;
         float startedAt;
+        float pausedAt = -1f;   // when paused while playing; the next Play goes on from there
         float shapeRadius = 1f;
 
         // The shape particles are emitted from; like the engine's modules it is a handle that writes through to the system.
@@ -32,7 +33,8 @@ namespace UnityEngine
         // No particles are simulated, so none are alive.
         public int particleCount { get { return 0; } }
 
-        public void Play() { if (!isPlaying) startedAt = Time.time; playing = true; }
-        public void Stop() { playing = false; }
+        public void Play() { if (pausedAt >= 0) startedAt += Time.time - pausedAt; else if (!isPlaying) startedAt = Time.time; pausedAt = -1f; playing = true; }
+        public void Stop() { playing = false; pausedAt = -1f; }
+        public void Pause() { if (playing) pausedAt = Time.time; playing = false; }
     }
 }
