@@ -234,7 +234,7 @@ public class SceneManager : SingletonMono<SceneManager> {
     }
 
     public bool isBattleMapSceneCached(BattleMapScene other) {
-        return battleMapSceneCached.sceneType == other.sceneType && battleMapSceneCached.playerID == other.playerID;
+        return battleMapSceneCached != null && battleMapSceneCached.sceneType == other.sceneType && battleMapSceneCached.playerID == other.playerID;
     }
 
     public bool isMainPlayerBattleMapSceneCached() {
