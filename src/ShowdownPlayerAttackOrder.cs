@@ -16,8 +16,8 @@ public class ShowdownPlayerAttackOrder
     private Showdown _showdown;
     private bool _attackOn;    
     /// <summary>
-    /// Set only after a log is found. A failed Init can therefore run again, but a successful one
-    /// is never rebuilt, even for a different showdown id.
+    /// Set only after a log is found. Every Init call rebuilds the list from the latest data,
+    /// including for a different showdown id.
     /// </summary>
     private bool _didInit;
     private PlayerSummary[] _playersAttackOrdered;
@@ -31,7 +31,7 @@ public class ShowdownPlayerAttackOrder
     {
         if (_didInit)
         {
-            return;
+            _didInit = false;
         }
 
         // The current showdown is checked first, then the history is searched in order; the first
