@@ -158,7 +158,7 @@ public class SingleUnitSpell : Spell
                 AdminID.getNextValidUnitBattleID(), true, true, true);
             this.Unit.setFormationProps(formationID, j==0, 1);
             this.Unit.spawn(spawnCell);
-            if (this.spellModel.DestroyWhenSpawnUnitDies)
+            if (j == 0 && this.spellModel.DestroyWhenSpawnUnitDies)
             {
                 this.player.getEntitties().OnUnitRemoved += this.OnUnitRemoved;
             }
@@ -200,6 +200,6 @@ public class SingleUnitSpell : Spell
     {
         int d1 = b1.getBlockingCenterCell().distSq(this.cell);
         int d2 = b2.getBlockingCenterCell().distSq(this.cell);
-        return d1 < d2 ? -1 : 1;
+        return d1.CompareTo(d2);
     }
 }
