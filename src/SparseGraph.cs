@@ -73,7 +73,7 @@ public class SparseGraph<Node,Edge> where Node : GraphNode where Edge : GraphEdg
 
     /// <returns> the index of the next (unused)node </returns>
     public int getNextFreeNodeIndex() { 
-        // Equals the number of addNode calls since construction or the last clear.
+        // Equals the number of addNode calls since construction or the last clear, less removed nodes.
         return nextNodeIndex; 
     }
 
@@ -96,7 +96,26 @@ public class SparseGraph<Node,Edge> where Node : GraphNode where Edge : GraphEdg
        nodes.RemoveAt(nodeIndx);
 
         if (edges.Count > 0) 
-            edges[nodeIndx].Clear();
+            edges.RemoveAt(nodeIndx);
+
+        foreach (var list in edges)
+        {
+            var cur = list.First;
+            while (cur != null)
+            {
+                var next = cur.Next;
+                Edge e = cur.Value;
+                if (e.getTo() == nodeIndx)
+                    list.Remove(cur);
+                else
+                {
+                    if (e.getTo() > nodeIndx) e.setTo(e.getTo() - 1);
+                    if (e.getFrom() > nodeIndx) e.setFrom(e.getFrom() - 1);
+                }
+                cur = next;
+            }
+        }
+        nextNodeIndex--;
     }
 
     /// <summary>
