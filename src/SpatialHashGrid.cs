@@ -27,8 +27,8 @@ public class SpatialHashGrid {
 		sizeInTilesCol = (int)(cellSize / 0.275f);
 		sizeInTilesRow = (int)(cellSize / 0.16375f);
 
-		cellsPerCol        = Mathf.CeilToInt(worldWidth / cellSize);
-		cellsPerRow        = Mathf.CeilToInt(worldHeight / cellSize);
+		cellsPerCol        = Mathf.CeilToInt(worldHeight / cellSize);
+		cellsPerRow        = Mathf.CeilToInt(worldWidth / cellSize);
 		this.startPos = startPos;
 		
 		int noOfCells = cellsPerRow * cellsPerCol;
@@ -287,7 +287,7 @@ public class SpatialHashGrid {
 
 	public bool hasStaticEntities(int cx, int cy) {
 		int y = cx / sizeInTilesCol;
-		int x = cx / sizeInTilesRow;
+		int x = cy / sizeInTilesRow;
 		int id = y + x * cellsPerRow;
 		return staticCells[id].Count > 0;
 	}
@@ -370,8 +370,8 @@ public class SpatialHashGrid {
 	
 	public void render () {
 		
-		for (int i = 0; i < cellsPerRow; i++) {
-			for (int j = 0; j < cellsPerCol; j++) {
+		for (int i = 0; i < cellsPerCol; i++) {
+			for (int j = 0; j < cellsPerRow; j++) {
 				
 				Vector3 tt = new Vector3 (j * cellSize + startPos.x, i * cellSize + startPos.y, 0);
 				Vector3 bb = tt + new Vector3 (cellSize, cellSize);
