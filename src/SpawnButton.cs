@@ -109,7 +109,7 @@ public class SpawnButton : UnityEngine.MonoBehaviour {
 	}
 
 	public void setSprite(UnityEngine.Sprite sprite) {
-		if( _normalSprite != null) {
+		if( _normalSprite == null) {
 			_normalSprite = sprite;
 		}
 
@@ -167,7 +167,9 @@ public class SpawnButton : UnityEngine.MonoBehaviour {
 
 		drawColor(UnityEngine.Color.white);
 
-		_textAmount.color = UnityEngine.Color.white;
+		if(_textAmount != null){
+			_textAmount.color = UnityEngine.Color.white;
+		}
 
 		Cocos2D.CCFiniteTimeAction scaleTo1 = new Cocos2D.CCScaleTo(_durationScale, 1.5f, 1.5f);
 		Cocos2D.CCFiniteTimeAction scaleTo2 = new Cocos2D.CCScaleTo(_durationScale, 1f, 1f);
