@@ -126,6 +126,7 @@ public class SpawnHeroButton : SpawnUnitButton {
 	}
 
 	void OnDestroy () {
+		BattleMapGameEntity.UnitPostSpawnEvent -= this.onSpawn;
 		if (_unit != null) {
 			_unit.OnHitPointsChanged -= this.onHPChanged;
 			
