@@ -98,6 +98,10 @@ public abstract class Spell : BattleMapGameEntity
 
     public override void destroy()
     {
+        if (this.gameTrigger != null)
+        {
+            this.battleMap.getAttackManager().getBattleController().OnEndBattle -= this.handleOnEndBattle;
+        }
         base.destroy();
         setDisabled();
 
