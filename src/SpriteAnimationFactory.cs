@@ -28,7 +28,8 @@ public class SpriteAnimationFactory
             // animation is built with 0.2, 60 and -1.
             a = SpriteAnimationFactory.createSpriteAnimation(unitName_anim_lvl, spriteInfo, looping, 0.2f
             , 60, -1);
-            SPRITE_ANIM_CACHE.Add(unitName_anim_lvl, a);
+            if(a != null)
+                SPRITE_ANIM_CACHE.Add(unitName_anim_lvl, a);
         }
 
         return a;
