@@ -2226,7 +2226,7 @@ public enum TID
     TID_QUEST_STEAL_STONES = 420007,
     TID_QUEST_WIN_CROWNS = 420008,
     TID_QUEST_WIN_STARS = 420009,
-    _____END_QUESTS_____ = 419000,
+    _____END_QUESTS_____ = 429999,
 
 
     /// <summary>
