@@ -18,9 +18,9 @@ public class TextFilter
     {
 
         string[] wordsList = new string[] {
-        "amcik","arse","arsehole","arserape","arsewipe","ass","asses","asshole","assholes","assramer","assrape","atouche","ayir", "b17ch","b1tch","bastard","beastial","beastiality","beastility","benchod","bestial","bestiality","bi7ch","bitch","bitcher","itchers","bitches","bitchin","bitching","bloody","blowjob","blowjobs","boiolas","bollock","bollocks","boob","boobs","bugger","bullshit","butfuck","buttfuck","buttfucker","buttmonkey","c0ck","cabron","cawk","cazzo","chink","chraa","chuj","cipa","clamjouster","clit","clits","cock","cocking","cocks","cockslap","cockslapped","cockslapping","cocksuck","cocksucked","cocksucker","cocksucking","cocksucks","crap","cum","cummer","cumming","cums","cumshot","cunilingus","cunillingus","cunnilingus","cunt","cuntalot","cuntfish","cunting","cuntlick","cuntlicker","cuntlicking","cuntree","cunts","cyberfuc","cyberfuck","cyberfucked","cyberfucker","cyberfuckers","cyberfucking",
+        "amcik","arse","arsehole","arserape","arsewipe","ass","asses","asshole","assholes","assramer","assrape","atouche","ayir", "b17ch","b1tch","bastard","beastial","beastiality","beastility","benchod","bestial","bestiality","bi7ch","bitch","bitcher","bitchers","bitches","bitchin","bitching","bloody","blowjob","blowjobs","boiolas","bollock","bollocks","boob","boobs","bugger","bullshit","butfuck","buttfuck","buttfucker","buttmonkey","c0ck","cabron","cawk","cazzo","chink","chraa","chuj","cipa","clamjouster","clit","clits","cock","cocking","cocks","cockslap","cockslapped","cockslapping","cocksuck","cocksucked","cocksucker","cocksucking","cocksucks","crap","cum","cummer","cumming","cums","cumshot","cunilingus","cunillingus","cunnilingus","cunt","cuntalot","cuntfish","cunting","cuntlick","cuntlicker","cuntlicking","cuntree","cunts","cyberfuc","cyberfuck","cyberfucked","cyberfucker","cyberfuckers","cyberfucking",
 "d4mn","dago","damn","damnnation","daygo","dego","dick","dickabout","dickaround","dickhead","dicking","dickwad","dickward","dildo","dildos","dink","dinks","dirsa","dirty sanchez","donkey punch","dupa","dyke","dziwka","ejaculate","ejaculated","ejaculates","ejaculating","ejaculatings","ejaculation","ekrem","ekto","enculer",
-"faen","fag","fagging","aggot","faggs","fagot","fagots","fags","fancul","fanny","fart","farted","farting","fartings","farts","farty","fatass","fck","fcks","fcuk","feces","felatio","fellatio","ficken","fingerfuck","fingerfucked","fingerfucker","fingerfuckers","fingerfucking","fingerfucks","fistfuck","fistfucked","fistfucker","fistfuckers","fistfucking","fistfuckings","fistfucks","fitta","fitte","flange","flikker","fotze","ftq","fuck","fucked","fucker","fuckers","fuckin","fucking","fuckings","fuckmaster","fuckme","fucks","fucku","fuckwit","fucky","fuckyou","fuk","fuku","fuks","futkretzn","fux0r", "gangbang","gangbanged","gangbangs","gash","gaysex","goddam","goddamn","goolies","guiena",
+"faen","fag","fagging","faggot","faggs","fagot","fagots","fags","fancul","fanny","fart","farted","farting","fartings","farts","farty","fatass","fck","fcks","fcuk","feces","felatio","fellatio","ficken","fingerfuck","fingerfucked","fingerfucker","fingerfuckers","fingerfucking","fingerfucks","fistfuck","fistfucked","fistfucker","fistfuckers","fistfucking","fistfuckings","fistfucks","fitta","fitte","flange","flikker","fotze","ftq","fuck","fucked","fucker","fuckers","fuckin","fucking","fuckings","fuckmaster","fuckme","fucks","fucku","fuckwit","fucky","fuckyou","fuk","fuku","fuks","futkretzn","fux0r", "gangbang","gangbanged","gangbangs","gash","gaysex","goddam","goddamn","goolies","guiena",
 "h0r","h4x0r","hardcoresex","hell","helvete","hoer","honkey","horniest","horny","hotsex","huevon","hui",
 "injun",
 "jack-off","jerk-off","jism","jiz","jizm",
@@ -42,7 +42,7 @@ public class TextFilter
         foreach (string word in wordsList)
         {
             // HashSet.Add ignores repeats, so an entry listed twice is kept once.
-            _wordList.Add(word);       
+            _wordList.Add(word.ToLower());       
         }
     }
 
