@@ -66,7 +66,7 @@ public class TouchCameraController : TouchDelegate
 
 	private Vector2 _vectorZero;
 
-	private bool _lastRaycasterState;
+	private bool _lastRaycasterState = true;
 
 	private float _smoothMov;
 
@@ -603,7 +603,7 @@ public class TouchCameraController : TouchDelegate
 
 	private void inertia()
 	{
-		if (_inertiaVal.x != 0f && _inertiaVal.y != 0f)
+		if (_inertiaVal.x != 0f || _inertiaVal.y != 0f)
 		{
 			_inertiaVal = Vector3.Lerp(_inertiaVal, _vector3Zero, _inertiaSpeed);
 			_finalPos = checkLimits(_finalPos + _inertiaVal);
