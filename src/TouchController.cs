@@ -148,6 +148,11 @@ public class TouchController : SingletonMono<TouchController>
 
         _numFingers = getTouch();
 
+        if (Input.touchCount == 0)
+        {
+            _numFingers = getMouse();
+        }
+
         if (_numFingers > 0)
         {
             setLastGameTouchTS(SingletonMono<GlobalTimePlanner>.Instance.nowSec());
@@ -205,7 +210,6 @@ public class TouchController : SingletonMono<TouchController>
         {
             Touch t = Input.GetTouch(_finger);
 
-            if ((_finger == 0 && t.fingerId == 1) || t.fingerId == _finger)
             {
                 _touches[_numTouch].buttonId = t.fingerId;
                 _touches[_numTouch].position = t.position;
