@@ -58,7 +58,7 @@ public class TouchOnUnitSpawnArea : TouchDelegate
 	public override void init()
 	{
 		base.init();
-		// A cancelled finish changes nothing, so the real effect here is setEnable(false), which
+		// A cancelled finish resets each finger's timer and repeat state, and setEnable(false)
 		// also clears _anySpawning.
 		this.finishAllSpawn();
 	}
@@ -104,7 +104,7 @@ public class TouchOnUnitSpawnArea : TouchDelegate
 				this._touching[touch[this._finger].buttonId] = true;
 				if (!this._anySpawning && SingletonMono<TouchController>.Instance.getState() == TouchController.TouchState.MOVING_CAMERA)
 				{
-					this.finishSpawn(this._finger, true);
+					this.finishSpawn(touch[this._finger].buttonId, true);
 				}
 			}
 			this._finger++;
@@ -153,19 +153,17 @@ public class TouchOnUnitSpawnArea : TouchDelegate
 	}
 
 	/// <summary>
-	/// With cancel set it returns at once. Otherwise it places a unit only for a finger that never
-	/// reached repeat mode. It always returns true.
+	/// Without cancel it places a unit only for a finger that never reached repeat mode. In both
+	/// cases it then resets the finger's timer and repeat state. It always returns true.
 	/// </summary>
 	public bool finishSpawn(int finger, bool cancel = false)
 	{
-		if (cancel)
-		{
-			return true;
-		}
-		if (!this._spawning[finger])
+		if (!cancel && !this._spawning[finger])
 		{
 			this.spawnUnit(finger, cancel);
 		}
+		this._spawning[finger] = false;
+		this._timeStamps[finger] = 0f;
 		return true;
 	}
 
