@@ -39,7 +39,10 @@ public class TouchOnUnityDebugGUI : TouchDelegate
 			{
 				Debug.Log("just a left-click!");
 			}
-			Debug.Log("left-click over a GUI element!" + SingletonEntity<EvtaDor.GameInput>.Instance.getCurrentSelectedGameObject());
+			else
+			{
+				Debug.Log("left-click over a GUI element!" + SingletonEntity<EvtaDor.GameInput>.Instance.getCurrentSelectedGameObject());
+			}
 		}
 		return this._clickOnGui;
 	}
