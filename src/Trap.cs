@@ -147,7 +147,7 @@ public class Trap : BattleMapGameEntity {
 
     private void onTriggerHandler(BattleMapGameEntity mapGameEntity) {
         if (state == Status.alive) {
-            if (mapGameEntity.getCommonModel().getTID().isUnit()) {
+            if (mapGameEntity != null && mapGameEntity.getCommonModel().getTID().isUnit()) {
                 Unit unit = (Unit)mapGameEntity;
                 if ((trapModel.IsChickenTrap && !unit.unitModel.TriggerChickenTrap) || 
                     (!trapModel.IsChickenTrap && !unit.unitModel.TriggerBombTrap)) {
