@@ -37,16 +37,13 @@ public class TutorialGUI : MonoBehaviour
 					showDelayed();
 				}, delay, 1f);
 				_invokeId = planner.id;
-				_hiding = true;
+				_hiding = !show;
 				return false;
 			}
 
 			SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
 			gameObject.SetActive(show);
-			if(!show)
-			{
-				_hiding = false;
-			}
+			_hiding = false;
 		}
 		catch
 		{
