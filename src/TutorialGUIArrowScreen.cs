@@ -273,5 +273,10 @@ public class TutorialGUIArrowScreen : TutorialGUI
 		{
 			Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(transform);
 		}
+		if(!GameApplication.reLoading && !GameApplication.quitting && SingletonMono<GlobalTimePlanner>.Instance != null)
+		{
+			SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
+		}
+		CancelInvoke ("checkIfMoveObjetive");
 	}
 }
