@@ -383,7 +383,7 @@ public class UIInfiniteScroll : UnityEngine.UI.ScrollRect, IPointerEnterHandler,
 
     public void OnPointerEnter(PointerEventData eventData)
     {
-        if (_dragging)
+        if (_dragging || !eventData.dragging)
             return;
         OnBeginDrag(eventData);
     }
@@ -404,6 +404,7 @@ public class UIInfiniteScroll : UnityEngine.UI.ScrollRect, IPointerEnterHandler,
             base.verticalNormalizedPosition = 1f;
             _inTopBorder = true;
             SetNumElements(_numElements);
+            _hiddenElements = 0;
             _inBotBorder = _numElements <= content.childCount;
             Transform aux;
             for (int i = 0; i < content.childCount; i++)
@@ -422,6 +423,7 @@ public class UIInfiniteScroll : UnityEngine.UI.ScrollRect, IPointerEnterHandler,
             _inTopBorder = true;
             _inBotBorder = _numElements <= content.childCount;
             SetNumElements(_numElements);
+            _hiddenElements = 0;
             Transform aux;
             for (int i = 0; i < content.childCount; i++)
             {
@@ -454,14 +456,19 @@ public class UIInfiniteScroll : UnityEngine.UI.ScrollRect, IPointerEnterHandler,
         else
         {
             content.anchoredPosition = Vector3.zero;
+            if (base.vertical)
+                base.verticalNormalizedPosition = 0f;
+            if (base.horizontal)
+                base.horizontalNormalizedPosition = 1f;
             _inBotBorder = true;
             _inTopBorder = _numElements <= content.childCount;
             SetNumElements(_numElements);
+            _hiddenElements = Mathf.Max(_numElements - content.childCount, 0);
             Transform aux;
             for (int i = 0; i < content.childCount; i++)
             {
                 aux = content.GetChild(i);
-                OnNewIndexEvent.Invoke(aux.gameObject, i);
+                OnNewIndexEvent.Invoke(aux.gameObject, _hiddenElements + i);
             }
         }
     }

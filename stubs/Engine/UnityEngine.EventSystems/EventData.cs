@@ -1,5 +1,5 @@
 // Stand-in for the engine's event data: BaseEventData (the event system it belongs to) and PointerEventData (a pointer's
-// id, positions, movement and the objects it presses and drags), filled by whoever sends the event.
+// id, positions, movement, the objects it presses and drags and whether it drags), filled by whoever sends the event.
 namespace UnityEngine.EventSystems
 {
     public class BaseEventData
@@ -18,5 +18,6 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public GameObject pointerDrag { get; set; }
+        public bool dragging { get; set; }
     }
 }
