@@ -128,7 +128,7 @@ public class UIList : MonoBehaviour {
 			else if(_positions == ElementsPositions.TO_LEFT)
 				pos+= Vector2.up*(_sizeObject.y*0.5f);
 			else if(_positions == ElementsPositions.CENTERED)
-				pos+= Vector2.up*(0.5f*(numElements-1)*(_sizeObject.y+_spaceBetween));
+				pos+= Vector2.up*(0.5f*((_numPerColumns > 1 ? Mathf.Min(numElements,_numPerColumns) : numElements)-1)*(_sizeObject.y+_spaceBetween));
 		}
 		return _initialOffset+pos;
 	}
