@@ -30,7 +30,9 @@ public class UISize : MonoBehaviour {
 
 
 	private void Awake () {
-		resize();
+		if (_executeOnAwake) {
+			resize();
+		}
 	}
 
 
@@ -41,6 +43,13 @@ public class UISize : MonoBehaviour {
 	/// </summary>
 	public void resize(float sizeX = 0, float sizeY = 0) {
 		checkChildSize(transform);
+
+		if (minPosX > maxPosX) {
+			minPosX = maxPosX = 0;
+		}
+		if (minPosY > maxPosY) {
+			minPosY = maxPosY = 0;
+		}
 
 		Vector3 _parentPos = _auxVector3 = Vector3.zero;
 
@@ -56,6 +65,11 @@ public class UISize : MonoBehaviour {
 
 		GetComponent<RectTransform>().sizeDelta = new Vector2(_parentPos.x + maxPosX - minPosX, _parentPos.y + maxPosY - minPosY);
 		GetComponent<RectTransform>().sizeDelta += _addition;
+
+		minPosX =  float.MaxValue;
+		maxPosX = -float.MaxValue;
+		minPosY =  float.MaxValue;
+		maxPosY = -float.MaxValue;
 	}
 
 	//Utilites
