@@ -324,6 +324,7 @@ public class UnitInfoController
           for (int i = 0; i < __unitInfosCount; ++i)
           {
                __weaponIDController.addUnitInfo (unitInfos [i].ID, unitInfos [i].unitTID, unitInfos [i].level);
+               __weaponIDController.unitInfos [__weaponIDController.unitInfos.Count - 1].dead = unitInfos [i].dead;
           }
           return __weaponIDController;
      }
