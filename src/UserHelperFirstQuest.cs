@@ -442,6 +442,7 @@ public class UHTFirstQuestClickInBattleButton : UserHelperTransition
     public UHTFirstQuestClickInBattleButton(UserHelperStateMachine stateMachine) : base(stateMachine)
     {
         _sceneManager = SingletonMono<SceneManager>.Instance;        
+        _sceneManager.OnBattleMapSceneStartLoading += this.battleMapStartLoad;
     }
 
     bool _changingScene;
@@ -671,6 +672,16 @@ public class UHTFirstQuestGoToVillageWithoutAccept : UserHelperTransition
     bool _changingScene;
     SceneManager _sceneManager;
 
+    public override void onDestroy()
+    {
+        if (_sceneManager != null)
+        {
+            _sceneManager.OnBattleMapSceneStartLoading -= this.battleMapStartLoad;
+        }
+
+        base.onDestroy();
+    }
+
     void battleMapStartLoad(GameScene newScene)
     {
         if (newScene.sceneType == EScene.Village)
@@ -744,6 +755,8 @@ public class UserHelperFirstQuest : UserHelperStateMachine
 
     public UserHelperFirstQuest() {}
 
+    UserHelperTransition _tranClickInBattleButton;
+
     public override void init()
     {
         // Lets the helper run on the big map and in the village.
@@ -760,6 +773,7 @@ public class UserHelperFirstQuest : UserHelperStateMachine
         tranOpenDialog.setNextState(showArrow);
 
         UserHelperTransition tranClickInBattleButton = new UHTFirstQuestClickInBattleButton(this);
+        _tranClickInBattleButton = tranClickInBattleButton;
         // The arrow state is left either when an attack scene starts loading or when no popup
         // remains open.
         showArrow.addTransition(tranClickInBattleButton);
@@ -779,6 +793,8 @@ public class UserHelperFirstQuest : UserHelperStateMachine
         // The arrow is shared by every state, so finishing the machine stops it whichever state
         // was current; the base teardown runs after that.
         SingletonMono<BothGUIManager>.Instance.getOtherGUIByName(BothGUIManager.GUIElements.GUIArrowScreenFirstQuest).GetComponent<GUIArrowScreenFirstQuest>().finishAnimation();
+        // The battle-button transition is subscribed to the scene manager; it lets go of it here.
+        _tranClickInBattleButton.onDestroy();
         base.finish();
     }
 }
