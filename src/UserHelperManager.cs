@@ -94,12 +94,16 @@ public class UserHelperManager : SingletonMono<UserHelperManager>
 			EResource resourceCost = BaseModel<UnitModel>.getByTID(this._tidToCheck, 1).getResourceCost();
 			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().removeListener(resourceCost, new ResourceManager.ResourceListener(this.onResourceChangeForResearchTut));
 			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().addListener(resourceCost, new ResourceManager.ResourceListener(this.onResourceChangeForResearchTut));
+			Singleton<DataPersistent>.Instance.getMainPlayer().getChestCardSystem().onCardChange -= new ChestCardSystem.OnNumberCardChange(this.onCardChangeForResesearchTut);
 			Singleton<DataPersistent>.Instance.getMainPlayer().getChestCardSystem().onCardChange += new ChestCardSystem.OnNumberCardChange(this.onCardChangeForResesearchTut);
 			ResearchLab buildingByType = SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(TID.TID_BUILDING_RESEARCH_LAB);
 			// Delegates to the same method on this instance compare equal, so unsubscribing first
 			// keeps a handler from an earlier village load from being doubled.
-			buildingByType.OnResearchFinish -= this.onResearchFinish;
-			buildingByType.OnResearchFinish += this.onResearchFinish;
+			if (buildingByType != null)
+			{
+				buildingByType.OnResearchFinish -= this.onResearchFinish;
+				buildingByType.OnResearchFinish += this.onResearchFinish;
+			}
 		}
 	}
 
