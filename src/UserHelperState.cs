@@ -29,6 +29,7 @@ public abstract class UserHelperState
 	public UserHelperState(List<UserHelperTransition> transitions)
 	{
 		this._transitions = transitions;
+		this._transitionAmount = (transitions != null) ? transitions.Count : 0;
 	}
 
 	public virtual void onDestroy()
