@@ -184,7 +184,7 @@ public class Vector2Utils
 	
 	public static Vector2 Vec2DRotateAroundOrigin(Vector2 v, float ang)
 	{
-		return Quaternion.AngleAxis(ang, Vector3.up)*v;
+		return Quaternion.AngleAxis(ang, Vector3.forward)*v;
 	}
 	
 	public static Vector2 truncate(Vector2 v, float max)
