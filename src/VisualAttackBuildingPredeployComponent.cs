@@ -88,6 +88,7 @@ public class VisualAttackBuildingPredeployComponent : SXVisualEffectComponent {
     }
 
     public override void ResetNEffectComponent() {
+        CCActionManagerBattle.Instance.RemoveAllActionsFromTarget(spRen);
         base.ResetNEffectComponent();
         radius = 0;
         center = new Vector2();
