@@ -62,7 +62,7 @@ public class VisualFairyHealAreaComponent : SXVisualEffectComponent {
 
     void fadeOut(float duration){
         var callFunc = new CCCallFunc(effectComplete);
-        var fadeOut  = new CCFadeTo(1, 0);
+        var fadeOut  = new CCFadeTo(duration, 0);
         var blinkSeq = new CCSequence(fadeOut, callFunc);
         Singleton<CCActionManagerBattle>.Instance.AddAction(blinkSeq,spRen,false);
     }
