@@ -105,6 +105,7 @@ public class VisualFreezePredeployComponent : SXVisualEffectComponent {
 
     public override void ResetNEffectComponent ()
     {
+        Singleton<CCActionManagerBattle>.Instance.RemoveAllActionsFromTarget(spRen);
         base.ResetNEffectComponent();
         radius = 0;
         center = default(Vector2);
