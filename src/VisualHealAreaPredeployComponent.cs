@@ -114,6 +114,7 @@ public class VisualHealAreaPredeployComponent : SXVisualEffectComponent
 
 	public override void ResetNEffectComponent()
 	{
+		Singleton<CCActionManagerBattle>.Instance.RemoveAllActionsFromTarget(spRen);
 		base.ResetNEffectComponent();
 	
 		radius = 0;
