@@ -70,7 +70,7 @@ public class VisualLightingEffectComponent : SXVisualEffectComponent
 
         if (!destroyOnFinish)
         {
-            Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(spRen);
+            Singleton<CCActionManagerBattle>.Instance.RemoveAllActionsFromTarget(spRen);
         }
 
         spRen.sprite = null;
