@@ -152,7 +152,7 @@ public class VisualRoundCircleEffectComponent : SXVisualEffectComponent {
     private void fadeOut(float duration) {
         //Callback function
         CCCallFunc func = new CCCallFunc(effectComplete);
-        CCSequence seq = new CCSequence(new CCFadeTo(1.0f, 0f),func);
+        CCSequence seq = new CCSequence(new CCDelayTime(duration), new CCFadeTo(1.0f, 0f), func);
         Singleton<CCActionManagerBattle>.Instance.AddAction(seq, spRen, false);
     }
 
