@@ -10,13 +10,13 @@ using UnityEngine;
 public static class GuiLineHelper
 {
     /// <summary>
-    /// Shared 1x1 texture for every solid-color line; it is rebuilt only when a different color is
+    /// Shared 1x1 texture for every solid-color line; it is repainted only when a different color is
     /// requested than the one last painted into it.
     /// </summary>
     private static Texture2D _coloredLineTexture;
     /// <summary>
     /// Color last painted into _coloredLineTexture, compared on every call to decide whether a
-    /// rebuild is needed.
+    /// repaint is needed.
     /// </summary>
     private static Color _coloredLineColor;
 
@@ -42,11 +42,14 @@ public static class GuiLineHelper
     public static void DrawLine(Vector2 lineStart, Vector2 lineEnd, Color color, int thickness)
     {
         // Reusing the texture while the color stays the same avoids creating a texture per line;
-        // alternating between two colors rebuilds it on every call.
+        // alternating between two colors repaints it on every call.
         if (_coloredLineTexture == null || _coloredLineColor != color)
         {
             _coloredLineColor = color;
-            _coloredLineTexture = new Texture2D(1, 1);
+            if (_coloredLineTexture == null)
+            {
+                _coloredLineTexture = new Texture2D(1, 1);
+            }
             _coloredLineTexture.SetPixel(0, 0, _coloredLineColor);
             _coloredLineTexture.wrapMode = TextureWrapMode.Repeat;
             // Apply uploads the pixel set above, so the new color is what gets drawn.
@@ -69,7 +72,7 @@ public static class GuiLineHelper
         Vector2 delta = lineEnd - lineStart;
         // Get the angle (in degrees) we need to rotate
 
-        float guiAngle = Mathf.Rad2Deg * Mathf.Atan(delta.y / delta.x);
+        float guiAngle = (delta.x == 0.0f && delta.y == 0.0f) ? 0.0f : Mathf.Rad2Deg * Mathf.Atan(delta.y / delta.x);
         // Atan only returns angles between -90 and 90 degrees, so lines pointing left get a half
         // turn: for delta (-1, 1), Atan gives -45 and the angle becomes 135. A vertical line
         // divides by zero, giving an infinite ratio and an angle of plus or minus 90.
