@@ -210,7 +210,8 @@ namespace Prot2D.Ai.TPS
                 if (!string.IsNullOrEmpty(abModel.Projectile))
                 {
                     ProjectileModel projModel = BaseModel<ProjectileModel>.FindByName(abModel.Projectile);
-                    generateAndSaveBezierCurvesForProjectile(projModel, 1, model.AttackRange + maxBuildingSize / 2 + 6);
+                    if (projModel != null)
+                        generateAndSaveBezierCurvesForProjectile(projModel, 1, model.AttackRange + maxBuildingSize / 2 + 6);
                 }
             }
         }
