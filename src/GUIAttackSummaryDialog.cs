@@ -15,7 +15,7 @@ public class GUIAttackSummaryDialog : GUIDialogContent {
 	private void Awake() {
 		menu.OnSelectedChanged += Menu_OnSelectedChanged;
 		contents = GetComponentsInChildren<SummaryTabContent>();
-		Array.Sort<SummaryTabContent>(contents, (x, y) => (x.SummaryTab < y.SummaryTab)?-1:1);
+		Array.Sort<SummaryTabContent>(contents, (x, y) => x.SummaryTab.CompareTo(y.SummaryTab));
 		for (int i = 0; i < contents.Length; i++) {
 			contents[i].Parent = this;
 			contents[i].Inactive();
