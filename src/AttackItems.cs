@@ -55,7 +55,7 @@ public class AttackItems
 
     private int sortByTIDOrder(AttackItem x, AttackItem y)
     {
-        return (int)x.getTID() <= (int)y.getTID() ? -1 : 1;
+        return ((int)x.getTID()).CompareTo((int)y.getTID());
     }
 
     public void addItem(AttackItem item)
