@@ -30,7 +30,7 @@ public class SpellItem : AttackItem
         int count = getCount();
         if (count == 0)
         {
-            throw new System.ArgumentOutOfRangeException(TextModel.findByNameAndReplaceLbs(TID.TID_OTHER_TROOP_LEFT, new KeyValuePair<string, string>[0]));
+            throw new System.ArgumentOutOfRangeException(null, TextModel.findByNameAndReplaceLbs(TID.TID_OTHER_TROOP_LEFT, new KeyValuePair<string, string>[0]));
         }
         if (!GridExtensions.validSpawnCell(commonCell.x, commonCell.y, Constants.BATTLE_MAP_GRID_SPACE.numCols, Constants.BATTLE_MAP_GRID_SPACE.numRows))
         {
