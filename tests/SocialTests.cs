@@ -677,6 +677,10 @@ public class SocialTests
                 GUIChatFullMessage row = chatRow(chat, m => m.plainText == "Hi Chief");
                 Assert.NotNull(row);
                 Assert.Equal("Hi Chief", row.transform.Find("NormalMsg/RightSize/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
+                // A listed word is masked in any casing (the list holds it as "qaHbeh")
+                bard.emit("ChatMessage", chatMessage(bard, "Hi QAHBEH"));
+                Assert.True(TestGame.runUntil(() => chatRow(chat, m => m.plainText == "Hi QAHBEH") != null));
+                Assert.Equal("Hi ******", chatRow(chat, m => m.plainText == "Hi QAHBEH").transform.Find("NormalMsg/RightSize/Text").GetComponent<TMPro.TextMeshProUGUI>().text);
 
                 // Report the other player's message
                 chat.clickInReport(row.getMessage());
