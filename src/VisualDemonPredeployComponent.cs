@@ -106,6 +106,7 @@ public class VisualDemonPredeployComponent : SXVisualEffectComponent
 
     public override void ResetNEffectComponent()
     {
+        CCActionManagerBattle.Instance.RemoveAllActionsFromTarget(spRen);
         base.ResetNEffectComponent();
 
         radius = 0;
