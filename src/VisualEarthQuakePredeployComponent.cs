@@ -105,6 +105,7 @@ public class VisualEarthQuakePredeployComponent : SXVisualEffectComponent
 
     public override void ResetNEffectComponent()
     {
+        CCActionManagerBattle.Instance.RemoveAllActionsFromTarget(spRen);
         base.ResetNEffectComponent();
 
         radius = 0;
