@@ -102,6 +102,7 @@ public class VisualEmpowerPredeployComponent : SXVisualEffectComponent {
 
     public override void ResetNEffectComponent ()
     {
+        Singleton<CCActionManagerBattle>.Instance.RemoveAllActionsFromTarget(spRen);
         base.ResetNEffectComponent();
         radius = 0;
         center = default(Vector2);
