@@ -112,6 +112,7 @@ public class VisualResurrectionPredeployComponent : SXVisualEffectComponent
 
 	public override void ResetNEffectComponent()
 	{
+		Singleton<CCActionManagerBattle>.Instance.RemoveAllActionsFromTarget(spRen);
 		base.ResetNEffectComponent();
 	
 		radius = 0;
