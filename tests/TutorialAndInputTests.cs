@@ -186,10 +186,10 @@ public class TutorialAndInputTests
         }
     }
 
-    // A tap on a building selects it (the GUI takes it as the current building, for its buttons); a tap on open ground
-    // lets it go.
+    // A tap or a mouse click on a building selects it (the GUI takes it as the current building, for its buttons); one on
+    // open ground lets it go.
     [Fact]
-    public void aTapOnABuildingSelectsItAndATapOnTheGroundUnselectsIt()
+    public void aTapOrAClickOnABuildingSelectsItAndOneOnTheGroundUnselectsIt()
     {
         using (TestGame game = new TestGame())
         {
@@ -207,6 +207,14 @@ public class TutorialAndInputTests
             TestGame.frames(4);
             Assert.Null(touch.getBuildingSelect());
             Assert.False(cannon.getController().isSelected());
+
+            // With a mouse, a click does the same
+            Input.enqueueClick(screenPoint(cannon.getBlockingCenter()));
+            TestGame.frames(4);
+            Assert.Same(cannon, touch.getBuildingSelect());
+            Input.enqueueClick(screenPoint(new Vector2(12f, 30f)));
+            TestGame.frames(4);
+            Assert.Null(touch.getBuildingSelect());
         }
     }
 
