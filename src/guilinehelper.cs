@@ -127,7 +127,7 @@ public static class GuiLineHelper
         Vector2 delta = lineEnd - lineStart;
         // Get the angle (in degrees) we need to rotate
 
-        float guiAngle = Mathf.Rad2Deg * Mathf.Atan(delta.y / delta.x);
+        float guiAngle = (delta.x == 0.0f && delta.y == 0.0f) ? 0.0f : Mathf.Rad2Deg * Mathf.Atan(delta.y / delta.x);
         // Same half-turn correction as in DrawLineStretched for lines pointing left.
         if (delta.x < 0.0f)
         {
