@@ -97,4 +97,36 @@ public class UserHelperTests
             Assert.IsType<UHSFirstChestInit>(step(guide<UHFirstChest>()));
         }
     }
+
+    // A village that has no research lab (the archers never researched): it loads with its guides all the same, the
+    // research guide not among them.
+    [Fact]
+    public void aVillageWithoutAResearchLabLoadsWithItsGuides()
+    {
+        using (TestGame game = new TestGame())
+        {
+            Singleton<SaveSys>.Instance.setString("CHEST_COLLECTED", "1", SaveSys.Mode.Local);
+            Assert.True(game.bootPastTheTutorial());
+            string dir = System.IO.Path.Combine(Application.streamingAssetsPath, "level", "gamestates");
+            SimpleJSON.JSONNode state = SimpleJSON.JSON.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "main_player.json")));
+            state["pi"]["pid"] = Prot2D.Game.Client.GameClient.getID();
+            SimpleJSON.JSONArray buildings = state["bm"]["b"].AsArray;
+            for (int i = buildings.Count - 1; i >= 0; i--)
+                if (buildings[i]["t"].AsInt == (int)TID.TID_BUILDING_RESEARCH_LAB)
+                    buildings.Remove(i);
+            string file = System.IO.Path.Combine(dir, Prot2D.Game.Client.GameClient.getID() + ".json");
+            System.IO.File.WriteAllText(file, state.ToString());
+            try
+            {
+                Assert.True(game.restart());
+                Assert.Null(SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(TID.TID_BUILDING_RESEARCH_LAB));
+                Assert.True(TestGame.runUntil(() => guide<UHFirstChest>() != null));
+                Assert.Null(guide<UHResearchTut>());
+            }
+            finally
+            {
+                System.IO.File.Delete(file);
+            }
+        }
+    }
 }
