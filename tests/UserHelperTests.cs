@@ -107,14 +107,12 @@ public class UserHelperTests
         {
             Singleton<SaveSys>.Instance.setString("CHEST_COLLECTED", "1", SaveSys.Mode.Local);
             Assert.True(game.bootPastTheTutorial());
-            string dir = System.IO.Path.Combine(Application.streamingAssetsPath, "level", "gamestates");
-            SimpleJSON.JSONNode state = SimpleJSON.JSON.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(dir, "main_player.json")));
-            state["pi"]["pid"] = Prot2D.Game.Client.GameClient.getID();
+            string file = GuiTests.writeOwnGameState(Prot2D.Game.Client.GameClient.getID(), ry => { });
+            SimpleJSON.JSONNode state = SimpleJSON.JSON.Parse(System.IO.File.ReadAllText(file));
             SimpleJSON.JSONArray buildings = state["bm"]["b"].AsArray;
             for (int i = buildings.Count - 1; i >= 0; i--)
                 if (buildings[i]["t"].AsInt == (int)TID.TID_BUILDING_RESEARCH_LAB)
                     buildings.Remove(i);
-            string file = System.IO.Path.Combine(dir, Prot2D.Game.Client.GameClient.getID() + ".json");
             System.IO.File.WriteAllText(file, state.ToString());
             try
             {
