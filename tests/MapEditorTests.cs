@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Job 38, the map editor, from the booted village (main_player.json, a level-3 player past the tutorial): the village's
+// The map editor, from the booted village (main_player.json, a level-3 player past the tutorial): the village's
 // edit mode (LevelEditorManager), pressed where a player presses: its button on the village HUD, the building buttons, the
 // editor's scroll, a wall's accept or decline, and its save and cancel buttons. The developers' editor for bandit maps (BattleMapEditor with GUIDebugSaveMapWin) is
 // not reachable from the game: nothing creates it or turns it on, and its save window destroys itself when it wakes.

@@ -9,7 +9,7 @@ using Xunit;
 public class VillageBuildTests
 {
     //---------------------------------------------------------------------------------------------
-    // Job 6: a new building from the shop
+    // A new building from the shop
 
     [Fact]
     public void aBuildingBoughtInTheShopIsPlacedBuiltByABuilderAndGetsItsIdFromTheServer()
@@ -57,7 +57,7 @@ public class VillageBuildTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // Job 7: upgrade, finish now, cancel
+    // Upgrade, finish now, cancel
 
     [Fact]
     public void anUpgradeTakesTheCostAndABuilderAndFinishingItNowForGemsLevelsTheBuildingUp()
@@ -126,7 +126,7 @@ public class VillageBuildTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // Job 8: walls
+    // Walls
 
     // The row of five walls, west to east
     static List<Building> wallRow(Village v)
@@ -214,7 +214,7 @@ public class VillageBuildTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // Job 9: move a building or a trap by drag
+    // Move a building or a trap by drag
 
     [Fact]
     public void aSelectedBuildingOrTrapDraggedToAFreePlaceStaysThereAndTheServerGetsIt()
@@ -266,7 +266,7 @@ public class VillageBuildTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // Job 10: remove an obstacle
+    // Remove an obstacle
 
     [Fact]
     public void anObstacleIsClearedByABuilderForItsCostAndIsGoneWhenFinished()
@@ -293,7 +293,7 @@ public class VillageBuildTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // Job 11: repair the town hall
+    // Repair the town hall
 
     [Fact]
     public void aTownHallThatLostALifeIsRepairedForItsRepairCost()
@@ -323,7 +323,7 @@ public class VillageBuildTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // Job 12: short of resources or builders
+    // Short of resources or builders
 
     [Fact]
     public void theGoldMissingForAnUpgradeIsBoughtWithGemsAndTheUpgradeGoesOnInOneCompoundCommand()
