@@ -45,7 +45,7 @@ public class AchievementInfo {
 
     public int getGoldReward() {
         Player mainPlayer = Singleton<DataPersistent>.Instance.getMainPlayer();
-        TID currLeague = (TID) mainPlayer.getPlayerInfo().getLeague();
+        TID currLeague = mainPlayer.getPlayerInfo().getLeague();
         int currLeagueLevel = mainPlayer.getPlayerInfo().getLeagueLevel();
         LeaguesModel leagueModel = BaseModel<LeaguesModel>.getByTID(currLeague, currLeagueLevel);
         int goldBattleBonus = leagueModel.BattleBonusGold;
@@ -63,7 +63,7 @@ public class AchievementInfo {
     }
 
     public void setNextCompletionTime() {
-        completionTime = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + (double)model.CoolDownTimeSec;
+        completionTime = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + model.CoolDownTimeSec;
     }
 
     public bool isInCoolDown()

@@ -65,7 +65,7 @@ public class AttackStationSpellHouse
 			}
             else
             {
-				ResearchLab lab = (ResearchLab)SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab >(TID.TID_BUILDING_RESEARCH_LAB);
+				ResearchLab lab = SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab >(TID.TID_BUILDING_RESEARCH_LAB);
 				if (lab != null)
 				{
 					lab.OnResearchFinish -= onResearchFinish;
@@ -91,7 +91,7 @@ public class AttackStationSpellHouse
 		if (Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().hasAnySpellUnlock() && !Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().isFull(EResource.MANA))
 		{
 			calculateTimeForNextMana();
-			ResearchLab lab = (ResearchLab)SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(TID.TID_BUILDING_RESEARCH_LAB);
+			ResearchLab lab = SingletonMono<BattleMap>.Instance.getBuildingByType<ResearchLab>(TID.TID_BUILDING_RESEARCH_LAB);
 			if(lab != null)
 			{
 				lab.OnResearchFinish -= onResearchFinish;

@@ -118,7 +118,7 @@ public class BHUDStorageImage : BHUD
 		float num = 1f;
 		if (SingletonMono<SceneManager>.Instance.isVillage())
 		{
-			num = (float)this._bRes.getStorage(this._bRes.getResourceStored()).get() / (float)this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
+			num = this._bRes.getStorage(this._bRes.getResourceStored()).get() / (float)this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
 		}
 		else
 		{
@@ -128,7 +128,7 @@ public class BHUDStorageImage : BHUD
 				return;
 			}
 			int amount = goldLootCanBeStolen.getLootCanBeStolen() - goldLootCanBeStolen.getLootyStolen();
-			float max2 = (float)this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
+			float max2 = this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
 			num = amount / goldLootCanBeStolen.EffectiveStolen / max2;
 		}
 		if (num * 100f <= BaseModel<GlobalsModel>.FindByName("STORAGE_MEDIUM_START", 1).NumberValue)

@@ -172,13 +172,13 @@ public class BattleAttackMode : BattleScoutMode{
 
 		if (isImmunityPvpShield) {
 			if (stars > 0) {
-				float bountyCoef = (float)stars /3f;
+				float bountyCoef = stars /3f;
 				LeaguesModel leagueModel = BaseModel<LeaguesModel>.getByTID (player.getPlayerInfo ().getLeague (), player.getPlayerInfo ().getLeagueLevel ());
 
-				int extraGold = (int)((float)leagueModel.BattleBonusGold * bountyCoef);
+				int extraGold = (int)(leagueModel.BattleBonusGold * bountyCoef);
 				bi.addExtraReward (EResource.GOLD, extraGold);
 
-				int extraStone = (int)((float)leagueModel.BattleBonusStone * bountyCoef);
+				int extraStone = (int)(leagueModel.BattleBonusStone * bountyCoef);
 				bi.addExtraReward (EResource.STONES, extraStone);
 
 				player.getTriggerSys().trigger(TAction.battle_loot_bonus1, string.Empty, -1, stars);

@@ -431,7 +431,7 @@ public class BattleController : Entity
         Locator.getEffectSys().playEffect("Steal Mana", new EffectArgs() {
             { EffKey.origin_x, x },
             { EffKey.origin_y, y },
-            { EffKey.mana, (float)mana }
+            { EffKey.mana, mana }
             }, false);
         
     }

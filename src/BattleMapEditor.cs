@@ -52,11 +52,11 @@ public class BattleMapEditor : MonoBehaviour
 
 	private bool fixBuilding;
 
-	private Rect mainWindowRect = new Rect((float)Screen.width * 0.8f - 20f, 20f, (float)Screen.width * 0.2f, (float)Screen.height * 0.9f);
+	private Rect mainWindowRect = new Rect(Screen.width * 0.8f - 20f, 20f, Screen.width * 0.2f, Screen.height * 0.9f);
 
-	private Rect buildingWindowRect = new Rect((float)Screen.width * 0.8f - 20f - (float)Screen.width * 0.15f, (float)Screen.height * 0.5f + 20f, (float)Screen.width * 0.15f, (float)Screen.height * 0.4f);
+	private Rect buildingWindowRect = new Rect(Screen.width * 0.8f - 20f - Screen.width * 0.15f, Screen.height * 0.5f + 20f, Screen.width * 0.15f, Screen.height * 0.4f);
 
-	private Rect testRect = new Rect((float)Screen.width * 0.8f - 20f, 20f, (float)Screen.width * 0.2f, (float)Screen.height);
+	private Rect testRect = new Rect(Screen.width * 0.8f - 20f, 20f, Screen.width * 0.2f, Screen.height);
 
 	private string[] mainMenuItems = new string[]
 	{
@@ -221,9 +221,9 @@ public class BattleMapEditor : MonoBehaviour
 		GUILayout.EndVertical();
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		this.mainScrollPosition = GUI.BeginScrollView(new Rect(10f, 130f, this.mainWindowRect.width - 30f, this.mainWindowRect.height - 200f), this.mainScrollPosition, new Rect(10f, 0f, this.mainWindowRect.width - 30f, (float)(this.mainMenuItems.Length * 30)));
+		this.mainScrollPosition = GUI.BeginScrollView(new Rect(10f, 130f, this.mainWindowRect.width - 30f, this.mainWindowRect.height - 200f), this.mainScrollPosition, new Rect(10f, 0f, this.mainWindowRect.width - 30f, this.mainMenuItems.Length * 30));
 		int num = this.itemIndx;
-		this.itemIndx = GUI.SelectionGrid(new Rect(0f, 0f, this.mainWindowRect.width, (float)(this.mainMenuItems.Length * 30)), this.itemIndx, this.mainMenuItems, 1);
+		this.itemIndx = GUI.SelectionGrid(new Rect(0f, 0f, this.mainWindowRect.width, this.mainMenuItems.Length * 30), this.itemIndx, this.mainMenuItems, 1);
 		if (num != this.itemIndx)
 		{
 			this.onMainWindItemSelectedChanged();
@@ -248,8 +248,8 @@ public class BattleMapEditor : MonoBehaviour
 			GUILayout.ExpandWidth(false)
 		});
 		int num = this.buildingInfoItemIndx;
-		this.buildingInfoScrollPosition = GUI.BeginScrollView(new Rect(10f, 50f, this.buildingWindowRect.width - 30f, this.buildingWindowRect.height - 100f), this.buildingInfoScrollPosition, new Rect(10f, 0f, this.buildingWindowRect.width - 30f, (float)(this.buildinfInfoItems.Length * 30)));
-		this.buildingInfoItemIndx = GUI.SelectionGrid(new Rect(0f, 0f, this.buildingWindowRect.width, (float)(this.buildinfInfoItems.Length * 30)), this.buildingInfoItemIndx, this.buildinfInfoItems, 1);
+		this.buildingInfoScrollPosition = GUI.BeginScrollView(new Rect(10f, 50f, this.buildingWindowRect.width - 30f, this.buildingWindowRect.height - 100f), this.buildingInfoScrollPosition, new Rect(10f, 0f, this.buildingWindowRect.width - 30f, this.buildinfInfoItems.Length * 30));
+		this.buildingInfoItemIndx = GUI.SelectionGrid(new Rect(0f, 0f, this.buildingWindowRect.width, this.buildinfInfoItems.Length * 30), this.buildingInfoItemIndx, this.buildinfInfoItems, 1);
 		if (num != this.buildingInfoItemIndx)
 		{
 			this.onBuildingInfoItemSelectedChanged();
@@ -548,9 +548,9 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		if (this.leftMouseHold)
 		{
-			bool flag = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, (float)Screen.height - this.mouseScreenPos.y));
-			flag |= GUIDebugMenu.menuBarRectAll.Contains(new Vector2(this.mouseScreenPos.x, (float)Screen.height - this.mouseScreenPos.y));
-			flag |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, (float)Screen.height - this.mouseScreenPos.y));
+			bool flag = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+			flag |= GUIDebugMenu.menuBarRectAll.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+			flag |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
 			if (flag)
 			{
 				this.leftMouseHold = false;
@@ -734,8 +734,8 @@ public class BattleMapEditor : MonoBehaviour
 
 	private void tryToDeleteItem(Vector2 mouseWorldPos)
 	{
-		bool flag = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, (float)Screen.height - this.mouseScreenPos.y));
-		flag |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, (float)Screen.height - this.mouseScreenPos.y));
+		bool flag = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+		flag |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
 		if (flag)
 		{
 			this.leftMouseHold = false;
@@ -1055,14 +1055,14 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			Building building = (Building)mapGameEntity;
 			int num2 = building.buildingModel.Width;
-			num = (float)num2 * 0.275f;
+			num = num2 * 0.275f;
 			CSTransform.setPosition(transform, this.building.getBlockingCenter());
 		}
 		else if (TIDExtensions.isUnit(mapGameEntity.getCommonModel().getTID()))
 		{
 			Unit unit = (Unit)mapGameEntity;
 			int num3 = unit.unitModel.Width;
-			num = (float)num3 * 0.275f;
+			num = num3 * 0.275f;
 			CSTransform.setPosition(transform, mapGameEntity.getBlockingCenter());
 		}
 		CSTransform.setScale(transform, num, num);
@@ -1077,7 +1077,7 @@ public class BattleMapEditor : MonoBehaviour
 		Transform transform = selectionSprite.transform;
 		CSTransform.setPosition(transform, GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE) + new Vector2(0f, 0.1f));
 		float num = 0f;
-		num = (float)width * 0.275f + 0.02f;
+		num = width * 0.275f + 0.02f;
 		CSTransform.setScale(transform, num, num);
 		if (!selectionSprite.activeSelf)
 		{
@@ -1087,7 +1087,7 @@ public class BattleMapEditor : MonoBehaviour
 
 	private Building getBuildingOf(BattleMapGameEntity mapGameEntity)
 	{
-		return (Building)mapGameEntity.GetComponentInChildren<Building>();
+		return mapGameEntity.GetComponentInChildren<Building>();
 	}
 
 	private bool canAddUnitToBuilding()

@@ -19,8 +19,8 @@ public static class BountyUtils
 		if (battleStars != 3)
 		{
 			// Two stars on 300 gives round(600 / 3f) = 200.
-			result[0] = (int)Mathf.RoundToInt(result[0] * battleStars / 3f);
-			result[1] = (int)Mathf.RoundToInt(result[1] * battleStars / 3f);
+			result[0] = Mathf.RoundToInt(result[0] * battleStars / 3f);
+			result[1] = Mathf.RoundToInt(result[1] * battleStars / 3f);
 		}
 
 		return result;

@@ -36,7 +36,7 @@ public class BuildingTargetingSystem : TargetingSystem
                     float priority = 0;
                     //remove all you need for corpse, but add something for it
 
-                    float prioDist = (1 - (((float)dst) / thisAttackReach)) * 0.2f;
+                    float prioDist = (1 - (dst / thisAttackReach)) * 0.2f;
                     bool isDeadEntity = currentTargetsRecord[i].getCommonModel().getTID() == TID.TID_GENERIC_CORPSE;
                     float prioCorpse = (isDeadEntity ? 0 : 1) * 0.8f;
 

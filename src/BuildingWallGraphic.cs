@@ -104,7 +104,7 @@ public class BuildingWallGraphic : BuildingGraphic {
 			
 			TID wallTID = building.buildingModel.TID;
 			string baseExportName = building.buildingModel.ExportNameBase;
-			int lvl = ((Building)building).buildingModel.Level;
+			int lvl = building.buildingModel.Level;
 			
 			Sprite holder1 = null;
 			Sprite holder2 = null;

@@ -63,7 +63,7 @@ public class CapacityResource
     //------------------------------------------------------------------------
     public void add(int capAdded)
     {
-        capacity += (int)capAdded;
+        capacity += capAdded;
         if (capacity >= maxCapacity)
         {
             capacity = maxCapacity;

@@ -306,7 +306,7 @@ public partial class ChestCardSystem
         {
             LeaguesModel currentLeague = p.getLeagues().getCurrent();
             int gems = 0;
-            p.getResourceManager().modifyCurrentValue(EResource.GEMS, (int)gems);
+            p.getResourceManager().modifyCurrentValue(EResource.GEMS, gems);
             Client.sendCmd(CMD.AddResource, this, "0", "0", gems.ToString(), "0");
         }
 
@@ -507,7 +507,7 @@ public partial class ChestCardSystem
             itemQuality = chestProperties.itemsQualities[i];
             if(itemQuality != null)
             {
-                totalPosibleCards = (int)chestProperties.unitsCardsAndRemaining[((EQuality)i).ToString()].Count;
+                totalPosibleCards = chestProperties.unitsCardsAndRemaining[((EQuality)i).ToString()].Count;
                 difference = totalPosibleCards - itemQuality.numberTypeCards;
                 if (difference < 0)
                 {

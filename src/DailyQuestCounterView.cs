@@ -38,7 +38,7 @@ public class DailyQuestCounterView : MonoBehaviour
 
         GemsRewardText.text = questCounter.GemsReward.ToString();
         QuestBarFillerText.text = questCounter.CurrentQuestsClaimed + "/" + questCounter.MaxQuests;
-        QuestBarFillerImage.fillAmount = (float)questCounter.CurrentQuestsClaimed / (float)questCounter.MaxQuests;
+        QuestBarFillerImage.fillAmount = questCounter.CurrentQuestsClaimed / (float)questCounter.MaxQuests;
 
         ClaimButton.gameObject.SetActive(questCounter.IsFull);
         if (questCounter.IsFull)

@@ -352,7 +352,7 @@ public class DefenseBuilding : Building, ITMemoryStream, ITask
                     {
                         BattleMapGameEntity newBM = (BattleMapGameEntity)msg.extraInfo;
 						BattleMapGameEntity target = targSys.getTarget();
-                        int sender = (int)msg.sender;
+                        int sender = msg.sender;
                         if ( (target != null ) && ( target.getID() == sender ) )
                         {
                             targSys.setTarget(newBM);
@@ -383,7 +383,7 @@ public class DefenseBuilding : Building, ITMemoryStream, ITask
 					var args = new EffectArgs {
 						{ EffKey.origin_x, pos.x },
 						{ EffKey.origin_y, pos.y },
-						{ EffKey.radius, (float)triggerinfoAux.radiusMax },
+						{ EffKey.radius, triggerinfoAux.radiusMax },
 						{ EffKey.duration, 0.2f },
 					};
 					Locator.getEffectSys().playEffect( buildingModel.DestroyEffect, args );

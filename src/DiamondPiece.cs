@@ -25,12 +25,12 @@ using UnityEngine.UI;
 		}
 
 		public void SetSortingOrder(int sortingOrder){
-			Canvas canvas = FillerImage.transform.parent.GetComponent<Canvas>() as Canvas;
+			Canvas canvas = FillerImage.transform.parent.GetComponent<Canvas>() ;
 			canvas.sortingOrder = sortingOrder;
 		}
 
 		public void SortingLayer(string sortingLayer){
-			Canvas canvas = FillerImage.transform.parent.GetComponent<Canvas>() as Canvas;
+			Canvas canvas = FillerImage.transform.parent.GetComponent<Canvas>() ;
 			canvas.sortingLayerName = sortingLayer;
 		}
 

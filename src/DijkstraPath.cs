@@ -272,7 +272,7 @@ public class DijkstraPath : MonoBehaviour
     Transform craeteLine(Vector3 f, Vector3 t) {
 		float angle = Vector2Utils.angleDegree (t, f);
 		Vector3 half = f + (t - f) / 2.0f;
-		Transform newLine = (UnityEngine.Object.Instantiate (line) as GameObject).transform;
+		Transform newLine = UnityEngine.Object.Instantiate (line) .transform;
 		CSTransform.setPosition (newLine, half);
 
 		Vector2 dif = t - f;

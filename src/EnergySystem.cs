@@ -111,7 +111,7 @@ public class EnergySystem: Entity
             int remainingRecalculated = remaining - lastBuildingEnergyTime;
             int remainingRecalculatedInt = remainingRecalculated / lastBuildingEnergyTime;
 
-            float remainingRecalculatedF = (float)(remainingRecalculated) / (float)(lastBuildingEnergyTime);
+            float remainingRecalculatedF = remainingRecalculated / (float)(lastBuildingEnergyTime);
 
             float remainingRecalculatedDiff = remainingRecalculatedF - remainingRecalculatedInt;
 

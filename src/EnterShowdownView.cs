@@ -31,7 +31,7 @@ public class EnterShowdownView : MonoBehaviour
 				BracketText.text = TextModel.findByNameAndReplaceLbs (model.BracketName, new KeyValuePair<string, string>[0]);
 				StartsText.text = _showdown.EnterStarsShowdown + "/" + _showdown.MaxEnterStarsShowdown;
 				// The casts keep the division fractional, so 3 of 5 stars gives a fill of 0.6.
-				FillBar.fillAmount = (float)_showdown.EnterStarsShowdown / (float)_showdown.MaxEnterStarsShowdown;
+				FillBar.fillAmount = _showdown.EnterStarsShowdown / (float)_showdown.MaxEnterStarsShowdown;
 				StartButton.gameObject.SetActive (_showdown.CanEnterShowdown);
 				// Clearing first means that opening the panel again never stacks duplicate join
 				// handlers on the button.

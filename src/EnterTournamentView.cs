@@ -50,7 +50,7 @@ public class EnterTournamentView : MonoBehaviour
 		int stars = _tournament.EnterStarsTournament;
 		int maxStars = _tournament.MaxEnterStarsTournament;
 		StarsText.text = stars + "/" + maxStars;
-		FillBar.fillAmount = maxStars > 0 ? (float)stars / (float)maxStars : 0f;
+		FillBar.fillAmount = maxStars > 0 ? stars / (float)maxStars : 0f;
 
 		StartButton.gameObject.SetActive(_tournament.CanEnterTournament);
 		StartButton.onClick.RemoveAllListeners();

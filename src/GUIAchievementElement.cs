@@ -52,7 +52,7 @@ public class GUIAchievementElement : MonoBehaviour
 		int value = Mathf.Min(data.getValue(), target);
 		_nameText.text = TextModel.findByNameAndReplaceLbs(data.model.Name, "<count>", target.ToString());
 		_progressText.text = value + "/" + target;
-		_progressBar.fillAmount = target > 0 ? (float)value / (float)target : 1f;
+		_progressBar.fillAmount = target > 0 ? value / (float)target : 1f;
 
 		bool daily = data.model.Type == "Daily";
 		_gemsReward.SetActive(!daily);

@@ -383,7 +383,7 @@ public class GUIAttackStationItem : MonoBehaviour {
 
         // Example: 30 of 50 cards gives a fill of 0.6 and the not-full colour; 50 of 50 gives 1
         // and the full colour.
-        _cardsBar.fillAmount = ((float)currCards / (float)maxCards);
+        _cardsBar.fillAmount = (currCards / (float)maxCards);
 
         if (_cardsBar.fillAmount >= 1.0f)
         {

@@ -57,7 +57,7 @@ public class GUIBuildingButtonsManager : MonoBehaviour {
 		gameObject.SetActive(true);
 		_GUIManager.setGUIBuildingButtons(this);
 		_currentButtons = new List<TYPE_BUTTON>();
-		_backGroundButton = (Image)transform.Find("BackGroundButton").GetComponent<Image>();
+		_backGroundButton = transform.Find("BackGroundButton").GetComponent<Image>();
 		_backGroundButton.gameObject.SetActive(false);
 		_allButtons = true;
 		loadButtons();
@@ -107,17 +107,17 @@ public class GUIBuildingButtonsManager : MonoBehaviour {
 		
 		_backGroundButton.GetComponent<Image>().color=col;
 		_backGroundButton.gameObject.SetActive(true);
-		Singleton<CCActionManager>.Instance.AddAction(new CCFadeIn(0.2f), (Graphic)_backGroundButton.GetComponent<Image> (), false);
+		Singleton<CCActionManager>.Instance.AddAction(new CCFadeIn(0.2f), _backGroundButton.GetComponent<Image> (), false);
 
 		Vector3 position = currentPosition;
 		Vector3 b = Vector3.up;
 		Point size = _currentEntity.getCommonModel().getTotalSize();
-		Vector3 positionBack = position - b * ((float)size.x) *0.5f *0.16375f;
+		Vector3 positionBack = position - b * size.x *0.5f *0.16375f;
 		_backGroundButton.transform.position = positionBack;
 		currentPosition = positionBack;
 		Vector2 sizeWOrld = (_originalButtonSize*_modSize);
 		if(_currentButtons.Count != 1){
-			currentPosition -= (Vector3.right * ((sizeWOrld.x*0.5f +_distanceBetweenButtons*0.5f*1f / (float)(_currentButtons.Count-1)))*(_currentButtons.Count-1));
+			currentPosition -= (Vector3.right * ((sizeWOrld.x*0.5f +_distanceBetweenButtons*0.5f*1f / (_currentButtons.Count-1)))*(_currentButtons.Count-1));
 		}
 
 		_backGroundButton.transform.position -= Vector3.up*_offsetYBase*0.5f;
@@ -129,7 +129,7 @@ public class GUIBuildingButtonsManager : MonoBehaviour {
 		}
 
 		float startY = 0;
-		startY =(float)currentPosition.y-sizeWOrld.y*0.5f ;
+		startY =currentPosition.y-sizeWOrld.y*0.5f ;
 		currentPosition.Set(currentPosition.x, startY , currentPosition.z);
 		currentPosition += Vector3.up*_offsetYButtonCurve*(Mathf.Abs(originalX - currentPosition.x)+_offsetYButtonReal*0.5f);
 

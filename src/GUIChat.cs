@@ -845,7 +845,7 @@ public class GUIChat : MonoBehaviour
         jsonData["player"]["playerName"] = replay.getAttackerName();
         jsonData["player"]["playerLevel"].AsInt = replay.getAttackerLevel();
         jsonData["player"]["playerHonor"].AsInt = replay.getAttackerHonor();
-        jsonData["player"]["playerCrown"].AsInt = (int) replay.getAttackerCrowns();
+        jsonData["player"]["playerCrown"].AsInt = replay.getAttackerCrowns();
         jsonData["player"]["league"].AsInt = (int) replay.getAttackerLeague();
         jsonData["player"]["leaguelevel"].AsInt = replay.getAttackerLeagueLevel();
         jsonData["player"]["chatMapType"] = replay.getAttackerNodeTID().ToStringAsInt();
@@ -864,7 +864,7 @@ public class GUIChat : MonoBehaviour
         jsonData["enemy"]["playerName"] = replay.getDefenderName();
         jsonData["enemy"]["playerLevel"].AsInt = replay.getDefenderLevel();
         jsonData["enemy"]["playerHonor"].AsInt = replay.getDefenderHonor();
-        jsonData["enemy"]["playerCrown"].AsInt = (int) replay.getDefenderCrowns();
+        jsonData["enemy"]["playerCrown"].AsInt = replay.getDefenderCrowns();
         jsonData["enemy"]["league"].AsInt = (int) replay.getDefenderLeague();
         jsonData["enemy"]["leaguelevel"].AsInt = replay.getDefenderLeagueLevel();
         jsonData["enemy"]["chatMapType"] = replay.getDefenderNodeTID().ToStringAsInt();

@@ -239,7 +239,7 @@ public class GUIChestOpening : MonoBehaviour {
     	
     	
     	_barAmountText.text = cardsBeforeOpen + "/" + cardsToLevelUp;
-		_barAmountImage.fillAmount = (float)cardsBeforeOpen / (float)cardsToLevelUp;
+		_barAmountImage.fillAmount = cardsBeforeOpen / (float)cardsToLevelUp;
 		
 		if(_barAmountImage.fillAmount >= 1f) {
     		_barAmountImage.color = ColorExtensions.green;
@@ -272,7 +272,7 @@ public class GUIChestOpening : MonoBehaviour {
     	}
     	
     	_barAmountText.text = (cardsBeforeOpen + cardsGet - dustGet) + "/" + cardsToLevelUp;
-		_barAmountImage.fillAmount = (float)(cardsBeforeOpen + cardsGet - dustGet) / (float)cardsToLevelUp;
+		_barAmountImage.fillAmount = (cardsBeforeOpen + cardsGet - dustGet) / (float)cardsToLevelUp;
 		
 		if(_barAmountImage.fillAmount >= 1f) {
     		_barAmountImage.color = ColorExtensions.green;

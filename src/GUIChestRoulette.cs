@@ -100,10 +100,10 @@ public class GUIChestRoulette : MonoBehaviour
                 counters[models[i].DailyChest]++;
             }
         }
-        _smallChestText.text = ((float)(counters[EChestSizeType.Small.ToString()] * 100) / (float)TOTAL).ToString("00.0") + "%";
-        _medChestText.text = ((float)(counters[EChestSizeType.Med.ToString()] * 100) / (float)TOTAL).ToString("00.0") + "%";
-        _largeChestText.text = ((float)(counters[EChestSizeType.Large.ToString()] * 100) / (float)TOTAL).ToString("00.0") + "%";
-        _fantasyChestText.text = ((float)(counters[EChestSizeType.Fantasy.ToString()] * 100) / (float)TOTAL).ToString("00.0") + "%";
+        _smallChestText.text = (counters[EChestSizeType.Small.ToString()] * 100 / (float)TOTAL).ToString("00.0") + "%";
+        _medChestText.text = (counters[EChestSizeType.Med.ToString()] * 100 / (float)TOTAL).ToString("00.0") + "%";
+        _largeChestText.text = (counters[EChestSizeType.Large.ToString()] * 100 / (float)TOTAL).ToString("00.0") + "%";
+        _fantasyChestText.text = (counters[EChestSizeType.Fantasy.ToString()] * 100 / (float)TOTAL).ToString("00.0") + "%";
     }
 
     private void getSequence(ChestProperties openendChest)
@@ -145,7 +145,7 @@ public class GUIChestRoulette : MonoBehaviour
         
         for (int i = 0; i < _numElements; i++)
         {
-            newitem = GameObject.Instantiate(_dialog.getPrefab()) as GUIChestItem;
+            newitem = GameObject.Instantiate(_dialog.getPrefab()) ;
             newitem.transform.SetParent(_list.transform);
             newitem.transform.localScale = vectorOne;
             

@@ -64,7 +64,7 @@ public class GUIChestShopCardOffer : MonoBehaviour
             }
         }
         _currentCardsAmount.text = currentCards + "/" + requireCards;
-        _currentCardsBar.fillAmount = ((float)currentCards / (float)requireCards);
+        _currentCardsBar.fillAmount = (currentCards / (float)requireCards);
         if (_currentCardsBar.fillAmount >= 1)
         {
             _currentCardsBar.color = ColorExtensions.green;

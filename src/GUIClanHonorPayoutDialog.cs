@@ -86,7 +86,7 @@ public class GUIClanHonorPayoutDialog : GUIDialogContent
         HonorPayoutModel newRank = HonorPayoutModel.getHonorPayout(_lastLeaderBoardPos);
         if (Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().hasClan())
         {
-            if ((object)newRank != (object)_lastRank)
+            if (newRank != _lastRank)
             {
                 if (_lastRank != null)
                     _honorPayouts[_lastRank].updateData();

@@ -43,7 +43,7 @@ public class GUIDefenseArmyElemnt : MonoBehaviour {
         bool choosen = !isLevelOk && _defenseArmy.getUnitModel().TID == _unitInfo.TID;
         setChoosen(choosen);
         blockLevel(isLevelOk);
-        int maxCells = (int)_defenseArmy.buildingModel.HousingSpace / _unitInfo.HousingSpace;
+        int maxCells = _defenseArmy.buildingModel.HousingSpace / _unitInfo.HousingSpace;
         _poblation.text = maxCells.ToString();
         int lvl = _unitInfo.Level;
 		var playeLevelKeyPair = new KeyValuePair<string, string> ("<level>", lvl.ToString ());

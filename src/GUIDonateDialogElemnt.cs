@@ -17,13 +17,13 @@ public class GUIDonateDialogElemnt : MonoBehaviour {
         _graphic = transform.Find ("Graphic").GetComponent<Image> ();
         _level = transform.Find ("LevelText").GetComponent<TextMeshProUGUI> ();
         _numberUnits = transform.Find ("Number").GetComponent<TextMeshProUGUI> ();
-        UnitModel t = (UnitModel)UnitModel.getByTID (unitCounter.tid, unitCounter.level);
+        UnitModel t = UnitModel.getByTID (unitCounter.tid, unitCounter.level);
 		this._donateDialog = donateDialog;
 		Sprite tempSprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite (t.IconExportName);
         var playeLevelKeyPair = new KeyValuePair<string, string> ("<level>", t.Level.ToString());
 		this._level.text = TextModel.findByNameAndReplaceLbs (TID.TID_UNIT_LEVEL_GUI,playeLevelKeyPair);
 		this._level.text = TextModel.findByNameAndReplaceLbs (TID.TID_UNIT_LEVEL_GUI,playeLevelKeyPair);
-        this.updateNumberUnits((int)unitCounter.maxNumber);
+        this.updateNumberUnits(unitCounter.maxNumber);
 		_graphic.sprite = tempSprite;
 		gameObject.name = "Unit " + t.Name;
 		this._info = t;

@@ -225,7 +225,7 @@ public class GUIDonateTroopDialog : GUIDialogContent
 	private void updateSpace()
 	{
 		_spaceText.text = _selectedHousingSpace + "/" + _maxHousingSpace;
-		_spaceBar.fillAmount = _maxHousingSpace > 0 ? (float)_selectedHousingSpace / (float)_maxHousingSpace : 0f;
+		_spaceBar.fillAmount = _maxHousingSpace > 0 ? _selectedHousingSpace / (float)_maxHousingSpace : 0f;
 		_donateButton.interactable = _selectedHousingSpace > 0;
 	}
 

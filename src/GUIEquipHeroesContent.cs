@@ -27,7 +27,7 @@ public class GUIEquipHeroesContent : GUIEquipTroopsContent
         {
             // An empty position is skipped without consuming a slot object, so i counts only
             // filled positions and indexes the next child to reuse.
-            if ((int)equippedTroops[u] == 0)
+            if (equippedTroops[u] == 0)
             {
                 continue;
             }
@@ -76,7 +76,7 @@ public class GUIEquipHeroesContent : GUIEquipTroopsContent
             int i = 0;
             for (int u = 0; u < equippedTroops.Count; u++)
             {
-                if ((int)equippedTroops[u] == 0)
+                if (equippedTroops[u] == 0)
                 {
                     continue;
                 }

@@ -27,7 +27,7 @@ public class GUIEquipSpellsContent : GUIEquipContent
 
         for (int u = 0; u < equippedSpells.Count; u++)
         {
-            if ((int)equippedSpells[u] == 0)
+            if (equippedSpells[u] == 0)
             {
                 continue;
             }
@@ -147,7 +147,7 @@ public class GUIEquipSpellsContent : GUIEquipContent
             {
                 // Zero entries are empty positions and are not counted, matching
                 // LoadEquippedItems.
-                if ((int)equippedSpells[u] == 0)
+                if (equippedSpells[u] == 0)
                 {
                     continue;
                 }

@@ -17,7 +17,7 @@ public class GUIFieldBarForDialogs : MonoBehaviour {
 
     public void setCurrentValueBar(int currentValue, int maxValue) {
         this._currentValue = currentValue;
-        float pc = (float)currentValue / (float)maxValue;
+        float pc = currentValue / (float)maxValue;
         CSTransform.setScale(_bar, pc, 1);
     }
 
@@ -26,7 +26,7 @@ public class GUIFieldBarForDialogs : MonoBehaviour {
     }
 
     public void setUpgradeValueBar(int upgradeValue, int maxValue) {
-        float pc = (float)upgradeValue / (float)maxValue;
+        float pc = upgradeValue / (float)maxValue;
         CSTransform.setScale(_upgradeBar, pc, 1);
     }
 

@@ -88,7 +88,7 @@ public class GUIHeroAltarDialog : GUIDialogContent
 			}
 			while (numUnits > count)
 			{
-                GUIBarrackArmyCampElement gUIBarrackArmyCampElement = Object.Instantiate(_prefab, transform) as GUIBarrackArmyCampElement;
+                GUIBarrackArmyCampElement gUIBarrackArmyCampElement = Object.Instantiate(_prefab, transform) ;
 				gUIBarrackArmyCampElement.transform.localScale = Vector3.one;
 				topListSlots.Add(gUIBarrackArmyCampElement);
 				count++;

@@ -1313,7 +1313,7 @@ public class GUIManager : SingletonMono<GUIManager>
 	private Transform createChild(Transform parent, string name)
 	{
 		GameObject prefab = Resources.Load<GameObject>(BLANK_PREFAB_PATH + name);
-		GameObject child = prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab, parent) : new GameObject();
+		GameObject child = prefab != null ? UnityEngine.Object.Instantiate(prefab, parent) : new GameObject();
 		if(prefab == null)
 		{
 			child.transform.SetParent(parent, false);

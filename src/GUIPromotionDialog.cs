@@ -120,7 +120,7 @@ public class GUIPromotionDialog : GUIElement
     {
         ChestProbabilityModel basicProb = ChestProbabilityModel.getAllExcelRows()[0];
         ChestProbabilityModel actualProb = ChestProbabilityModel.getChestProbability(EChestSizeType.Small.ToString(), leagueModel.Name);
-        _complexCardPercentageText.text = "+" + ((((float)actualProb.Cards * 100) / (float)basicProb.Cards) - 100).ToString("#00.")+"%";
+        _complexCardPercentageText.text = "+" + ((((float)actualProb.Cards * 100) / basicProb.Cards) - 100).ToString("#00.")+"%";
     }
 
     private void updateBattleBonus(LeaguesModel leagueModel)

@@ -154,7 +154,7 @@ public class GUIRankTabTopPlayers : MonoBehaviour
             }
             else
             {
-                GameObject rankInfoGO = (GameObject)Instantiate(RegisterPrefabRef, content);
+                GameObject rankInfoGO = Instantiate(RegisterPrefabRef, content);
                 rankInfoGO.transform.localScale = new Vector3(1, 1, 1);
                 r = rankInfoGO.GetComponent<GUIRankPlayerInfo>();
             }

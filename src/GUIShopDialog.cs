@@ -79,7 +79,7 @@ public class GUIShopDialog : GUIDialogContent
 
 		if (_scrollToBuilder && builderElement != null)
 		{
-			float position = datas.Count > 1 ? (float)_elements.IndexOf(builderElement) / (float)(datas.Count - 1) : 0f;
+			float position = datas.Count > 1 ? _elements.IndexOf(builderElement) / (float)(datas.Count - 1) : 0f;
 			_scroll.horizontalNormalizedPosition = position;
 		}
 		else

@@ -96,7 +96,7 @@ public class GUIShowdownBattleLogLeaderboardView : MonoBehaviour
             else
             {
                 // build 1 new ImageWidget
-                GameObject instance = (GameObject)Instantiate(BattleLogRegisterViewPrefab, content);
+                GameObject instance = Instantiate(BattleLogRegisterViewPrefab, content);
                 instance.transform.localScale = new Vector3(1f, 1f, 1f);
                 registerView = instance.GetComponent<GUIShowdownBattleLogRegisterView>();
             }

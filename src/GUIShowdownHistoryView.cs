@@ -53,7 +53,7 @@ public class GUIShowdownHistoryView : MonoBehaviour
             else
             {
                 // build 1 new ImageWidget
-                GameObject instance = (GameObject)Instantiate(ShowdownRegisterLogRegisterViewPrefab, content);
+                GameObject instance = Instantiate(ShowdownRegisterLogRegisterViewPrefab, content);
                 instance.transform.localScale = new Vector3(1f, 1f, 1f);
                 registerView = instance.GetComponent<GUIShowdownLogRegisterView>();
             }

@@ -234,7 +234,7 @@ public class GUIShowdownLeaderboardView : MonoBehaviour
             else
             {
                 // build 1 new ImageWidget
-                GameObject instance = (GameObject)Instantiate(ShowdownRegisterViewPrefab, content);
+                GameObject instance = Instantiate(ShowdownRegisterViewPrefab, content);
                 instance.transform.localScale = new Vector3(1f, 1f, 1f);
                 registerView = instance.GetComponent<GUIShowdownPlayerRegisterView>();
             }

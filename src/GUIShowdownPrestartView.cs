@@ -54,7 +54,7 @@ public class GUIShowdownPrestartView : MonoBehaviour
 	private void Update()
 	{
 		int joined = _showdown.Current.Data.Joined;
-		int expireTime = (int)(-SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(joined));
+		int expireTime = -SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(joined);
 		JoinedTimeText.text = TimeUtils.getTimeString(expireTime);
 	}
 

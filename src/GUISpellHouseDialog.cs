@@ -134,7 +134,7 @@ public class GUISpellHouseDialog : GUIDialogContent
 
             while (q > i)
             {
-                GUISpellHouseElement p = Instantiate(_prefab, listParent) as GUISpellHouseElement;
+                GUISpellHouseElement p = Instantiate(_prefab, listParent) ;
                 p.transform.localScale = Vector3.one;
                 topListSlots.Add(p);
                 i++;

@@ -293,7 +293,7 @@ public class GUISpellTab : MonoBehaviour
     {
         _bottleManaAmount.text = currentMana + "/" + maxMana;
         // Example: 3 of 10 mana reads "3/10" with a fill of 0.3.
-        _bottleManaFill.fillAmount = (float)currentMana / (float)maxMana;
+        _bottleManaFill.fillAmount = currentMana / (float)maxMana;
     }
 
     public GUIAttackStationDialog getGUIAttackStationDialog()

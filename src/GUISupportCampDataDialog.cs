@@ -35,9 +35,9 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
         base.init();
         this._defaultAmountColor = Color.white;
         this._colorRemoving = Color.red;
-        this._list = transform.Find("Bot/ArmyCamp/Scroll/List").GetComponent<UIList>() as UIList;
-        this._removeObject = transform.Find("Bot/ArmyCamp/RemoveUnit").gameObject as GameObject;
-        this._removeTroopText = transform.Find("Bot/ArmyCamp/RemoveUnit/RemoveText").GetComponent<TextMeshProUGUI>() as TextMeshProUGUI;
+        this._list = transform.Find("Bot/ArmyCamp/Scroll/List").GetComponent<UIList>() ;
+        this._removeObject = transform.Find("Bot/ArmyCamp/RemoveUnit").gameObject ;
+        this._removeTroopText = transform.Find("Bot/ArmyCamp/RemoveUnit/RemoveText").GetComponent<TextMeshProUGUI>() ;
         this._removeObject.SetActive(false);
         this._unitInfos = new Dictionary<string, GUIItemAtInfo>();
         this._numUnitToRemoved = new Dictionary<UnitModel, ObscuredInt>();

@@ -93,7 +93,7 @@ public class GUITrainTab : MonoBehaviour {
             {
                 continue;
             }
-            item = Instantiate (_trainUnitPrefab) as GUIAttackStationItem;
+            item = Instantiate (_trainUnitPrefab) ;
 			item.transform.SetParent (list.transform);
             item.transform.localScale = normalScale;
 			item.init(models [i], clickInInfo, clickInUnit);

@@ -55,7 +55,7 @@ public abstract class GUIUnitsDialog : GUIDialogContent
 			{
 				if (i >= _armyCampElements.Count)
 				{
-                    GUIBarrackArmyCampElement gUIBarrackArmyCampElement = Object.Instantiate(_prefab, parent) as GUIBarrackArmyCampElement;
+                    GUIBarrackArmyCampElement gUIBarrackArmyCampElement = Object.Instantiate(_prefab, parent) ;
 					gUIBarrackArmyCampElement.transform.localScale = Vector3.one;
 					_armyCampElements.Add(gUIBarrackArmyCampElement);
 				}

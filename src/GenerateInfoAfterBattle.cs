@@ -304,7 +304,7 @@ public class GenerateInfoAfterBattle
 				   		   units [i].state != BattleMapGameEntity.Status.dead && 
 						   units [i].state != BattleMapGameEntity.Status.disabled)
 						{
-							huLeftAlive += (int) ((Unit)units [i]).unitModel.HousingSpace;					
+							huLeftAlive += units [i].unitModel.HousingSpace;					
 						}
 				}
 				

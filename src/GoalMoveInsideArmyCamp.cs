@@ -15,7 +15,7 @@ public class GoalMoveInsideArmyCamp : GoalComposite
 	public GoalMoveInsideArmyCamp(Unit pUnit) : 
 		base(pUnit, GoalType.goal_move_inside_army_camp)
 	{
-		armycamp = (Building)pUnit.getBuildingAssociated();
+		armycamp = pUnit.getBuildingAssociated();
 
 		var buildingToPlace = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().getBuildingSelect();
 		bool isPlacing = SingletonMono<TouchController>.Instance.getTouchOnBattleMapEntity().isPlacing();

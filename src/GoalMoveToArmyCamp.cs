@@ -92,7 +92,7 @@ public class GoalMoveToArmyCamp : GoalComposite
 
 		if (!handled)
 		{
-			MessageType type = (MessageType)msg.msg;
+			MessageType type = msg.msg;
 			switch (type)
 			{
 				case MessageType.Msg_EntityMoved:

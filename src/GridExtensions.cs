@@ -126,7 +126,7 @@ public class GridExtensions
     {
         worldPos.x -= gridSpace.lowerLeftX;
         worldPos.y -= gridSpace.lowerLeftY;
-        float iHalf = (float)gridSpace.numCols * 0.5f;
+        float iHalf = gridSpace.numCols * 0.5f;
         float cx = worldPos.x / gridSpace.tileSizeX;
         float cy = worldPos.y / gridSpace.tileSizeY;
         return new Point((int)(cx - cy + iHalf), (int)(cx + cy - iHalf));

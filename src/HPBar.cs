@@ -25,7 +25,7 @@ public class HPBar : MonoBehaviour
 
     protected void setValue(int cur, int max)
     {
-        valueF = (float)cur / (float)max;
+        valueF = cur / (float)max;
         hitPointsTrans.localScale = new Vector3(valueF, hitPointsTrans.localScale.y, 1f);
     }
 

@@ -142,7 +142,7 @@ public class ModalPanel : SingletonMono<ModalPanel>
 			GameObject prefab = Resources.Load<GameObject>(PREFAB_PATH);
 			if(prefab != null)
 			{
-				GameObject content = (GameObject)Object.Instantiate(prefab, transform);
+				GameObject content = Object.Instantiate(prefab, transform);
 				content.name = "Content";
 				root = content.transform;
 			}

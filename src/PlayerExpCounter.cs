@@ -97,7 +97,7 @@ public class PlayerExpCounter : MonoBehaviour
 		}
 		if (_bar != null)
 		{
-			_bar.fillAmount = xpNeeded > 0 ? Mathf.Clamp01((float)xpInLevel / (float)xpNeeded) : 1f;
+			_bar.fillAmount = xpNeeded > 0 ? Mathf.Clamp01(xpInLevel / (float)xpNeeded) : 1f;
 		}
 	}
 

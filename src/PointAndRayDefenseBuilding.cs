@@ -11,7 +11,7 @@ public class PointAndRayDefenseBuilding : DefenseBuilding {
             float frecuencyOfAttack = buildingModel.AttackSpeed;
             int damagePerShoot = buildingModel.Damage;
 
-            Weapon rifle = new WeaponRayExtended(this, int.MaxValue, int.MaxValue, buildingModel.Damage, ((float)1 / frecuencyOfAttack));
+            Weapon rifle = new WeaponRayExtended(this, int.MaxValue, int.MaxValue, buildingModel.Damage, (1 / frecuencyOfAttack));
             weaponSys = new WeaponSystem(this, 0, 1, 0, rifle);
         }
     }

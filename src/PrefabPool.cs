@@ -25,7 +25,7 @@ public class PrefabPool
 	{
 		while(numStartObjects-- > 0)
 		{
-			GameObject go = GameObject.Instantiate(prefabRef) as GameObject;
+			GameObject go = GameObject.Instantiate(prefabRef) ;
 			go.transform.SetParent(poolContainer);
 			go.SetActive(false);
 			freeObjects.Push(go);
@@ -37,7 +37,7 @@ public class PrefabPool
 		GameObject ob = null;
 		if(freeObjects.Count == 0)
 		{
-		    ob = GameObject.Instantiate(prefabRef) as GameObject;			
+		    ob = GameObject.Instantiate(prefabRef) ;			
 			if(poolContainer != null)
 			{
 				ob.transform.SetParent(poolContainer);			

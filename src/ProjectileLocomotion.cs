@@ -43,7 +43,7 @@ public class LinealLocomotion : ProjectileLocomotion
 			float num = proj.projModel.Speed * proj.projModel.LifeTime;
 			desplacement = b.normalized * num;
 		}
-		duration = Utils.fastMagnitude(desplacement.sqrMagnitude) / (float)proj.projModel.Speed;
+		duration = Utils.fastMagnitude(desplacement.sqrMagnitude) / proj.projModel.Speed;
 	}
 
 	public override void update(float dt)

@@ -148,7 +148,7 @@ public class QuestRegisterView : MonoBehaviour
 
             QuestDescriptionText.text = description;
             QuestAmountText.text = questRegisterData.DataCurrentCount + "/" + questRegisterData.DataMaxCount;
-            ImageFiller.fillAmount = (float)questRegisterData.DataCurrentCount / (float)questRegisterData.DataMaxCount;
+            ImageFiller.fillAmount = questRegisterData.DataCurrentCount / (float)questRegisterData.DataMaxCount;
 
             CrownsAmountText.text = questRegisterData.CrownsAmount.ToString();
 

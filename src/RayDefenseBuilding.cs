@@ -11,7 +11,7 @@ public class RayDefenseBuilding : DefenseBuilding {
             float frecuencyOfAttack = buildingModel.AttackSpeed;
             int damagePerShoot = buildingModel.Damage;
 
-            Weapon rifle = new WeaponRay(this, int.MaxValue, int.MaxValue, 0, ((float)1 / frecuencyOfAttack));
+            Weapon rifle = new WeaponRay(this, int.MaxValue, int.MaxValue, 0, (1 / frecuencyOfAttack));
             weaponSys = new WeaponSystem(this, 0, 1, 0, rifle);
         }
     }

@@ -129,7 +129,7 @@ public class ResearchesMiscModel : BaseModel<ResearchesMiscModel>, ICommonModel
 
     public int getTotalUpgradeInSec(int level)
     {
-        return ((ResearchesMiscModel)getByTID(getTID(), level - 1)).getTotalUpgradeInSec();
+        return getByTID(getTID(), level - 1).getTotalUpgradeInSec();
     }
 
     public int getTotalRemoveInSec() { throw new System.NotImplementedException(); }

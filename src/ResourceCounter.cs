@@ -113,7 +113,7 @@ public class ResourceCounter : MonoBehaviour
 
 		if (_bar != null)
 		{
-			_bar.fillAmount = maxValue > 0 ? Mathf.Clamp01((float)currentValue / (float)maxValue) : 0f;
+			_bar.fillAmount = maxValue > 0 ? Mathf.Clamp01(currentValue / (float)maxValue) : 0f;
 		}
 	}
 

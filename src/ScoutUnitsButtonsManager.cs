@@ -74,7 +74,7 @@ public class ScoutUnitsButtonsManager : MonoBehaviour {
 
      
 
-        buttonItem = Instantiate (_spawnButtonBigPrefab) as GameObject;
+        buttonItem = Instantiate (_spawnButtonBigPrefab) ;
         btnItem = buttonItem.gameObject;
         // The same SpawnUnitButton is kept under both its concrete type, for setSpriteUnselect,
         // and its base type, for the shared setup calls.
@@ -114,7 +114,7 @@ public class ScoutUnitsButtonsManager : MonoBehaviour {
         int level = 0;
         string count = string.Empty;
 
-        buttonItem = Instantiate (_spawnButtonBigPrefab) as GameObject;
+        buttonItem = Instantiate (_spawnButtonBigPrefab) ;
         btnItem = buttonItem.gameObject;
 
         button = buttonItem.AddComponent<SpawnSpellButton> ();

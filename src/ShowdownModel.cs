@@ -29,8 +29,8 @@ public class ShowdownModel : BaseModel<ShowdownModel>
             return state;
         }
 
-        int promotion = Mathf.CeilToInt((float)current.ShowdownPromotionPlayers / (float)current.MaxShowdownPlayers * playerCount);
-        int demotion = Mathf.FloorToInt((float)current.ShowdownDemotionPlayers / (float)current.MaxShowdownPlayers * playerCount);
+        int promotion = Mathf.CeilToInt(current.ShowdownPromotionPlayers / (float)current.MaxShowdownPlayers * playerCount);
+        int demotion = Mathf.FloorToInt(current.ShowdownDemotionPlayers / (float)current.MaxShowdownPlayers * playerCount);
 
         if (pos < promotion)
         {

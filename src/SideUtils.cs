@@ -77,7 +77,7 @@ public class SideUtils
     public static bool isAllSides(Side sides)
     {
         // Requires all bits of the four all_* masks together.
-        short sideAll = (short)((short)Side.all_right_side | (short)Side.all_left_side | (short)Side.all_top_side | (short)Side.all_bottom_side);
+        short sideAll = (short)Side.all_right_side | (short)Side.all_left_side | (short)Side.all_top_side | (short)Side.all_bottom_side;
         return (short)((short)sides & sideAll) == sideAll;
     }
 }

@@ -381,7 +381,7 @@ public class SpellModel : BaseModel<SpellModel>, IAffectProps, ICommonModel, IUn
         ICommonModel myModel = getLastLevel();
         if (level < myModel.getLevel())
         {
-            myModel = (ICommonModel)SpellModel.getByTID(TID, level);
+            myModel = SpellModel.getByTID(TID, level);
         }
         return myModel;
     }

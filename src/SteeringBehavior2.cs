@@ -79,13 +79,13 @@ public class SteeringBehavior2 : ITMemoryStream
 	}
 
 	public void scheduleUpdate (){
-		((SteeringBehaviorBBU)Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU ()).register (this);
+		Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU ().register (this);
 	}
 
 	public void finalize () {
 		
 		moveToOff ();		
-		((SteeringBehaviorBBU)Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU()).unRegister (this);
+		Singleton<BattleBatchUpdate>.Instance.getSteeringBehBBU().unRegister (this);
 	}
 
 

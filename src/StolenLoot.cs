@@ -30,7 +30,7 @@ public class StolenLoot
             this.effectiveStolen = effectiveStolen;
         }
 
-        _lootyPerHitPoint = (float) storage.get() / (float) totalHitPoints;
+        _lootyPerHitPoint = storage.get() / (float) totalHitPoints;
     }
 
     public int takeResourceStolen(int val, int hitPoints)

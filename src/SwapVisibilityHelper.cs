@@ -75,7 +75,7 @@ public class SwapVisibilityHelper
 		}
 		else
 		{
-			nonVisibleMem.Add( behavior.GetInstanceID(), (byte)0 );
+			nonVisibleMem.Add( behavior.GetInstanceID(), 0 );
 		}
 	}
 	
@@ -102,7 +102,7 @@ public class SwapVisibilityHelper
 		}
 		else
 		{
-			nonVisibleMem.Add( renderer.GetInstanceID(), (byte)0 );
+			nonVisibleMem.Add( renderer.GetInstanceID(), 0 );
 		}
 	}
 	

@@ -351,13 +351,13 @@ public class TouchCameraController : TouchDelegate
 					_inertiaVal += _inertiaValues[i];
 					_inertiaValues[i] = _vector3Zero;
 				}
-				_inertiaVal /= (float)_inertiaMax;
+				_inertiaVal /= _inertiaMax;
 				resetVars();
 			}
 			else
 			{
 				Vector3 vector = (Vector3)touch[0].position;
-				Vector3 vector2 = (oldTouchPositions[0].Value - vector) * _orthographicSize / (float)_camera.pixelHeight * 2f;
+				Vector3 vector2 = (oldTouchPositions[0].Value - vector) * _orthographicSize / _camera.pixelHeight * 2f;
 				vector2 = base.transform.TransformDirection(vector2.x, vector2.y, 0f);
 				bool flag = false;
 				if (!_moving)
@@ -964,7 +964,7 @@ public class TouchCameraController : TouchDelegate
 
 	public static Bounds createBounds(Vector2 center, float ortographicZoom)
 	{
-		float num = (float)Screen.width / (float)Screen.height;
+		float num = Screen.width / (float)Screen.height;
 		float num2 = ortographicZoom * 2f;
 		Bounds result = new Bounds(center, new Vector3(num2 * num, num2, 0f));
 		return result;

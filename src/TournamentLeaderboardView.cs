@@ -211,7 +211,7 @@ public class TournamentLeaderboardView : MonoBehaviour
 			ScrollRect.verticalNormalizedPosition = 1f;
 			return;
 		}
-		ScrollRect.verticalNormalizedPosition = 1f - (float)_mainPlayerAt / (float)(count - 1);
+		ScrollRect.verticalNormalizedPosition = 1f - _mainPlayerAt / (float)(count - 1);
 	}
 
 	//---------------------------------------------------------------------

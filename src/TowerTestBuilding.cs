@@ -35,7 +35,7 @@ public class TowerTestBuilding : DefenseBuilding
         {
             if (eventType == Daldevo.CompactVersion.WLEventType.Spawn)
             {
-                float fill = (float)deployCount / (float)buildingModel.NumDeploysToActivate;
+                float fill = deployCount / (float)buildingModel.NumDeploysToActivate;
                 diamondPiece.Fill(fill);
 
                 if (fill == 1)

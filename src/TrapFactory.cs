@@ -27,7 +27,7 @@ public class TrapFactory {
         return trap;
     }
     private void setSprite(UnityEngine.GameObject structure, TrapModel trapmodel, Trap trap) {
-        UnityEngine.SpriteRenderer spriteRenderer = ((UnityEngine.Component)Extensions.Search(structure.transform, "Sprite")).GetComponent<UnityEngine.SpriteRenderer>();
+        UnityEngine.SpriteRenderer spriteRenderer = Extensions.Search(structure.transform, "Sprite").GetComponent<UnityEngine.SpriteRenderer>();
         UnityEngine.Sprite sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(trapmodel.getExportName(), trapmodel.ExportNameBase);
         spriteRenderer.sprite = sprite;
         Point anchorCell = trap.cell + new Point(trap.width - 1, 0);

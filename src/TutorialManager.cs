@@ -653,7 +653,7 @@ public class TutorialManager : SingletonMono<TutorialManager>
 	private void buildGUI()
 	{
 		GameObject prefab = Resources.Load<GameObject>(ResourcePaths.tutorialRefPath);
-		GameObject root = prefab != null ? (GameObject)UnityEngine.Object.Instantiate(prefab, transform) : new GameObject();
+		GameObject root = prefab != null ? UnityEngine.Object.Instantiate(prefab, transform) : new GameObject();
 		if(prefab == null)
 		{
 			root.transform.SetParent(transform, false);

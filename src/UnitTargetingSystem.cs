@@ -97,7 +97,7 @@ public class UnitTargetingSystem : TargetingSystem
                 continue;
             }
 
-            float hpPercentAvg = ((float)totalCurrentHp) / ((float)totalMaxHp);
+            float hpPercentAvg = totalCurrentHp / ((float)totalMaxHp);
 
             float currPriority = (1 - hpPercentAvg) * 100; //	100% priority if 0% health
             currPriority -= (otherUnitAsUnit.position - owner.position).magnitude;

@@ -65,7 +65,7 @@ public class UnitVariation
 		varList = new Variation[VARIATION_LEN];
 		waitOffsetList = new float[VARIATION_LEN];
 
-		float e = (float)(360) / (float)(VARIATION_LEN);
+		float e = 360 / (float)(VARIATION_LEN);
 		for (int i = 0; i < VARIATION_LEN; i++) {
 			// 57.295 is roughly degrees per radian, so step i sits at 3.6 × i degrees converted to
 			// radians.
@@ -80,7 +80,7 @@ public class UnitVariation
 		// いい感じに間を取っていくリストを作る
 		List<float> tempOffsetList = new List<float>(VARIATION_LEN);
 		for (int i = 0; i < VARIATION_LEN; i++) {
-			tempOffsetList.Add(Mathf.Lerp(MIN_WAIT_TIME, MAX_WAIT_TIME, (float)i / (float)VARIATION_LEN));
+			tempOffsetList.Add(Mathf.Lerp(MIN_WAIT_TIME, MAX_WAIT_TIME, i / (float)VARIATION_LEN));
 		}
 		int select_type = 0;
 		int j = 0;

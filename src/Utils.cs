@@ -93,7 +93,7 @@ public class Utils
 
 	// Direction from one cell to another on the grid axes (east is +x, north is +y).
 	public static Orientation getOrientation(Point from, Point to) {
-		return getOrientation((float)(to.x - from.x), (float)(to.y - from.y));
+		return getOrientation(to.x - from.x, to.y - from.y);
 	}
 
 	// Direction from one world position to another (east is right on screen, north is up).

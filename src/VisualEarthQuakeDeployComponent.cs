@@ -79,7 +79,7 @@ public class VisualEarthQuakeDeployComponent : SXVisualEffectComponent
         elipseRad = TileUtils.elipseRadius(radius);
 
         var textureHeight = lineRenderer.materials[0].mainTexture.height;
-        var toClip = (((float)textureHeight) / 100f) * 1.3f;
+        var toClip = (textureHeight / 100f) * 1.3f;
         elipseRad.x -= toClip;
         elipseRad.y -= toClip;
         lineRenderer.SetVertexCount(vertices.Length);

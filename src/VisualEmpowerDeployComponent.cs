@@ -79,7 +79,7 @@ public class VisualEmpowerDeployComponent : SXVisualEffectComponent
         elipseRad = TileUtils.elipseRadius(radius);
 
         var textureHeight = lineRenderer.materials[0].mainTexture.height;
-        var toClip = (((float)textureHeight) / 100F) * 1.3f;
+        var toClip = (textureHeight / 100F) * 1.3f;
         elipseRad.x -= toClip;
         elipseRad.y -= toClip;
         lineRenderer.SetVertexCount(vertices.Length);

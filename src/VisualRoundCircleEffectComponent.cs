@@ -203,7 +203,7 @@ public class VisualRoundCircleEffectComponent : SXVisualEffectComponent {
         SXEffectComponent comp;
         if(!SXEffectComponentPool.TryPop(VisualRoundCircleEffectComponent.ID, out comp)){
             GameObject template =  Resources.Load<GameObject>("items/complements/range/Range");
-            GameObject go       =  (GameObject) GameObject.Instantiate(template);
+            GameObject go       =  GameObject.Instantiate(template);
             go.name = "VisualRoundCircleEffect";
             comp = go.AddComponent<VisualRoundCircleEffectComponent>();
         }

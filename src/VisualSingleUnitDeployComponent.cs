@@ -174,7 +174,7 @@ public class VisualSingleUnitDeployComponent : SXVisualEffectComponent {
         SXEffectComponent comp;
         if(!SXEffectComponentPool.TryPop(VisualSingleUnitDeployComponent.ID, out comp)){
             GameObject template = Resources.Load<GameObject>("items/complements/range/Range");
-            GameObject go = (GameObject) GameObject.Instantiate(template);
+            GameObject go = GameObject.Instantiate(template);
             go.name = "VisualSingleUnitDeployComponent";
             comp = go.AddComponent<VisualSingleUnitDeployComponent>();
         }

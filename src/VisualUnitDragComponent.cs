@@ -38,7 +38,7 @@ public class VisualUnitDragComponent : VisualCircleComponent {
         SXEffectComponent comp;
         if(!SXEffectComponentPool.TryPop(VisualUnitDragComponent.ID, out comp)){
             GameObject template =  Resources.Load<GameObject>("items/complements/range/Range");
-            GameObject go       =  (GameObject) GameObject.Instantiate(template);
+            GameObject go       =  GameObject.Instantiate(template);
             go.name = "VisualUnitDragComponent";
             comp = go.AddComponent<VisualUnitDragComponent>();
         }

@@ -30,9 +30,9 @@ public class WaveBallProjectile : Projectile
 			float rotationZ = CSTransform.getRotationZ(child);
 			shadow = new GameObject("Shadow");
 			SpriteRenderer spriteRenderer = shadow.AddComponent<SpriteRenderer>();
-			spriteRenderer.sprite = ((Component)child).GetComponent<SpriteRenderer>().sprite;
-			((Renderer)spriteRenderer).sortingLayerName = "BuildingGround";
-			((Renderer)spriteRenderer).sortingOrder = 32766;
+			spriteRenderer.sprite = child.GetComponent<SpriteRenderer>().sprite;
+			spriteRenderer.sortingLayerName = "BuildingGround";
+			spriteRenderer.sortingOrder = 32766;
 			shadow.transform.SetParent(base.transform);
 			shadow.transform.localPosition = new Vector3(0f, -0.5f, 0f);
 			child.localScale = new Vector3(1f, 1f, 1f);
@@ -72,7 +72,7 @@ public class WaveBallProjectile : Projectile
 			vector -= new Vector2(0f, 0.5f);
 		}
 		IList<Unit> units = player.getOpponent().getEntitties().getUnits();
-		for (int i = 0; i < ((ICollection<Unit>)units).Count; i++)
+		for (int i = 0; i < units.Count; i++)
 		{
 			Unit unit = units[i];
 			int iD = unit.getID();

@@ -42,7 +42,7 @@ public class WeaponStorm : Weapon
 					{EffKey.color_b, color.b },
 					{EffKey.color_a, 0.8f },
 					{EffKey.destroy_on_finish, 1f },
-					{EffKey.tag, (float)(tag == 0 ? 1 : 0) },
+					{EffKey.tag, tag == 0 ? 1 : 0 },
 					{EffKey.delay,  0f },
 				});
 
@@ -72,7 +72,7 @@ public class WeaponStorm : Weapon
 			{EffKey.color_b, color.b },
 			{EffKey.color_a, 0.8f },
 			{EffKey.destroy_on_finish, 1f },
-			{EffKey.tag, (float)(tag == 0 ? 1 : 0) },
+			{EffKey.tag, tag == 0 ? 1 : 0 },
 			{EffKey.delay,  0f },
 		});
 		if (buildingOwner.buildingModel.DamageRadius2 > 0) {

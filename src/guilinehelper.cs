@@ -89,7 +89,7 @@ public static class GuiLineHelper
 
         // The center of the line is actually in the middle of the thickness, so we need to set our start point
         // at (0,thickness/2) instead of just (0,0), so the rotation doesn't throw the line off-track
-        int halfThickness = (int)Mathf.Ceil((float)(thickness / 2));
+        int halfThickness = (int)Mathf.Ceil(thickness / 2);
 
         // We need to rotate the matrix, so that the x-axis of the rect is actually pointing to the direction (guiAngle)
         // we want instead of up. We set the pivot at the start position
@@ -141,7 +141,7 @@ public static class GuiLineHelper
 
         // The center of the line is actually in the middle of the thickness, so we need to set our start point
         // at (0,thickness/2) instead of just (0,0), so the rotation doesn't throw the line off-track
-        int halfThickness = (int)Mathf.Ceil((float)(thickness / 2));
+        int halfThickness = (int)Mathf.Ceil(thickness / 2);
         // The rect we draw in though will not be started at (0,0) for this reason, its actually (0,-halfThick) and 
         // its height will be (0+halfThick)
         Rect boundingLine = new Rect(lineStart.x, lineStart.y - halfThickness, Vector2.Distance(lineStart, lineEnd), thickness);

@@ -81,7 +81,7 @@ namespace Daldevo.CompactVersion
             {
                 int currentHP = hero.getHitPoints();
                 int maxHP = hero.getTotalHitPoints();
-                float ratioHP = (float)currentHP / (float)maxHP;
+                float ratioHP = currentHP / (float)maxHP;
                 HpBarAmountImage.fillAmount = ratioHP;
 
                 if (!destroying && unitItem.abilityAplied)

@@ -35,12 +35,12 @@ namespace Daldevo.CompactVersion
 			if (item is UnitItem)
 			{
                 effectId = Locator.getEffectSys().playEffect("Unit drag", new EffectArgs() {
-                    { EffKey.attach_to_parent, (float)getID() },
+                    { EffKey.attach_to_parent, getID() },
                     { EffKey.radius, 7f },
                     { EffKey.origin_x, 0f },
                     { EffKey.origin_y, 0f },
-                    { EffKey.reversed, (float)1 },
-                    { EffKey.update_pos, (float)1 },
+                    { EffKey.reversed, 1 },
+                    { EffKey.update_pos, 1 },
                 });
 			}
 			else
@@ -48,11 +48,11 @@ namespace Daldevo.CompactVersion
 				SpellModel spellModel = (SpellModel)item.getModel();
 
 				effectId = Locator.getEffectSys().playEffect(spellModel.DragEffect, new EffectArgs() {
-					{ EffKey.attach_to_parent, (float)getID() },
-					{ EffKey.radius, (float)spellModel.Radius },
+					{ EffKey.attach_to_parent, getID() },
+					{ EffKey.radius, spellModel.Radius },
 					{ EffKey.origin_x, 0f },
 					{ EffKey.origin_y, 0f },
-					{ EffKey.update_pos, (float)1 },
+					{ EffKey.update_pos, 1 },
 				});
 			}
 		}

@@ -86,7 +86,7 @@ namespace EvtaDor.Abilities {
 		
 		public override bool handleMessage(Telegram msg) {
 			if(!base.handleMessage(msg)) {
-				if((MessageType)msg.msg == MessageType.Msg_AbilityEvent) {
+				if(msg.msg == MessageType.Msg_AbilityEvent) {
 					abilityEvent((AbilityEvent)(byte)msg.extraInfo);
 					return true;
 				}

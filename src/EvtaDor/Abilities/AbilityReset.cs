@@ -9,7 +9,7 @@ namespace EvtaDor.Abilities {
         
         public override void activate() {
 			SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0, 0,
-		                                              ((Unit)owner).getID(), EvtaDor.Messages.MessageType.Msg_ResetAffectProperties,
+		                                              owner.getID(), EvtaDor.Messages.MessageType.Msg_ResetAffectProperties,
 		                                               abilityToReset.AffectProperties);
 			this.status = AbilityStatus.completed;
 		}

@@ -64,7 +64,7 @@ namespace EvtaDor.Effects
             }
 
             SpriteAnimation actStandAnimation = new SpriteAnimation(newAnimFrames, true, 0.3f
-                , (short)60, (short)-1);
+                , 60, -1);
 
             CCAnimate act = new CCAnimate(actStandAnimation, 0);
             CCRepeatForever effectAnim = new CCRepeatForever(act);

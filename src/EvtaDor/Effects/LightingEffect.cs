@@ -84,7 +84,7 @@ namespace EvtaDor.Effects
             }
 
             SpriteAnimation actStandAnimation = new SpriteAnimation(newAnimFrames, true, 0.3f
-                , (short)60, (short)-1);
+                , 60, -1);
 
             CCAnimate act = new CCAnimate(actStandAnimation, 1);
 

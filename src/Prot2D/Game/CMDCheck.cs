@@ -61,7 +61,7 @@ namespace Prot2D.Game
 			MethodInfo mi = this.GetType().GetMethod(cmd.ToString(), BindingFlags.Instance | BindingFlags.NonPublic);
 			if(mi != null) {
 				JSONNode jsonResponse = JSON.Parse(response);
-				mi.Invoke(this, new object[] { (object)jsonResponse });
+				mi.Invoke(this, new object[] { jsonResponse });
 			}
 		}
 
@@ -334,8 +334,8 @@ namespace Prot2D.Game
             for (int i = myarray.Count-1; i >= 0; i--)
 			{
 				BattleMapGameEntity entity = EntityManager.Instance.getEntityFromID( myarray[i]["i"].AsInt ) as BattleMapGameEntity;
-					ComparationUtils.compareAndLog("x", myarray[i]["x"].AsInt, (int)entity.cell.x, Comparation.equal);
-					ComparationUtils.compareAndLog("y", myarray[i]["y"].AsInt, (int)entity.cell.y, Comparation.equal);
+					ComparationUtils.compareAndLog("x", myarray[i]["x"].AsInt, entity.cell.x, Comparation.equal);
+					ComparationUtils.compareAndLog("y", myarray[i]["y"].AsInt, entity.cell.y, Comparation.equal);
 			}
 			
 		}
@@ -451,8 +451,8 @@ namespace Prot2D.Game
 				{
 					return;
 				}
-				ComparationUtils.compareAndLog("x", myarray[i]["x"].AsInt, (int)bmEntity.cell.x, Comparation.equal);
-				ComparationUtils.compareAndLog("y", myarray[i]["y"].AsInt, (int)bmEntity.cell.y, Comparation.equal);
+				ComparationUtils.compareAndLog("x", myarray[i]["x"].AsInt, bmEntity.cell.x, Comparation.equal);
+				ComparationUtils.compareAndLog("y", myarray[i]["y"].AsInt, bmEntity.cell.y, Comparation.equal);
 			}
 		}
 		void UpgradeTrap(JSONNode response){
@@ -557,7 +557,7 @@ namespace Prot2D.Game
 			}
 			else
 			{
-				equalVolume(response["b"], (int)bmEntity.getMainStorage().get());
+				equalVolume(response["b"], bmEntity.getMainStorage().get());
 			}
 		}
 		void ClearObstacle(JSONNode response){
@@ -835,7 +835,7 @@ namespace Prot2D.Game
             int currentEnergy = energyNode["v"].AsInt;
             int maxEnergyForBooster = energyNode["c"].AsInt;
 
-            Singleton<DataPersistent>.Instance.getMainPlayer().getEnergySystem().Init(currentEnergy, maxEnergyForBooster, (int)(rechargingEnergyTime), maxEnergy);               
+            Singleton<DataPersistent>.Instance.getMainPlayer().getEnergySystem().Init(currentEnergy, maxEnergyForBooster, rechargingEnergyTime, maxEnergy);               
             
         }
 	    

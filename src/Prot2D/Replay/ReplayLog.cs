@@ -256,7 +256,7 @@ namespace Prot2D.Replay {
 				}
 				AttackItem item;
 				if( ((TID) cmd.tid).isUnit() ) {
-					BuildingModel armyCampbm= BaseModel<BuildingModel>.getByTID((object)TID.TID_BUILDING_ARMY_CAMP, cmd.armyCampLevel);
+					BuildingModel armyCampbm= BaseModel<BuildingModel>.getByTID(TID.TID_BUILDING_ARMY_CAMP, cmd.armyCampLevel);
 					item 					= new UnitItem(armyCampbm.Level, armyCampbm.HousingSpace);
 					item.setItem(BaseModel<UnitModel>.getByTID((TID)cmd.tid, cmd.lvl), false);
 				}else{

@@ -163,7 +163,7 @@ namespace Prot2D.Replay {
 		public bool findReplay(string replayID, out ReplayLog refReplayLog) {
 			int indx    = getIndxReplay(replayID);
 			if( indx != -1){
-				refReplayLog = (ReplayLog) replays[indx];
+				refReplayLog = replays[indx];
 			}else{
 				refReplayLog = null;
 			}

@@ -123,7 +123,7 @@ namespace Prot2D.Ai.TPS
 			int targetWidth = entityTarget.cellsCollW;
 			int targetHeight = entityTarget.cellsCollH;
 			int countPointMTD = pointMTDs.Count;
-			int neighboursAtCorner = (int)((countPointMTD - (targetWidth * 2 + targetHeight * 2 + 4)) / (4)) + 1;
+			int neighboursAtCorner = (countPointMTD - (targetWidth * 2 + targetHeight * 2 + 4)) / (4) + 1;
 			int targetCellIndx = GridExtensions.cellToIndx (pointTarget, Constants.BATTLE_MAP_GRID_SPACE);
 			bool emptyForPuppet = isEmptyForPuppet (conditionFilter);
 			Side conditionSide = (Side)genericShortDic ["sides_from_attentionTarget"];

@@ -34,7 +34,7 @@ namespace Prot2D.Ai.TPS
             DebugUtils.Assert (ownerRange >= 1, "generatePointIndexes::invalidRange: " + ownerRange);
             List<PointMetadata> pointMTDs = null;
             if (ownerRange == 1) {
-                pointMTDs = GridExtensions.getNeighboursOf (gridCols, gridRows, lowerLeftCell, targetWidth, targetHeight, ownerWidth, ownerHeight, true, (byte)30);
+                pointMTDs = GridExtensions.getNeighboursOf (gridCols, gridRows, lowerLeftCell, targetWidth, targetHeight, ownerWidth, ownerHeight, true, 30);
             } else {
                 pointMTDs = GridExtensions.getEllipseOf (gridCols, gridRows, lowerLeftCell, targetWidth, targetHeight, ownerWidth, ownerHeight, ownerRange);
             }
