@@ -15,7 +15,7 @@ namespace UnityEngine
 
         private byte[] m_Bytes = new byte[0];
 
-        public WWW(string url) : this(url, (byte[])null, null) { }
+        public WWW(string url) : this(url, null, null) { }
 
         public WWW(string url, WWWForm form) : this(url, form.data, form.headers) { }
 

@@ -157,7 +157,7 @@ namespace SimpleJSON
 
         public static implicit operator JSONNode(string s)
         {
-            return s == null ? (JSONNode)new JSONData(null, JSONData.Kind.Null) : new JSONData(s, JSONData.Kind.String);
+            return s == null ? new JSONData(null, JSONData.Kind.Null) : new JSONData(s, JSONData.Kind.String);
         }
 
         public static implicit operator string(JSONNode node)
