@@ -79,8 +79,7 @@ public class GUIShopDialog : GUIDialogContent
 
 		if (_scrollToBuilder && builderElement != null)
 		{
-			float position = datas.Count > 1 ? _elements.IndexOf(builderElement) / (float)(datas.Count - 1) : 0f;
-			_scroll.horizontalNormalizedPosition = position;
+			_scroll.horizontalNormalizedPosition = datas.Count > 1 ? _elements.IndexOf(builderElement) / (float)(datas.Count - 1) : 0f;
 		}
 		else
 		{
