@@ -117,7 +117,7 @@ public class BHUD : MonoBehaviour
 		}
 
 		Point size = _bmEntity.getCommonModel().getTotalSize();
-		float height = size.y * 0.5f * 0.16375f * 0.5f + _offsetYPosition;
+		float height = size.y * 0.5f * Constants.TILE_SIZE_Y * 0.5f + _offsetYPosition;
 		Vector3 center = _bmEntity.getBlockingCenter();
 		CSTransform.setPosition(transform, center.x, center.y + height);
 	}

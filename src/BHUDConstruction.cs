@@ -70,7 +70,7 @@ public class BHUDConstruction : BHUD
         float posX = _bmEntity.getBlockingCenter().x;
         // Raises the overlay above the blocking center by the offset plus size.y*0.5*0.16375*0.5;
         // e.g. size.y 4 gives 0.16375.
-        float posY = _bmEntity.getBlockingCenter().y + ((size.y*.5f)*0.16375f)*0.5f + _offsetYPosition;
+        float posY = _bmEntity.getBlockingCenter().y + ((size.y*.5f)*Constants.TILE_SIZE_Y)*0.5f + _offsetYPosition;
         CSTransform.setPosition(transform, posX,posY);
     }
 

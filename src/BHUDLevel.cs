@@ -60,7 +60,7 @@ public class BHUDLevel : BHUD
 		Point size = _bmEntity.getCommonModel().getTotalSize();
 		// Height grows with the footprint's y size: size.y 4 gives 4*0.5*0.16375*0.5 = 0.16375,
 		// plus _offsetYPosition; only the y of this position is used next.
-		transform.position = size.y*0.5f*Vector3.up*0.163750f*0.5f + Vector3.up*_offsetYPosition; 
+		transform.position = size.y*0.5f*Vector3.up*Constants.TILE_SIZE_Y*0.5f + Vector3.up*_offsetYPosition; 
 		float x = _bmEntity.getBlockingCenter().x;
 		float y = _bmEntity.getBlockingCenter().y;
 		// Final x is the blocking center's x; y is its y plus that height, e.g. center y 2 and

@@ -38,7 +38,7 @@ public class BHUDManaCounter : BHUD
 		Point size = _bmEntity.getCommonModel().getTotalSize();
 		// Uses the same height formula as the level label: size.y 2 gives 0.081875 plus
 		// _offsetYPosition.
-		transform.position = size.y*0.5f*Vector3.up*0.163750f*0.5f + Vector3.up*_offsetYPosition; 
+		transform.position = size.y*0.5f*Vector3.up*Constants.TILE_SIZE_Y*0.5f + Vector3.up*_offsetYPosition; 
 		float x = _bmEntity.getBlockingCenter().x;
 		float y = _bmEntity.getBlockingCenter().y;
 		CSTransform.setPosition(transform, x, y + transform.position.y);

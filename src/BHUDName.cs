@@ -59,7 +59,7 @@ public class BHUDName : BHUD
 		Point totalSize = _bmEntity.getCommonModel().getTotalSize();
 		// For a total size of 4 in y, the first term is 4 * 0.5 * 0.16375 * 0.5 = 0.16375, plus
 		// _offsetYPosition; only this y is used further down.
-		transform.position = (totalSize.y * 0.5f * Vector3.up * 0.16375f * 0.5f) + (Vector3.up * _offsetYPosition);
+		transform.position = (totalSize.y * 0.5f * Vector3.up * Constants.TILE_SIZE_Y * 0.5f) + (Vector3.up * _offsetYPosition);
 		float xCenter = _bmEntity.getBlockingCenter().x;
 		float yCenter = _bmEntity.getBlockingCenter().y;
 		// X comes from the blocking centre and y from the centre plus that height; the result is

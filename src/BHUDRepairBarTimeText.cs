@@ -36,7 +36,7 @@ public class BHUDRepairBarTimeText : BHUD
   public override void setPositionInMiddleTop()
   {
     Point totalSize = _bmEntity.getCommonModel().getTotalSize();
-    transform.position = totalSize.y * 0.5f * Vector3.up * 0.16375f * 0.5f + Vector3.up * _offsetYPosition;
+    transform.position = totalSize.y * 0.5f * Vector3.up * Constants.TILE_SIZE_Y * 0.5f + Vector3.up * _offsetYPosition;
 
     float posX = _bmEntity.getBlockingCenter().x;
     float posY = _bmEntity.getBlockingCenter().y;

@@ -26,7 +26,7 @@ public class BHUDSupportInfo : BHUD
 	public override void setPositionInMiddleTop()
 	{
 		Point totalSize = this._bmEntity.getCommonModel().getTotalSize();
-		base.transform.position = totalSize.y * 0.5f * Vector3.up * 0.16375f * 0.5f + Vector3.up * this._offsetYPosition;
+		base.transform.position = totalSize.y * 0.5f * Vector3.up * Constants.TILE_SIZE_Y * 0.5f + Vector3.up * this._offsetYPosition;
 		float x = this._bmEntity.getBlockingCenter().x;
 		float y = this._bmEntity.getBlockingCenter().y;
 		CSTransform.setPosition(base.transform, x, y + base.transform.position.y);

@@ -77,7 +77,7 @@ public class BHUDUpgradeBarTimeText : BHUD{
 		
 		Point tSize = _bmEntity.getCommonModel().getTotalSize();
 		
-		transform.position = tSize.y*0.5f*Vector3.up*0.16375f*0.5f + Vector3.up*_offsetYPosition;
+		transform.position = tSize.y*0.5f*Vector3.up*Constants.TILE_SIZE_Y*0.5f + Vector3.up*_offsetYPosition;
 		
 		float x = _bmEntity.getBlockingCenter().x;
 		float y = _bmEntity.getBlockingCenter().y;

@@ -1055,14 +1055,14 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			Building building = (Building)mapGameEntity;
 			int num2 = building.buildingModel.Width;
-			num = num2 * 0.275f;
+			num = num2 * Constants.TILE_SIZE_X;
 			CSTransform.setPosition(transform, this.building.getBlockingCenter());
 		}
 		else if (TIDExtensions.isUnit(mapGameEntity.getCommonModel().getTID()))
 		{
 			Unit unit = (Unit)mapGameEntity;
 			int num3 = unit.unitModel.Width;
-			num = num3 * 0.275f;
+			num = num3 * Constants.TILE_SIZE_X;
 			CSTransform.setPosition(transform, mapGameEntity.getBlockingCenter());
 		}
 		CSTransform.setScale(transform, num, num);
@@ -1077,7 +1077,7 @@ public class BattleMapEditor : MonoBehaviour
 		Transform transform = selectionSprite.transform;
 		CSTransform.setPosition(transform, GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE) + new Vector2(0f, 0.1f));
 		float num = 0f;
-		num = width * 0.275f + 0.02f;
+		num = width * Constants.TILE_SIZE_X + 0.02f;
 		CSTransform.setScale(transform, num, num);
 		if (!selectionSprite.activeSelf)
 		{

@@ -142,7 +142,7 @@ public class Building : BattleMapGameEntity
         initAffectPropsApplier();
 
 
-        boundingRadius = Mathf.Max(buildingModel.Width, buildingModel.Height) * 0.275f * 3;
+        boundingRadius = Mathf.Max(buildingModel.Width, buildingModel.Height) * Constants.TILE_SIZE_X * 3;
 
 
         state = BattleMapGameEntity.Status.alive;

@@ -45,7 +45,7 @@ public class DeadCharacter : BattleMapGameEntity
         int size = Mathf.Max(1, unitModel.Width);
         setBounds(size, size, size, size);
         scale = Vector2.one;
-        boundingRadius = size * 0.275f * 0.5f;
+        boundingRadius = size * Constants.TILE_SIZE_X * 0.5f;
         setPos(pos);
         updateCellFromPos(Constants.BATTLE_MAP_GRID_SPACE);
         setHitPoints(Mathf.Max(1, unitModel.Hitpoints), Mathf.Max(1, unitModel.Hitpoints));

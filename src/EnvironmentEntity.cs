@@ -119,7 +119,7 @@ public class EnvironmentEntity : BattleMapGameEntity
         calculateDefaultBottomCenterOffset();
         calculateDefaultBlockingOffset();
 
-        boundingRadius = Mathf.Max(envModel.Width, envModel.Height) * 0.275f * 0.25f;
+        boundingRadius = Mathf.Max(envModel.Width, envModel.Height) * Constants.TILE_SIZE_X * 0.25f;
 
         state = Status.alive;
         

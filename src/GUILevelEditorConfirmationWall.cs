@@ -63,7 +63,7 @@ public class GUILevelEditorConfirmationWall : MonoBehaviour
     {
         Point size = _wall.getCommonModel().getTotalSize();
         float xPos = _wall.getBlockingCenter().x;
-        float yPos = _wall.getBlockingCenter().y + size.y * 0.5f * 0.16375f * 0.5f + _offsetYPosition;
+        float yPos = _wall.getBlockingCenter().y + size.y * 0.5f * Constants.TILE_SIZE_Y * 0.5f + _offsetYPosition;
         
         CSTransform.setPosition(transform, xPos, yPos);
     }

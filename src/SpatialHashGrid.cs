@@ -24,8 +24,8 @@ public class SpatialHashGrid {
 	public SpatialHashGrid (float worldWidth, float worldHeight, float cellSize, Vector2 startPos) {
 
 		this.cellSize = cellSize;
-		sizeInTilesCol = (int)(cellSize / 0.275f);
-		sizeInTilesRow = (int)(cellSize / 0.16375f);
+		sizeInTilesCol = (int)(cellSize / Constants.TILE_SIZE_X);
+		sizeInTilesRow = (int)(cellSize / Constants.TILE_SIZE_Y);
 
 		cellsPerCol        = Mathf.CeilToInt(worldHeight / cellSize);
 		cellsPerRow        = Mathf.CeilToInt(worldWidth / cellSize);

@@ -37,7 +37,7 @@ public class Trap : BattleMapGameEntity {
        
 		apModel = trapModel.AffectProperties == string.Empty ? null : BaseModel<AffectPropertiesModel>.FindByName(trapModel.AffectProperties);
 
-        boundingRadius = Mathf.Max(trapModel.Width, trapModel.Height) * 0.275f*0.25f;
+        boundingRadius = Mathf.Max(trapModel.Width, trapModel.Height) * Constants.TILE_SIZE_X*0.25f;
 
 		state = (triggered ? Status.trapTriggered : Status.alive);
 

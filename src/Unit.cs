@@ -105,7 +105,7 @@ public class Unit : BattleMapGameEntity
         int size = Mathf.Max(1, unitModel.Width);
         setBounds(size, size, size, size);
         scale = Vector2.one;
-        boundingRadius = size * 0.275f * 0.5f;
+        boundingRadius = size * Constants.TILE_SIZE_X * 0.5f;
         setHitPoints(hitPoints, hitPoints);
 
         orientation = Utils.Orientation.Or_E;

@@ -280,19 +280,19 @@ public class Vector2Utils
 		if (angleD>337.5f || angleD<22.5f)
 			return new Vector2(1, 0);
 		else if (angleD>22.5 && angleD<=67.5f)
-			return new Vector2(0.275f, 0.16375f).normalized;
+			return new Vector2(Constants.TILE_SIZE_X, Constants.TILE_SIZE_Y).normalized;
 		else if (angleD>67.5f && angleD<=112.5f)
 			return new Vector2(0, 1);
 		else if (angleD>112.5f && angleD<=157.5f)
-			return new Vector2(-0.275f, 0.16375f).normalized;
+			return new Vector2(-Constants.TILE_SIZE_X, Constants.TILE_SIZE_Y).normalized;
 		else if (angleD>157.5f && angleD<=202.5)
 			return new Vector2(-1, 0);
 		else if (angleD>202.5  && angleD<=247.5)
-			return new Vector2(-0.275f, -0.16375f).normalized;
+			return new Vector2(-Constants.TILE_SIZE_X, -Constants.TILE_SIZE_Y).normalized;
 		else if (angleD>247.5  && angleD<=292.5f)
 			return new Vector2(0f, -1f);
 		else if (angleD>292.5f && angleD<=337.5 )
-			return new Vector2(0.275f, -0.16375f).normalized;
+			return new Vector2(Constants.TILE_SIZE_X, -Constants.TILE_SIZE_Y).normalized;
 		return new Vector2(0, 0);
 	}
 	
