@@ -171,7 +171,7 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		bool flag = this.selectingItems;
+		bool wasOn = this.selectingItems;
 		this.selectingItems = GUILayout.Toggle(this.selectingItems, this.selectionLabel, new GUILayoutOption[]
 		{
 			GUILayout.ExpandWidth(false)
@@ -180,12 +180,12 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			this.selectingItems = this.setMeOnly();
 		}
-		if (this.selectingItems != flag)
+		if (this.selectingItems != wasOn)
 		{
 			this.onEnvCreatorStateChanged();
 			this.onSelectingItemsChanged();
 		}
-		flag = this.creatingItems;
+		wasOn = this.creatingItems;
 		this.creatingItems = GUILayout.Toggle(this.creatingItems, this.creationLabel, new GUILayoutOption[]
 		{
 			GUILayout.ExpandWidth(false)
@@ -194,11 +194,11 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			this.creatingItems = this.setMeOnly();
 		}
-		if (this.creatingItems != flag)
+		if (this.creatingItems != wasOn)
 		{
 			this.onEnvCreatorStateChanged();
 		}
-		flag = this.deletingItems;
+		wasOn = this.deletingItems;
 		this.deletingItems = GUILayout.Toggle(this.deletingItems, this.deleteLabel, new GUILayoutOption[]
 		{
 			GUILayout.ExpandWidth(false)
@@ -207,7 +207,7 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			this.deletingItems = this.setMeOnly();
 		}
-		if (this.deletingItems != flag)
+		if (this.deletingItems != wasOn)
 		{
 			this.onEnvCreatorStateChanged();
 		}
@@ -222,18 +222,18 @@ public class BattleMapEditor : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		this.mainScrollPosition = GUI.BeginScrollView(new Rect(10f, 130f, this.mainWindowRect.width - 30f, this.mainWindowRect.height - 200f), this.mainScrollPosition, new Rect(10f, 0f, this.mainWindowRect.width - 30f, this.mainMenuItems.Length * 30));
-		int num = this.itemIndx;
+		int oldItemIndx = this.itemIndx;
 		this.itemIndx = GUI.SelectionGrid(new Rect(0f, 0f, this.mainWindowRect.width, this.mainMenuItems.Length * 30), this.itemIndx, this.mainMenuItems, 1);
-		if (num != this.itemIndx)
+		if (oldItemIndx != this.itemIndx)
 		{
 			this.onMainWindItemSelectedChanged();
 		}
 		GUI.EndScrollView();
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		int num2 = this.mainButtonIndx;
+		int oldButtonIndx = this.mainButtonIndx;
 		this.mainButtonIndx = GUI.SelectionGrid(new Rect(0f, this.mainWindowRect.height - 50f, this.mainWindowRect.width, 50f), this.mainButtonIndx, this.mainWindButtons, 2);
-		if (this.mainButtonIndx != num2)
+		if (this.mainButtonIndx != oldButtonIndx)
 		{
 			this.onMainWindButtonSelectedChanged();
 		}
@@ -247,19 +247,19 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			GUILayout.ExpandWidth(false)
 		});
-		int num = this.buildingInfoItemIndx;
+		int oldItemIndx = this.buildingInfoItemIndx;
 		this.buildingInfoScrollPosition = GUI.BeginScrollView(new Rect(10f, 50f, this.buildingWindowRect.width - 30f, this.buildingWindowRect.height - 100f), this.buildingInfoScrollPosition, new Rect(10f, 0f, this.buildingWindowRect.width - 30f, this.buildinfInfoItems.Length * 30));
 		this.buildingInfoItemIndx = GUI.SelectionGrid(new Rect(0f, 0f, this.buildingWindowRect.width, this.buildinfInfoItems.Length * 30), this.buildingInfoItemIndx, this.buildinfInfoItems, 1);
-		if (num != this.buildingInfoItemIndx)
+		if (oldItemIndx != this.buildingInfoItemIndx)
 		{
 			this.onBuildingInfoItemSelectedChanged();
 		}
 		GUI.EndScrollView();
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
-		int num2 = this.buildingInfoButtonIndx;
+		int oldButtonIndx = this.buildingInfoButtonIndx;
 		this.buildingInfoButtonIndx = GUI.SelectionGrid(new Rect(0f, this.buildingWindowRect.height - 50f, this.buildingWindowRect.width, 50f), this.buildingInfoButtonIndx, this.buildingInfoWindButtons, 2);
-		if (num2 != this.buildingInfoButtonIndx)
+		if (oldButtonIndx != this.buildingInfoButtonIndx)
 		{
 			this.onBuildingInfoWindButtonSelectedChanged();
 			this.buildingInfoButtonIndx = -1;
@@ -351,10 +351,10 @@ public class BattleMapEditor : MonoBehaviour
 				this.tryToDeleteItem(this.mouseWorldPos);
 			}
 		}
-		float axis = Input.GetAxis("Mouse ScrollWheel");
-		if (this.mapGameEntitySelected != null && axis != 0f && TIDExtensions.isUnit(this.mapGameEntitySelected.getCommonModel().getTID()))
+		float mouseWheel = Input.GetAxis("Mouse ScrollWheel");
+		if (this.mapGameEntitySelected != null && mouseWheel != 0f && TIDExtensions.isUnit(this.mapGameEntitySelected.getCommonModel().getTID()))
 		{
-			this.changeUnitDir(axis);
+			this.changeUnitDir(mouseWheel);
 		}
 		try
 		{
@@ -373,8 +373,8 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		if (this.midleMouseHold)
 		{
-			Vector2 vector = (this.mouseScreenPos - this.oldMouseScreenPos) * -0.01f;
-			(Camera.main).transform.position += new Vector3(vector.x, vector.y, 0f);
+			Vector2 panOffset = (this.mouseScreenPos - this.oldMouseScreenPos) * -0.01f;
+			(Camera.main).transform.position += new Vector3(panOffset.x, panOffset.y, 0f);
 		}
 		this.checkArrowButtons();
 	}
@@ -400,52 +400,52 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		if (this.leftArrowHold)
 		{
-			Point offset2 = new Point(-1, 0);
+			Point offset = new Point(-1, 0);
 			this.leftArrowHold = false;
 			if (this.mapGameEntitySelected != null)
 			{
-				this.setEntityAtCell(this.mapGameEntitySelected, this.mapGameEntitySelected.cell + offset2);
+				this.setEntityAtCell(this.mapGameEntitySelected, this.mapGameEntitySelected.cell + offset);
 			}
 			else if (this.building != null)
 			{
-				this.setEntityAtCell(this.building, this.building.cell + offset2 * 4);
+				this.setEntityAtCell(this.building, this.building.cell + offset * 4);
 				if (this.building is DefenseArmy)
 				{
-					this.moveUnitsInsideDefArmy(this.building, offset2 * 4);
+					this.moveUnitsInsideDefArmy(this.building, offset * 4);
 				}
 			}
 		}
 		if (this.rightArrowHold)
 		{
-			Point offset3 = new Point(1, 0);
+			Point offset = new Point(1, 0);
 			this.rightArrowHold = false;
 			if (this.mapGameEntitySelected != null)
 			{
-				this.setEntityAtCell(this.mapGameEntitySelected, this.mapGameEntitySelected.cell + offset3);
+				this.setEntityAtCell(this.mapGameEntitySelected, this.mapGameEntitySelected.cell + offset);
 			}
 			else if (this.building != null)
 			{
-				this.setEntityAtCell(this.building, this.building.cell + offset3 * 4);
+				this.setEntityAtCell(this.building, this.building.cell + offset * 4);
 				if (this.building is DefenseArmy)
 				{
-					this.moveUnitsInsideDefArmy(this.building, offset3 * 4);
+					this.moveUnitsInsideDefArmy(this.building, offset * 4);
 				}
 			}
 		}
 		if (this.bottomArrowHold)
 		{
-			Point offset4 = new Point(0, -1);
+			Point offset = new Point(0, -1);
 			this.bottomArrowHold = false;
 			if (this.mapGameEntitySelected != null)
 			{
-				this.setEntityAtCell(this.mapGameEntitySelected, this.mapGameEntitySelected.cell + offset4);
+				this.setEntityAtCell(this.mapGameEntitySelected, this.mapGameEntitySelected.cell + offset);
 			}
 			else if (this.building != null)
 			{
-				this.setEntityAtCell(this.building, this.building.cell + offset4 * 4);
+				this.setEntityAtCell(this.building, this.building.cell + offset * 4);
 				if (this.building is DefenseArmy)
 				{
-					this.moveUnitsInsideDefArmy(this.building, offset4 * 4);
+					this.moveUnitsInsideDefArmy(this.building, offset * 4);
 				}
 			}
 		}
@@ -498,12 +498,12 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		else
 		{
-			int num = (int)unit.orientation - 2;
-			if (num < 0)
+			int turned = (int)unit.orientation - 2;
+			if (turned < 0)
 			{
-				num = 6;
+				turned = 6;
 			}
-			orientation = (Utils.Orientation)num;
+			orientation = (Utils.Orientation)turned;
 		}
 		unit.setAnimAndOr("walk", orientation, 0);
 	}
@@ -541,17 +541,17 @@ public class BattleMapEditor : MonoBehaviour
 		if (this.exampePrefab != null)
 		{
 			this.moveExamplePrefab(this.mouseWorldPos);
-			bool flag0 = this.leftMouseHold;
+			bool leftHold = this.leftMouseHold;
 			this.crossSprite.SetActive(!this.canAddPrefabHere());
-			this.leftMouseHold = flag0;
+			this.leftMouseHold = leftHold;
 			CSTransform.setPosition(this.crossSprite.transform, this.mouseWorldPos);
 		}
 		if (this.leftMouseHold)
 		{
-			bool flag = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
-			flag |= GUIDebugMenu.menuBarRectAll.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
-			flag |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
-			if (flag)
+			bool overMenu = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+			overMenu |= GUIDebugMenu.menuBarRectAll.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+			overMenu |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+			if (overMenu)
 			{
 				this.leftMouseHold = false;
 			}
@@ -571,43 +571,43 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		Point pointCell = GridExtensions.lowerLeftOfHrcCell(this.smallTile);
 		bool result = true;
-		bool flag = this.isEnvironment(this.mainWindButtons[this.mainButtonIndx]);
-		bool flag2 = this.isBuildings(this.mainWindButtons[this.mainButtonIndx]);
-		bool flag3 = this.isTraps(this.mainWindButtons[this.mainButtonIndx]);
-		bool flag4 = this.isUnits(this.mainWindButtons[this.mainButtonIndx]);
-		if (flag2 || flag3)
+		bool envSelected = this.isEnvironment(this.mainWindButtons[this.mainButtonIndx]);
+		bool buildingsSelected = this.isBuildings(this.mainWindButtons[this.mainButtonIndx]);
+		bool trapsSelected = this.isTraps(this.mainWindButtons[this.mainButtonIndx]);
+		bool unitsSelected = this.isUnits(this.mainWindButtons[this.mainButtonIndx]);
+		if (buildingsSelected || trapsSelected)
 		{
-			BattleMapGameEntity component = this.exampePrefab.GetComponent<BattleMapGameEntity>();
-			result = !BattleMapGameEntity.isEntityAtCell(pointCell, component.getWidth() - 1, component.getHeight() - 1);
-			result &= GridExtensions.validCells(pointCell.x, pointCell.y, component.getWidth() - 1, component.getHeight() - 1, Constants.BATTLE_MAP_GRID_SPACE.numCols, Constants.BATTLE_MAP_GRID_SPACE.numRows);
+			BattleMapGameEntity prefabEntity = this.exampePrefab.GetComponent<BattleMapGameEntity>();
+			result = !BattleMapGameEntity.isEntityAtCell(pointCell, prefabEntity.getWidth() - 1, prefabEntity.getHeight() - 1);
+			result &= GridExtensions.validCells(pointCell.x, pointCell.y, prefabEntity.getWidth() - 1, prefabEntity.getHeight() - 1, Constants.BATTLE_MAP_GRID_SPACE.numCols, Constants.BATTLE_MAP_GRID_SPACE.numRows);
 		}
-		if (flag)
+		if (envSelected)
 		{
-			BattleMapGameEntity component2 = this.exampePrefab.GetComponent<BattleMapGameEntity>();
-			bool flag5 = component2.getCommonModel().getTID() == TID.TID_ENV_EXTRA_PROTECTION_SPAWN_AREA;
-			if (flag5)
+			BattleMapGameEntity prefabEntity = this.exampePrefab.GetComponent<BattleMapGameEntity>();
+			bool isSpawnArea = prefabEntity.getCommonModel().getTID() == TID.TID_ENV_EXTRA_PROTECTION_SPAWN_AREA;
+			if (isSpawnArea)
 			{
-				BattleMapGameEntity battleMapGameEntity = BattleMapGameEntity.findAtCell(pointCell, component2.getWidth() - 1, component2.getHeight() - 1);
+				BattleMapGameEntity occupant = BattleMapGameEntity.findAtCell(pointCell, prefabEntity.getWidth() - 1, prefabEntity.getHeight() - 1);
 				result = true;
-				if (battleMapGameEntity != null && !TIDExtensions.isEnvirorment(battleMapGameEntity.getCommonModel().getTID()) && !TIDExtensions.isTrap(battleMapGameEntity.getCommonModel().getTID()))
+				if (occupant != null && !TIDExtensions.isEnvirorment(occupant.getCommonModel().getTID()) && !TIDExtensions.isTrap(occupant.getCommonModel().getTID()))
 				{
 					result = false;
 				}
 				result &= !SingletonMono<BattleMap>.Instance.map.hrchyNavGrid.isValue(cell.x, cell.y, 1);
-				bool flag6 = SingletonMono<BattleMap>.Instance.getSpawnProcArea().isPermanentProtection(cell);
-				bool flag7 = SingletonMono<BattleMap>.Instance.getSpawnProcArea().isProtectionAtGrid(cell);
-				result &= (!flag6 && !flag7);
+				bool permanentProtection = SingletonMono<BattleMap>.Instance.getSpawnProcArea().isPermanentProtection(cell);
+				bool protectionAtGrid = SingletonMono<BattleMap>.Instance.getSpawnProcArea().isProtectionAtGrid(cell);
+				result &= (!permanentProtection && !protectionAtGrid);
 			}
 			else
 			{
-				result = !BattleMapGameEntity.isEntityAtCell(pointCell, component2.getWidth() - 1, component2.getHeight() - 1);
+				result = !BattleMapGameEntity.isEntityAtCell(pointCell, prefabEntity.getWidth() - 1, prefabEntity.getHeight() - 1);
 			}
-			result &= GridExtensions.validCells(pointCell.x, pointCell.y, component2.getWidth() - 1, component2.getHeight() - 1, Constants.BATTLE_MAP_GRID_SPACE.numCols, Constants.BATTLE_MAP_GRID_SPACE.numRows);
+			result &= GridExtensions.validCells(pointCell.x, pointCell.y, prefabEntity.getWidth() - 1, prefabEntity.getHeight() - 1, Constants.BATTLE_MAP_GRID_SPACE.numCols, Constants.BATTLE_MAP_GRID_SPACE.numRows);
 		}
-		if (flag4)
+		if (unitsSelected)
 		{
-			Unit component3 = this.exampePrefab.GetComponent<Unit>();
-			result = (this.canAddUnitToBuilding() && !this.world.isUnitAtCell(this.smallTile) && !Singleton<DataPersistent>.Instance.getDefender().getEntitties().isEnvEntityAtCell(this.smallTile, component3.cellsCollW, component3.cellsCollH));
+			Unit unit = this.exampePrefab.GetComponent<Unit>();
+			result = (this.canAddUnitToBuilding() && !this.world.isUnitAtCell(this.smallTile) && !Singleton<DataPersistent>.Instance.getDefender().getEntitties().isEnvEntityAtCell(this.smallTile, unit.cellsCollW, unit.cellsCollH));
 			this.leftMouseHold = false;
 		}
 		return result;
@@ -621,9 +621,9 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		if (this.isBuildings(this.mainWindButtons[this.mainButtonIndx]))
 		{
-			int num = this.itemInfos[this.buildingModels[this.itemIndx].Name + "_" + this.itemIndx].level;
-			Debug.Log("Building of level " + num);
-			Building building = this.world.create(BaseModel<BuildingModel>.getByTID(this.buildingModels[this.itemIndx].TID, num), Singleton<DataPersistent>.Instance.getDefender(), AdminID.getNextValidID(), new Point(0, 0), false);
+			int level = this.itemInfos[this.buildingModels[this.itemIndx].Name + "_" + this.itemIndx].level;
+			Debug.Log("Building of level " + level);
+			Building building = this.world.create(BaseModel<BuildingModel>.getByTID(this.buildingModels[this.itemIndx].TID, level), Singleton<DataPersistent>.Instance.getDefender(), AdminID.getNextValidID(), new Point(0, 0), false);
 			this.exampePrefab = building.gameObject;
 			int childCount = this.exampePrefab.transform.childCount;
 			for (int i = 0; i < childCount; i = checked(i + 1))
@@ -647,15 +647,15 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		if (this.isTraps(this.mainWindButtons[this.mainButtonIndx]))
 		{
-			int num2 = this.itemInfos[this.trapModels[this.itemIndx].Name + "_" + this.itemIndx].level;
-			TrapModel byTID = BaseModel<TrapModel>.getByTID(this.trapModels[this.itemIndx].TID, num2);
-			BattleMapGameEntity battleMapGameEntity = this.world.create(byTID, Singleton<DataPersistent>.Instance.getMainPlayer(), 0, new Point(0, 0), false);
-			this.exampePrefab = battleMapGameEntity.gameObject;
+			int level = this.itemInfos[this.trapModels[this.itemIndx].Name + "_" + this.itemIndx].level;
+			TrapModel trapModel = BaseModel<TrapModel>.getByTID(this.trapModels[this.itemIndx].TID, level);
+			BattleMapGameEntity trap = this.world.create(trapModel, Singleton<DataPersistent>.Instance.getMainPlayer(), 0, new Point(0, 0), false);
+			this.exampePrefab = trap.gameObject;
 		}
 		if (this.mainWindButtons[this.mainButtonIndx].ToLower().Equals("environment"))
 		{
-			BattleMapGameEntity battleMapGameEntity2 = this.world.createEnvEntity(this.envModels[this.itemIndx], Singleton<DataPersistent>.Instance.getMainPlayer(), new Point(0, 0), 0);
-			this.exampePrefab = battleMapGameEntity2.gameObject;
+			BattleMapGameEntity envEntity = this.world.createEnvEntity(this.envModels[this.itemIndx], Singleton<DataPersistent>.Instance.getMainPlayer(), new Point(0, 0), 0);
+			this.exampePrefab = envEntity.gameObject;
 		}
 		this.calculateLevelXP();
 	}
@@ -678,15 +678,15 @@ public class BattleMapEditor : MonoBehaviour
 
 	private void addInstaceOfExamplePrefab(Vector2 mouseWorldPos)
 	{
-		bool flag = this.canAddPrefabHere();
-		if (flag)
+		bool canAdd = this.canAddPrefabHere();
+		if (canAdd)
 		{
-			Point point = GridExtensions.worldSpaceToGridSpace(mouseWorldPos, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
+			Point hrcCell = GridExtensions.worldSpaceToGridSpace(mouseWorldPos, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
 			if (this.isBuildings(this.mainWindButtons[this.mainButtonIndx]))
 			{
-				int num = this.itemInfos[this.buildingModels[this.itemIndx].Name + "_" + this.itemIndx].level;
-				Point cell = GridExtensions.gridSpaceToGridSpace(point, Constants.BATTLE_MAP_HRCHY_GRID_SPACE, Constants.BATTLE_MAP_GRID_SPACE);
-				Building building = this.world.create(BaseModel<BuildingModel>.getByTID(this.buildingModels[this.itemIndx].TID, num), Singleton<DataPersistent>.Instance.getDefender(), AdminID.getNextValidID(), cell, false);
+				int level = this.itemInfos[this.buildingModels[this.itemIndx].Name + "_" + this.itemIndx].level;
+				Point cell = GridExtensions.gridSpaceToGridSpace(hrcCell, Constants.BATTLE_MAP_HRCHY_GRID_SPACE, Constants.BATTLE_MAP_GRID_SPACE);
+				Building building = this.world.create(BaseModel<BuildingModel>.getByTID(this.buildingModels[this.itemIndx].TID, level), Singleton<DataPersistent>.Instance.getDefender(), AdminID.getNextValidID(), cell, false);
 				this.world.add(building);
 				building.getController().setCreating(false);
 				building.getController().setPreCreating(false);
@@ -698,29 +698,29 @@ public class BattleMapEditor : MonoBehaviour
 			}
 			if (this.isUnits(this.mainWindButtons[this.mainButtonIndx]) && this.building is DefenseArmy)
 			{
-				DefenseArmy defenseArmy2 = (DefenseArmy)this.building;
+				DefenseArmy defenseArmy = (DefenseArmy)this.building;
 				int nextValidUnitBattleID = AdminID.getNextValidUnitBattleID();
-				defenseArmy2.setUnitModel(this.unitModels[this.itemIndx]);
-				defenseArmy2.createUnit(nextValidUnitBattleID);
-				this.updateBuildingInfoItemList(defenseArmy2.getSquad());
+				defenseArmy.setUnitModel(this.unitModels[this.itemIndx]);
+				defenseArmy.createUnit(nextValidUnitBattleID);
+				this.updateBuildingInfoItemList(defenseArmy.getSquad());
 				this.setItemSelectedSpritePositionAndScale(this.smallTile, this.unitModels[this.itemIndx].Width, this.itemSelectedSprite);
 				this.mapGameEntitySelected = (BattleMapGameEntity)Singleton<EntityManager>.Instance.getEntityFromID(nextValidUnitBattleID);
 			}
 			if (this.mainWindButtons[this.mainButtonIndx].ToLower().Equals("traps"))
 			{
-				Point cell2 = GridExtensions.gridSpaceToGridSpace(point, Constants.BATTLE_MAP_HRCHY_GRID_SPACE, Constants.BATTLE_MAP_GRID_SPACE);
-				Trap trap = this.world.create(this.trapModels[this.itemIndx], Singleton<DataPersistent>.Instance.getDefender(), AdminID.getNextValidID(), cell2, false);
+				Point cell = GridExtensions.gridSpaceToGridSpace(hrcCell, Constants.BATTLE_MAP_HRCHY_GRID_SPACE, Constants.BATTLE_MAP_GRID_SPACE);
+				Trap trap = this.world.create(this.trapModels[this.itemIndx], Singleton<DataPersistent>.Instance.getDefender(), AdminID.getNextValidID(), cell, false);
 				this.world.add(trap);
 				trap.getController().setCreating(false);
 				trap.getController().setPreCreating(false);
 			}
 			if (this.mainWindButtons[this.mainButtonIndx].ToLower().Equals("environment"))
 			{
-				Point cell3 = GridExtensions.gridSpaceToGridSpace(point, Constants.BATTLE_MAP_HRCHY_GRID_SPACE, Constants.BATTLE_MAP_GRID_SPACE);
-				BattleMapGameEntity battleMapGameEntity = this.world.addEnvEntity(EntityProcessor.EntityState.Bottom, this.envModels[this.itemIndx], Singleton<DataPersistent>.Instance.getDefender(), cell3, AdminID.getNextValidID());
-				if (battleMapGameEntity.getController() != null)
+				Point cell = GridExtensions.gridSpaceToGridSpace(hrcCell, Constants.BATTLE_MAP_HRCHY_GRID_SPACE, Constants.BATTLE_MAP_GRID_SPACE);
+				BattleMapGameEntity envEntity = this.world.addEnvEntity(EntityProcessor.EntityState.Bottom, this.envModels[this.itemIndx], Singleton<DataPersistent>.Instance.getDefender(), cell, AdminID.getNextValidID());
+				if (envEntity.getController() != null)
 				{
-					battleMapGameEntity.getController().setPreCreating(false);
+					envEntity.getController().setPreCreating(false);
 				}
 				EntityProcessor.processEntities(this.envModels[this.itemIndx].TID, Singleton<DataPersistent>.Instance.getDefender());
 				if (this.envModels[this.itemIndx].TID == TID.TID_ENV_EXTRA_PROTECTION_SPAWN_AREA)
@@ -734,9 +734,9 @@ public class BattleMapEditor : MonoBehaviour
 
 	private void tryToDeleteItem(Vector2 mouseWorldPos)
 	{
-		bool flag = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
-		flag |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
-		if (flag)
+		bool overMenu = this.testRect.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+		overMenu |= BattleMapEditorResourceCounter.menuBarRectExtraHeight.Contains(new Vector2(this.mouseScreenPos.x, Screen.height - this.mouseScreenPos.y));
+		if (overMenu)
 		{
 			this.leftMouseHold = false;
 		}
@@ -959,42 +959,38 @@ public class BattleMapEditor : MonoBehaviour
 
 	private string[] getNamesOf<T>(T[] baseModel) where T : BaseModel<T>
 	{
-		string[] array = new string[baseModel.Length];
-		string text = string.Empty;
-		int num = 1;
+		string[] names = new string[baseModel.Length];
+		string lastName = string.Empty;
+		int level = 1;
 		for (int i = 0; i < baseModel.Length; i = checked(i + 1))
 		{
-			array[i] = baseModel[i].GetType().GetField("Name").GetValue(baseModel[i]).ToString();
-			if (!array[i].Equals(text))
+			names[i] = baseModel[i].GetType().GetField("Name").GetValue(baseModel[i]).ToString();
+			if (!names[i].Equals(lastName))
 			{
-				text = array[i];
-				num = 1;
+				lastName = names[i];
+				level = 1;
 			}
-			if (!this.itemInfos.ContainsKey(array[i] + "_" + i))
+			if (!this.itemInfos.ContainsKey(names[i] + "_" + i))
 			{
 				BattleMapEditor.ItemInfo itemInfo = default(BattleMapEditor.ItemInfo);
-				itemInfo.level = num;
-				this.itemInfos.Add(array[i] + "_" + i, itemInfo);
+				itemInfo.level = level;
+				this.itemInfos.Add(names[i] + "_" + i, itemInfo);
 			}
-			string[] array2 = array;
-			int num2 = i;
-			array2[num2] = array2[num2] + "\t(L:" + num + ")";
-			num = checked(num + 1);
+			names[i] = names[i] + "\t(L:" + level + ")";
+			level = checked(level + 1);
 		}
-		return array;
+		return names;
 	}
 
 	private string[] getNamesOf(IList<Unit> units)
 	{
-		string[] array = new string[units.Count];
+		string[] names = new string[units.Count];
 		for (int i = 0; i < units.Count; i = checked(i + 1))
 		{
-			array[i] = units[i].unitModel.Name;
-			string[] array2 = array;
-			int num = i;
-			array2[num] = array2[num] + "\t(L:" + units[i].unitModel.Level + ")";
+			names[i] = units[i].unitModel.Name;
+			names[i] = names[i] + "\t(L:" + units[i].unitModel.Level + ")";
 		}
-		return array;
+		return names;
 	}
 
 	private void updateMainItemList(string itemType)
@@ -1050,22 +1046,22 @@ public class BattleMapEditor : MonoBehaviour
 	private void setItemSelectedSpritePositionAndScale(BattleMapGameEntity mapGameEntity, GameObject selectionSprite)
 	{
 		Transform transform = selectionSprite.transform;
-		float num = 0f;
+		float scale = 0f;
 		if (TIDExtensions.isBuilding(mapGameEntity.getCommonModel().getTID()))
 		{
 			Building building = (Building)mapGameEntity;
-			int num2 = building.buildingModel.Width;
-			num = num2 * Constants.TILE_SIZE_X;
+			int width = building.buildingModel.Width;
+			scale = width * Constants.TILE_SIZE_X;
 			CSTransform.setPosition(transform, this.building.getBlockingCenter());
 		}
 		else if (TIDExtensions.isUnit(mapGameEntity.getCommonModel().getTID()))
 		{
 			Unit unit = (Unit)mapGameEntity;
-			int num3 = unit.unitModel.Width;
-			num = num3 * Constants.TILE_SIZE_X;
+			int width = unit.unitModel.Width;
+			scale = width * Constants.TILE_SIZE_X;
 			CSTransform.setPosition(transform, mapGameEntity.getBlockingCenter());
 		}
-		CSTransform.setScale(transform, num, num);
+		CSTransform.setScale(transform, scale, scale);
 		if (!selectionSprite.activeSelf)
 		{
 			selectionSprite.SetActive(true);
@@ -1076,9 +1072,8 @@ public class BattleMapEditor : MonoBehaviour
 	{
 		Transform transform = selectionSprite.transform;
 		CSTransform.setPosition(transform, GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE) + new Vector2(0f, 0.1f));
-		float num = 0f;
-		num = width * Constants.TILE_SIZE_X + 0.02f;
-		CSTransform.setScale(transform, num, num);
+		float scale = width * Constants.TILE_SIZE_X + 0.02f;
+		CSTransform.setScale(transform, scale, scale);
 		if (!selectionSprite.activeSelf)
 		{
 			selectionSprite.SetActive(true);
@@ -1092,8 +1087,8 @@ public class BattleMapEditor : MonoBehaviour
 
 	private bool canAddUnitToBuilding()
 	{
-		bool flag = this.world.isBuildingAtCell(this.smallTile);
-		if (flag)
+		bool onBuilding = this.world.isBuildingAtCell(this.smallTile);
+		if (onBuilding)
 		{
 			Building buildingAtCell = this.world.getBuildingAtCell(this.smallTile);
 			if (!this.fixBuilding || this.building == null)
@@ -1109,9 +1104,9 @@ public class BattleMapEditor : MonoBehaviour
 		{
 			return false;
 		}
-		Unit componentInChildren = this.exampePrefab.GetComponentInChildren<Unit>();
-		Building buildingOf = this.getBuildingOf(this.building);
-		return TileUtils.insideRangeEllipse(this.smallTile, componentInChildren.cellsCollW, componentInChildren.cellsCollH, buildingOf.getBlockingPivotCell(), buildingOf.cellsCollW, buildingOf.cellsCollH, 20, Comparation.lessOrEqual);
+		Unit unit = this.exampePrefab.GetComponentInChildren<Unit>();
+		Building targetBuilding = this.getBuildingOf(this.building);
+		return TileUtils.insideRangeEllipse(this.smallTile, unit.cellsCollW, unit.cellsCollH, targetBuilding.getBlockingPivotCell(), targetBuilding.cellsCollW, targetBuilding.cellsCollH, 20, Comparation.lessOrEqual);
 	}
 
 	private bool setMeOnly()
