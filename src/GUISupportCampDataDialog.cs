@@ -60,8 +60,8 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 
 	private void updateBotSupportCamp() {
 		this._removing = false;
-		Dictionary<string, UnitProfiles.UnitPrototypeData> dictionary = new Dictionary<string, UnitProfiles.UnitPrototypeData>();
-        UnitProfiles.UnitPrototypeData value;
+		Dictionary<string, UnitProfiles.UnitPrototypeData> prototypes = new Dictionary<string, UnitProfiles.UnitPrototypeData>();
+        UnitProfiles.UnitPrototypeData prototype;
         List<Unit> users = new List<Unit>();
 		IList<Building> allBuildingsByType = SingletonMono<BattleMap>.Instance.getAllBuildingsByType(TID.TID_BUILDING_SUPPORT_ARMY);
 
@@ -81,45 +81,45 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 
 		for (int i = users.Count - 1; i >= 0; i--)
 		{
-			if (dictionary.TryGetValue(users[i].unitModel.TID.ToString() + users[i].unitModel.Level, out value))
+			if (prototypes.TryGetValue(users[i].unitModel.TID.ToString() + users[i].unitModel.Level, out prototype))
 			{
-				value.count += 1;
+				prototype.count += 1;
 			}
 			else
 			{
-				value = new UnitProfiles.UnitPrototypeData();
-                value.count = 1;
-				value.tid = users[i].unitModel.TID;
-                value.level = users[i].unitModel.Level;
-				dictionary.Add(value.tid.ToString() + value.level, value);
+				prototype = new UnitProfiles.UnitPrototypeData();
+                prototype.count = 1;
+				prototype.tid = users[i].unitModel.TID;
+                prototype.level = users[i].unitModel.Level;
+				prototypes.Add(prototype.tid.ToString() + prototype.level, prototype);
 			}
 		}
 
 		string path = "gui/Dialogs/InfoDialog/NewItemAtInfo";
-		GUIItemAtInfo component = Resources.Load<GameObject>(path).GetComponent<GUIItemAtInfo>();
+		GUIItemAtInfo itemPrefab = Resources.Load<GameObject>(path).GetComponent<GUIItemAtInfo>();
         GUIItemAtInfo item;
         GUIItemAtInfo itemPooled;
-		foreach (KeyValuePair<string, UnitProfiles.UnitPrototypeData> keyValuePair in dictionary)
+		foreach (KeyValuePair<string, UnitProfiles.UnitPrototypeData> pair in prototypes)
 		{
-			if (this._unitInfos.TryGetValue(keyValuePair.Key, out itemPooled))
+			if (this._unitInfos.TryGetValue(pair.Key, out itemPooled))
 			{
-				itemPooled.updateData(this, keyValuePair.Value.tid, keyValuePair.Value.count, keyValuePair.Value.level);
+				itemPooled.updateData(this, pair.Value.tid, pair.Value.count, pair.Value.level);
 				continue;
 			}
 
-			item = UnityEngine.Object.Instantiate<GameObject>(component.gameObject).GetComponent<GUIItemAtInfo>();
+			item = UnityEngine.Object.Instantiate<GameObject>(itemPrefab.gameObject).GetComponent<GUIItemAtInfo>();
 			item.transform.SetParent(this._list.transform);
 			item.transform.localScale = UnityEngine.Vector3.one;
-			item.name = keyValuePair.Value.tid.ToString();
-            item.updateData(this, keyValuePair.Value.tid, keyValuePair.Value.count, keyValuePair.Value.level);
+			item.name = pair.Value.tid.ToString();
+            item.updateData(this, pair.Value.tid, pair.Value.count, pair.Value.level);
 			item.setTextColor(this._defaultAmountColor);
-			this._unitInfos.Add(keyValuePair.Key, item);
+			this._unitInfos.Add(pair.Key, item);
 		}
 
 		List<string> staleKeys = new List<string>();
 		foreach (string key in this._unitInfos.Keys)
 		{
-			if (!dictionary.ContainsKey(key))
+			if (!prototypes.ContainsKey(key))
 			{
 				staleKeys.Add(key);
 			}
@@ -165,14 +165,14 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 			this._totalUnitToRemoved += unitModel.HousingSpace;
 			this._unitInfos[tid.ToString() + level].setTextColor(this._colorRemoving);
 		}
-        int num = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys().getHousingSpaceAllUnits();
-        int num2 = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys().getMaxHousingSpace();
-		KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>("<current>", (num - this._totalUnitToRemoved).ToString());
-		KeyValuePair<string, string> keyValuePair2 = new KeyValuePair<string, string>("<count>", num2.ToString());
+        int housingSpace = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys().getHousingSpaceAllUnits();
+        int maxHousingSpace = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys().getMaxHousingSpace();
+		KeyValuePair<string, string> currentPair = new KeyValuePair<string, string>("<current>", (housingSpace - this._totalUnitToRemoved).ToString());
+		KeyValuePair<string, string> countPair = new KeyValuePair<string, string>("<count>", maxHousingSpace.ToString());
         this._removeTroopText.text = TextModel.findByNameAndReplaceLbs(TID.TID_BUILDING_ARMY_CAMP_INFO_REMOVE_TROOPS, new KeyValuePair<string, string>[]
 		{
-			keyValuePair,
-			keyValuePair2                                                                                                                                                                                                                                                                  	
+			currentPair,
+			countPair                                                                                                                                                                                                                                                                  	
 		});
 	}
 
@@ -197,23 +197,23 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 
 	public void clickInOkayButton()
 	{
-		GUIConfirmationDialogInfo gUIConfirmationDialogInfo = new GUIConfirmationDialogInfo();
-		gUIConfirmationDialogInfo.oneButton = false;
-        gUIConfirmationDialogInfo.headerText = TID.TID_BUILDING_ARMY_CAMP_INFO_REMOVE_TROOPS_CONFIR_HEADER;
-        gUIConfirmationDialogInfo.mainText = TID.TID_BUILDING_ARMY_CAMP_INFO_REMOVE_TROOPS_CONFIR_TEXT;
-		gUIConfirmationDialogInfo.acceptMethod = new GUIConfirmationDialog.AcceptButton(this.clickInOkayButtonInConfirmationDialog);
-		gUIConfirmationDialogInfo.cancelMethod = new GUIConfirmationDialog.CancelButton(this.clickInCancelButton);
-		SingletonMono<BothGUIManager>.Instance.showConfirmationDialog(gUIConfirmationDialogInfo);
+		GUIConfirmationDialogInfo dialogInfo = new GUIConfirmationDialogInfo();
+		dialogInfo.oneButton = false;
+        dialogInfo.headerText = TID.TID_BUILDING_ARMY_CAMP_INFO_REMOVE_TROOPS_CONFIR_HEADER;
+        dialogInfo.mainText = TID.TID_BUILDING_ARMY_CAMP_INFO_REMOVE_TROOPS_CONFIR_TEXT;
+		dialogInfo.acceptMethod = new GUIConfirmationDialog.AcceptButton(this.clickInOkayButtonInConfirmationDialog);
+		dialogInfo.cancelMethod = new GUIConfirmationDialog.CancelButton(this.clickInCancelButton);
+		SingletonMono<BothGUIManager>.Instance.showConfirmationDialog(dialogInfo);
 	}
 
 	public  void clickInOkayButtonInConfirmationDialog()
 	{
         SupportSys supportSys = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys();
-		JSONArray jsonarray = new JSONArray();
-		JSONNode jsonnode;
-		Dictionary<string, JSONNode> dictionary;
-		JSONArray jsonarray2;
-		JSONNode jsonnode2;
+		JSONArray armiesJson = new JSONArray();
+		JSONNode armyNode;
+		Dictionary<string, JSONNode> unitNodes;
+		JSONArray unitsJson;
+		JSONNode unitNode;
 		Dictionary<UnitModel, int> tempDictionaryUnits = new Dictionary<UnitModel, int>();
         foreach(var pair in this._numUnitToRemoved)
 		{
@@ -228,11 +228,11 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 
             IList<Unit> squad = supportArmy.getSquad();
 
-            jsonnode = SimpleJSON.JSONNode.Parse("{}");
-			jsonnode["i"] = supportArmy.getID().ToString();
-			jsonarray2 = new JSONArray();
-			jsonnode["u"] = jsonarray2;
-			dictionary = new Dictionary<string, JSONNode>();
+            armyNode = SimpleJSON.JSONNode.Parse("{}");
+			armyNode["i"] = supportArmy.getID().ToString();
+			unitsJson = new JSONArray();
+			armyNode["u"] = unitsJson;
+			unitNodes = new Dictionary<string, JSONNode>();
 			supportArmyHaveUnitsToRemove = false;
 			for (int j = squad.Count - 1; j >= 0; j--)
 			{
@@ -242,43 +242,43 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
                     TID tID = unitModel.TID;
                     int level = unitModel.Level;
 					supportArmyHaveUnitsToRemove = true;
-                    if (dictionary.TryGetValue(tID.ToString() + level, out jsonnode2))
+                    if (unitNodes.TryGetValue(tID.ToString() + level, out unitNode))
 					{
-						jsonnode2["c"].AsInt = jsonnode2["c"].AsInt + 1;
+						unitNode["c"].AsInt = unitNode["c"].AsInt + 1;
 					}
 					else
 					{
-                        jsonnode2 = SimpleJSON.JSONNode.Parse("{}").AsObject;
-						jsonnode2["t"] = tID.ToStringAsInt();
-						jsonnode2["l"].AsInt = level;
-						jsonnode2["c"].AsInt = 1;
-						jsonarray2.Add(jsonnode2);
-						dictionary.Add(tID.ToString() + level, jsonnode2);
+                        unitNode = SimpleJSON.JSONNode.Parse("{}").AsObject;
+						unitNode["t"] = tID.ToStringAsInt();
+						unitNode["l"].AsInt = level;
+						unitNode["c"].AsInt = 1;
+						unitsJson.Add(unitNode);
+						unitNodes.Add(tID.ToString() + level, unitNode);
 					}
                     supportSys.removeAnyUnits(tID, level, 1);
-					int num = this._numUnitToRemoved[unitModel] - 1;
-					if (num <= 0)
+					int remaining = this._numUnitToRemoved[unitModel] - 1;
+					if (remaining <= 0)
 					{
                         this._numUnitToRemoved.Remove(unitModel);
 					}
 					else
 					{
-                        this._numUnitToRemoved[unitModel] = num;
+                        this._numUnitToRemoved[unitModel] = remaining;
 					}
 				}
 			}
 
 			if (supportArmyHaveUnitsToRemove)
 			{
-				jsonarray.Add(jsonnode);
+				armiesJson.Add(armyNode);
 			}
 		}
 
-		if (jsonarray.Count > 0)
+		if (armiesJson.Count > 0)
 		{
             Client.sendCmd(CMD.KickOutSupportUnits, supportSys, new string[]
 			{
-				jsonarray.ToString()
+				armiesJson.ToString()
 			});
 		}
 
@@ -286,20 +286,20 @@ public class GUISupportCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 		SingletonMono<BothGUIManager>.Instance.showMessage(text, UnityEngine.Color.white);
 		this._removing = false;
 		this._removeObject.SetActive(false);
-		bool flag = false;
+		bool anyItemRemoved = false;
 		foreach(var pair in tempDictionaryUnits)
 		{
 			this._unitInfos[pair.Key.TID.ToString() + pair.Key.Level].setTextColor(this._defaultAmountColor);
 			if (this._unitInfos[pair.Key.TID.ToString() + pair.Key.Level].getAmount() <= 0)
 			{
-				flag = true;
+				anyItemRemoved = true;
 				this._unitInfos[pair.Key.TID.ToString() + pair.Key.Level].transform.SetParent(null) ;
 				UnityEngine.Object.Destroy(this._unitInfos[pair.Key.TID.ToString() + pair.Key.Level].gameObject);
 				this._unitInfos.Remove(pair.Key.TID.ToString() + pair.Key.Level);
 			}
 		}
 
-		if (flag)
+		if (anyItemRemoved)
 		{
 			updateBotSupportCamp();
 		}
