@@ -43,15 +43,15 @@ public void init(GUIChat chat)
 
 private bool hasViewClanButton(GUIChatFullMessage messageClicked)
 {
-	int num = BaseModel<GlobalsModel>.FindByName("TID_UNLOCK_CLANS_LEVEL", 1).NumberValue;
-	return Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel() >= num && messageClicked.getMessage().hasClan();
+	int clanUnlockLevel = BaseModel<GlobalsModel>.FindByName("TID_UNLOCK_CLANS_LEVEL", 1).NumberValue;
+	return Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerLevel() >= clanUnlockLevel && messageClicked.getMessage().hasClan();
 }
 
 private bool hasScoutBtn(GUIChatFullMessage messageClicked)
 {
 	string playerID = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
-	bool flag = messageClicked.getMessage().playerId == playerID;
-	return !flag;
+	bool isOwnMessage = messageClicked.getMessage().playerId == playerID;
+	return !isOwnMessage;
 }
 
 private bool hasDonateBtn(GUIChatFullMessage messageClicked)
