@@ -56,8 +56,8 @@ public class GUIRankTabMyHonor : MonoBehaviour
 		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= generateBotBar;
 		foreach (Transform item in _botList)
 		{
-			GUIRankClanHonorElement component = item.GetComponent<GUIRankClanHonorElement>();
-			component.init(this);
+			GUIRankClanHonorElement element = item.GetComponent<GUIRankClanHonorElement>();
+			element.init(this);
 		}
 	}
 
@@ -79,12 +79,12 @@ public class GUIRankTabMyHonor : MonoBehaviour
 	{
 		_currentHonor = Singleton<DataPersistent>.Instance.getMainPlayer().getHonor().getPoints();
 		_currentHonorText.text = _currentHonor.ToString();
-		int num = 0;
+		int count = 0;
 		foreach (Transform item in _topList)
 		{
-			GUIRankMyHonorElement component = item.GetComponent<GUIRankMyHonorElement>();
-			component.init(this);
-			num++;
+			GUIRankMyHonorElement element = item.GetComponent<GUIRankMyHonorElement>();
+			element.init(this);
+			count++;
 		}
 		base.transform.Find("Top/Scroll").GetComponent<UIInfiniteScroll>().moveTop(Vector2.zero);
 	}
@@ -115,12 +115,12 @@ public class GUIRankTabMyHonor : MonoBehaviour
 			_clanInfo = new ClanInfo(Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().getClanInfo());
 			_currentClanHonor = _clanInfo.honor;
 			_currentHonorClanText.text = _currentClanHonor.ToString();
-			int num = 0;
+			int count = 0;
 			foreach (Transform item in _botList)
 			{
-				GUIRankClanHonorElement component = item.GetComponent<GUIRankClanHonorElement>();
-				component.init(this);
-				num++;
+				GUIRankClanHonorElement element = item.GetComponent<GUIRankClanHonorElement>();
+				element.init(this);
+				count++;
 			}
 			base.transform.Find("Bot/Clan/Scroll").GetComponent<UIInfiniteScroll>().moveTop(Vector2.zero);
 		}
