@@ -65,13 +65,13 @@ namespace EvtaDor.Abilities {
       }
       
 
-      Unit unit2;
+      Unit spawned;
       var unit = Parent.Parent.Owner;
       UnitSpawnerHelper.State state;
       if (model.SpawnUnitFixedPos) {
-        state = unitSpawnerHelper.spawnUnit(out unit2, Time.deltaTime);
+        state = unitSpawnerHelper.spawnUnit(out spawned, Time.deltaTime);
         if (hasSecondUnit) {
-          var state2 = unitSpawnerHelper2.spawnUnit(out unit2, Time.deltaTime);
+          var state2 = unitSpawnerHelper2.spawnUnit(out spawned, Time.deltaTime);
           if (state == UnitSpawnerHelper.State.Done) {
             state = state2;
           }
@@ -84,20 +84,20 @@ namespace EvtaDor.Abilities {
           cell = (unit.getTargetSys().getTarget()).getBlockingCenterCell();
         }
         
-        state = unitSpawnerHelper.spawnUnit(out unit2, Time.deltaTime, cell);
+        state = unitSpawnerHelper.spawnUnit(out spawned, Time.deltaTime, cell);
         if (hasSecondUnit) {
-          if (hasStartEffect && unit2 != null) {
-            unit2.spriteActionTool.addAction(model.UnitSpawnStartEffect, args);
+          if (hasStartEffect && spawned != null) {
+            spawned.spriteActionTool.addAction(model.UnitSpawnStartEffect, args);
           }
-          var state2 = unitSpawnerHelper2.spawnUnit(out unit2, Time.deltaTime, cell);
+          var state2 = unitSpawnerHelper2.spawnUnit(out spawned, Time.deltaTime, cell);
           if (state == UnitSpawnerHelper.State.Done) {
             state = state2;
           }
         }
 
         
-        if (hasStartEffect && unit2 != null) {
-          unit2.spriteActionTool.addAction(model.UnitSpawnStartEffect, args);
+        if (hasStartEffect && spawned != null) {
+          spawned.spriteActionTool.addAction(model.UnitSpawnStartEffect, args);
         }
       }
       
