@@ -16,14 +16,14 @@ namespace UnityEngine.UI
 
 		public override void ModifyMesh(VertexHelper vh)
 		{
-			var component = base.GetComponent<Image> ();
-			if (component == null || component.sprite == null)
+			var image = base.GetComponent<Image> ();
+			if (image == null || image.sprite == null)
 				return;
 
-			if (component.type != Image.Type.Simple)
+			if (image.type != Image.Type.Simple)
 				return;
 			
-			var sprite = component.overrideSprite;
+			var sprite = image.overrideSprite;
 			// A sprite with 6 triangle indices is already a two-triangle quad, so the default mesh
 			// is kept.
 			if (sprite == null || sprite.triangles.Length == 6)
@@ -59,7 +59,7 @@ namespace UnityEngine.UI
 				
 				uiVertex.position = new Vector2(Mathf.Lerp(uiVertex0.x, uiVertex2.x, x), Mathf.Lerp(uiVertex0.y, uiVertex2.y, y));
 
-				uiVertex.color = component.color;
+				uiVertex.color = image.color;
 				uiVertex.uv0 = sprite.uv[i];
 
 				vertices.Add(uiVertex);
