@@ -68,8 +68,7 @@ public class ResearchLab : Building
             }
         }
         setElementResearching(model);
-        int lvl = 0;
-        lvl = (int)Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(model.getTID());
+        int lvl = (int)Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(model.getTID());
         bool OnFirstLevel = lvl == 0;
 
         if (Client.isWaitingForCompound())
@@ -437,11 +436,11 @@ public class ResearchLab : Building
         for (int i = 0; i < researchQueueArray.Count; i++)
         {
             ICommonModel cModel = null; //model
-            JSONNode num = researchQueueArray[i];
-            int id = num["i"].AsInt;
-            int lvl = num["l"].AsInt;
+            JSONNode entry = researchQueueArray[i];
+            int id = entry["i"].AsInt;
+            int lvl = entry["l"].AsInt;
             if (lvl > 1) lvl--; //Decrement to obtain current level.
-            TID tid = (TID)num["t"].AsInt;
+            TID tid = (TID)entry["t"].AsInt;
 
             if (research)
             {
@@ -470,7 +469,7 @@ public class ResearchLab : Building
                 }
             }
 
-            double compleCT = num["ct"].AsDouble; //completation time
+            double compleCT = entry["ct"].AsDouble; //completation time
 
             if (SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(compleCT) < 0) continue; //Remaining Time is negative, research has finished.
 
