@@ -17,9 +17,9 @@ public class GoalFollowPath : global::GoalComposite
 			this.status = global::Goal.GoalResults.active;
 			this.edge = this.path[0];
 			this.path.RemoveAt(0);
-			float num = this.edge.destination.x - this.edge.source.x;
+			float xOffset = this.edge.destination.x - this.edge.source.x;
 			float yOffset = this.edge.destination.y - this.edge.source.y;
-			this.owner.face(num, yOffset);
+			this.owner.face(xOffset, yOffset);
 			this.owner.getAnimSys().setAnim(this.owner.orientation, 0);
 			base.removeAllSubgoals();
 			base.addSubgoal(this.goalTraverseEdge);
