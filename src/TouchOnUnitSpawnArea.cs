@@ -120,7 +120,7 @@ public class TouchOnUnitSpawnArea : TouchDelegate
 		{
 			this._enable = false;
 		}
-		bool flag = false;
+		bool anyReleased = false;
 		this._finger = 0;
 		while (this._finger < numberTouches)
 		{
@@ -128,12 +128,12 @@ public class TouchOnUnitSpawnArea : TouchDelegate
 			{
 				// On a quick tap, _spawning is still false, so finishSpawn places exactly one unit
 				// at the release position.
-				flag |= this.finishSpawn(touch[this._finger].buttonId, !this._enable);
+				anyReleased |= this.finishSpawn(touch[this._finger].buttonId, !this._enable);
 				this._touching[touch[this._finger].buttonId] = false;
 			}
 			this._finger++;
 		}
-		return this._anySpawning || flag;
+		return this._anySpawning || anyReleased;
 	}
 
 	public void beginSpawn(int finger)
