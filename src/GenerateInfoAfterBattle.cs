@@ -125,7 +125,7 @@ public class GenerateInfoAfterBattle
 				//* }
 		
 				JSONNode obj = new JSONClass ();
-				JSONNode array = new JSONArray ();
+				JSONNode buildingNodes = new JSONArray ();
 		
 				BattleController battleController = _battleAttackMode.getBattleCntrl ();
 				BattleInfo battleInfo = battleController.getBattleInfo ();
@@ -139,7 +139,7 @@ public class GenerateInfoAfterBattle
 				int additionalReceivedFood = battleInfo.getReward (EResource.FOOD, BattleInfo.ETypeReward.extra);
 				int additionalReceivedStones = battleInfo.getReward (EResource.STONES, BattleInfo.ETypeReward.extra);
 
-				obj ["r"] ["b"] = array;
+				obj ["r"] ["b"] = buildingNodes;
 
 				//DESTROY LEVEL:
 				obj ["d"] = (battleInfo.getCurPercentageDestroyed ()).ToString ("0.00"); 
@@ -194,7 +194,7 @@ public class GenerateInfoAfterBattle
 								building ["i"] = (mine.getID ()).ToString ();
 								building ["v"] = (removedValue).ToString ();
 				
-								array.Add (building);
+								buildingNodes.Add (building);
 						}
 				}
 				
