@@ -87,9 +87,9 @@ public class UHTEquipSpellDialogClosed : UserHelperTransition
         {
             this._spellHouseDialog = SingletonMono<GUIManager>.Instance.getGUIDialogContent(GUIManager.EDialogs.AttackStationDialog).getDialog();
         }
-        bool tres = !this._spellHouseDialog.isVisible();
+        bool changeState = !this._spellHouseDialog.isVisible();
 
-        return tres;
+        return changeState;
     }
 }
 
@@ -126,8 +126,8 @@ public class UHTEquipSpellSelected : UserHelperTransition
             _building = SingletonMono<BattleMap>.Instance.getBuildingByType<AttackStation>(TID.TID_BUILDING_ATTACK_STATION);
         }
 
-        bool tres = _building.getController().isSelected();
-        return tres;
+        bool changeState = _building.getController().isSelected();
+        return changeState;
     }
 }
 
@@ -210,7 +210,7 @@ public class UHTEquipSpellUnSelected : UserHelperTransition
             _building = SingletonMono<BattleMap>.Instance.getBuildingByType<AttackStation>(TID.TID_BUILDING_ATTACK_STATION);
         }
 
-        bool tres = !_building.getController().isSelected();
-        return tres;
+        bool changeState = !_building.getController().isSelected();
+        return changeState;
     }
 }
