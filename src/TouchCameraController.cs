@@ -291,13 +291,13 @@ public class TouchCameraController : TouchDelegate
 			return;
 		}
 		_lastRaycasterState = active;
-		GameObject[] array = GameObject.FindGameObjectsWithTag("GraphicRaycaster");
-		if (array != null)
+		GameObject[] raycasterObjects = GameObject.FindGameObjectsWithTag("GraphicRaycaster");
+		if (raycasterObjects != null)
 		{
 			GraphicRaycaster graphicRaycaster;
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < raycasterObjects.Length; i++)
 			{
-				graphicRaycaster = array[i].GetComponent<GraphicRaycaster>();
+				graphicRaycaster = raycasterObjects[i].GetComponent<GraphicRaycaster>();
 				if (graphicRaycaster != null)
 				{
 					graphicRaycaster.enabled = active;
@@ -324,11 +324,11 @@ public class TouchCameraController : TouchDelegate
 		{
 			if (touch[0].phase == TouchData.TouchPhase.Began || !oldTouchPositions[0].HasValue || oldTouchPositions[1].HasValue)
 			{
-				int num = 0;
-				while (num < _inertiaMax)
+				int i = 0;
+				while (i < _inertiaMax)
 				{
-					_inertiaValues[num] = _vector3Zero;
-					num++;
+					_inertiaValues[i] = _vector3Zero;
+					i++;
 				}
 				oldTouchPositions[0] = (Vector3)touch[0].position;
 				oldTouchPositions[1] = null;
@@ -356,42 +356,42 @@ public class TouchCameraController : TouchDelegate
 			}
 			else
 			{
-				Vector3 vector = (Vector3)touch[0].position;
-				Vector3 vector2 = (oldTouchPositions[0].Value - vector) * _orthographicSize / _camera.pixelHeight * 2f;
-				vector2 = base.transform.TransformDirection(vector2.x, vector2.y, 0f);
-				bool flag = false;
+				Vector3 touchPosition = (Vector3)touch[0].position;
+				Vector3 delta = (oldTouchPositions[0].Value - touchPosition) * _orthographicSize / _camera.pixelHeight * 2f;
+				delta = base.transform.TransformDirection(delta.x, delta.y, 0f);
+				bool shouldMove = false;
 				if (!_moving)
 				{
 					if (Time.timeSinceLevelLoad - _timeTostartToMove < _timeToDetectTouch)
 					{
-						if (vector2.magnitude < _distanceToDetechTouch)
+						if (delta.magnitude < _distanceToDetechTouch)
 						{
 							return _moving;
 						}
-						oldTouchPositions[0] = vector;
+						oldTouchPositions[0] = touchPosition;
 						_moving = true;
 						return _moving;
 					}
 					if (!_first)
 					{
 						_first = true;
-						oldTouchPositions[0] = vector;
+						oldTouchPositions[0] = touchPosition;
 						return _moving;
 					}
-					flag = vector2.magnitude >= _sensibilityMovement;
+					shouldMove = delta.magnitude >= _sensibilityMovement;
 				}
 				else
 				{
-					flag = vector2.magnitude >= _sensibilityMovement;
+					shouldMove = delta.magnitude >= _sensibilityMovement;
 				}
-				if (flag)
+				if (shouldMove)
 				{
 					_moving = true;
-					_finalPos = checkLimits(_finalPos + vector2);
+					_finalPos = checkLimits(_finalPos + delta);
 					SingletonMono<TouchController>.Instance.setState(TouchController.TouchState.MOVING_CAMERA, true);
-					oldTouchPositions[0] = vector;
+					oldTouchPositions[0] = touchPosition;
 				}
-				_inertiaValues[_inertiaIndex++] = vector2;
+				_inertiaValues[_inertiaIndex++] = delta;
 				if (_inertiaIndex == _inertiaMax)
 				{
 					_inertiaIndex = 0;
@@ -435,35 +435,33 @@ public class TouchCameraController : TouchDelegate
 			}
 			else
 			{
-				Vector3 vector3 = new Vector3(_camera.pixelWidth, _camera.pixelHeight);
-				Vector3[] array = new Vector3[2] { (Vector3)touch[0].position, (Vector3)touch[1].position };
-				Vector3 vector4 = array[0] - array[1];
-				float num = vector4.magnitude * _zoomMod;
+				Vector3 screenSize = new Vector3(_camera.pixelWidth, _camera.pixelHeight);
+				Vector3[] touchPositions = new Vector3[2] { (Vector3)touch[0].position, (Vector3)touch[1].position };
+				Vector3 touchVector = touchPositions[0] - touchPositions[1];
+				float touchDistance = touchVector.magnitude * _zoomMod;
 				_tempPosition = base.transform.position;
 				_tempZoom = _camera.orthographicSize;
-				Vector3? vector5 = oldTouchPositions[0] + oldTouchPositions[1] - vector3;
-				Vector3? vector6 = vector5 * _camera.orthographicSize;
-				Vector3? vector7 = vector6 / vector3.y;
-				Vector3 vector8 = base.transform.TransformDirection(vector7.Value);
-				Vector3 vector9 = base.transform.TransformDirection(vector8.x, vector8.y, 0f);
-				float num2 = oldTouchDistance / num;
-				float num3 = _camera.orthographicSize - _camera.orthographicSize * num2;
-				_finalPos += vector8;
-				setFinalOrtographicSize(_camera.orthographicSize - num3 * ((!_springEnableZoom) ? 1f : _springZoomModSpeed));
-				vector8 = (array[0] + array[1] - vector3) * _camera.orthographicSize / vector3.y;
-				vector9 -= vector8;
-				_finalPos = checkLimits(_finalPos - vector8);
+				Vector3? oldCenterOffset = (oldTouchPositions[0] + oldTouchPositions[1] - screenSize) * _camera.orthographicSize / screenSize.y;
+				Vector3 centerOffset = base.transform.TransformDirection(oldCenterOffset.Value);
+				Vector3 swipe = base.transform.TransformDirection(centerOffset.x, centerOffset.y, 0f);
+				float zoomRatio = oldTouchDistance / touchDistance;
+				float zoomDelta = _camera.orthographicSize - _camera.orthographicSize * zoomRatio;
+				_finalPos += centerOffset;
+				setFinalOrtographicSize(_camera.orthographicSize - zoomDelta * ((!_springEnableZoom) ? 1f : _springZoomModSpeed));
+				centerOffset = (touchPositions[0] + touchPositions[1] - screenSize) * _camera.orthographicSize / screenSize.y;
+				swipe -= centerOffset;
+				_finalPos = checkLimits(_finalPos - centerOffset);
 				if (!_moving)
 				{
 					if (Time.timeSinceLevelLoad - _timeTostartToMove < _timeToDetectTouch)
 					{
-						if (vector9.magnitude <= _distanceToSwipe2Finger && Mathf.Abs(1f - num2) <= _distanceToZoom)
+						if (swipe.magnitude <= _distanceToSwipe2Finger && Mathf.Abs(1f - zoomRatio) <= _distanceToZoom)
 						{
 							_moving = false;
 							_finalPos = _tempPosition;
 							setFinalOrtographicSize(_tempZoom);
 						}
-						else if (Mathf.Abs(1f - num2) <= _distanceToZoom)
+						else if (Mathf.Abs(1f - zoomRatio) <= _distanceToZoom)
 						{
 							_moving = false;
 							_finalPos = _tempPosition;
@@ -471,10 +469,10 @@ public class TouchCameraController : TouchDelegate
 						}
 						else
 						{
-							oldTouchPositions[0] = array[0];
-							oldTouchPositions[1] = array[1];
-							oldTouchVector = vector4;
-							oldTouchDistance = num;
+							oldTouchPositions[0] = touchPositions[0];
+							oldTouchPositions[1] = touchPositions[1];
+							oldTouchVector = touchVector;
+							oldTouchDistance = touchDistance;
 							_moving = true;
 							_finalPos = _tempPosition;
 							setFinalOrtographicSize(_tempZoom);
@@ -482,10 +480,10 @@ public class TouchCameraController : TouchDelegate
 					}
 					else
 					{
-						oldTouchPositions[0] = array[0];
-						oldTouchPositions[1] = array[1];
-						oldTouchVector = vector4;
-						oldTouchDistance = num;
+						oldTouchPositions[0] = touchPositions[0];
+						oldTouchPositions[1] = touchPositions[1];
+						oldTouchVector = touchVector;
+						oldTouchDistance = touchDistance;
 						_finalPos = _tempPosition;
 						setFinalOrtographicSize(_tempZoom);
 						_moving = true;
@@ -494,10 +492,10 @@ public class TouchCameraController : TouchDelegate
 				if (_moving)
 				{
 					SingletonMono<TouchController>.Instance.setState(TouchController.TouchState.MOVING_CAMERA, true);
-					oldTouchPositions[0] = array[0];
-					oldTouchPositions[1] = array[1];
-					oldTouchVector = vector4;
-					oldTouchDistance = num;
+					oldTouchPositions[0] = touchPositions[0];
+					oldTouchPositions[1] = touchPositions[1];
+					oldTouchVector = touchVector;
+					oldTouchDistance = touchDistance;
 				}
 				else
 				{
@@ -548,9 +546,9 @@ public class TouchCameraController : TouchDelegate
 	private void movingToPos()
 	{
 		_timeStampMovement += Time.deltaTime;
-		float num = _timeStampMovement / _movementTotalTime;
-		_finalPos = Vector3.Lerp(_movementOrigin, _movementDestination, num);
-		if (num >= 1f)
+		float progress = _timeStampMovement / _movementTotalTime;
+		_finalPos = Vector3.Lerp(_movementOrigin, _movementDestination, progress);
+		if (progress >= 1f)
 		{
 			finishTransitionMoveToPos();
 		}
@@ -558,16 +556,16 @@ public class TouchCameraController : TouchDelegate
 
 	private void zoomingToZoom()
 	{
-		float num = Time.deltaTime;
-		if (num > 0.016f)
+		float deltaTime = Time.deltaTime;
+		if (deltaTime > 0.016f)
 		{
-			num = 0.016f;
+			deltaTime = 0.016f;
 		}
-		_timeStampZooming += num;
-		float num2 = Mathf.Lerp(_zoomOrigin, _zoomDestination, _timeStampZooming / _zoomTotalTime);
-		setFinalOrtographicSize(num2, true);
+		_timeStampZooming += deltaTime;
+		float zoom = Mathf.Lerp(_zoomOrigin, _zoomDestination, _timeStampZooming / _zoomTotalTime);
+		setFinalOrtographicSize(zoom, true);
 		_finalPos = checkLimits(_finalPos);
-		if (Mathf.Abs(num2 - _zoomDestination) <= 0.01f)
+		if (Mathf.Abs(zoom - _zoomDestination) <= 0.01f)
 		{
 			finishTransitionZoomingToZoom();
 		}
@@ -576,8 +574,8 @@ public class TouchCameraController : TouchDelegate
 	private void zoomingSpeed()
 	{
 		_timeStampZooming += Time.deltaTime;
-		float num = getFinalOrtographicSize() + _zoomSpeed * Time.deltaTime;
-		setFinalOrtographicSize(num, true);
+		float zoom = getFinalOrtographicSize() + _zoomSpeed * Time.deltaTime;
+		setFinalOrtographicSize(zoom, true);
 		_finalPos = checkLimits(_finalPos);
 		if (_timeStampZooming >= _zoomTotalTime)
 		{
@@ -789,30 +787,30 @@ public class TouchCameraController : TouchDelegate
 		{
 			return position;
 		}
-		float num = cameraMovLimits._limitBotLeft.x + _orthographicSize * _cameraAspect;
-		if (position.x < num)
+		float limit = cameraMovLimits._limitBotLeft.x + _orthographicSize * _cameraAspect;
+		if (position.x < limit)
 		{
-			position.x = num;
+			position.x = limit;
 		}
 		else
 		{
-			num = cameraMovLimits._limitTopRight.x - _orthographicSize * _cameraAspect;
-			if (position.x > num)
+			limit = cameraMovLimits._limitTopRight.x - _orthographicSize * _cameraAspect;
+			if (position.x > limit)
 			{
-				position.x = num;
+				position.x = limit;
 			}
 		}
-		num = cameraMovLimits._limitBotLeft.y + _orthographicSize;
-		if (position.y <= num)
+		limit = cameraMovLimits._limitBotLeft.y + _orthographicSize;
+		if (position.y <= limit)
 		{
-			position.y = num;
+			position.y = limit;
 		}
 		else
 		{
-			num = cameraMovLimits._limitTopRight.y - _orthographicSize;
-			if (position.y >= num)
+			limit = cameraMovLimits._limitTopRight.y - _orthographicSize;
+			if (position.y >= limit)
 			{
-				position.y = num;
+				position.y = limit;
 			}
 		}
 		return position;
@@ -964,9 +962,9 @@ public class TouchCameraController : TouchDelegate
 
 	public static Bounds createBounds(Vector2 center, float ortographicZoom)
 	{
-		float num = Screen.width / (float)Screen.height;
-		float num2 = ortographicZoom * 2f;
-		Bounds result = new Bounds(center, new Vector3(num2 * num, num2, 0f));
+		float aspect = Screen.width / (float)Screen.height;
+		float height = ortographicZoom * 2f;
+		Bounds result = new Bounds(center, new Vector3(height * aspect, height, 0f));
 		return result;
 	}
 
@@ -1004,9 +1002,9 @@ public class TouchCameraController : TouchDelegate
 		{
 			return;
 		}
-		for (int num = _springLastZoom.Length - 1; num >= 0; num--)
+		for (int i = _springLastZoom.Length - 1; i >= 0; i--)
 		{
-			_springLastZoom[num] = 0f;
+			_springLastZoom[i] = 0f;
 		}
 	}
 
