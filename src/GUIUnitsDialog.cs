@@ -55,9 +55,9 @@ public abstract class GUIUnitsDialog : GUIDialogContent
 			{
 				if (i >= _armyCampElements.Count)
 				{
-                    GUIBarrackArmyCampElement gUIBarrackArmyCampElement = Object.Instantiate(_prefab, parent) ;
-					gUIBarrackArmyCampElement.transform.localScale = Vector3.one;
-					_armyCampElements.Add(gUIBarrackArmyCampElement);
+                    GUIBarrackArmyCampElement element = Object.Instantiate(_prefab, parent) ;
+					element.transform.localScale = Vector3.one;
+					_armyCampElements.Add(element);
 				}
 			}
 			while (_armyCampElements.Count > allBuildingsByType.Count)
@@ -66,19 +66,19 @@ public abstract class GUIUnitsDialog : GUIDialogContent
 				_armyCampElements.RemoveAt(_armyCampElements.Count - 1);
 			}
 		}
-		for (int num = _armyCampElements.Count - 1; num >= 0; num--)
+		for (int i = _armyCampElements.Count - 1; i >= 0; i--)
 		{
-			_armyCampElements[num].init(allBuildingsByType[num]);
-			_armyCampElements[num].GetComponent<GUIBarrackArmyCampSlot>().init(this);
-			_armyCampElements[num].updateData();
+			_armyCampElements[i].init(allBuildingsByType[i]);
+			_armyCampElements[i].GetComponent<GUIBarrackArmyCampSlot>().init(this);
+			_armyCampElements[i].updateData();
 		}
 	}
 
 	private void generateOrUpdateUnits()
 	{
-		for (int num = _botElements.Count - 1; num >= 0; num--)
+		for (int i = _botElements.Count - 1; i >= 0; i--)
 		{
-			_botElements[num].updateData(_armyCampElements);
+			_botElements[i].updateData(_armyCampElements);
 		}
 	}
 
