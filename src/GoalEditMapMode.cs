@@ -28,7 +28,7 @@ public class GoalEditMapMode : global::GoalComposite
 
 	public override bool handleMessage(global::Telegram msg)
 	{
-		bool flag = base.forwardMessageToFrontMostSubgoal(msg);
-		return flag;
+		bool handled = base.forwardMessageToFrontMostSubgoal(msg);
+		return handled;
 	}
 }
