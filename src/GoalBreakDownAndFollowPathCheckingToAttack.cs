@@ -24,8 +24,8 @@ public class GoalBreakDownAndFollowPathCheckingToAttack : global::GoalComposite
 			}
 			return;
 		}
-		global::Point point2 = global::GridExtensions.worldSpaceToGridSpace(path.Peek().destination, global::Constants.BATTLE_MAP_GRID_SPACE);
-		this.pathToBuildingInPoints.Add(point2);
+		global::Point destination = global::GridExtensions.worldSpaceToGridSpace(path.Peek().destination, global::Constants.BATTLE_MAP_GRID_SPACE);
+		this.pathToBuildingInPoints.Add(destination);
 	}
 
 	public override void activate()
@@ -43,8 +43,8 @@ public class GoalBreakDownAndFollowPathCheckingToAttack : global::GoalComposite
 		this.status = base.processSubgoals();
 		if(this.status == global::Goal.GoalResults.completed)
 		{
-			bool flag = this.targSys.isTargetAttackable();
-			if(flag)
+			bool attackable = this.targSys.isTargetAttackable();
+			if(attackable)
 			{
 				return this.status;
 			}
@@ -54,8 +54,8 @@ public class GoalBreakDownAndFollowPathCheckingToAttack : global::GoalComposite
 			}
 			else
 			{
-				bool flag2 = this.path.Count == 0;
-				if(flag2)
+				bool pathEmpty = this.path.Count == 0;
+				if(pathEmpty)
 				{
 					return global::Goal.GoalResults.failed;
 				}
