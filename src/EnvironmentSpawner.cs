@@ -6,13 +6,13 @@ public class EnvironmentSpawner
 {
 	private BattleMap battleMap;
 
-	public EnvironmentSpawner(BattleMap battleMap, int num)
+	public EnvironmentSpawner(BattleMap battleMap, int count)
 	{
 		this.battleMap = battleMap;
-		spawn(num);
+		spawn(count);
 	}
 	
-	public void spawn(int num)
+	public void spawn(int count)
 	{
 		List<EnvironmentEntity> currentEnvs = Singleton<DataPersistent>.Instance.getDefender().getEntitties().getEnv();
 		int maxCountAsObstacles = 0;
@@ -30,9 +30,9 @@ public class EnvironmentSpawner
 			return;
 		}
 
-		if (num > forestoToSpawn)
+		if (count > forestoToSpawn)
 		{
-			num = forestoToSpawn;
+			count = forestoToSpawn;
 		}
 
 		IList<EnvironmentModel> envModels = BaseModel<EnvironmentModel>.getAllExcelRows();
@@ -45,16 +45,16 @@ public class EnvironmentSpawner
             fileProbability.Add(file);
         }
 
-		IList<EnvironmentModel> pickedEnvs = new List<EnvironmentModel>(num);
-        IList<Point> buildingPos = new List<Point>(num);
-        for (int e = 0; e < num; ++e)
+		IList<EnvironmentModel> pickedEnvs = new List<EnvironmentModel>(count);
+        IList<Point> buildingPos = new List<Point>(count);
+        for (int e = 0; e < count; ++e)
         {
             EnvironmentModel selectdEnv = ProportionValue.ChooseByRandom(fileProbability);
             pickedEnvs.Add(selectdEnv);
         }
 
         bool isBuildable = false;
-		for (int i = 0; i < num; ++i) {
+		for (int i = 0; i < count; ++i) {
 			int buildingW = pickedEnvs[i].Width;
 			int buildingH = pickedEnvs[i].Height;
 			for (int yy = Constants.BUILDING_LIMIT_SPACE.fromBottom, mY = Constants.BUILDING_LIMIT_SPACE.toTop - buildingH; yy < mY; yy += 4){
