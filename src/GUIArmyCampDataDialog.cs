@@ -152,9 +152,9 @@ public class GUIArmyCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
 
         int current = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().getCurrentValue(EResource.POBLATION);
         int max = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().getMaxValue(EResource.POBLATION);
-        KeyValuePair<string, string> param = new KeyValuePair<string, string>("<current>", (current - _totalUnitToRemoved).ToString());
-        KeyValuePair<string, string> param1 = new KeyValuePair<string, string>("<count>", max.ToString());
-        _removeTroopText.text = TextModel.findByNameAndReplaceLbs(TID.TID_BUILDING_ARMY_CAMP_INFO_REMOVE_TROOPS, param, param1);
+        KeyValuePair<string, string> currentParam = new KeyValuePair<string, string>("<current>", (current - _totalUnitToRemoved).ToString());
+        KeyValuePair<string, string> maxParam = new KeyValuePair<string, string>("<count>", max.ToString());
+        _removeTroopText.text = TextModel.findByNameAndReplaceLbs(TID.TID_BUILDING_ARMY_CAMP_INFO_REMOVE_TROOPS, currentParam, maxParam);
     }
 
     public void enableRemoveButtons(bool enable)
@@ -196,16 +196,16 @@ public class GUIArmyCampDataDialog : GUIInfoDataDialog, IInfoDialogWithUnits
         JSONArray listUnitData = new JSONArray();
         foreach (UnitModel unitModel in _numUnitToRemoved.Keys)
         {
-            int num = _numUnitToRemoved[unitModel];
+            int count = _numUnitToRemoved[unitModel];
             TID tid = unitModel.TID;
             int level = unitModel.Level;
             JSONNode unitData = JSONNode.Parse("{}").AsObject;
             unitData["ty"] = unitModel.getTIDType().ToStringAsInt();
             unitData["t"] = tid.ToStringAsInt();  
             unitData["l"] = level.ToString();
-            unitData["c"] = num.ToString();
+            unitData["c"] = count.ToString();
             listUnitData.Add(unitData);
-            attackSys.removeAnyUnits(tid, level, num);
+            attackSys.removeAnyUnits(tid, level, count);
         }
 
 
