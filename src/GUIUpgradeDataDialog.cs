@@ -305,7 +305,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
         GUINewItemAtUpgrade instance;
 
         int level = _model.getLevel() + 1; //*from spellHouse
-        bool flag;
+        bool newlyUnlocked;
         TID tid;
         Requirements req = Requirements.Instance;
         ICommonModel model = null;
@@ -315,9 +315,9 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
             model = item;
             tid = model.getTID();
 
-            flag = !req.canBuildSpell(tid, level - 1);
-            flag &= req.canBuildSpell(tid, level);
-            if (flag)
+            newlyUnlocked = !req.canBuildSpell(tid, level - 1);
+            newlyUnlocked &= req.canBuildSpell(tid, level);
+            if (newlyUnlocked)
             {
                 instance = Instantiate(prefab.gameObject).GetComponent<GUINewItemAtUpgrade>();
                 instance.transform.SetParent(list.transform);
@@ -331,8 +331,8 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
     private void newUnitUnlocked(int id)
     {
         bool attack = id == 1;
-        bool builder = id == 2;
-        bool hero = id == 3;
+        bool hero = id == 2;
+        bool monster = id == 3;
 
         _unlockElements.gameObject.SetActive(true);
         UIList list = _unlockElements.Find("Scroll/List").GetComponent<UIList>();
@@ -342,7 +342,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
         GUINewItemAtUpgrade instance;
 
         int level = _model.getLevel() + 1;
-        bool flag;
+        bool newlyUnlocked;
         TID tid;
         Requirements req = Requirements.Instance;
         ICommonModel model;
@@ -354,11 +354,11 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
             {
                 continue;
             }
-            if (builder && ((UnitModel)model).UnitType != "Hero")
+            if (hero && ((UnitModel)model).UnitType != "Hero")
             {
                 continue;
             }
-            if (hero && ((UnitModel)model).UnitType != "Monster")
+            if (monster && ((UnitModel)model).UnitType != "Monster")
             {
                 continue;
             }
@@ -369,9 +369,9 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
             tid = item.TID;
 
-            flag = !req.canBuildUnit(tid, 1, level - 1);
-            flag &= req.canBuildUnit(tid, 1, level);
-            if (flag)
+            newlyUnlocked = !req.canBuildUnit(tid, 1, level - 1);
+            newlyUnlocked &= req.canBuildUnit(tid, 1, level);
+            if (newlyUnlocked)
             {
                 instance = Instantiate(prefab.gameObject).GetComponent<GUINewItemAtUpgrade>();
                 instance.transform.SetParent(list.transform);
@@ -392,7 +392,7 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
         GUINewItemAtUpgrade instance;
 
         int level = _model.getLevel() + 1; //*from DefenseArmy
-        bool flag;
+        bool newlyUnlocked;
         TID tid;
         Requirements req = Requirements.Instance;
         ICommonModel model;
@@ -406,9 +406,9 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
             tid = item.TID;
 
-            flag = !req.canBuildUnit(tid, 1, level - 1);
-            flag &= req.canBuildUnit(tid, 1, level);
-            if (flag)
+            newlyUnlocked = !req.canBuildUnit(tid, 1, level - 1);
+            newlyUnlocked &= req.canBuildUnit(tid, 1, level);
+            if (newlyUnlocked)
             {
                 instance = Instantiate(prefab.gameObject).GetComponent<GUINewItemAtUpgrade>();
                 instance.transform.SetParent(list.transform);
@@ -602,8 +602,8 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
         var tidCheck = TIDToCheck;
         if (isFromResearch(_model))
         {
-            var researchLab = Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(_model.getTID());
-            if (researchLab > 0)
+            var researchLevel = Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(_model.getTID());
+            if (researchLevel > 0)
             {
                 commonModel = _model.getNextLevel();
             }
@@ -637,8 +637,8 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
             if (isFromResearch(_model))
             {
                 TIDMessage = TID.TID_TEXT_RESEARCH_LAB_CANNOT_RESEARCH_NO_LEVEL;
-                var researchLab = Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(_model.getTID());
-                if (researchLab <= 0)
+                var researchLevel = Singleton<DataPersistent>.Instance.getMainPlayer().getResearchInfo().getLevel(_model.getTID());
+                if (researchLevel <= 0)
                 {
                     value = _model.getTHLevel();
                 }
@@ -702,8 +702,8 @@ public class GUIUpgradeDataDialog : GUIInfoDataDialog
 
         if (!Requirements.Instance.haveEnoughResource(_lastResource, _lastCost))
         {
-            int currentResource = _lastCost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().getCurrentValue(_lastResource);
-            _gemsToResearch = ResourceManager.gemsForResource(_lastResource, currentResource);
+            int missingAmount = _lastCost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().getCurrentValue(_lastResource);
+            _gemsToResearch = ResourceManager.gemsForResource(_lastResource, missingAmount);
             buyResourceForResearch();
             return;
         }
