@@ -89,8 +89,8 @@ public abstract class BaseModel<T> where T : BaseModel<T>
     {
         for (int i = 0; i < text.Length; i++)
         {
-            String xd = text[i];
-            text[i] = xd.Replace(NEW_LINE, DEFAULT_NEW_LINE).Replace(COMA, DEFAULT_COMA);
+            String cell = text[i];
+            text[i] = cell.Replace(NEW_LINE, DEFAULT_NEW_LINE).Replace(COMA, DEFAULT_COMA);
         }
     }
 
@@ -407,17 +407,17 @@ public abstract class BaseModel<T> where T : BaseModel<T>
         if (associativeLevels)
         {
             Debug.LogError("getAllExcelRowsFirstLevel:: Method Not tested with associative levels");
-            List<T> sth = new List<T>(cacheNonSeqLevels["Name"].Count);
+            List<T> firstLevels = new List<T>(cacheNonSeqLevels["Name"].Count);
             foreach (IDictionary<Object, T> levels in cacheNonSeqLevels["Name"].Values)
             {
                 foreach (T item in levels.Values)
                 {
-                    sth.Add(item);
+                    firstLevels.Add(item);
                     break;
                 }
             }
 
-            return sth.ToArray();
+            return firstLevels.ToArray();
         }
         else
         {
