@@ -400,8 +400,8 @@ public class BuildingResource : Building, HousingSpaceHolder
             {
                 if (collector.getStartUpgradeTS() == 0)
                 {
-                    double nowSec = battleMapEntityController.getBarHelper().getCompletedTimeSec();
-                    double startUpgradeTS = nowSec - buildingModel.getNextLevel().getTotalUpgradeInSec();
+                    double completedTimeSec = battleMapEntityController.getBarHelper().getCompletedTimeSec();
+                    double startUpgradeTS = completedTimeSec - buildingModel.getNextLevel().getTotalUpgradeInSec();
                     collector.setStartUpgradeTS(startUpgradeTS);
                 }
             }
