@@ -199,9 +199,9 @@ public class SparseGraph<Node,Edge> where Node : GraphNode where Edge : GraphEdg
     public int numEdges() {
         // Sums every list, so an undirected link is counted twice.
         int count = 0;
-        foreach (var currentEdge in edges)
+        foreach (var edgeList in edges)
         {
-            count += currentEdge.Count;
+            count += edgeList.Count;
         }
         return count;
     }
@@ -238,9 +238,9 @@ public class SparseGraph<Node,Edge> where Node : GraphNode where Edge : GraphEdg
         // Scans every list, so the cost grows with the total number of edges, not with this node's
         // degree.
         int count = 0;
-        foreach(var currentEdge in edges)
+        foreach(var edgeList in edges)
         {
-            foreach(var e in currentEdge)
+            foreach(var e in edgeList)
             {
                 if (e.getTo() == nodeIndx)
                     count++;
@@ -306,9 +306,9 @@ public class SparseGraph<Node,Edge> where Node : GraphNode where Edge : GraphEdg
     public void RemoveEdges() {
         // Node entries and per-node edge lists are kept, so node indices stay valid and edges can
         // be added again.
-        foreach(var e in edges)
+        foreach(var edgeList in edges)
         {
-            e.Clear();
+            edgeList.Clear();
         }
     }
     /// <returns>a reference to the list of all the nodes </returns>
@@ -322,9 +322,9 @@ public class SparseGraph<Node,Edge> where Node : GraphNode where Edge : GraphEdg
         // A new list is built on each call, but it holds the same edge objects that the graph
         // stores.
         LinkedList<Edge> res = new LinkedList<Edge>();
-        foreach (var currentEdge in edges)
+        foreach (var edgeList in edges)
         {
-            foreach (var e in currentEdge)
+            foreach (var e in edgeList)
             {
                 if (e.getTo() == nodeIndx)
                     res.AddLast(e);
