@@ -115,10 +115,10 @@ public class BHUDStorageImage : BHUD
 	private void checkCapacity(int current, int max)
 	{
 		this._bRes.getLootCanBeStolen();
-		float num = 1f;
+		float fill = 1f;
 		if (SingletonMono<SceneManager>.Instance.isVillage())
 		{
-			num = this._bRes.getStorage(this._bRes.getResourceStored()).get() / (float)this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
+			fill = this._bRes.getStorage(this._bRes.getResourceStored()).get() / (float)this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
 		}
 		else
 		{
@@ -128,18 +128,18 @@ public class BHUDStorageImage : BHUD
 				return;
 			}
 			int amount = goldLootCanBeStolen.getLootCanBeStolen() - goldLootCanBeStolen.getLootyStolen();
-			float max2 = this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
-			num = amount / goldLootCanBeStolen.EffectiveStolen / max2;
+			float storageMax = this._bRes.getStorage(this._bRes.getResourceStored()).getMax();
+			fill = amount / goldLootCanBeStolen.EffectiveStolen / storageMax;
 		}
-		if (num * 100f <= BaseModel<GlobalsModel>.FindByName("STORAGE_MEDIUM_START", 1).NumberValue)
+		if (fill * 100f <= BaseModel<GlobalsModel>.FindByName("STORAGE_MEDIUM_START", 1).NumberValue)
 		{
 			this.loadSprite(BHUDStorageImage.TCapacity.LOW);
 		}
-		else if (num * 100f <= BaseModel<GlobalsModel>.FindByName("STORAGE_FULL_START", 1).NumberValue)
+		else if (fill * 100f <= BaseModel<GlobalsModel>.FindByName("STORAGE_FULL_START", 1).NumberValue)
 		{
 			this.loadSprite(BHUDStorageImage.TCapacity.MID);
 		}
-		else if (num * 100f > BaseModel<GlobalsModel>.FindByName("STORAGE_FULL_START", 1).NumberValue)
+		else if (fill * 100f > BaseModel<GlobalsModel>.FindByName("STORAGE_FULL_START", 1).NumberValue)
 		{
 			this.loadSprite(BHUDStorageImage.TCapacity.FULL);
 		}
@@ -147,26 +147,26 @@ public class BHUDStorageImage : BHUD
 
 	private void loadSprite(BHUDStorageImage.TCapacity capacity)
 	{
-		string text = this._bRes.getResourceStored().ToString().ToLower();
-		text = text + "_" + ((!this._bRes.isBuildingCollector()) ? "storage" : ((this._bRes.getResourceStored() != EResource.GOLD) ? "collector" : "mine"));
-		text = text + "_" + capacity.ToString().ToLower();
-		Sprite sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(text, "textures/buildings");
+		string spriteName = this._bRes.getResourceStored().ToString().ToLower();
+		spriteName = spriteName + "_" + ((!this._bRes.isBuildingCollector()) ? "storage" : ((this._bRes.getResourceStored() != EResource.GOLD) ? "collector" : "mine"));
+		spriteName = spriteName + "_" + capacity.ToString().ToLower();
+		Sprite sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(spriteName, "textures/buildings");
 		base.GetComponent<SpriteRenderer>().sprite = sprite;
 		this.setStoragePosition(capacity);
 	}
 
 	private void setStoragePosition(BHUDStorageImage.TCapacity capacity)
 	{
-		Vector3 vector = Vector3.zero;
+		Vector3 position = Vector3.zero;
 		if (this._bRes.isBuildingCollector())
 		{
 			if (this._bRes.getResourceStored() == EResource.FOOD)
 			{
-				vector = new Vector3(-0.304f, 0.217f, 0f);
+				position = new Vector3(-0.304f, 0.217f, 0f);
 			}
 			else if (this._bRes.getResourceStored() == EResource.GOLD)
 			{
-				vector = new Vector3(-0.304f, 0.26f, 0f);
+				position = new Vector3(-0.304f, 0.26f, 0f);
 			}
 			else if (this._bRes.getResourceStored() == EResource.STONES)
 			{
@@ -174,10 +174,10 @@ public class BHUDStorageImage : BHUD
 				{
 				case 4:
 				case 5:
-					vector = new Vector3(-0.281f, 0.274f, 0f);
+					position = new Vector3(-0.281f, 0.274f, 0f);
 					break;
 				default:
-					vector = new Vector3(-0.304f, 0.218f, 0f);
+					position = new Vector3(-0.304f, 0.218f, 0f);
 					break;
 				}
 			}
@@ -186,19 +186,19 @@ public class BHUDStorageImage : BHUD
 				switch (this._bRes.getCommonModel().getLevel())
 				{
 				case 1:
-					vector = new Vector3(-0.261f, 0.226f, 0f);
+					position = new Vector3(-0.261f, 0.226f, 0f);
 					break;
 				case 2:
-					vector = new Vector3(-0.235f, 0.267f, 0f);
+					position = new Vector3(-0.235f, 0.267f, 0f);
 					break;
 				case 3:
 				case 4:
 				case 5:
-					vector = new Vector3(-0.22f, 0.316f, 0f);
+					position = new Vector3(-0.22f, 0.316f, 0f);
 					break;
 				case 6:
 				case 7:
-					vector = new Vector3(-0.22f, 0.353f, 0f);
+					position = new Vector3(-0.22f, 0.353f, 0f);
 					break;
 				}
 			}
@@ -208,13 +208,13 @@ public class BHUDStorageImage : BHUD
 			switch (this._bRes.getCommonModel().getLevel())
 			{
 			case 1:
-				vector = new Vector3(-0.02f, 0.59f, 0f);
+				position = new Vector3(-0.02f, 0.59f, 0f);
 				break;
 			case 2:
-				vector = new Vector3(-0.02f, 0.68f, 0f);
+				position = new Vector3(-0.02f, 0.68f, 0f);
 				break;
 			default:
-				vector = new Vector3(-0.02f, 0.68f, 0f);
+				position = new Vector3(-0.02f, 0.68f, 0f);
 				break;
 			}
 		}
@@ -225,10 +225,10 @@ public class BHUDStorageImage : BHUD
 			case 1:
 			case 2:
 			case 3:
-				vector = new Vector3(-0.02f, 0.561f, 0f);
+				position = new Vector3(-0.02f, 0.561f, 0f);
 				break;
 			default:
-				vector = new Vector3(-0.02f, 0.685f, 0f);
+				position = new Vector3(-0.02f, 0.685f, 0f);
 				break;
 			}
 		}
@@ -237,39 +237,39 @@ public class BHUDStorageImage : BHUD
 			switch (this._bRes.getCommonModel().getLevel())
 			{
 			case 1:
-				vector = new Vector3(-0.02f, 0.343f, 0f);
+				position = new Vector3(-0.02f, 0.343f, 0f);
 				break;
 			case 2:
-				vector = new Vector3(-0.02f, 0.369f, 0f);
+				position = new Vector3(-0.02f, 0.369f, 0f);
 				break;
 			case 3:
-				vector = new Vector3(-0.02f, 0.41f, 0f);
+				position = new Vector3(-0.02f, 0.41f, 0f);
 				break;
 			case 4:
-				vector = new Vector3(-0.02f, 0.51f, 0f);
+				position = new Vector3(-0.02f, 0.51f, 0f);
 				break;
 			case 5:
-				vector = new Vector3(-0.02f, 0.56f, 0f);
+				position = new Vector3(-0.02f, 0.56f, 0f);
 				break;
 			case 6:
-				vector = new Vector3(-0.02f, 0.61f, 0f);
+				position = new Vector3(-0.02f, 0.61f, 0f);
 				break;
 			case 7:
-				vector = new Vector3(-0.02f, 0.64f, 0f);
+				position = new Vector3(-0.02f, 0.64f, 0f);
 				break;
 			case 8:
-				vector = new Vector3(-0.02f, 0.68f, 0f);
+				position = new Vector3(-0.02f, 0.68f, 0f);
 				break;
 			default:
-				vector = new Vector3(-0.02f, 0.68f, 0f);
+				position = new Vector3(-0.02f, 0.68f, 0f);
 				break;
 			}
 		}
 		if (capacity == BHUDStorageImage.TCapacity.LOW)
 		{
-			vector += Vector3.up * 0.03f;
+			position += Vector3.up * 0.03f;
 		}
-		base.transform.localPosition = vector;
+		base.transform.localPosition = position;
 	}
 
 	private void OnDestroy()
