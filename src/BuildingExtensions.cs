@@ -52,11 +52,11 @@ public static class BuildingExtensions
 		Point pivot = wall.cell;
 		// The wall's footprint runs from its pivot cell across cellsCollW by cellsCollH cells, so
 		// the extents passed are one less than the size.
-		int num = ABCDAreas.whereAreaIm(pivot.x, pivot.y, wall.cellsCollW - 1, wall.cellsCollH - 1, cell);
+		int area = ABCDAreas.whereAreaIm(pivot.x, pivot.y, wall.cellsCollW - 1, wall.cellsCollH - 1, cell);
 		// Even areas map to one straight side. Odd areas are corners and set both neighbouring
 		// sides plus the diagonal; for example, area 1 gives DOWN, RIGHT_DOWN and RIGHT. Any other
 		// value returns Side.NONE.
-		switch (num)
+		switch (area)
 		{
 		case 0:
 			side |= Side.RIGHT;
@@ -96,11 +96,10 @@ public static class BuildingExtensions
 
 	public static bool isBuildingAttackable(Building building, CombatRangeBehavior attackRangeBehavior, Unit owner)
 	{
-		bool result = false;
 		Point blockingPivotCell = building.getBlockingPivotCell();
 		// Measures from the unit's cell and footprint to the building's blocking pivot cell, using
 		// the model's width and height.
-		result = attackRangeBehavior.isTargetAttackable(owner.cell.x, owner.cell.y, owner.cellsCollW, owner.cellsCollH, blockingPivotCell.x, blockingPivotCell.y, building.buildingModel.BuildingW, building.buildingModel.BuildingH);
+		bool result = attackRangeBehavior.isTargetAttackable(owner.cell.x, owner.cell.y, owner.cellsCollW, owner.cellsCollH, blockingPivotCell.x, blockingPivotCell.y, building.buildingModel.BuildingW, building.buildingModel.BuildingH);
 		return result;
 	}
 
@@ -112,21 +111,21 @@ public static class BuildingExtensions
 	public static void setupHonor(int points, SpriteRenderer honorTHDecMiddleSprite, SpriteRenderer honorTHDecBackSprite, SpriteRenderer honorTHDecTopSprite)
 	{
 		HonorModel honorModel = HonorModel.getHonorModel(points);
-		bool flag = !string.IsNullOrEmpty(honorModel.THDecMiddleExportName);
-		honorTHDecMiddleSprite.enabled = flag;
-		if (flag)
+		bool visible = !string.IsNullOrEmpty(honorModel.THDecMiddleExportName);
+		honorTHDecMiddleSprite.enabled = visible;
+		if (visible)
 		{
 			honorTHDecMiddleSprite.sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(honorModel.THDecMiddleExportName, honorModel.THDecExportNameBase);
 		}
-		flag = !string.IsNullOrEmpty(honorModel.THDecBackExportName);
-		honorTHDecBackSprite.enabled = flag;
-		if (flag)
+		visible = !string.IsNullOrEmpty(honorModel.THDecBackExportName);
+		honorTHDecBackSprite.enabled = visible;
+		if (visible)
 		{
 			honorTHDecBackSprite.sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(honorModel.THDecBackExportName, honorModel.THDecExportNameBase);
 		}
-		flag = !string.IsNullOrEmpty(honorModel.THDecTopExportName);
-		honorTHDecTopSprite.enabled = flag;
-		if (flag)
+		visible = !string.IsNullOrEmpty(honorModel.THDecTopExportName);
+		honorTHDecTopSprite.enabled = visible;
+		if (visible)
 		{
 			honorTHDecTopSprite.sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(honorModel.THDecTopExportName, honorModel.THDecExportNameBase);
 		}
@@ -141,27 +140,27 @@ public static class BuildingExtensions
 		HonorModel honorModel = HonorModel.getHonorModel(points);
 		if (honorTHDecMiddleSprite != null)
 		{
-			bool flag = !string.IsNullOrEmpty(honorModel.THDecMiddleExportName);
-			honorTHDecMiddleSprite.enabled = flag;
-			if (flag)
+			bool visible = !string.IsNullOrEmpty(honorModel.THDecMiddleExportName);
+			honorTHDecMiddleSprite.enabled = visible;
+			if (visible)
 			{
 				honorTHDecMiddleSprite.sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(honorModel.THDecMiddleExportName, honorModel.THDecExportNameBase);
 			}
 		}
 		if (honorTHDecBackSprite != null)
 		{
-			bool flag = !string.IsNullOrEmpty(honorModel.THDecBackExportName);
-			honorTHDecBackSprite.enabled = flag;
-			if (flag)
+			bool visible = !string.IsNullOrEmpty(honorModel.THDecBackExportName);
+			honorTHDecBackSprite.enabled = visible;
+			if (visible)
 			{
 				honorTHDecBackSprite.sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(honorModel.THDecBackExportName, honorModel.THDecExportNameBase);
 			}
 		}
 		if (honorTHDecTopSprite != null)
 		{
-			bool flag = !string.IsNullOrEmpty(honorModel.THDecTopExportName);
-			honorTHDecTopSprite.enabled = flag;
-			if (flag)
+			bool visible = !string.IsNullOrEmpty(honorModel.THDecTopExportName);
+			honorTHDecTopSprite.enabled = visible;
+			if (visible)
 			{
 				honorTHDecTopSprite.sprite = SpriteCache<Prot2DSpriteCache>.Instance.spriteFrameByName(honorModel.THDecTopExportName, honorModel.THDecExportNameBase);
 			}
