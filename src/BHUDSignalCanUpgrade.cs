@@ -17,9 +17,9 @@ public class BHUDSignalCanUpgrade : BHUD
 	{
 		base.init();
 		this.setPositionInMiddleTop();
-		SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-		component.sortingOrder = 1;
-		component.color = Color.white;
+		SpriteRenderer spriteRenderer = base.GetComponent<SpriteRenderer>();
+		spriteRenderer.sortingOrder = 1;
+		spriteRenderer.color = Color.white;
 		SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded += new SceneManager.Loading(this.battleMapLoaded);
 		if (!SingletonMono<SceneManager>.Instance.isLoadingScene())
 		{
@@ -109,8 +109,8 @@ public class BHUDSignalCanUpgrade : BHUD
 		if (this._bmEntity.getCommonModel().getTID() != TID.TID_BUILDING_WALL && this._bmEntity.getCommonModel().getTID() != TID.TID_BUILDING_STONE_WALL && this._bmEntity.getCommonModel().getTID() != TID.TID_BUILDING_GEM_COLLECTOR)
 		{
 			base.show();
-			SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-			component.enabled = true;
+			SpriteRenderer spriteRenderer = base.GetComponent<SpriteRenderer>();
+			spriteRenderer.enabled = true;
 		}
 	}
 
@@ -180,10 +180,10 @@ public class BHUDSignalCanUpgrade : BHUD
 
 	private bool haveCondition()
 	{
-		bool flag = this._bmEntity.getController().isPreCreating();
-		bool flag2 = this._bmEntity.getController().isCreating();
-		bool flag3 = this._bmEntity.getController().isUpgrading();
-		bool result = !flag && !flag3 && !flag2;
+		bool preCreating = this._bmEntity.getController().isPreCreating();
+		bool creating = this._bmEntity.getController().isCreating();
+		bool upgrading = this._bmEntity.getController().isUpgrading();
+		bool result = !preCreating && !upgrading && !creating;
 		return result;
 	}
 
@@ -220,12 +220,12 @@ public class BHUDSignalCanUpgrade : BHUD
 
 	private void setLayering()
 	{
-		SpriteRenderer component = base.GetComponent<SpriteRenderer>();
-		component.sortingLayerName = "Items";
-		Transform component2 = base.GetComponent<Transform>();
-		Vector3 p = component2.position - new Vector3(0f, component.sprite.bounds.size.y / 2f);
+		SpriteRenderer spriteRenderer = base.GetComponent<SpriteRenderer>();
+		spriteRenderer.sortingLayerName = "Items";
+		Transform transform = base.GetComponent<Transform>();
+		Vector3 p = transform.position - new Vector3(0f, spriteRenderer.sprite.bounds.size.y / 2f);
 		int layerSortingOrder = TileUtils.calculateLayerSortingOrder(p.y);
-		component.sortingOrder = layerSortingOrder;
+		spriteRenderer.sortingOrder = layerSortingOrder;
 	}
 
 	protected override void OnDestroy()
