@@ -129,12 +129,12 @@ public class Vector2Utils
 		float ySeparation = v2.y - v1.y;
 		float xSeparation = v2.x - v1.x;
 		
-		float cost1 = fov + fov2;
+		float rangeSum = fov + fov2;
 		
 		// The result is positive when the points are closer than fov + fov2, zero at exactly that
 		// distance and negative beyond it. Example: fov 1, fov2 2 and points 2 apart give 9 − 4 =
 		// 5.
-		return (cost1*cost1 - (ySeparation * ySeparation + xSeparation * xSeparation));	
+		return (rangeSum*rangeSum - (ySeparation * ySeparation + xSeparation * xSeparation));	
 	}
 	
 	/// <summary>
@@ -158,11 +158,11 @@ public class Vector2Utils
 		float ySeparation = v2.y - v1.y;
 		float xSeparation = v2.x - v1.x;
 		
-		float cost1 = fov + fov2;
+		float rangeSum = fov + fov2;
 		
 		// Boolean form of the overload above: true when the points are strictly closer than the
 		// summed ranges.
-		return (ySeparation * ySeparation + xSeparation * xSeparation)<(cost1*cost1);	
+		return (ySeparation * ySeparation + xSeparation * xSeparation)<(rangeSum*rangeSum);	
 	}
 	
 	
