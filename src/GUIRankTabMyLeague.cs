@@ -27,8 +27,8 @@ public class GUIRankTabMyLeague : MonoBehaviour
 		_list.parent.GetComponent<UIInfiniteScroll>().SetNumElements(_allLeagues.Length / 3);
 		foreach (Transform item in _list)
 		{
-			GUIRankMyLeagueElement component = item.GetComponent<GUIRankMyLeagueElement>();
-			component.init(this);
+			GUIRankMyLeagueElement element = item.GetComponent<GUIRankMyLeagueElement>();
+			element.init(this);
 		}
 	}
 
@@ -42,22 +42,22 @@ public class GUIRankTabMyLeague : MonoBehaviour
 	private void updateDataBar()
 	{
 		_currentLeague = BaseModel<LeaguesModel>.getByTID(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getLeague(), Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getLeagueLevel());
-		UIInfiniteScroll component = base.transform.Find("Top/Scroll").GetComponent<UIInfiniteScroll>();
-		int num = -1 + LeaguesModel.getIndexLeague(_currentLeague);
-		num = Mathf.Clamp(num, 0, BaseModel<LeaguesModel>.getAllExcelRows().Length - _list.childCount);
-		float num2 = 175f;
-		float num3 = -666f;
+		UIInfiniteScroll scroll = base.transform.Find("Top/Scroll").GetComponent<UIInfiniteScroll>();
+		int leagueIndex = -1 + LeaguesModel.getIndexLeague(_currentLeague);
+		leagueIndex = Mathf.Clamp(leagueIndex, 0, BaseModel<LeaguesModel>.getAllExcelRows().Length - _list.childCount);
+		float offsetY = 175f;
+		float offsetX = -666f;
 		if (_currentCrowns < 200)
 		{
-			num3 = 0f;
+			offsetX = 0f;
 		}
-		component.moveToPos(num / 3, num2, num3);
+		scroll.moveToPos(leagueIndex / 3, offsetY, offsetX);
 	}
 
 	public void updateCrownElement(GameObject rankElement, int pos)
 	{
-		int num = pos * 3;
-		rankElement.GetComponent<GUIRankMyLeagueElement>().updateData(_currentCrowns, _allLeagues[num], forceShowInitialIcon: false);
+		int leagueIndex = pos * 3;
+		rankElement.GetComponent<GUIRankMyLeagueElement>().updateData(_currentCrowns, _allLeagues[leagueIndex], forceShowInitialIcon: false);
 	}
 
 	public void hide()
