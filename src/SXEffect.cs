@@ -74,7 +74,7 @@ public class SXEffect : MonoBehaviour
 
 	private void Awake()
 	{
-		this._components = new SXEffectComponent[5];
+		this._components = new SXEffectComponent[ComponentArraySize];
 	}
 
 	public bool Init(int id, EffectModel[] models, EffectArgs args, bool paused)
