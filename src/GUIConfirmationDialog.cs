@@ -103,12 +103,12 @@ public class GUIConfirmationDialog : GUIElement
 		{
 			_oneButton.SetActive(false);
 			_twoButton.SetActive(true);
-			TextMeshProUGUI component = base.transform.Find("Dialog/Content/TwoButtons/ButtonAccept/Text").GetComponent<TextMeshProUGUI>();
-			TID tID = ((_data.buttonAcceptText == TID.TID_NONE) ? TID.TID_DIALOG_CONFIRM : _data.buttonAcceptText);
-			component.text = TextModel.findByNameAndReplaceLbs(tID);
-			component = base.transform.Find("Dialog/Content/TwoButtons/ButtonDecline/Text").GetComponent<TextMeshProUGUI>();
-			tID = ((_data.buttonCancelText == TID.TID_NONE) ? TID.TID_DIALOG_CANCEL : _data.buttonCancelText);
-			component.text = TextModel.findByNameAndReplaceLbs(tID);
+			TextMeshProUGUI label = base.transform.Find("Dialog/Content/TwoButtons/ButtonAccept/Text").GetComponent<TextMeshProUGUI>();
+			TID labelTid = ((_data.buttonAcceptText == TID.TID_NONE) ? TID.TID_DIALOG_CONFIRM : _data.buttonAcceptText);
+			label.text = TextModel.findByNameAndReplaceLbs(labelTid);
+			label = base.transform.Find("Dialog/Content/TwoButtons/ButtonDecline/Text").GetComponent<TextMeshProUGUI>();
+			labelTid = ((_data.buttonCancelText == TID.TID_NONE) ? TID.TID_DIALOG_CANCEL : _data.buttonCancelText);
+			label.text = TextModel.findByNameAndReplaceLbs(labelTid);
 			_cancelButton.image.sprite = getBgColor(_data.buttonCancelColor, true);
 			if (_data.buttonCancelDisabled)
 			{
@@ -161,8 +161,8 @@ public class GUIConfirmationDialog : GUIElement
 				}
 			}
 		}
-		string text = TextModel.findByNameAndReplaceLbs(_data.headerText, _data.headerParameters.ToArray());
-		_headerText.text = text;
+		string header = TextModel.findByNameAndReplaceLbs(_data.headerText, _data.headerParameters.ToArray());
+		_headerText.text = header;
 	}
 
 	private void updateText()
@@ -170,19 +170,19 @@ public class GUIConfirmationDialog : GUIElement
 		if (_data.updateText)
 		{
 			string key = string.Empty;
-			for (int num = _data.mainTextParameters.Count - 1; num >= 0; num--)
+			for (int i = _data.mainTextParameters.Count - 1; i >= 0; i--)
 			{
-				key = _data.mainTextParameters[num].Key;
+				key = _data.mainTextParameters[i].Key;
 				if (key.CompareTo("<numberToUpdate>") == 0)
 				{
-					_data.mainTextParameters[num] = new KeyValuePair<string, string>(key, _data.methodUpdateText().ToString());
+					_data.mainTextParameters[i] = new KeyValuePair<string, string>(key, _data.methodUpdateText().ToString());
 				}
 			}
 		}
-		string text = TextModel.findByNameAndReplaceLbs(_data.mainText, _data.mainTextParameters.ToArray());
+		string message = TextModel.findByNameAndReplaceLbs(_data.mainText, _data.mainTextParameters.ToArray());
 		if (_data.isRateUs)
 		{
-			_rateUsText.text = text;
+			_rateUsText.text = message;
 			_rateUsText.gameObject.SetActive(true);
 			_text.gameObject.SetActive(false);
 		}
@@ -190,7 +190,7 @@ public class GUIConfirmationDialog : GUIElement
 		{
 			_rateUsText.gameObject.SetActive(false);
 			_text.gameObject.SetActive(true);
-			_text.text = text;
+			_text.text = message;
 		}
 	}
 
@@ -201,8 +201,8 @@ public class GUIConfirmationDialog : GUIElement
 			_textButtonAmount.text = TextModel.findByNameAndReplaceLbs(TID.TID_WORD_FREE);
 			return;
 		}
-		string text = _data.buttonAmountMethod().ToString();
-		_textButtonAmount.text = text;
+		string amount = _data.buttonAmountMethod().ToString();
+		_textButtonAmount.text = amount;
 	}
 
 	private void updateTexts()
