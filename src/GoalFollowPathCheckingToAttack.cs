@@ -35,14 +35,14 @@ public class GoalFollowPathCheckingToAttack : global::GoalComposite
 		{
 			this.status = global::Goal.GoalResults.active;
 			this.edge = this.path.Pop();
-			float num = this.edge.destination.x - this.edge.source.x;
-			float num2 = this.edge.destination.y - this.edge.source.y;
-			if(num != this.lastDirX || num2 != this.lastDirY)
+			float dirX = this.edge.destination.x - this.edge.source.x;
+			float dirY = this.edge.destination.y - this.edge.source.y;
+			if(dirX != this.lastDirX || dirY != this.lastDirY)
 			{
-				this.owner.face(num, num2);
+				this.owner.face(dirX, dirY);
 				this.owner.getAnimSys().setAnim(this.owner.orientation, 0);
-				this.lastDirX = num;
-				this.lastDirY = num2;
+				this.lastDirX = dirX;
+				this.lastDirY = dirY;
 			}
 			this.goalTraverseEdge.init(this.owner, this.edge, this.path.Count == 0);
 			if(this.subGoal == null)
