@@ -42,15 +42,15 @@ public class GUIRankPlayerInfo : MonoBehaviour
 		_position.text = position + ".";
 		if (playerData.leagueTID != 0)
 		{
-			LeaguesModel byTID = BaseModel<LeaguesModel>.getByTID(playerData.leagueTID, playerData.leagueLevel);
-			_playerLeague.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(byTID.ExportName);
+			LeaguesModel league = BaseModel<LeaguesModel>.getByTID(playerData.leagueTID, playerData.leagueLevel);
+			_playerLeague.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(league.ExportName);
 		}
 		_playerBadge.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite("gui_level_badge_00");
 		_playerBadge.SetNativeSize();
 		_playerBadge.GetComponent<RectTransform>().sizeDelta = _playerBadge.GetComponent<RectTransform>().sizeDelta * 2f;
-		RectTransform component = _playerBadge.GetComponent<RectTransform>();
-		float num = 0.6f;
-		component.sizeDelta = new Vector2(component.sizeDelta.x * num, component.sizeDelta.y * num);
+		RectTransform badgeRect = _playerBadge.GetComponent<RectTransform>();
+		float scale = 0.6f;
+		badgeRect.sizeDelta = new Vector2(badgeRect.sizeDelta.x * scale, badgeRect.sizeDelta.y * scale);
 		_playerName.text = playerData.name;
 		_playerLevel.text = playerData.level.ToString();
 		switch (position)
