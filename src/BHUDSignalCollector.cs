@@ -22,10 +22,10 @@ public class BHUDSignalCollector : BHUD
 
 	private void OnBattleMapLoaded(GameScene gameScene)
 	{
-		CanvasGroup component = base.GetComponent<CanvasGroup>();
-		if (base.gameObject.activeSelf && component != null && component.alpha <= 0f)
+		CanvasGroup canvasGroup = base.GetComponent<CanvasGroup>();
+		if (base.gameObject.activeSelf && canvasGroup != null && canvasGroup.alpha <= 0f)
 		{
-			component.alpha = 1f;
+			canvasGroup.alpha = 1f;
 		}
 	}
 
@@ -55,10 +55,10 @@ public class BHUDSignalCollector : BHUD
 
 	private void setColor(Color color)
 	{
-		Image component = base.GetComponent<Image>();
-		if (component.color != color)
+		Image image = base.GetComponent<Image>();
+		if (image.color != color)
 		{
-			component.color = color;
+			image.color = color;
 		}
 	}
 
