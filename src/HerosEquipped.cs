@@ -17,8 +17,8 @@ public class HerosEquipped
 
 	public HerosEquipped()
 	{
-		this.heros = new List<TID>(5);
-		for (int i = 0; i < 5; i++)
+		this.heros = new List<TID>(MAX_SPELLS_EQUIPPED);
+		for (int i = 0; i < MAX_SPELLS_EQUIPPED; i++)
 		{
 			this.heros.Add(TID.TID_NONE);
 		}
@@ -69,12 +69,12 @@ public class HerosEquipped
 	{
 		// All five slots in order, each as its integer string, with empty slots sent as TID_NONE's
 		// value.
-		string[] array = new string[this.heros.Count];
+		string[] heroIds = new string[this.heros.Count];
 		for (int i = 0; i < this.heros.Count; i++)
 		{
-			array[i] = this.heros[i].ToStringAsInt();
+			heroIds[i] = this.heros[i].ToStringAsInt();
 		}
-		Prot2D.Game.Client.sendCmd(CMD.SetHero, this, array);
+		Prot2D.Game.Client.sendCmd(CMD.SetHero, this, heroIds);
 	}
 
 	public TID getHeroByPos(int pos)
