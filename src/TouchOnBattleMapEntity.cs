@@ -210,7 +210,7 @@ public class TouchOnBattleMapEntity : TouchDelegate
                     if (!_battleMapEntitySelected.getController().isPreCreating() && !LevelEditorManager.isInEditMode())
                     {
                         CMD cmd = (TIDExtensions.isBuilding(_battleMapEntitySelected.getCommonModel().getTID()) ? CMD.CMD_NEW_BUILDING : CMD.CMD_NEW_TRAP);
-                        JSONArray array = new JSONArray();
+                        JSONArray positions = new JSONArray();
                         if(_wallsSelector != null){
                             int count = _wallsSelector.getWallsSelected().Count;
                             for(int i=count-1;i>=0; i--){
@@ -218,17 +218,17 @@ public class TouchOnBattleMapEntity : TouchDelegate
                                 node["i"].AsInt = _wallsSelector.getWallsSelected()[i].getID();
                                 node["x"].AsInt = _wallsSelector.getWallsSelected()[i].cell.x;
                                 node["y"].AsInt = _wallsSelector.getWallsSelected()[i].cell.y;
-                                array.Add(node);
+                                positions.Add(node);
                             }
                         }else{
                             JSONNode node = JSONNode.Parse("{}");
                             node["i"].AsInt = _battleMapEntitySelected.getID();
                             node["x"].AsInt = _battleMapEntitySelected.cell.x;
                             node["y"].AsInt = _battleMapEntitySelected.cell.y;
-                            array.Add(node);
+                            positions.Add(node);
 
                         }
-                        Client.sendCmd(cmd, _battleMapEntitySelected, array.ToString());
+                        Client.sendCmd(cmd, _battleMapEntitySelected, positions.ToString());
                     }
 
                     if (SingletonMono<GUIManager>.Instance != null)
@@ -389,10 +389,10 @@ public class TouchOnBattleMapEntity : TouchDelegate
                     }
                     else
                     {
-                        float value = (_worldPosClick - pos).sqrMagnitude;
-                        if (value < minValue)
+                        float distanceSq = (_worldPosClick - pos).sqrMagnitude;
+                        if (distanceSq < minValue)
                         {
-                            minValue = value;
+                            minValue = distanceSq;
                             foundEntity = entity;
                         }
                     }
@@ -418,7 +418,7 @@ public class TouchOnBattleMapEntity : TouchDelegate
     {
         var pos = entity.getBlockingCenter();
         Point posMap = GridExtensions.worldSpaceToGridSpace(pos, Constants.BATTLE_MAP_GRID_SPACE);
-        Point _posTouchGrid = GridExtensions.worldSpaceToGridSpace(_worldPosClick, Constants.BATTLE_MAP_GRID_SPACE);
+        Point posTouchGrid = GridExtensions.worldSpaceToGridSpace(_worldPosClick, Constants.BATTLE_MAP_GRID_SPACE);
 
         float factorToReduceTouch;
         float factor = 1.0f;
@@ -432,7 +432,7 @@ public class TouchOnBattleMapEntity : TouchDelegate
 
         factorToReduceTouch = ((entity.getWidth() * 0.6f * 0.5f + entity.getHeight() * 0.5f)) * factor;
 
-        return (TileUtils.insideRangeEllipse(posMap, 0, 0, _posTouchGrid, 0, 0, (int)(factorToReduceTouch), Comparation.lessOrEqual));
+        return (TileUtils.insideRangeEllipse(posMap, 0, 0, posTouchGrid, 0, 0, (int)(factorToReduceTouch), Comparation.lessOrEqual));
     }
 
     public void unselectAll()
