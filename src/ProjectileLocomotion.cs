@@ -8,9 +8,9 @@ public class BallisticLocomotion : ProjectileLocomotion
 	public BallisticLocomotion(Projectile proj)
 		: base(proj)
 	{
-		Point point = GridExtensions.worldSpaceToGridSpace(proj.targetPos, Constants.BATTLE_MAP_GRID_SPACE);
-		Point point2 = GridExtensions.worldSpaceToGridSpace(proj.origin, Constants.BATTLE_MAP_GRID_SPACE);
-		Point delta = point - point2;
+		Point targetCell = GridExtensions.worldSpaceToGridSpace(proj.targetPos, Constants.BATTLE_MAP_GRID_SPACE);
+		Point originCell = GridExtensions.worldSpaceToGridSpace(proj.origin, Constants.BATTLE_MAP_GRID_SPACE);
+		Point delta = targetCell - originCell;
 		bezConfig = proj.battleMap.getTPS().getBezierConfig(proj.projModel.Name, delta);
 		duration = bezConfig.nPointsLen / proj.projModel.Speed;
 	}
@@ -33,15 +33,15 @@ public class LinealLocomotion : ProjectileLocomotion
 	public LinealLocomotion(Projectile proj)
 		: base(proj)
 	{
-		Vector2 b = proj.targetPos - proj.origin;
+		Vector2 toTarget = proj.targetPos - proj.origin;
 		if (proj.projModel.LifeTime == 0f)
 		{
-			desplacement = b;
+			desplacement = toTarget;
 		}
 		else
 		{
-			float num = proj.projModel.Speed * proj.projModel.LifeTime;
-			desplacement = b.normalized * num;
+			float range = proj.projModel.Speed * proj.projModel.LifeTime;
+			desplacement = toTarget.normalized * range;
 		}
 		duration = Utils.fastMagnitude(desplacement.sqrMagnitude) / proj.projModel.Speed;
 	}
