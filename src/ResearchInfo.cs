@@ -14,9 +14,9 @@ public class ResearchInfo
     }
 
     public ResearchInfo(SimpleJSON.JSONNode node): this() {
-        var array = node.AsArray;
-        for (int i = 0; i < array.Count; ++i) {
-            var jsonObj = array[i];
+        var entries = node.AsArray;
+        for (int i = 0; i < entries.Count; ++i) {
+            var jsonObj = entries[i];
             setLevel((TID)jsonObj["t"].AsInt, jsonObj["l"].AsInt);
         }
     }
@@ -26,10 +26,10 @@ public class ResearchInfo
     }
 
     public ObscuredInt getLevel(TID tid) {
-        ObscuredInt zero = 1;
+        ObscuredInt defaultLevel = 1;
         ObscuredInt level;
         tidLevel.TryGetValue(tid, out level);
-        return level > 0 ? level : zero;
+        return level > 0 ? level : defaultLevel;
     }
 
     public void setLevel(TID tid, ObscuredInt level) {
