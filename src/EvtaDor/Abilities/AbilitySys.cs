@@ -58,10 +58,10 @@ namespace EvtaDor.Abilities
 			// skip.
 			if (!string.IsNullOrEmpty(abilityName))
 			{
-				int num = (byte)abilityEvent;
+				int slot = (byte)abilityEvent;
 				AbilityModel[] abilities = AbilityModel.FindByNameAll(abilityName);
-				abilityPerEvent[num] = new AbilityBase((byte)abilityEvent, abilities);
-				abilityPerEvent[num].Parent = this;
+				abilityPerEvent[slot] = new AbilityBase((byte)abilityEvent, abilities);
+				abilityPerEvent[slot].Parent = this;
 			}
 		}
 
