@@ -46,11 +46,11 @@ public class GoalAffectedBySpell : global::GoalComposite
 
 	public override bool handleMessage(global::Telegram msg)
 	{
-		bool flag = base.forwardMessageToFrontMostSubgoal(msg);
-		if(!flag)
+		bool handled = base.forwardMessageToFrontMostSubgoal(msg);
+		if(!handled)
 		{
-			global::EvtaDor.Messages.MessageType msg2 = msg.msg;
-			if(msg2 != global::EvtaDor.Messages.MessageType.Msg_TriggerEffectCompleted)
+			global::EvtaDor.Messages.MessageType messageType = msg.msg;
+			if(messageType != global::EvtaDor.Messages.MessageType.Msg_TriggerEffectCompleted)
 			{
 				return false;
 			}
