@@ -28,22 +28,22 @@ public class BattleTreasureCounter : MonoBehaviour
         if (totalTreasures.Count >= orderLvl + 1)
         {
             ICollection<ChestModel> keys = totalTreasures.Keys;
-            int num = 0;
+            int index = 0;
             using (IEnumerator<ChestModel> enumerator = keys.GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    ChestModel current = enumerator.Current;
-                    if (num++ >= orderLvl)
+                    ChestModel chest = enumerator.Current;
+                    if (index++ >= orderLvl)
                     {
-                        chestModel = current;
+                        chestModel = chest;
                         break;
                     }
                 }
             }
             _current = totalTreasures[chestModel];
-            KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>("<level>", chestModel.Level.ToString());
-            _levelAmount.text = TextModel.findByNameAndReplaceLbs(TID.TID_UNIT_LEVEL_GUI, keyValuePair);
+            KeyValuePair<string, string> levelParameter = new KeyValuePair<string, string>("<level>", chestModel.Level.ToString());
+            _levelAmount.text = TextModel.findByNameAndReplaceLbs(TID.TID_UNIT_LEVEL_GUI, levelParameter);
             _battleController.OnCurNumTreasuresChanged += handleCurrentTresauresChange;
             _battleController.OnTotalNumTreasuresChanged += handleMaxTresauresChange;
             if (chestModel != null)
