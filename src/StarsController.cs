@@ -18,12 +18,11 @@ public class StarsController
 
     public int checkStars(float pcDestroyed)
     {
-        int num = 0;
         int curStars = battleInfo.getCurStars();
         int starsDestroyed = Mathf.RoundToInt(pcDestroyed) / 50 + (thStar ? 1 : 0);
-        num = starsDestroyed - curStars;
+        int difference = starsDestroyed - curStars;
         // if difference is positive, player is NOT losing stars
-        battleInfo.addCurStars(num);
-        return num;
+        battleInfo.addCurStars(difference);
+        return difference;
     }
 }
