@@ -12,17 +12,17 @@ public class CalculateDefenderPower
 
 	public float calculatePower()
 	{
-		float num = 0f;
+		float power = 0f;
 		List<Building> buildings = Singleton<DataPersistent>.Instance.getDefender().getEntitties().getBuildings();
 		for (int i = 0; i < buildings.Count; i++)
 		{
-			num += buildings[i].buildingModel.DebugDefensePowerPoints;
+			power += buildings[i].buildingModel.DebugDefensePowerPoints;
 		}
 		List<Trap> traps = Singleton<DataPersistent>.Instance.getDefender().getEntitties().getTraps();
 		for (int j = 0; j < traps.Count; j++)
 		{
-			num += traps[j].trapModel.DebugDefensePowerPoints;
+			power += traps[j].trapModel.DebugDefensePowerPoints;
 		}
-		return num;
+		return power;
 	}
 }
