@@ -31,31 +31,31 @@ namespace Daldevo.CompactVersion
 			    {
 				    continue;
 			    }
-			    bool flag = isBlock(allExcelRows[i], spellHouseLvl);
-			    if (!flag)
+			    bool blocked = isBlock(allExcelRows[i], spellHouseLvl);
+			    if (!blocked)
 			    {
 				    int level = (int)researchInfo.getLevel(allExcelRows[i].TID);
 				    spellModels.Add(allExcelRows[i + level - 1]);
 			    }
 		    }
-		    int num = 0;
+		    int spellItemCount = 0;
 		    List<AttackItem> items = attackItemBoxes.AttackItems.getItems();
 		    for (int j = 0; j < items.Count; j++)
 		    {
 			    if (items[j].getModel().getTID().isSpellTid())
 			    {
-				    num++;
+				    spellItemCount++;
 			    }
 		    }
-		    int num2 = spellModels.Count - 1;
+		    int boxesNeeded = spellModels.Count - 1;
 		    int count = attackItemBoxes.Boxes.Count;
-		    int num3 = num2 - count;
-		    for (int k = 0; k < num3; k++)
+		    int missing = boxesNeeded - count;
+		    for (int k = 0; k < missing; k++)
 		    {
 			    attackItemBoxes.Boxes.Add(UnityEngine.Object.Instantiate(attackItemBoxes.boxItemRef));
 		    }
-		    int count2 = attackItemBoxes.Boxes.Count;
-		    for (int l = 0; l < count2; l++)
+		    int boxCount = attackItemBoxes.Boxes.Count;
+		    for (int l = 0; l < boxCount; l++)
 		    {
 			    attackItemBoxes.Boxes[l].transform.SetParent(attackItemBoxes.ContentList.transform);
 			    CSTransform.setScale(attackItemBoxes.Boxes[l].transform, 1f, 1f);
@@ -64,51 +64,50 @@ namespace Daldevo.CompactVersion
 
 	    private bool isBlock(SpellModel spellModel, int spellHouseLevel)
 	    {
-		    bool flag = spellModel.getUsageLevel() > spellHouseLevel;
-		    return flag;
+		    return spellModel.getUsageLevel() > spellHouseLevel;
 	    }
 
 	    public void init(AttackItem item, WLEventType eventType)
 	    {
 		    int spellHouseLvl = Singleton<DataPersistent>.Instance.getMainPlayer().getSpellHouseLvl();
-		    int num = 0;
+		    int boxIdx = 0;
 		    for (int i = 0; i < spellModels.Count; i++)
 		    {
 			    bool alreadyUsed = InUse(spellModels[i]);
 			    SpellModel spellModel = spellModels[i];
-			    bool flag = spellModel.TID == item.getModel().getTID();
-			    if (!flag)
+			    bool sameSpell = spellModel.TID == item.getModel().getTID();
+			    if (!sameSpell)
 			    {
-				    InitBox(num, spellModel, item, alreadyUsed);
-				    num++;
+				    InitBox(boxIdx, spellModel, item, alreadyUsed);
+				    boxIdx++;
 				    continue;
 			    }
 		    }
-		    for (; num < attackItemBoxes.Boxes.Count; num++)
+		    for (; boxIdx < attackItemBoxes.Boxes.Count; boxIdx++)
 		    {
-			    attackItemBoxes.Boxes[num].transform.SetParent(attackItemBoxes.transform);
-			    attackItemBoxes.Boxes[num].SetActive(value: false);
+			    attackItemBoxes.Boxes[boxIdx].transform.SetParent(attackItemBoxes.transform);
+			    attackItemBoxes.Boxes[boxIdx].SetActive(value: false);
 		    }
 	    }
 
 	    private void InitBox(int boxIdx, SpellModel spellModel, AttackItem item, bool alreadyUsed)
 	    {
-		    Transform transform = attackItemBoxes.Boxes[boxIdx].transform;
-		    Image component = transform.Find("UnitImage").GetComponent<Image>();
-		    TextMeshProUGUI component2 = transform.Find("Text").GetComponent<TextMeshProUGUI>();
-		    TextMeshProUGUI component3 = transform.Find("Bg/LevelText").GetComponent<TextMeshProUGUI>();
-		    Transform obj = transform.transform.Find("WhiteImage");
-		    Image component4 = transform.transform.Find("downImage").GetComponent<Image>();
-		    Image component5 = obj.GetComponent<Image>();
-		    component.sprite = spellModel.getUISprite();
-		    component2.text = string.Empty;
-		    component3.text = spellModel.Level.ToString();
-		    component4.enabled = false;
+		    Transform box = attackItemBoxes.Boxes[boxIdx].transform;
+		    Image unitImage = box.Find("UnitImage").GetComponent<Image>();
+		    TextMeshProUGUI label = box.Find("Text").GetComponent<TextMeshProUGUI>();
+		    TextMeshProUGUI levelText = box.Find("Bg/LevelText").GetComponent<TextMeshProUGUI>();
+		    Transform white = box.transform.Find("WhiteImage");
+		    Image downImage = box.transform.Find("downImage").GetComponent<Image>();
+		    Image whiteImage = white.GetComponent<Image>();
+		    unitImage.sprite = spellModel.getUISprite();
+		    label.text = string.Empty;
+		    levelText.text = spellModel.Level.ToString();
+		    downImage.enabled = false;
 		    Color color = ColorExtensions.SpellBgColor * ((!alreadyUsed) ? 1f : 0.55f);
 		    color.a = 1f;
-		    component5.color = color;
-            obj.GetComponent<Button>().onClick.RemoveAllListeners();
-            obj.GetComponent<Button>().onClick.AddListener(delegate
+		    whiteImage.color = color;
+            white.GetComponent<Button>().onClick.RemoveAllListeners();
+            white.GetComponent<Button>().onClick.AddListener(delegate
 		    {
 			    if (alreadyUsed)
 			    {
