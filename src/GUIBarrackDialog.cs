@@ -12,10 +12,10 @@ public class GUIBarrackDialog : GUIUnitsDialog
 		int i = 0;
 		UnitModel[] allExcelRowsFirstLevel = BaseModel<UnitModel>.getAllExcelRowsFirstLevel();
 
-        List<Transform> list = new List<Transform>();
-		foreach (Transform item in base.transform.Find("Bot/List"))
+        List<Transform> unusedSlots = new List<Transform>();
+		foreach (Transform slot in base.transform.Find("Bot/List"))
 		{
-			GUIBarrackAvailableUnitElement component = item.GetComponent<GUIBarrackAvailableUnitElement>();
+			GUIBarrackAvailableUnitElement element = slot.GetComponent<GUIBarrackAvailableUnitElement>();
 			UnitModel unitModel = null;
 			for (int j = i; unitModel == null && j < allExcelRowsFirstLevel.Length; j++)
 			{
@@ -27,23 +27,23 @@ public class GUIBarrackDialog : GUIUnitsDialog
 			}
 			if (unitModel != null)
 			{
-				component.init(this, unitModel);
-                GUIBarrackAvailableUnitDragabble component2 = component.GetComponent<GUIBarrackAvailableUnitDragabble>();
-				if ((bool)component2)
+				element.init(this, unitModel);
+                GUIBarrackAvailableUnitDragabble draggable = element.GetComponent<GUIBarrackAvailableUnitDragabble>();
+				if ((bool)draggable)
 				{
-					component2.init(this);
+					draggable.init(this);
 				}
-				_botElements.Add(component);
+				_botElements.Add(element);
 			}
 			else
 			{
-                list.Add(item);
+                unusedSlots.Add(slot);
 			}
 		}
         
-        for (int k = list.Count - 1; k >= 0; k--)
+        for (int k = unusedSlots.Count - 1; k >= 0; k--)
 		{
-			Object.Destroy(list[k].gameObject);
+			Object.Destroy(unusedSlots[k].gameObject);
 		}
 	}
 }
