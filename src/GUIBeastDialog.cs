@@ -10,29 +10,29 @@ public class GUIBeastDialog : GUIUnitsDialog
 	protected override void PrepareBottomSlots()
 	{
 		UnitModel[] allExcelRowsFirstLevel = BaseModel<UnitModel>.getAllExcelRowsFirstLevel();
-	    List<UnitModel> list = new List<UnitModel>();
+	    List<UnitModel> monsters = new List<UnitModel>();
 		for (int i = 0; i < allExcelRowsFirstLevel.Length; i++)
 		{
 			if (allExcelRowsFirstLevel[i].Level == 1 && allExcelRowsFirstLevel[i].UnitType == "Monster")
 			{
-				list.Add(allExcelRowsFirstLevel[i]);
+				monsters.Add(allExcelRowsFirstLevel[i]);
 			}
 		}
-		Transform transform = base.transform.Find("Bot/List");
-		while (transform.childCount > list.Count)
+		Transform botList = base.transform.Find("Bot/List");
+		while (botList.childCount > monsters.Count)
 		{
-			Object.DestroyImmediate(transform.GetChild(transform.childCount - 1).gameObject);
+			Object.DestroyImmediate(botList.GetChild(botList.childCount - 1).gameObject);
 		}
-		for (int j = 0; j < transform.childCount; j++)
+		for (int j = 0; j < botList.childCount; j++)
 		{
-			GUIBarrackAvailableUnitElement component = transform.GetChild(j).GetComponent<GUIBarrackAvailableUnitElement>();
-			component.init(this, list[j]);
-            GUIBarrackAvailableUnitDragabble component2 = component.GetComponent<GUIBarrackAvailableUnitDragabble>();
-			if ((bool)component2)
+			GUIBarrackAvailableUnitElement element = botList.GetChild(j).GetComponent<GUIBarrackAvailableUnitElement>();
+			element.init(this, monsters[j]);
+            GUIBarrackAvailableUnitDragabble draggable = element.GetComponent<GUIBarrackAvailableUnitDragabble>();
+			if ((bool)draggable)
 			{
-				component2.init(this);
+				draggable.init(this);
 			}
-			_botElements.Add(component);
+			_botElements.Add(element);
 		}
 	}
 
@@ -50,30 +50,30 @@ public class GUIBeastDialog : GUIUnitsDialog
 
 	private void refreshButtonsState()
 	{
-		int num = 0;
+		int monsterCount = 0;
 		int count = _armyCampElements.Count;
 		for (int i = 0; i < count; i++)
 		{
 			UnitModel unitModel = _armyCampElements[i].getArmyCamp().getUnitModel();
 			if (unitModel.UnitType == "Monster")
 			{
-				num++;
+				monsterCount++;
 			}
 		}
 		int beastiaryLvl = Singleton<DataPersistent>.Instance.getMainPlayer().getBeastiaryLvl();
 		int numUnits = BaseModel<BuildingModel>.getByTID(TID.TID_BUILDING_BEASTIARY, beastiaryLvl).NumUnits;
-		bool flag = num == numUnits;
+		bool full = monsterCount == numUnits;
 		Color beastBgColor = ColorExtensions.BeastBgColor;
 		beastBgColor *= 0.65f;
 		beastBgColor.a = 1f;
-		Color color = (flag ? beastBgColor : ColorExtensions.BeastBgColor);
+		Color color = (full ? beastBgColor : ColorExtensions.BeastBgColor);
 		for (int j = 0; j < count; j++)
 		{
-			UnitModel unitModel2 = _armyCampElements[j].getArmyCamp().getUnitModel();
-			if (unitModel2.UnitType != "Monster")
+			UnitModel unitModel = _armyCampElements[j].getArmyCamp().getUnitModel();
+			if (unitModel.UnitType != "Monster")
 			{
-				_armyCampElements[j].enabled = !flag;
-				_armyCampElements[j].GetComponent<GUIBarrackArmyCampSlot>().enabled = !flag;
+				_armyCampElements[j].enabled = !full;
+				_armyCampElements[j].GetComponent<GUIBarrackArmyCampSlot>().enabled = !full;
 			}
 		}
 	}
