@@ -6,26 +6,26 @@ public class GUIBracketInfo : MonoBehaviour
 {
 	public void init(ShowdownModel model)
 	{
-		Image component = base.transform.Find("Icon").GetComponent<Image>();
-		component.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(model.ExportName);
-		TextMeshProUGUI component2 = base.transform.Find("Name").GetComponent<TextMeshProUGUI>();
-		component2.text = TextModel.findByNameAndReplaceLbs(model.BracketName);
-		component2 = base.transform.Find("Resources/CrownsReward/Amount").GetComponent<TextMeshProUGUI>();
-		component2.text = string.Empty + model.ShowdownCrownsRewardFirst;
-		component2 = base.transform.Find("GemsReward/Amount").GetComponent<TextMeshProUGUI>();
-		component2.text = string.Empty + model.ShowdownGemsRewardFirst;
+		Image icon = base.transform.Find("Icon").GetComponent<Image>();
+		icon.sprite = SpriteCache<Prot2DSpriteCache>.Instance.getGUISprite(model.ExportName);
+		TextMeshProUGUI label = base.transform.Find("Name").GetComponent<TextMeshProUGUI>();
+		label.text = TextModel.findByNameAndReplaceLbs(model.BracketName);
+		label = base.transform.Find("Resources/CrownsReward/Amount").GetComponent<TextMeshProUGUI>();
+		label.text = string.Empty + model.ShowdownCrownsRewardFirst;
+		label = base.transform.Find("GemsReward/Amount").GetComponent<TextMeshProUGUI>();
+		label.text = string.Empty + model.ShowdownGemsRewardFirst;
 	}
 
 	public void updateData(bool selected = false)
 	{
-		Image component = base.transform.Find("BG").GetComponent<Image>();
+		Image background = base.transform.Find("BG").GetComponent<Image>();
 		if (selected)
 		{
-			component.color = Color.gray;
+			background.color = Color.gray;
 		}
 		else
 		{
-			component.color = Color.white;
+			background.color = Color.white;
 		}
 	}
 }
