@@ -36,15 +36,15 @@ public class GUIRankTabMyLeagueOld : MonoBehaviour
 	private void updateDataBar()
 	{
 		_currentLeague = BaseModel<LeaguesModel>.getByTID(Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getLeague(), Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getLeagueLevel());
-		UIInfiniteScroll component = base.transform.Find("Top/Scroll").GetComponent<UIInfiniteScroll>();
-		int num = -1 + LeaguesModel.getIndexLeague(_currentLeague);
-		num = Mathf.Clamp(num, 0, BaseModel<LeaguesModel>.getAllExcelRows().Length - 3);
-		foreach (Transform item in _list)
+		UIInfiniteScroll scroll = base.transform.Find("Top/Scroll").GetComponent<UIInfiniteScroll>();
+		int scrollPos = -1 + LeaguesModel.getIndexLeague(_currentLeague);
+		scrollPos = Mathf.Clamp(scrollPos, 0, BaseModel<LeaguesModel>.getAllExcelRows().Length - 3);
+		foreach (Transform child in _list)
 		{
-			GUIRankMyLeagueElementOld component2 = item.GetComponent<GUIRankMyLeagueElementOld>();
-			component2.init(this);
+			GUIRankMyLeagueElementOld element = child.GetComponent<GUIRankMyLeagueElementOld>();
+			element.init(this);
 		}
-		component.moveToPos(num, 0f, 0f);
+		scroll.moveToPos(scrollPos, 0f, 0f);
 	}
 
 	private void updateDataBot()
