@@ -22,36 +22,35 @@ public class GUIHeroAltarDialog : GUIDialogContent
 	protected override void init()
 	{
 		base.init();
-		Transform transform = base.transform.Find("Top/List");
-		Transform transform2 = base.transform.Find("Bot/List");
-		topListSlots = new List<GUIBarrackArmyCampElement>(transform.childCount);
-		botListSlots = new List<GUIBarrackAvailableUnitElement>(transform2.childCount);
-		foreach (Transform item in transform)
+		Transform topList = base.transform.Find("Top/List");
+		Transform botList = base.transform.Find("Bot/List");
+		topListSlots = new List<GUIBarrackArmyCampElement>(topList.childCount);
+		botListSlots = new List<GUIBarrackAvailableUnitElement>(botList.childCount);
+		foreach (Transform slot in topList)
 		{
-			topListSlots.Add(item.GetComponent<GUIBarrackArmyCampElement>());
+			topListSlots.Add(slot.GetComponent<GUIBarrackArmyCampElement>());
 		}
-		foreach (Transform item2 in transform2)
+		foreach (Transform slot in botList)
 		{
-			botListSlots.Add(item2.GetComponent<GUIBarrackAvailableUnitElement>());
+			botListSlots.Add(slot.GetComponent<GUIBarrackAvailableUnitElement>());
 		}
 		UnitModel[] allExcelRowsFirstLevel = BaseModel<UnitModel>.getAllExcelRowsFirstLevel();
-		int num = 0;
+		int heroCount = 0;
 		for (int i = 0; i < allExcelRowsFirstLevel.Length; i++)
 		{
 			if (allExcelRowsFirstLevel[i].UnitType == "Hero")
 			{
-				int num2 = num;
-				botListSlots[num2].init(this, allExcelRowsFirstLevel[i]);
-                GUIBarrackAvailableUnitDragabble component = transform2.GetChild(num2).GetComponent<GUIBarrackAvailableUnitDragabble>();
-				if (component != null)
+				botListSlots[heroCount].init(this, allExcelRowsFirstLevel[i]);
+                GUIBarrackAvailableUnitDragabble draggable = botList.GetChild(heroCount).GetComponent<GUIBarrackAvailableUnitDragabble>();
+				if (draggable != null)
 				{
-					component.init(this);
+					draggable.init(this);
 				}
-				num++;
+				heroCount++;
 			}
 		}
-		int num3 = botListSlots.Count - num;
-		while (num3-- > 0)
+		int extra = botListSlots.Count - heroCount;
+		while (extra-- > 0)
 		{
 			int index = botListSlots.Count - 1;
 			Object.Destroy(botListSlots[index].gameObject);
@@ -74,7 +73,7 @@ public class GUIHeroAltarDialog : GUIDialogContent
 	private void updateTopList()
 	{
 		HeroAltar heroAltar = SingletonMono<BattleMap>.Instance.getBuildingByTID(TID.TID_BUILDING_HERO_ALTAR) as HeroAltar;
-		Transform transform = base.transform.Find("Top/List");
+		Transform topList = base.transform.Find("Top/List");
 		int numUnits = heroAltar.buildingModel.NumUnits;
 		int count = topListSlots.Count;
 		if (numUnits != count)
@@ -88,9 +87,9 @@ public class GUIHeroAltarDialog : GUIDialogContent
 			}
 			while (numUnits > count)
 			{
-                GUIBarrackArmyCampElement gUIBarrackArmyCampElement = Object.Instantiate(_prefab, transform) ;
-				gUIBarrackArmyCampElement.transform.localScale = Vector3.one;
-				topListSlots.Add(gUIBarrackArmyCampElement);
+                GUIBarrackArmyCampElement element = Object.Instantiate(_prefab, topList) ;
+				element.transform.localScale = Vector3.one;
+				topListSlots.Add(element);
 				count++;
 			}
 		}
