@@ -29,8 +29,8 @@ public class GoalMoveToPosition : global::GoalComposite
 
 	public override bool handleMessage(global::Telegram msg)
 	{
-		bool flag = base.forwardMessageToFrontMostSubgoal(msg);
-		if(!flag)
+		bool handled = base.forwardMessageToFrontMostSubgoal(msg);
+		if(!handled)
 		{
 			switch(msg.msg)
 			{
