@@ -18,9 +18,7 @@ public class GoalTraverseEdge : Goal
 	{
 		if(owner != null)
 		{
-			global::Unit unit = owner;
-			global::GridSpace cellWidth = global::Constants.BATTLE_MAP_GRID_SPACE;
-			unit.updateCellFromPos(cellWidth);
+			owner.updateCellFromPos(global::Constants.BATTLE_MAP_GRID_SPACE);
 		}
 	}
 
@@ -35,25 +33,25 @@ public class GoalTraverseEdge : Goal
 	public override void activate()
 	{
 		this.status = global::Goal.GoalResults.active;
-		float num = global::Utils.fastMagnitude((this.edge.destination.x - this.owner.position.x) * (this.edge.destination.x - this.owner.position.x) + (this.edge.destination.y - this.owner.position.y) * (this.edge.destination.y - this.owner.position.y));
-		float num2 = 1.4E-45f;
+		float dist = global::Utils.fastMagnitude((this.edge.destination.x - this.owner.position.x) * (this.edge.destination.x - this.owner.position.x) + (this.edge.destination.y - this.owner.position.y) * (this.edge.destination.y - this.owner.position.y));
+		float duration = 1.4E-45f;
 		if(this.owner.readyForBattle)
 		{
 			if(this.owner.affectPropsApplier.ap.speed > 0f)
 			{
-				num2 = num / this.owner.affectPropsApplier.ap.speed;
+				duration = dist / this.owner.affectPropsApplier.ap.speed;
 			}
 			else
 			{
-				num2 = 3.40282347E+38f;
+				duration = 3.40282347E+38f;
 			}
 		}
 		else
 		{
-			num2 = num / this.owner.unitModel.Speed;
+			duration = dist / this.owner.unitModel.Speed;
 		}
-		this.distTest = num;
-		this.durTest = num2;
+		this.distTest = dist;
+		this.durTest = duration;
 		switch(this.edge.getBehavior())
 		{
 		case global::NavGraphEdge.Flags.up_wall:
@@ -67,16 +65,14 @@ public class GoalTraverseEdge : Goal
 			this.owner.becomeStatic(false);
 			break;
 		}
-		this.owner.steering.moveTo(num2, this.edge.destination);
+		this.owner.steering.moveTo(duration, this.edge.destination);
 	}
 
 	public override global::Goal.GoalResults process()
 	{
 		this.owner.getAnimSys().updateSortingOrder();
 		this.activateIfInactive();
-		global::Unit unit = this.owner;
-		global::GridSpace cellWidth = global::Constants.BATTLE_MAP_GRID_SPACE;
-		unit.updateCellFromPos(cellWidth);
+		this.owner.updateCellFromPos(global::Constants.BATTLE_MAP_GRID_SPACE);
 		if(this.owner.steering.isDone(this.lastEdge))
 		{
 			if(this.owner.isJumping())
@@ -88,9 +84,7 @@ public class GoalTraverseEdge : Goal
 		if(this.status == global::Goal.GoalResults.completed)
 		{
 			this.owner.setPos(this.edge.destination);
-			global::Unit unit2 = this.owner;
-			global::GridSpace cellWidth2 = global::Constants.BATTLE_MAP_GRID_SPACE;
-			unit2.updateCellFromPos(cellWidth2);
+			this.owner.updateCellFromPos(global::Constants.BATTLE_MAP_GRID_SPACE);
 			this.owner.steering.moveToOff();
 		}
 		return this.status;
@@ -100,12 +94,12 @@ public class GoalTraverseEdge : Goal
 	{
 		if(global::SingletonMono<global::DebugConstants>.Instance.drawUnitPaths && this.status == global::Goal.GoalResults.active)
 		{
-			bool flag = true;
+			bool draw = true;
 			if(global::SingletonMono<global::DebugEntityStates>.Instance.isTestingSingle())
 			{
-				flag = global::SingletonMono<global::DebugEntityStates>.Instance.isTestingEntity(this.owner);
+				draw = global::SingletonMono<global::DebugEntityStates>.Instance.isTestingEntity(this.owner);
 			}
-			if(flag)
+			if(draw)
 			{
 				if(global::Utils.randBool())
 				{
