@@ -76,8 +76,8 @@ public class GoalAttackTarget : global::GoalComposite
 				{
 					global::Unit unit = (global::Unit)this.target;
 					global::UnityEngine.Vector2 targetPos = unit.steering.getTargetPos();
-					float num = (this.targetPos - unit.position).sqrMagnitude;
-					if(this.owner.isAttacking() || num > 1f)
+					float sqrDist = (this.targetPos - unit.position).sqrMagnitude;
+					if(this.owner.isAttacking() || sqrDist > 1f)
 					{
 						this.status = global::Goal.GoalResults.failed;
 						return this.status;
@@ -144,14 +144,13 @@ public class GoalAttackTarget : global::GoalComposite
 			return;
 		}
 		this.animSet = true;
-		float num = this.targSys.getTarget().getCenter().x - this.owner.getAnimSys().getTransform().position.x;
-		this.owner.setAnimAndOr("idle", (num > 0f) ? global::Utils.Orientation.right : global::Utils.Orientation.left, 1);
+		float dx = this.targSys.getTarget().getCenter().x - this.owner.getAnimSys().getTransform().position.x;
+		this.owner.setAnimAndOr("idle", (dx > 0f) ? global::Utils.Orientation.right : global::Utils.Orientation.left, 1);
 		this.owner.waitForAttack -= UnityEngine.Time.deltaTime;
 	}
 
 	public override bool handleMessage(global::Telegram msg)
 	{
-		bool flag = base.forwardMessageToFrontMostSubgoal(msg);
-		return flag;
+		return base.forwardMessageToFrontMostSubgoal(msg);
 	}
 }
