@@ -12,13 +12,12 @@ public class WaveBallProjectile : Projectile
 
 	public override bool init(BattleMap world, Player p, int shooterId, int targetId, Vector2 originPos, Vector2 targetPos, int damage, int damageRadius, int damage2, int damageRadius2, int damage3, int damageRadius3, bool targetUnits, bool targetBuildings, bool targetTraps, bool targetDeadCharacters, bool groundTargets, bool airTargets, ProjectileModel projectileInfo, ProjectileImpactBase impBehaviour)
 	{
-		Point point = GridExtensions.worldSpaceToGridSpace(targetPos, Constants.BATTLE_MAP_GRID_SPACE);
-		targetPos = GridExtensions.gridSpaceToWorldSpace(point, Constants.BATTLE_MAP_GRID_SPACE);
+		Point targetCell = GridExtensions.worldSpaceToGridSpace(targetPos, Constants.BATTLE_MAP_GRID_SPACE);
+		targetPos = GridExtensions.gridSpaceToWorldSpace(targetCell, Constants.BATTLE_MAP_GRID_SPACE);
 		base.init(world, p, shooterId, targetId, originPos, targetPos, damage, damageRadius, 0, 0, 0, 0, targetUnits, targetBuildings, targetTraps, targetDeadCharacters, groundTargets, airTargets, projectileInfo, impBehaviour);
 		collided.Clear();
-		Transform val = base.transform;
 		float radius = base.boundingRadius;
-		CSTransform.setScale(val, radius * 2f, radius * 2f);
+		CSTransform.setScale(base.transform, radius * 2f, radius * 2f);
 		effectId = Locator.getEffectSys().playEffect(base.projModel.TravelingEffect, new EffectArgs { 
 		{
 			EffKey.duration,
@@ -66,26 +65,26 @@ public class WaveBallProjectile : Projectile
 
 	private void testForImpact()
 	{
-		Vector2 vector = position;
+		Vector2 hitPos = position;
 		if (airTargets)
 		{
-			vector -= new Vector2(0f, 0.5f);
+			hitPos -= new Vector2(0f, 0.5f);
 		}
 		IList<Unit> units = player.getOpponent().getEntitties().getUnits();
 		for (int i = 0; i < units.Count; i++)
 		{
 			Unit unit = units[i];
-			int iD = unit.getID();
+			int id = unit.getID();
 			if (unit.getPathPlanner().captain)
 			{
 				continue;
 			}
 			if ((groundTargets && !unit.unitModel.IsFlying) || (airTargets && unit.unitModel.IsFlying))
 			{
-				if (!unit.isSpawning() && !collided.Contains(iD) && !unit.isDead() && !unit.affectPropsApplier.ap.invisible && !unit.isJumping() && !unit.isDisabled() && !(Vector2Utils.distanceSq(unit.getBlockingCenter(), vector) > base.boundingRadius * base.boundingRadius))
+				if (!unit.isSpawning() && !collided.Contains(id) && !unit.isDead() && !unit.affectPropsApplier.ap.invisible && !unit.isJumping() && !unit.isDisabled() && !(Vector2Utils.distanceSq(unit.getBlockingCenter(), hitPos) > base.boundingRadius * base.boundingRadius))
 				{
-					collided.Add(iD);
-					SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, shooterId, iD, MessageType.Msg_TakeHitPoints, damageInflicted, true, true);
+					collided.Add(id);
+					SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, shooterId, id, MessageType.Msg_TakeHitPoints, damageInflicted, true, true);
 				}
 			}
 		}
