@@ -239,12 +239,12 @@ public abstract class Weapon
 	protected bool tryPreferedTarget(ref int damage)
 	{
 		int preferedTargetDamageMod = 0;
-		bool flag = unitOwner ? unitOwner.getTargetSys().isPreferedTarget(ref preferedTargetDamageMod) : buildingOwner.getTargetSys().isPreferedTarget(ref preferedTargetDamageMod);
-		if (flag)
+		bool preferred = unitOwner ? unitOwner.getTargetSys().isPreferedTarget(ref preferedTargetDamageMod) : buildingOwner.getTargetSys().isPreferedTarget(ref preferedTargetDamageMod);
+		if (preferred)
 		{
 			damage *= preferedTargetDamageMod;
 		}
-		return flag;
+		return preferred;
 	}
 
 	public void setDamage(int newDamage)
@@ -278,8 +278,8 @@ public abstract class Weapon
 		{
 			rateOF = float.Epsilon;
 		}
-		int num = (int)(rateOfFire * 60f);
-		frameNextShootAvaliable -= num;
+		int oldFrames = (int)(rateOfFire * 60f);
+		frameNextShootAvaliable -= oldFrames;
 		rateOfFire = rateOF;
 		frameNextShootAvaliable += (int)(rateOfFire * 60f);
 	}
@@ -322,12 +322,12 @@ public class WeaponBeam : Weapon
 	{
 		if (isReadyForNextShot() && numShootsLeft > 0)
 		{
-			int num = 2147483647 - numShootsLeft;
-			int num2 = getDamagPerHits() * dgmMult;
+			int hits = 2147483647 - numShootsLeft;
+			int hitDamage = getDamagPerHits() * dgmMult;
 			numShootsLeft--;
 			UpdateTimeWeaponIsNextAvailable();
 			BattleMapGameEntity target = buildingOwner.getTargetSys().getTarget();
-			if (num == 0)
+			if (hits == 0)
 			{
 				lastTargetId = target.getID();
 				Locator.getEffectSys().updateEffectArgs(beamEffId, new EffectArgs
@@ -354,18 +354,18 @@ public class WeaponBeam : Weapon
 				});
 			}
 			running = true;
-			SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, buildingOwner.getID(), target.getID(), MessageType.Msg_TakeHitPoints, num2, true, true);
+			SingletonMono<MessageDispatcher>.Instance.DispatchMsg(0.0, buildingOwner.getID(), target.getID(), MessageType.Msg_TakeHitPoints, hitDamage, true, true);
 		}
 	}
 
 	public int getDamagPerHits()
 	{
-		int num = 2147483647 - numShootsLeft;
-		if (num >= 9)
+		int hits = 2147483647 - numShootsLeft;
+		if (hits >= 9)
 		{
 			return buildingOwner.buildingModel.DamageAfter9Hits;
 		}
-		if (num >= 3)
+		if (hits >= 3)
 		{
 			return buildingOwner.buildingModel.DamageAfter3Hits;
 		}
@@ -433,12 +433,12 @@ public class WeaponChainLighting : Weapon
 			UpdateTimeWeaponIsNextAvailable();
 			int damage = this.damage;
 			tryPreferedTarget(ref damage);
-			BattleMapGameEntity battleMapGameEntity = ((!unitOwner) ? buildingOwner.getTargetSys().getTarget() : unitOwner.getTargetSys().getTarget());
-			if ((bool)battleMapGameEntity)
+			BattleMapGameEntity target = ((!unitOwner) ? buildingOwner.getTargetSys().getTarget() : unitOwner.getTargetSys().getTarget());
+			if ((bool)target)
 			{
 				chLighting.reset();
 				chLighting.setDamage(damage);
-				chLighting.fire(battleMapGameEntity);
+				chLighting.fire(target);
 				if ((bool)unitOwner)
 				{
 					Locator.getEffectSys().playEffect(unitOwner.unitModel.AttackEffect, null, false);
@@ -546,8 +546,8 @@ public static class WeaponDesirability
 		}
 		else
 		{
-			bool flag = entity.getPlayer().getPlayerId() == unitOwner.getPlayer().getPlayerId();
-			if (flag)
+			bool samePlayer = entity.getPlayer().getPlayerId() == unitOwner.getPlayer().getPlayerId();
+			if (samePlayer)
 			{
 				result = 0f;
 			}
@@ -606,12 +606,11 @@ public class WeaponFireLine : Weapon
 			BattleMapGameEntity target = unitOwner.getTargetSys().getTarget();
 			if ((bool)target)
 			{
-				Vector2 pos2 = unitOwner.getPos();
-				FireLineProjectile fireLineProjectile = fireLine;
-				Vector2 pos3 = unitOwner.getPos();
+				Vector2 ownerPos = unitOwner.getPos();
+				Vector2 firePos = unitOwner.getPos();
 				Vector2 center = target.getCenter();
-				Vector2 a = center - pos2;
-				fireLineProjectile.Fire(pos3, a.normalized);
+				Vector2 toTarget = center - ownerPos;
+				fireLine.Fire(firePos, toTarget.normalized);
 				Locator.getEffectSys().playEffect(unitOwner.unitModel.HitEffect, new EffectArgs
 				{
 					{
@@ -639,12 +638,12 @@ public class WeaponFireLine : Weapon
 
 	public bool isPreferedTarget(ref int preferedTargetDamageMod, Building target)
 	{
-		bool flag = unitOwner.unitModel.isPreferedTarget(target.buildingModel.BuildingClass);
-		if (flag)
+		bool preferred = unitOwner.unitModel.isPreferedTarget(target.buildingModel.BuildingClass);
+		if (preferred)
 		{
 			preferedTargetDamageMod = unitOwner.unitModel.PreferedTargetDamageMod;
 		}
-		return flag;
+		return preferred;
 	}
 
 	public override void dispose()
