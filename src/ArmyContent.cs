@@ -179,8 +179,8 @@ public class GUIArmyEnergyComplement : MonoBehaviour {
 	public void FinishNow() {
 		Player p = Singleton<DataPersistent>.Instance.getMainPlayer();
 		EnergySystem es = p.getEnergySystem();
-		int num = es.getCostToFinishNow();
-		if (SingletonMono<GUIManager>.Instance.spendGems(num)) {
+		int cost = es.getCostToFinishNow();
+		if (SingletonMono<GUIManager>.Instance.spendGems(cost)) {
 			ResourceManager rm = p.getResourceManager();
 			rm.removeListener(EResource.ENERGY, onEnergyChange);
 			es.FinishNow ();
