@@ -85,13 +85,13 @@ public class GUICreateClanDialog : GUIDialogContent
     {
         Transform all = _selectionCrownRequired.Find("Dialog/Mask/AllButtons");
         _leagues = LeaguesModel.getAllExcelRows();
-        int num = _leagues.Length;
+        int leagueCount = _leagues.Length;
         for (int i = 0; i < all.childCount; i++)
         {
-            GameObject b = all.GetChild(i).gameObject;
-            b.GetComponentInChildren<TextMeshProUGUI>().text = _leagues[i].MinCrownReq.ToString();
+            GameObject button = all.GetChild(i).gameObject;
+            button.GetComponentInChildren<TextMeshProUGUI>().text = _leagues[i].MinCrownReq.ToString();
         }
-        _selectionCrownRequired.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(num);
+        _selectionCrownRequired.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(leagueCount);
     }
 
     public void initCountriesSelections()
@@ -101,8 +101,8 @@ public class GUICreateClanDialog : GUIDialogContent
         int count = countries.Count;
         for (int i = 0; i < all.childCount; i++)
         {
-            GameObject b = all.GetChild(i).gameObject;
-            b.GetComponentInChildren<TextMeshProUGUI>().text = countries[i];
+            GameObject button = all.GetChild(i).gameObject;
+            button.GetComponentInChildren<TextMeshProUGUI>().text = countries[i];
         }
         _selectionCountry.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(count);
     }
@@ -110,13 +110,13 @@ public class GUICreateClanDialog : GUIDialogContent
     public void initClanTypeSelections()
     {
         Transform all = _selectionType.Find("Dialog/Mask/AllButtons");
-        int num = 2;
+        int typeCount = 2;
         for (int i = 0; i < all.childCount; i++)
         {
-            GameObject b = all.GetChild(i).gameObject;
-            b.GetComponentInChildren<TextMeshProUGUI>().text = ClanInfo.EClanTypeToString((ClanInfo.EClanType) i);
+            GameObject button = all.GetChild(i).gameObject;
+            button.GetComponentInChildren<TextMeshProUGUI>().text = ClanInfo.EClanTypeToString((ClanInfo.EClanType) i);
         }
-        _selectionType.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(num + 1);
+        _selectionType.Find("Dialog/Mask").GetComponent<UIInfiniteScroll>().SetNumElements(typeCount + 1);
     }
 
     public void initIconListeners()
