@@ -66,8 +66,8 @@ public class UHSFirstQuestAcceptQuest : UserHelperState
             // top-right corner when the pivot is centred. For example, a 200x80 button at scale
             // 0.5 gives (100,40)*0.5 = (50,20), so the arrow starts 50 right of and 20 above the
             // button's position.
-            Vector3 size3 = new Vector3(size.x * 0.5f, size.y * 0.5f, 0);
-            Vector3 corner = acceptQuestBtn.transform.lossyScale.x * size3;
+            Vector3 halfSize = new Vector3(size.x * 0.5f, size.y * 0.5f, 0);
+            Vector3 corner = acceptQuestBtn.transform.lossyScale.x * halfSize;
 
             _arrow.setInitialPosition(inPos + corner);
 
@@ -144,8 +144,8 @@ public class UHSFirstQuestArrowInStartBattle : UserHelperState
             // The y half-size is negated, so the offset reaches the bottom-right corner; an
             // 80-high button at scale 1 starts the arrow 40 below its position. The movement's y
             // of -25 and the 225 rotation go with this corner.
-            Vector3 size3 = new Vector3(size.x * 0.5f, -size.y * 0.5f, 0);
-            Vector3 corner = attackBtn.transform.lossyScale.x * size3;
+            Vector3 halfSize = new Vector3(size.x * 0.5f, -size.y * 0.5f, 0);
+            Vector3 corner = attackBtn.transform.lossyScale.x * halfSize;
 
             _arrow.setInitialPosition(inPos + corner);
 
@@ -192,8 +192,8 @@ public class UHSFirstQuestAvailableQuest : UserHelperState
             Vector3 inPos = attackBtn.transform.position;
 
             Vector2 size = attackBtn.GetComponent<RectTransform>().sizeDelta;
-            Vector3 size3 = new Vector3(size.x * 0.5f, -size.y * 0.5f, 0);
-            Vector3 corner = attackBtn.transform.lossyScale.x * size3;
+            Vector3 halfSize = new Vector3(size.x * 0.5f, -size.y * 0.5f, 0);
+            Vector3 corner = attackBtn.transform.lossyScale.x * halfSize;
 
             _arrow.setInitialPosition(inPos + corner);
 
@@ -254,8 +254,8 @@ public class UHSFirstQuestBigClaimInside : UserHelperState
             Vector3 inPos = acceptQuestBtn.transform.position;
 
             Vector2 size = acceptQuestBtn.GetComponent<RectTransform>().sizeDelta;
-            Vector3 size3 = new Vector3(size.x * 0.5f, size.y * 0.5f, 0);
-            Vector3 corner = acceptQuestBtn.transform.lossyScale.x * size3;
+            Vector3 halfSize = new Vector3(size.x * 0.5f, size.y * 0.5f, 0);
+            Vector3 corner = acceptQuestBtn.transform.lossyScale.x * halfSize;
 
             _arrow.setInitialPosition(inPos + corner);
 
@@ -296,8 +296,8 @@ public class UHSFirstQuestBigClaimOutside : UserHelperState
             Vector3 posBtn = claimQuestBtn.transform.position;
 
             Vector2 size = claimQuestBtn.GetComponent<RectTransform>().sizeDelta;
-            Vector3 size3 = new Vector3(size.x * 0.5f, -size.y * 0.5f, 0);
-            Vector3 corner = claimQuestBtn.transform.lossyScale.x * size3;
+            Vector3 halfSize = new Vector3(size.x * 0.5f, -size.y * 0.5f, 0);
+            Vector3 corner = claimQuestBtn.transform.lossyScale.x * halfSize;
 
             _arrow.setInitialPosition(posBtn + corner);
 
