@@ -434,7 +434,7 @@ public abstract class BattleMapGameEntity : MapGameEntity
         DataPersistent dp = Singleton<DataPersistent>.Instance;
         if (dp != null && dp.getMedia() != null)
         {
-            return (float)dp.getMedia().getElapsed();
+            return dp.getMedia().getElapsed();
         }
         return Time.time;
     }
