@@ -640,8 +640,7 @@ public class BattleMapEntityController : TimePlanner.ITimePlannerComplete
             }
             case Work.Remove:
             {
-                string id = _entity.getID().ToString();
-                send(CMD.FinishNowClearing, new string[] { id });
+                send(CMD.FinishNowClearing, new string[] { _entity.getID().ToString() });
                 finishRemove();
                 break;
             }

@@ -56,8 +56,7 @@ public class GUIShopDialog : GUIDialogContent
 	{
 		clearElements();
 
-		GUIShop shop = getShop();
-		List<IShopElementData> datas = shop.getElementsOfCategory(_category);
+		List<IShopElementData> datas = getShop().getElementsOfCategory(_category);
 		GUIShopElement builderElement = null;
 		for (int i = 0; i < datas.Count; i++)
 		{

@@ -63,8 +63,7 @@ namespace Cocos2D
             // Example: 10 blinks in 3 s give slices of 0.1 of the time; at time 0.26 the target
             // is in the second half of the third slice, so it is shown.
             float slice = 1f / m_nTimes;
-            float m = time % slice;
-            setTargetAlpha(m > slice / 2f ? startAlpha : 0f);
+            setTargetAlpha(time % slice > slice / 2f ? startAlpha : 0f);
         }
 
         public override void Stop()
