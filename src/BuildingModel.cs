@@ -299,8 +299,7 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonModel, ICommonEffe
 
     public int getTotalUpgradeInSec(int level)
     {
-        BuildingModel bm = getByTID(TID, Mathf.Max(1, level));
-        return bm.getTotalUpgradeInSec();
+        return getByTID(TID, Mathf.Max(1, level)).getTotalUpgradeInSec();
     }
 
     public int getTotalRemoveInSec()
