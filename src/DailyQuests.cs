@@ -313,7 +313,7 @@ public class DailyQuests : INotifyPropertyChanged
 				hours = global.NumberValue;
 			}
 		}
-		return hours * 60 * 60;
+		return hours * Globals.SECONDS_IN_HOUR;
 	}
 
 	//---------------------------------------------------------------------------------------------
