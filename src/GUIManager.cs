@@ -9,8 +9,8 @@
  * them back, so that closing the page gives the selection back and hideDialog can show the building
  * buttons again.
  *
- * The scene that held the GUI is not there, so whatever it would have held and is still missing when the
- * manager wakes up is built here from blank prefabs, with the values the scene would have set: the dialog
+ * Whatever the scene has not set up when the manager wakes up is built here from blank prefabs, with the
+ * values the scene would set: the dialog
  * pages (one per EDialogs value whose page class exists), the generic frame and its buttons, the building
  * buttons and their lists, the shared HUD pieces, and the parts BothGUIManager works with (alert messages,
  * the confirmation dialog, the energy and storage dialogs).
