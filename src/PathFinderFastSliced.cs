@@ -434,7 +434,7 @@ public class PathFinderFastSliced
 			return true;
 		}
 		int value = navGrid.getValue(cx, cy);
-		if (value == 0 || value.isRangeCode())
+		if (value == Navigation.NULL || value.isRangeCode())
 		{
 			return true;
 		}
