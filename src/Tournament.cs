@@ -124,16 +124,16 @@ public class Tournament : INotifyPropertyChanged
 		get { return _winStreak; }
 		set
 		{
-			int value0 = Math.Max(0, value);
-			if (value0 > _winStreak)
+			int streak = Math.Max(0, value);
+			if (streak > _winStreak)
 			{
-				starsWon(value0 - _winStreak);
+				starsWon(streak - _winStreak);
 			}
-			if (value0 == _winStreak)
+			if (streak == _winStreak)
 			{
 				return;
 			}
-			_winStreak = value0;
+			_winStreak = streak;
 			Singleton<SaveSys>.Instance.setString(SAVE_WIN_STREAK, _winStreak.ToString(), SaveSys.Mode.LocalAndServer);
 			notify("WinStreak");
 		}
