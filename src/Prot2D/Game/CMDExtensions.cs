@@ -15,12 +15,12 @@ namespace Prot2D.Game
             if (names == null)
             {
                 Array values = Enum.GetValues(typeof(CMD));
-                String[] aux = new String[values.Length];
+                String[] byValue = new String[values.Length];
                 for (int i = 0; i < values.Length; i++)
                 {
-                    aux[(int)values.GetValue(i)] = values.GetValue(i).ToString();
+                    byValue[(int)values.GetValue(i)] = values.GetValue(i).ToString();
                 }
-                names = aux;
+                names = byValue;
             }
             int idx = (int)cmd;
             return idx >= 0 && idx < names.Length ? names[idx] : cmd.ToString();
