@@ -35,8 +35,7 @@ public class SaveSys : Singleton<SaveSys>
 
 	public SaveSys() {
 		keys = new HashSet<string>();
-		string stored = PlayerPrefs.GetString(KEYS_PREF, string.Empty);
-		string[] names = stored.Split('\n');
+		string[] names = PlayerPrefs.GetString(KEYS_PREF, string.Empty).Split('\n');
 		for (int i = 0; i < names.Length; i++) {
 			if (names[i].Length > 0) {
 				keys.Add(names[i]);
