@@ -30,8 +30,7 @@ public class WinStreakBonusView : MonoBehaviour
 		}
 
 		StreakText.text = _tournament.WinStreak.ToString();
-		int bonus = _tournament.GetWinStreakCrownsBonus(MAX_STARS_IN_A_BATTLE);
-		BonusText.text = "+" + bonus;
+		BonusText.text = "+" + _tournament.GetWinStreakCrownsBonus(MAX_STARS_IN_A_BATTLE);
 	}
 
 	//---------------------------------------------------------------------
