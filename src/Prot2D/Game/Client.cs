@@ -27,10 +27,10 @@ namespace Prot2D.Game
      *   POST /credentials/type  + header "X-HTTP-Method-Override: PUT", body {"<platform>":"<socialId>"}
      *                                      -> {} links the social id to the caller's account   (PutCredentials)
      *   The server answers every POST carrying X-HTTP-Method-Override as that method.
-     *   Reserved for the start tasks and SaveSys (no caller yet; address URL.getServer() + route):
+     *   Used by the start tasks and SaveSys (address URL.getServer() + route):
      *   POST /signup  body {"name":...}      -> {"token","uid"} of a new account                     (SignUpTask)
      *   POST /login                          -> {"uid","ua":underAttackEndSec (0 = not under attack)}  (LoginTask)
-     *   GET  /save -> {"<key>":"<value>",...};  POST /save body {"<key>":"<value>",...} -> {}  (SaveSys.Mode.LocalAndServer)
+     *   GET  /savesys -> {"<key>":"<value>",...};  POST /savesys body {"<key>":"<value>",...} -> {}  (SaveSys.Mode.LocalAndServer)
      *
      * Commands (Client.sendCmd; GetPlayerGameState and GetReplay never reach the server: LocalSendCmd reads files):
      *   POST /cmd/<CMD name>   body {"a":["arg0","arg1",...]}
