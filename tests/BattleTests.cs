@@ -8,7 +8,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// The battle jobs from the booted village (tutorial done): the bandit camp attacked from the campaign's attack button,
+// Battles from the booted village (tutorial done): the bandit camp attacked from the campaign's attack button,
 // units and a spell dragged from the attack bar onto the map, the battle run frame by frame (60 a second, the simulation's
 // steps on the same frame clock) to its end; the end-battle button; the attack HUD's pieces (the camp's hint, the mana
 // counter, the item boxes, the scout's troop list); and the rules the battle rests on.
@@ -125,7 +125,7 @@ public class BattleTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 21. Attack a bandit-campaign node
+    // Attack a bandit-campaign node
 
     [Fact]
     public void theBanditCampFallsToDraggedArchersAndAnEarthquakeWithThreeStarsKeptAndItsLootTaken()
@@ -196,7 +196,7 @@ public class BattleTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 23. End a battle by hand
+    // End a battle by hand
 
     [Fact]
     public void theEndBattleButtonAsksOnceThenEndsTheBattleWithWhatWasDestroyed()
@@ -239,7 +239,7 @@ public class BattleTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 24. Replay a recorded battle; mark replays seen
+    // Replay a recorded battle; mark replays seen
 
     // Replay 1001 (replays/1001.json, listed in the village's game state) is the battle of the first test as another
     // player ("Chief", id 1000000) recorded it: archers at (36, 110), the earthquake at (74, 94), both at battle frame 0.
@@ -326,7 +326,7 @@ public class BattleTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 20. Attack another player
+    // Attack another player
 
     // The multiplayer button of the PVE dialog looks for an opponent (GetAttackGameState): the server serves the nearest
     // player in crowns within the match-making range of the player's points (120 +- 40 for a town hall at level 2) - every
@@ -390,7 +390,7 @@ public class BattleTests
         }
     }
 
-    // 37. An attack lost at the lowest crowns of the player's league level: its crowns, then the demotion to the level
+    // An attack lost at the lowest crowns of the player's league level: its crowns, then the demotion to the level
     // below, then the end dialog; the player is in that level now, so the next attack lost shows no demotion again.
     [Fact]
     public void anAttackLostUnderTheLeagueLevelsCrownsShowsTheDemotionBeforeTheEndDialog()
@@ -435,7 +435,7 @@ public class BattleTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 25. Attack energy
+    // Attack energy
 
     // Five attacks' energy spent, the multiplayer button asks to recharge instead of looking for an opponent; the
     // recharge button costs ATTACK_ENERGY_GEM_COST (10) gems a missing unit: the energy is full at once, and the search
@@ -529,7 +529,7 @@ public class BattleTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 22. Scout a base
+    // Scout a base
 
     // A player of the ranks is scouted from the top-players tab: his base (the main-player base, as every account's)
     // shows without the attack bar, the star counter or a clock that runs; the home button goes back

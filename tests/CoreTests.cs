@@ -5,7 +5,7 @@ using EvtaDor.Messages;
 using UnityEngine;
 using Xunit;
 
-// The shared core classes that the jobs rest on: the telegram queue, the battles' deterministic random, the saved keys.
+// The shared core classes that the game rests on: the telegram queue, the battles' deterministic random, the saved keys.
 public class CoreTests
 {
     public CoreTests() { EngineLoop.Reset(); }

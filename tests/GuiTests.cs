@@ -12,7 +12,7 @@ using Xunit;
 public class GuiTests
 {
     //---------------------------------------------------------------------------------------------
-    // 4. Settings
+    // Settings
 
     [Fact]
     public void settingsSwitchMusicAndSoundKeepTheChoiceAcrossAReloadAndChangeTheLanguage()
@@ -56,7 +56,7 @@ public class GuiTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 18. Info dialog
+    // Info dialog
 
     [Fact]
     public void theInfoDialogShowsOneRowPerStatOfABuildingAUnitAndASpell()
@@ -98,7 +98,7 @@ public class GuiTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 19. Shop
+    // Shop
 
     [Fact]
     public void theShopSellsResourcesAndShieldsForGemsAndTheStoreAnswersUnpaid()
@@ -208,7 +208,7 @@ public class GuiTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 26. Battle log and defense alerts
+    // Battle log and defense alerts
 
     [Fact]
     public void defensesNotSeenAreAlertedAtTheStartAndTheBattleLogListsAttacksAndDefenses()
@@ -263,7 +263,7 @@ public class GuiTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 27. Achievements
+    // Achievements
 
     [Fact]
     public void achievementsProgressByTriggersAndClaimingGivesTheirRewards()
@@ -310,7 +310,7 @@ public class GuiTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 28. Chests and cards
+    // Chests and cards
 
     [Fact]
     public void theCardShopSellsCardsForDustAndChestsForGems()
@@ -404,7 +404,7 @@ public class GuiTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 37. Level-up and promotion
+    // Level-up and promotion
 
     [Fact]
     public void aLevelUpIsShownAndDefensesThatRaiseTheLeagueShowThePromotionFirst()

@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The social jobs from the booted village: daily quests, ranks, tournament, showdown, clans and chat, each through the
+// The social features from the booted village: daily quests, ranks, tournament, showdown, clans and chat, each through the
 // buttons and methods a player's press reaches, against the game server stand-in.
 public class SocialTests
 {
@@ -46,7 +46,7 @@ public class SocialTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 29. Daily quests
+    // Daily quests
 
     [Fact]
     public void aCompletedDailyQuestIsClaimedForItsRewardAndARunningOneIsSkippedForANewOne()
@@ -146,7 +146,7 @@ public class SocialTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 30. Ranks
+    // Ranks
 
     [Fact]
     public void theRankDialogShowsTheServersTopPlayersThePlayersPlaceAndItsHonorPayoutBand()
@@ -216,7 +216,7 @@ public class SocialTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 31. Tournament
+    // Tournament
 
     static string rowText(Transform row, string child)
     {
@@ -284,7 +284,7 @@ public class SocialTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 32. Showdown
+    // Showdown
 
     // A village of main_player.json for that player: its town hall at that level, its kind ("t") as given
     static string writeVillage(string uid, string name, int townHallLevel, TID kind)
@@ -390,7 +390,7 @@ public class SocialTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 33. Clans
+    // Clans
 
     static T tab<T>(GUIDialogContent page, string path) where T : Component
     {
@@ -581,7 +581,7 @@ public class SocialTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 34. Chat
+    // Chat
 
     // A chat message as the game builds it (GUIChat.getMsgAlwaysInfo + payload.text and payload.player)
     static JSONNode chatMessage(Rival from, string text)

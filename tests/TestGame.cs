@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using UnityEngine;
 
-// Runs the game as the start program does, against the game server stand-in, for the tests of the jobs. The game reads its
+// Runs the game as the start program does, against the game server stand-in, for the tests. The game reads its
 // server address once, so one server serves every test of the run; each game gets a new data folder (no credentials yet).
 public sealed class TestGame : IDisposable
 {

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The village's building jobs from the booted village (main_player.json: 2000 gold, 500 gems, two builders in the town
+// The village's building work from the booted village (main_player.json: 2000 gold, 500 gems, two builders in the town
 // hall), pressed where a player presses: the shop, the building buttons, the dialogs and their confirmations.
 public class VillageBuildTests
 {

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// The village's production jobs from the booted village (main_player.json, the tutorial done), pressed where a player
+// The village's production from the booted village (main_player.json, the tutorial done), pressed where a player
 // presses: collecting, training in the attack station, mana in the spell house, research, the army set-up.
 public class VillageProductionTests
 {
@@ -106,7 +106,7 @@ public class VillageProductionTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 13. Collect from a collector
+    // Collect from a collector
 
     [Fact]
     public void tappingTheGoldMineCollectsIntoTheStoragesAndTellsTheServer()
@@ -149,7 +149,7 @@ public class VillageProductionTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 14. Train units in the attack station
+    // Train units in the attack station
 
     [Fact]
     public void trainingFillsTheArmyCampsAndTheNextUnitWaitsForRoom()
@@ -198,7 +198,7 @@ public class VillageProductionTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 15. Mana in the spell house
+    // Mana in the spell house
 
     [Fact]
     public void theSpellHouseMakesManaAndFinishingNowFillsIt()
@@ -234,7 +234,7 @@ public class VillageProductionTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 16. Research (and 17, the army camp's troop)
+    // Research (and the army camp's troop)
 
     // The army camp defends with archers: it takes their new level (the camp's troop is set with ChangeDefenseArmyTid).
     [Fact]
@@ -271,7 +271,7 @@ public class VillageProductionTests
     }
 
     //---------------------------------------------------------------------------------------------
-    // 17. Army set-up
+    // Army set-up
 
     // A spell dragged from its slot onto the spell book is taken out; dragged from the book onto a slot, it is put in.
     [Fact]
