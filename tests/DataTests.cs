@@ -56,8 +56,7 @@ public class DataTests
     [Fact]
     public void theShippedTablesLoadAndAnswerEachKindOfLookup()
     {
-        GameObject flowObject = new GameObject("StartGameFlow");
-        StartGameFlow flow = flowObject.AddComponent<StartGameFlow>();
+        StartGameFlow flow = new GameObject("StartGameFlow").AddComponent<StartGameFlow>();
         flow.enabled = false;
         LoadCSVAssetsTask load = new LoadCSVAssetsTask(flow, null, null);
         load.execute();
