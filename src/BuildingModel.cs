@@ -294,7 +294,7 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonModel, ICommonEffe
 
     public int getTotalUpgradeInSec()
     {
-        return BuildTimeD * 86400 + BuildTimeH * Globals.SECONDS_IN_HOUR + BuildTimeM * 60 + BuildTimeS;
+        return BuildTimeD * 86400 + BuildTimeH * 3600 + BuildTimeM * 60 + BuildTimeS;
     }
 
     public int getTotalUpgradeInSec(int level)

@@ -157,7 +157,7 @@ public class GUIChestShop : GUIDialogContent
 			_offers.Add(offer);
 		}
 
-		_offersExpireSec = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + shopModel.CardsOfferExpireHours * Globals.SECONDS_IN_HOUR;
+		_offersExpireSec = SingletonMono<GlobalTimePlanner>.Instance.nowSec() + shopModel.CardsOfferExpireHours * 3600.0;
 		_offersLeague = league.Name;
 		saveOffers();
 	}
