@@ -1106,7 +1106,7 @@ public class BattleMapEditor : MonoBehaviour
 		}
 		Unit unit = this.exampePrefab.GetComponentInChildren<Unit>();
 		Building targetBuilding = this.getBuildingOf(this.building);
-		return TileUtils.insideRangeEllipse(this.smallTile, unit.cellsCollW, unit.cellsCollH, targetBuilding.getBlockingPivotCell(), targetBuilding.cellsCollW, targetBuilding.cellsCollH, 20, Comparation.lessOrEqual);
+		return TileUtils.insideRangeEllipse(this.smallTile, unit.cellsCollW, unit.cellsCollH, targetBuilding.getBlockingPivotCell(), targetBuilding.cellsCollW, targetBuilding.cellsCollH, TILE_ADD_UNIT_RANGE, Comparation.lessOrEqual);
 	}
 
 	private bool setMeOnly()

@@ -129,7 +129,7 @@ public class GoalAttackTarget : global::GoalComposite
 		{
 			this.owner.attack(!this.owner.getTargetSys().isTargetingABuilding());
 			base.removeAllSubgoals();
-			base.addSubgoal(new global::GoalWait().init(this.owner, 3.40282347E+38f));
+			base.addSubgoal(new global::GoalWait().init(this.owner, float.MaxValue));
 			global::BattleMapGameEntity target = this.owner.getTargetSys().getTarget();
 			if(global::TIDExtensions.isUnit(target.getCommonModel().getTID()))
 			{

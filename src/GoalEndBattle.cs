@@ -23,7 +23,7 @@ public class GoalEndBattle : global::GoalComposite
 				this.owner.getPathPlanner().unregisgerSearch();
 			}
 		}
-		base.addSubgoal(global::PoolSystem.GoalWaitPool.newObject().init(this.owner, 3.40282347E+38f));
+		base.addSubgoal(global::PoolSystem.GoalWaitPool.newObject().init(this.owner, float.MaxValue));
 	}
 
 	public override global::Goal.GoalResults process()

@@ -34,7 +34,7 @@ public class GoalTraverseEdge : Goal
 	{
 		this.status = global::Goal.GoalResults.active;
 		float dist = global::Utils.fastMagnitude((this.edge.destination.x - this.owner.position.x) * (this.edge.destination.x - this.owner.position.x) + (this.edge.destination.y - this.owner.position.y) * (this.edge.destination.y - this.owner.position.y));
-		float duration = 1.4E-45f;
+		float duration = float.Epsilon;
 		if(this.owner.readyForBattle)
 		{
 			if(this.owner.affectPropsApplier.ap.speed > 0f)
@@ -43,7 +43,7 @@ public class GoalTraverseEdge : Goal
 			}
 			else
 			{
-				duration = 3.40282347E+38f;
+				duration = float.MaxValue;
 			}
 		}
 		else

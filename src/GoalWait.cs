@@ -5,7 +5,7 @@ public class GoalWait : global::Goal
     {
     }
 
-	public global::GoalWait init(global::Unit pUnit, float sec = 3.40282347E+38f)
+	public global::GoalWait init(global::Unit pUnit, float sec = float.MaxValue)
 	{
 		this.owner = pUnit;
 		this.status = global::Goal.GoalResults.inactive;

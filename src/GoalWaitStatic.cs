@@ -5,7 +5,7 @@ public class GoalWaitStatic : global::Goal
     {
     }
 
-	public global::GoalWaitStatic init(global::Unit pUnit, float sec = 3.40282347E+38f)
+	public global::GoalWaitStatic init(global::Unit pUnit, float sec = float.MaxValue)
 	{
 		this.owner = pUnit;
 		this.status = global::Goal.GoalResults.inactive;

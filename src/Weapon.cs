@@ -51,7 +51,7 @@ public class AoEWeapon : Weapon
 	private IAoEOnShoot aoeShootEffect;
 
 	public AoEWeapon(Building owner, int nShoots, int maxShoots, int damage, int damage2, int damage3, float rateOfFire, GameTrigger.TriggerInfo info)
-		: base(14, 2147483647, 2147483647, owner, damage, damage2, damage3, rateOfFire)
+		: base(14, int.MaxValue, int.MaxValue, owner, damage, damage2, damage3, rateOfFire)
 	{
 		profile = info;
 	}
@@ -311,7 +311,7 @@ public class WeaponBeam : Weapon
 	private int lastTargetId;
 
 	public WeaponBeam(Building owner, int damage, float rateOfFire)
-		: base(360009, 2147483647, 2147483647, owner, damage, 0, 0, rateOfFire)
+		: base((int)TID.TID_WEAPON_BEAM, int.MaxValue, int.MaxValue, owner, damage, 0, 0, rateOfFire)
 	{
 		EffectArgs effectArgs = new EffectArgs();
 		effectArgs.Add(EffKey.owner_id, owner.getID());
@@ -322,7 +322,7 @@ public class WeaponBeam : Weapon
 	{
 		if (isReadyForNextShot() && numShootsLeft > 0)
 		{
-			int hits = 2147483647 - numShootsLeft;
+			int hits = int.MaxValue - numShootsLeft;
 			int hitDamage = getDamagPerHits() * dgmMult;
 			numShootsLeft--;
 			UpdateTimeWeaponIsNextAvailable();
@@ -360,7 +360,7 @@ public class WeaponBeam : Weapon
 
 	public int getDamagPerHits()
 	{
-		int hits = 2147483647 - numShootsLeft;
+		int hits = int.MaxValue - numShootsLeft;
 		if (hits >= 9)
 		{
 			return buildingOwner.buildingModel.DamageAfter9Hits;
@@ -412,13 +412,13 @@ public class WeaponChainLighting : Weapon
 	private ChainLighting chLighting;
 
 	public WeaponChainLighting(Building owner, int nShoots, int maxShoots, int damage, float rateOfFire)
-		: base(360008, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
+		: base((int)TID.TID_WEAPON_CHAIN_LIGHTING, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
 	{
 		chLighting = new ChainLightingBuilding(buildingOwner, damage, buildingOwner.buildingModel.ChainLightingRad);
 	}
 
 	public WeaponChainLighting(Unit owner, int nShoots, int maxShoots, int damage, float rateOfFire)
-		: base(360008, nShoots, maxShoots, owner, damage, rateOfFire)
+		: base((int)TID.TID_WEAPON_CHAIN_LIGHTING, nShoots, maxShoots, owner, damage, rateOfFire)
 	{
 		chLighting = new ChainLightingUnit(unitOwner, damage, unitOwner.unitModel.ChainLightingRad);
 	}
@@ -590,7 +590,7 @@ public class WeaponFireLine : Weapon
 	private FireLineProjectile fireLine;
 
 	public WeaponFireLine(Unit owner, int nShoots, int maxShoots, int damage, float rateOfFire)
-		: base(360014, nShoots, maxShoots, owner, damage, rateOfFire)
+		: base((int)TID.TID_WEAPON_FIRE_LINE, nShoots, maxShoots, owner, damage, rateOfFire)
 	{
 		fireLine = new FireLineProjectile(this, damage, owner.unitModel.FireRadius, owner.unitModel.FireLength);
 	}

@@ -6,7 +6,7 @@ public class WeaponRay : Weapon
 	AffectPropertiesModel afPModel =  null;
 	
 	public WeaponRay(Building owner, int nShoots, int maxShoots, int damage, float rateOfFire)
-		: base(360015, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
+		: base((int)TID.TID_WEAPON_RAY, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
 	{
 	}
 	

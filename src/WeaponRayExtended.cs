@@ -8,7 +8,7 @@ public class WeaponRayExtended : Weapon
 	int lastTargetId;
 	
 	public WeaponRayExtended(Building owner, int nShoots, int maxShoots, int damage, float rateOfFire)
-		: base(360016, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
+		: base((int)TID.TID_WEAPON_RAY_EXTENDED, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
 	{
 		beamEffId = Locator.getEffectSys().playEffect("Target Beam", new EffectArgs {
 			{EffKey.owner_id, owner.getID()}

@@ -6,7 +6,7 @@ public class WeaponStorm : Weapon
 	private BattleMapGameEntity target;
 	
 	public WeaponStorm(Building owner, int nShoots, int maxShoots, int damage, float rateOfFire)
-		: base(360017, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
+		: base((int)TID.TID_WEAPON_STORM, nShoots, maxShoots, owner, damage, 0, 0, rateOfFire)
 	{
 	}
 	

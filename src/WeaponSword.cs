@@ -4,7 +4,7 @@ using UnityEngine;
 public class WeaponSword : Weapon
 {
     public WeaponSword(Unit owner, int nShoots, int maxShoots, int damage, float rateOfFire)
-        : base(360001, nShoots, maxShoots, owner, damage, rateOfFire)
+        : base((int)TID.TID_WEAPON_MELEE_DEFAULT, nShoots, maxShoots, owner, damage, rateOfFire)
     {
     }
 
