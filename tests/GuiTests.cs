@@ -651,7 +651,7 @@ public class GuiTests
         log["bi"]["r"]["s"] = "0";
         log["bi"]["d"] = damage.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
         log["bi"]["s"] = stars.ToString();
-        // one archer deployed: command, tid, level, cell x, cell y, army camp level, frame
+        // one footman deployed: command, tid, level, cell x, cell y, army camp level, frame
         log["bi"]["sq"] = JSON.Parse("[\"1\",\"90000\",\"1\",\"10\",\"10\",\"1\",\"5\"]");
         return log;
     }

@@ -622,7 +622,7 @@ public class SocialTests
         // the players' leagues, as the shipped replays carry them
         log["ai"]["pi"]["league"] = log["dgs"]["pi"]["league"] = "409001";
         log["ai"]["pi"]["leaguelevel"] = log["dgs"]["pi"]["leaguelevel"] = "2";
-        // one archer deployed: command, tid, level, cell x, cell y, army camp level, frame
+        // one footman deployed: command, tid, level, cell x, cell y, army camp level, frame
         log["bi"]["sq"] = JSON.Parse("[\"1\",\"90000\",\"1\",\"10\",\"10\",\"1\",\"5\"]");
         JSONArray ry = new JSONArray();
         ry.Add(log);
