@@ -29,47 +29,47 @@ public class BigMapNodeModel : BaseModel<BigMapNodeModel>
     public static bool isPVE(TID TID)
     {
         return
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_DESTROYED ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_RESPAWN ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_TUTORIAL ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_DESTROYED ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_RESPAWN ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_TUTORIAL ||
 
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_GOLD_A ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_FOOD_A ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_GOLD_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_FOOD_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_A ||
 
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_CHEST_A ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_BOSS_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_CHEST_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_BOSS_A ||
 
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_FOOD_MINE_A ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_GOLD_MINE_A ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_MINE_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_FOOD_MINE_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_GOLD_MINE_A ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_GOLDFOOD_MINE_A ||
 
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_VOLCANO ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_VOLCANO_BOSS ||
-        TID == global::TID.TID_BIG_MAP_NODE_PVE_DYNAMIC;
+        TID == TID.TID_BIG_MAP_NODE_PVE_VOLCANO ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_VOLCANO_BOSS ||
+        TID == TID.TID_BIG_MAP_NODE_PVE_DYNAMIC;
     }
 
     public static bool isPVP(TID TID)
     {
-        return TID == global::TID.TID_BIG_MAP_NODE_PVP || TID == global::TID.TID_BIG_MAP_NODE_PVP_DESTROYED;
+        return TID == TID.TID_BIG_MAP_NODE_PVP || TID == TID.TID_BIG_MAP_NODE_PVP_DESTROYED;
     }
 
     public static bool isQuestGuy(TID TID)
     {
-        return TID == global::TID.TID_BIG_MAP_NODE_QUEST_GUY_A || TID == global::TID.TID_BIG_MAP_NODE_QUEST_GUY_B;
+        return TID == TID.TID_BIG_MAP_NODE_QUEST_GUY_A || TID == TID.TID_BIG_MAP_NODE_QUEST_GUY_B;
     }
 
     public static bool isEnv(TID TID)
     {
         return
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_000 ||
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_001 ||
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_002 ||
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_003 ||
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_004 ||
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_005 ||
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_006 ||
-        TID == global::TID.TID_BIG_MAP_NODE_ENV_RUINS;
+        TID == TID.TID_BIG_MAP_NODE_ENV_000 ||
+        TID == TID.TID_BIG_MAP_NODE_ENV_001 ||
+        TID == TID.TID_BIG_MAP_NODE_ENV_002 ||
+        TID == TID.TID_BIG_MAP_NODE_ENV_003 ||
+        TID == TID.TID_BIG_MAP_NODE_ENV_004 ||
+        TID == TID.TID_BIG_MAP_NODE_ENV_005 ||
+        TID == TID.TID_BIG_MAP_NODE_ENV_006 ||
+        TID == TID.TID_BIG_MAP_NODE_ENV_RUINS;
     }
 
     public bool isEnv()
@@ -91,11 +91,11 @@ public class BigMapNodeModel : BaseModel<BigMapNodeModel>
     {
         if (this.isPVP())
         {
-            return getByTID(global::TID.TID_BIG_MAP_NODE_PVP_DESTROYED);
+            return getByTID(TID.TID_BIG_MAP_NODE_PVP_DESTROYED);
         }
         else
         {
-            return getByTID(global::TID.TID_BIG_MAP_NODE_PVE_DESTROYED);
+            return getByTID(TID.TID_BIG_MAP_NODE_PVE_DESTROYED);
         }
     }
 

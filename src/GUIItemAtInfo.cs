@@ -22,7 +22,7 @@ public class GUIItemAtInfo : MonoBehaviour {
 		unitSprite = model.getUISprite();
 		transform.Find ("Image").GetComponent<UnityEngine.UI.Image> ().sprite = unitSprite;
 		var playeLevelKeyPair = new KeyValuePair<string, string>("<level>",model.getLevel().ToString());
-		var levels = TextModel.findByNameAndReplaceLbs(global::TID.TID_UNIT_LEVEL_GUI, playeLevelKeyPair);
+		var levels = TextModel.findByNameAndReplaceLbs(TID.TID_UNIT_LEVEL_GUI, playeLevelKeyPair);
 		transform.Find ("LevelText").GetComponent<TextMeshProUGUI> ().text = levels;
 	}
 

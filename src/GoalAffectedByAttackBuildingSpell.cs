@@ -1,8 +1,8 @@
-public class GoalAffectedByAttackBuildingSpell : global::GoalComposite
+public class GoalAffectedByAttackBuildingSpell : GoalComposite
 {
-	private global::Point centerCell;
-	private global::AttackBuildingSpell spell;
-	public GoalAffectedByAttackBuildingSpell(global::Unit pUnit, global::AttackBuildingSpell spell) : base(pUnit, global::GoalType.goal_affected_by_attack_building_spell)
+	private Point centerCell;
+	private AttackBuildingSpell spell;
+	public GoalAffectedByAttackBuildingSpell(Unit pUnit, AttackBuildingSpell spell) : base(pUnit, GoalType.goal_affected_by_attack_building_spell)
     {
 		this.spell = spell;
     }
@@ -13,27 +13,27 @@ public class GoalAffectedByAttackBuildingSpell : global::GoalComposite
 		{
 			this.owner.getSensorMem().setActive(true);
 			this.owner.getTargetSys().setActive(true);
-			this.status = global::Goal.GoalResults.active;
+			this.status = Goal.GoalResults.active;
 			this.owner.getPathPlanner().setCanJumpWalls(true);
 			this.owner.getPathPlanner().setDestinationPos(this.owner.getPos());
 			this.owner.getTargetSys().setTarget(this.spell.getTarget(), true);
 			this.owner.getPathPlanner().clearPath();
 			base.removeAllSubgoals();
-			global::GoalAttackTarget goalAttackTarget = global::PoolSystem.GAttackTargetPool.newObject();
+			GoalAttackTarget goalAttackTarget = PoolSystem.GAttackTargetPool.newObject();
 			goalAttackTarget.init(this.owner);
 			base.addSubgoal(goalAttackTarget);
 		}
 		else
 		{
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
 		this.status = base.processSubgoals();
-		if(this.status == global::Goal.GoalResults.failed && this.spell.getTarget() != null && !this.spell.getTarget().isDisabled())
+		if(this.status == Goal.GoalResults.failed && this.spell.getTarget() != null && !this.spell.getTarget().isDisabled())
 		{
 			this.activate();
 		}
@@ -45,7 +45,7 @@ public class GoalAffectedByAttackBuildingSpell : global::GoalComposite
 		this.owner.getPathPlanner().setDefaultCanJumpWalls();
 	}
 
-	public override bool handleMessage(global::Telegram msg)
+	public override bool handleMessage(Telegram msg)
 	{
 		return base.forwardMessageToFrontMostSubgoal(msg);
     }

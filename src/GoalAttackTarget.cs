@@ -1,24 +1,24 @@
-public class GoalAttackTarget : global::GoalComposite
+public class GoalAttackTarget : GoalComposite
 {
 	private const int DeltaDistToRepath = 1;
-	private global::Point targetCell;
-	private global::BattleMapGameEntity target;
-	private global::UnitTargetingSystem targSys;
+	private Point targetCell;
+	private BattleMapGameEntity target;
+	private UnitTargetingSystem targSys;
 	private bool animSet;
-	private global::UnityEngine.Vector2 targetPos;
-	public GoalAttackTarget() : base(null, global::GoalType.goal_attack_target)
+	private UnityEngine.Vector2 targetPos;
+	public GoalAttackTarget() : base(null, GoalType.goal_attack_target)
     {
-		this.targetCell = default(global::Point);
+		this.targetCell = default(Point);
     }
 
-	public void init(global::Unit owner)
+	public void init(Unit owner)
 	{
-		this.targSys = (global::UnitTargetingSystem)owner.getTargetSys();
+		this.targSys = (UnitTargetingSystem)owner.getTargetSys();
 		this.target = this.targSys.getTarget();
 		this.owner = owner;
 		this.targetCell.x = 0;
 		this.targetCell.y = 0;
-		this.status = global::Goal.GoalResults.inactive;
+		this.status = Goal.GoalResults.inactive;
 	}
 
 	public override void activate()
@@ -26,7 +26,7 @@ public class GoalAttackTarget : global::GoalComposite
 		base.removeAllSubgoals();
 		if(this.owner.getTargetSys().isTargetPresent())
 		{
-			this.owner.waitForAttack = global::UnitVariation.waitOffset(this.owner.getID(), this.owner.getPathPlanner().captain);
+			this.owner.waitForAttack = UnitVariation.waitOffset(this.owner.getID(), this.owner.getPathPlanner().captain);
 			if(this.owner.getTargetSys().isTargetAttackable())
 			{
 				this.attack();
@@ -35,21 +35,21 @@ public class GoalAttackTarget : global::GoalComposite
 			{
 				this.moveCloseToTarget();
 			}
-			this.status = global::Goal.GoalResults.active;
+			this.status = Goal.GoalResults.active;
 		}
 		else
 		{
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
-		if(this.status == global::Goal.GoalResults.active)
+		if(this.status == Goal.GoalResults.active)
 		{
-			global::Goal.GoalResults goalResults = base.processSubgoals();
-			if(goalResults == global::Goal.GoalResults.completed)
+			Goal.GoalResults goalResults = base.processSubgoals();
+			if(goalResults == Goal.GoalResults.completed)
 			{
 				if(this.targSys.isTargetAttackable())
 				{
@@ -60,33 +60,33 @@ public class GoalAttackTarget : global::GoalComposite
 				}
 				else
 				{
-					this.status = global::Goal.GoalResults.completed;
+					this.status = Goal.GoalResults.completed;
 					return this.status;
 				}
 			}
 			if(this.owner.getTargetSys().isTargetPresent())
 			{
-				global::BattleMapGameEntity target = this.owner.getTargetSys().getTarget();
+				BattleMapGameEntity target = this.owner.getTargetSys().getTarget();
 				if(this.target.getID() != target.getID())
 				{
-					this.status = global::Goal.GoalResults.completed;
+					this.status = Goal.GoalResults.completed;
 					return this.status;
 				}
-				if(this.owner.getPathPlanner().captain && global::TIDExtensions.isUnit(this.owner.getTargetSys().getTarget().getCommonModel().getTID()) && !this.targSys.isTargetAttackable())
+				if(this.owner.getPathPlanner().captain && TIDExtensions.isUnit(this.owner.getTargetSys().getTarget().getCommonModel().getTID()) && !this.targSys.isTargetAttackable())
 				{
-					global::Unit unit = (global::Unit)this.target;
-					global::UnityEngine.Vector2 targetPos = unit.steering.getTargetPos();
+					Unit unit = (Unit)this.target;
+					UnityEngine.Vector2 targetPos = unit.steering.getTargetPos();
 					float sqrDist = (this.targetPos - unit.position).sqrMagnitude;
 					if(this.owner.isAttacking() || sqrDist > 1f)
 					{
-						this.status = global::Goal.GoalResults.failed;
+						this.status = Goal.GoalResults.failed;
 						return this.status;
 					}
 				}
 			}
 			else
 			{
-				this.status = global::Goal.GoalResults.completed;
+				this.status = Goal.GoalResults.completed;
 			}
 		}
 		return this.status;
@@ -108,16 +108,16 @@ public class GoalAttackTarget : global::GoalComposite
 		float speed = this.owner.unitModel.Speed;
 		if(speed == 0f)
 		{
-			this.status = global::Goal.GoalResults.failed;
+			this.status = Goal.GoalResults.failed;
 			return;
 		}
-		global::GoalMoveCloseToTarget goalMoveCloseToTarget = global::PoolSystem.GMoveCloseToTargetPool.newObject();
+		GoalMoveCloseToTarget goalMoveCloseToTarget = PoolSystem.GMoveCloseToTargetPool.newObject();
 		goalMoveCloseToTarget.init(this.owner, this.owner.getTargetSys().getTarget());
 		base.addSubgoal(goalMoveCloseToTarget);
-		if(this.owner.getPathPlanner().captain && global::TIDExtensions.isUnit(this.target.getCommonModel().getTID()))
+		if(this.owner.getPathPlanner().captain && TIDExtensions.isUnit(this.target.getCommonModel().getTID()))
 		{
-			global::Unit unit = (global::Unit)this.target;
-			global::UnityEngine.Vector2 position = unit.position;
+			Unit unit = (Unit)this.target;
+			UnityEngine.Vector2 position = unit.position;
 			this.targetPos = position;
 			this.owner.getPathPlanner().setDestinationPos(position);
 		}
@@ -129,11 +129,11 @@ public class GoalAttackTarget : global::GoalComposite
 		{
 			this.owner.attack(!this.owner.getTargetSys().isTargetingABuilding());
 			base.removeAllSubgoals();
-			base.addSubgoal(new global::GoalWait().init(this.owner, float.MaxValue));
-			global::BattleMapGameEntity target = this.owner.getTargetSys().getTarget();
-			if(global::TIDExtensions.isUnit(target.getCommonModel().getTID()))
+			base.addSubgoal(new GoalWait().init(this.owner, float.MaxValue));
+			BattleMapGameEntity target = this.owner.getTargetSys().getTarget();
+			if(TIDExtensions.isUnit(target.getCommonModel().getTID()))
 			{
-				global::Unit unit = (global::Unit)target;
+				Unit unit = (Unit)target;
 				unit.unitAttackingMe.Add(this.owner.getID());
 			}
 			return;
@@ -145,11 +145,11 @@ public class GoalAttackTarget : global::GoalComposite
 		}
 		this.animSet = true;
 		float dx = this.targSys.getTarget().getCenter().x - this.owner.getAnimSys().getTransform().position.x;
-		this.owner.setAnimAndOr("idle", (dx > 0f) ? global::Utils.Orientation.right : global::Utils.Orientation.left, 1);
+		this.owner.setAnimAndOr("idle", (dx > 0f) ? Utils.Orientation.right : Utils.Orientation.left, 1);
 		this.owner.waitForAttack -= UnityEngine.Time.deltaTime;
 	}
 
-	public override bool handleMessage(global::Telegram msg)
+	public override bool handleMessage(Telegram msg)
 	{
 		return base.forwardMessageToFrontMostSubgoal(msg);
 	}

@@ -1,11 +1,11 @@
-public abstract class GoalComposite : global::Goal
+public abstract class GoalComposite : Goal
 {
-	protected global::Goal subGoal;
-	public GoalComposite(global::Unit pE, global::GoalType type) : base(pE, type)
+	protected Goal subGoal;
+	public GoalComposite(Unit pE, GoalType type) : base(pE, type)
     {
     }
 
-	protected global::Goal.GoalResults processSubgoals()
+	protected Goal.GoalResults processSubgoals()
 	{
 		if(this.subGoal != null)
 		{
@@ -16,10 +16,10 @@ public abstract class GoalComposite : global::Goal
 			this.subGoal.terminate();
 			this.subGoal = null;
 		}
-		return global::Goal.GoalResults.completed;
+		return Goal.GoalResults.completed;
 	}
 
-	protected bool forwardMessageToFrontMostSubgoal(global::Telegram msg)
+	protected bool forwardMessageToFrontMostSubgoal(Telegram msg)
 	{
 		return this.subGoal != null && this.subGoal.handleMessage(msg);
 	}
@@ -29,12 +29,12 @@ public abstract class GoalComposite : global::Goal
 		this.removeAllSubgoals();
 	}
 
-	public override bool handleMessage(global::Telegram msg)
+	public override bool handleMessage(Telegram msg)
 	{
 		return this.forwardMessageToFrontMostSubgoal(msg);
 	}
 
-	public override void addSubgoal(global::Goal g)
+	public override void addSubgoal(Goal g)
 	{
 		if(this.subGoal != null)
 		{
@@ -48,17 +48,17 @@ public abstract class GoalComposite : global::Goal
 		if(this.subGoal != null)
 		{
 			this.subGoal.terminate();
-			global::GoalType type = this.subGoal.getType();
-			if(type == global::GoalType.goal_wait)
+			GoalType type = this.subGoal.getType();
+			if(type == GoalType.goal_wait)
 			{
-				global::PoolSystem.GoalWaitPool.free((global::GoalWait)this.subGoal);
+				PoolSystem.GoalWaitPool.free((GoalWait)this.subGoal);
 			}
 			this.subGoal.delete();
 			this.subGoal = null;
 		}
 	}
 
-	public override void renderAtPos(ref global::UnityEngine.Vector2 pos)
+	public override void renderAtPos(ref UnityEngine.Vector2 pos)
 	{
 		base.renderAtPos(ref pos);
 		pos.x += 10f;
@@ -77,7 +77,7 @@ public abstract class GoalComposite : global::Goal
 		}
 	}
 
-	public override void SaveState(global::Prot2D.MemStream.TMemoryStream memStream)
+	public override void SaveState(Prot2D.MemStream.TMemoryStream memStream)
 	{
 		if(this.subGoal != null)
 		{
@@ -85,7 +85,7 @@ public abstract class GoalComposite : global::Goal
 		}
 	}
 
-	public override void RestoreState(global::Prot2D.MemStream.TMemoryStream memStream)
+	public override void RestoreState(Prot2D.MemStream.TMemoryStream memStream)
 	{
 		if(this.subGoal != null)
 		{
@@ -93,7 +93,7 @@ public abstract class GoalComposite : global::Goal
 		}
 	}
 
-	public override void AssertState(global::Prot2D.MemStream.TMemoryStream memStream)
+	public override void AssertState(Prot2D.MemStream.TMemoryStream memStream)
 	{
 		if(this.subGoal != null)
 		{

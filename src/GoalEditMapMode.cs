@@ -1,22 +1,22 @@
-public class GoalEditMapMode : global::GoalComposite
+public class GoalEditMapMode : GoalComposite
 {
-	public GoalEditMapMode(global::Unit pUnit) : base(pUnit, global::GoalType.goal_wait_edit_map_mode)
+	public GoalEditMapMode(Unit pUnit) : base(pUnit, GoalType.goal_wait_edit_map_mode)
 	{
 	}
 
 	public override void activate()
 	{
-		this.status = global::Goal.GoalResults.active;
-		if(global::LevelEditorManager._isEditing)
+		this.status = Goal.GoalResults.active;
+		if(LevelEditorManager._isEditing)
 		{
 			this.owner.becomeStatic(true);
 			this.owner.getSteering().moveToOff();
 			this.owner.getAnimSys().setAnim("idle", 0);
-			base.addSubgoal(global::PoolSystem.GoalWaitPool.newObject().init(this.owner, 10f));
+			base.addSubgoal(PoolSystem.GoalWaitPool.newObject().init(this.owner, 10f));
 		}
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
 		return this.status;
@@ -26,7 +26,7 @@ public class GoalEditMapMode : global::GoalComposite
 	{
 	}
 
-	public override bool handleMessage(global::Telegram msg)
+	public override bool handleMessage(Telegram msg)
 	{
 		bool handled = base.forwardMessageToFrontMostSubgoal(msg);
 		return handled;

@@ -1,6 +1,6 @@
-public class GoalEndBattle : global::GoalComposite
+public class GoalEndBattle : GoalComposite
 {
-	public GoalEndBattle(global::Unit owner) : base(owner, global::GoalType.goal_end_battle)
+	public GoalEndBattle(Unit owner) : base(owner, GoalType.goal_end_battle)
     {
     }
 
@@ -10,7 +10,7 @@ public class GoalEndBattle : global::GoalComposite
 
 	public override void activate()
 	{
-		this.status = global::Goal.GoalResults.active;
+		this.status = Goal.GoalResults.active;
 		base.removeAllSubgoals();
 		if(!this.owner.isDead() && !this.owner.isDisabled() && !this.owner.isSpawning())
 		{
@@ -23,10 +23,10 @@ public class GoalEndBattle : global::GoalComposite
 				this.owner.getPathPlanner().unregisgerSearch();
 			}
 		}
-		base.addSubgoal(global::PoolSystem.GoalWaitPool.newObject().init(this.owner, float.MaxValue));
+		base.addSubgoal(PoolSystem.GoalWaitPool.newObject().init(this.owner, float.MaxValue));
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
 		this.status = base.processSubgoals();

@@ -1,12 +1,12 @@
-public class GoalFollowPath : global::GoalComposite
+public class GoalFollowPath : GoalComposite
 {
-	private System.Collections.Generic.List<global::PathEdge> path;
-	private global::GoalTraverseEdge goalTraverseEdge;
-	private global::PathEdge edge;
-	public GoalFollowPath(global::Unit pUnit, System.Collections.Generic.List<global::PathEdge> path) : base(pUnit, global::GoalType.goal_follow_path)
+	private System.Collections.Generic.List<PathEdge> path;
+	private GoalTraverseEdge goalTraverseEdge;
+	private PathEdge edge;
+	public GoalFollowPath(Unit pUnit, System.Collections.Generic.List<PathEdge> path) : base(pUnit, GoalType.goal_follow_path)
     {
 		this.path = path;
-		this.goalTraverseEdge = new global::GoalTraverseEdge(null);
+		this.goalTraverseEdge = new GoalTraverseEdge(null);
 		base.addSubgoal(this.goalTraverseEdge);
 	}
 
@@ -14,7 +14,7 @@ public class GoalFollowPath : global::GoalComposite
 	{
 		if(this.path != null && this.path.Count != 0)
 		{
-			this.status = global::Goal.GoalResults.active;
+			this.status = Goal.GoalResults.active;
 			this.edge = this.path[0];
 			this.path.RemoveAt(0);
 			float xOffset = this.edge.destination.x - this.edge.source.x;
@@ -28,15 +28,15 @@ public class GoalFollowPath : global::GoalComposite
 		else
 		{
 			base.removeAllSubgoals();
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
 		this.status = base.processSubgoals();
-		if(this.status == global::Goal.GoalResults.completed && this.path.Count > 0)
+		if(this.status == Goal.GoalResults.completed && this.path.Count > 0)
 		{
 			this.activate();
 		}

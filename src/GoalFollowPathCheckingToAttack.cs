@@ -1,31 +1,31 @@
-public class GoalFollowPathCheckingToAttack : global::GoalComposite
+public class GoalFollowPathCheckingToAttack : GoalComposite
 {
 	private const int STATE_WAITING_FOR_NEXT_CELL_EMPTY = 1;
 	private int state;
-	private System.Collections.Generic.Stack<global::PathEdge> path;
-	private global::PathEdge edge;
-	private global::TID tidBlockPath;
+	private System.Collections.Generic.Stack<PathEdge> path;
+	private PathEdge edge;
+	private TID tidBlockPath;
 	private float lastDirX;
 	private float lastDirY;
-	private global::GoalTraverseEdge goalTraverseEdge;
-	public GoalFollowPathCheckingToAttack() : base(null, global::GoalType.goal_follow_path_checking_to_attack)
+	private GoalTraverseEdge goalTraverseEdge;
+	public GoalFollowPathCheckingToAttack() : base(null, GoalType.goal_follow_path_checking_to_attack)
     {
     }
 
-	public void init(global::Unit pUnit, System.Collections.Generic.Stack<global::PathEdge> path, bool checkByDist, global::Point targetCell)
+	public void init(Unit pUnit, System.Collections.Generic.Stack<PathEdge> path, bool checkByDist, Point targetCell)
 	{
-		this.status = global::Goal.GoalResults.inactive;
+		this.status = Goal.GoalResults.inactive;
 		this.subGoal = null;
 		this.owner = pUnit;
 		this.path = path;
-		global::GridExtensions.gridSpaceToGridSpace(targetCell, global::Constants.BATTLE_MAP_GRID_SPACE, global::Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
+		GridExtensions.gridSpaceToGridSpace(targetCell, Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
 		if(path.Count == 0)
 		{
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
 		this.lastDirX = -1f;
 		this.lastDirY = -1f;
-		this.goalTraverseEdge = new global::GoalTraverseEdge(null);
+		this.goalTraverseEdge = new GoalTraverseEdge(null);
 		base.addSubgoal(this.goalTraverseEdge);
 	}
 
@@ -33,7 +33,7 @@ public class GoalFollowPathCheckingToAttack : global::GoalComposite
 	{
 		if(this.path.Count != 0)
 		{
-			this.status = global::Goal.GoalResults.active;
+			this.status = Goal.GoalResults.active;
 			this.edge = this.path.Pop();
 			float dirX = this.edge.destination.x - this.edge.source.x;
 			float dirY = this.edge.destination.y - this.edge.source.y;
@@ -52,18 +52,18 @@ public class GoalFollowPathCheckingToAttack : global::GoalComposite
 		}
 		else
 		{
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
-		if(this.status != global::Goal.GoalResults.completed)
+		if(this.status != Goal.GoalResults.completed)
 		{
 			this.status = base.processSubgoals();
 		}
-		if(this.status == global::Goal.GoalResults.completed && this.path.Count > 0)
+		if(this.status == Goal.GoalResults.completed && this.path.Count > 0)
 		{
 			this.activate();
 		}
@@ -77,7 +77,7 @@ public class GoalFollowPathCheckingToAttack : global::GoalComposite
 
 	public override void terminate()
 	{
-		global::PoolSystem.stacksPool.free(this.path);
+		PoolSystem.stacksPool.free(this.path);
 		if(this.path == null)
 		{
 			UnityEngine.Debug.LogError("Goal Follow pat puth a path NULL! to the stackPool!");

@@ -1,6 +1,6 @@
-public class GoalMoveToPosition : global::GoalComposite
+public class GoalMoveToPosition : GoalComposite
 {
-	public GoalMoveToPosition(global::Unit pUnit, global::UnityEngine.Vector2 pos) : base(pUnit, global::GoalType.goal_move_to_position)
+	public GoalMoveToPosition(Unit pUnit, UnityEngine.Vector2 pos) : base(pUnit, GoalType.goal_move_to_position)
     {
     }
 
@@ -10,15 +10,15 @@ public class GoalMoveToPosition : global::GoalComposite
 
 	public override void activate()
 	{
-		this.status = global::Goal.GoalResults.active;
+		this.status = Goal.GoalResults.active;
 		base.removeAllSubgoals();
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
 		this.status = base.processSubgoals();
-		if(this.status == global::Goal.GoalResults.failed)
+		if(this.status == Goal.GoalResults.failed)
 		{
 			this.activate();
 			return this.status;
@@ -27,20 +27,20 @@ public class GoalMoveToPosition : global::GoalComposite
 		return this.status;
 	}
 
-	public override bool handleMessage(global::Telegram msg)
+	public override bool handleMessage(Telegram msg)
 	{
 		bool handled = base.forwardMessageToFrontMostSubgoal(msg);
 		if(!handled)
 		{
 			switch(msg.msg)
 			{
-			case global::EvtaDor.Messages.MessageType.Msg_PathReady:
+			case EvtaDor.Messages.MessageType.Msg_PathReady:
 				base.removeAllSubgoals();
-				base.addSubgoal(new global::GoalFollowPath(this.owner, this.owner.getPathPlanner().getPath()));
+				base.addSubgoal(new GoalFollowPath(this.owner, this.owner.getPathPlanner().getPath()));
 				return true;
-			case global::EvtaDor.Messages.MessageType.Msg_NoPathAvailable:
+			case EvtaDor.Messages.MessageType.Msg_NoPathAvailable:
 				base.removeAllSubgoals();
-				this.status = global::Goal.GoalResults.failed;
+				this.status = Goal.GoalResults.failed;
 				return true;
 			default:
 				return false;

@@ -4,13 +4,13 @@ public class GoalTraverseEdge : Goal
 	private bool lastEdge;
 	private float distTest;
 	private float durTest;
-	public GoalTraverseEdge(global::Unit pUnit, global::PathEdge edge, bool LastEdge) : base(pUnit, GoalType.goal_traverse_edge)
+	public GoalTraverseEdge(Unit pUnit, PathEdge edge, bool LastEdge) : base(pUnit, GoalType.goal_traverse_edge)
 	{
 		this.edge = edge;
 		this.lastEdge = LastEdge;
 	}
 
-	public GoalTraverseEdge(global::Unit pUnit) : base(pUnit, GoalType.goal_traverse_edge)
+	public GoalTraverseEdge(Unit pUnit) : base(pUnit, GoalType.goal_traverse_edge)
     {
     }
 
@@ -18,22 +18,22 @@ public class GoalTraverseEdge : Goal
 	{
 		if(owner != null)
 		{
-			owner.updateCellFromPos(global::Constants.BATTLE_MAP_GRID_SPACE);
+			owner.updateCellFromPos(Constants.BATTLE_MAP_GRID_SPACE);
 		}
 	}
 
-	public void init(global::Unit owner, global::PathEdge edge, bool lastEdge)
+	public void init(Unit owner, PathEdge edge, bool lastEdge)
 	{
 		this.owner = owner;
 		this.edge = edge;
-		this.status = global::Goal.GoalResults.inactive;
+		this.status = Goal.GoalResults.inactive;
 		this.lastEdge = lastEdge;
 	}
 
 	public override void activate()
 	{
-		this.status = global::Goal.GoalResults.active;
-		float dist = global::Utils.fastMagnitude((this.edge.destination.x - this.owner.position.x) * (this.edge.destination.x - this.owner.position.x) + (this.edge.destination.y - this.owner.position.y) * (this.edge.destination.y - this.owner.position.y));
+		this.status = Goal.GoalResults.active;
+		float dist = Utils.fastMagnitude((this.edge.destination.x - this.owner.position.x) * (this.edge.destination.x - this.owner.position.x) + (this.edge.destination.y - this.owner.position.y) * (this.edge.destination.y - this.owner.position.y));
 		float duration = float.Epsilon;
 		if(this.owner.readyForBattle)
 		{
@@ -54,12 +54,12 @@ public class GoalTraverseEdge : Goal
 		this.durTest = duration;
 		switch(this.edge.getBehavior())
 		{
-		case global::NavGraphEdge.Flags.up_wall:
+		case NavGraphEdge.Flags.up_wall:
 			UnityEngine.Debug.Log("UP! wall! ");
-			this.owner.spriteActionTool.addAction(global::EvtaDor.Effects.ActionFlags.up, this.owner.readyForBattle, 0.5f, default(global::UnityEngine.Vector2));
+			this.owner.spriteActionTool.addAction(EvtaDor.Effects.ActionFlags.up, this.owner.readyForBattle, 0.5f, default(UnityEngine.Vector2));
 			break;
-		case global::NavGraphEdge.Flags.down_wall:
-			this.owner.spriteActionTool.addAction(global::EvtaDor.Effects.ActionFlags.down, this.owner.readyForBattle, 0.5f, default(global::UnityEngine.Vector2));
+		case NavGraphEdge.Flags.down_wall:
+			this.owner.spriteActionTool.addAction(EvtaDor.Effects.ActionFlags.down, this.owner.readyForBattle, 0.5f, default(UnityEngine.Vector2));
 			break;
 		default:
 			this.owner.becomeStatic(false);
@@ -68,23 +68,23 @@ public class GoalTraverseEdge : Goal
 		this.owner.steering.moveTo(duration, this.edge.destination);
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.owner.getAnimSys().updateSortingOrder();
 		this.activateIfInactive();
-		this.owner.updateCellFromPos(global::Constants.BATTLE_MAP_GRID_SPACE);
+		this.owner.updateCellFromPos(Constants.BATTLE_MAP_GRID_SPACE);
 		if(this.owner.steering.isDone(this.lastEdge))
 		{
 			if(this.owner.isJumping())
 			{
-				this.owner.state = global::BattleMapGameEntity.Status.alive;
+				this.owner.state = BattleMapGameEntity.Status.alive;
 			}
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
-		if(this.status == global::Goal.GoalResults.completed)
+		if(this.status == Goal.GoalResults.completed)
 		{
 			this.owner.setPos(this.edge.destination);
-			this.owner.updateCellFromPos(global::Constants.BATTLE_MAP_GRID_SPACE);
+			this.owner.updateCellFromPos(Constants.BATTLE_MAP_GRID_SPACE);
 			this.owner.steering.moveToOff();
 		}
 		return this.status;
@@ -92,16 +92,16 @@ public class GoalTraverseEdge : Goal
 
 	public override void render()
 	{
-		if(global::SingletonMono<global::DebugConstants>.Instance.drawUnitPaths && this.status == global::Goal.GoalResults.active)
+		if(SingletonMono<DebugConstants>.Instance.drawUnitPaths && this.status == Goal.GoalResults.active)
 		{
 			bool draw = true;
-			if(global::SingletonMono<global::DebugEntityStates>.Instance.isTestingSingle())
+			if(SingletonMono<DebugEntityStates>.Instance.isTestingSingle())
 			{
-				draw = global::SingletonMono<global::DebugEntityStates>.Instance.isTestingEntity(this.owner);
+				draw = SingletonMono<DebugEntityStates>.Instance.isTestingEntity(this.owner);
 			}
 			if(draw)
 			{
-				if(global::Utils.randBool())
+				if(Utils.randBool())
 				{
 					UnityEngine.Debug.DrawLine(this.owner.getPos(), this.edge.destination, UnityEngine.Color.blue);
 				}
@@ -113,11 +113,11 @@ public class GoalTraverseEdge : Goal
 		}
 	}
 
-	public override bool handleMessage(global::Telegram msg)
+	public override bool handleMessage(Telegram msg)
 	{
 		if(!base.handleMessage(msg))
 		{
-			if(msg.msg == global::EvtaDor.Messages.MessageType.Msg_SpeedModified)
+			if(msg.msg == EvtaDor.Messages.MessageType.Msg_SpeedModified)
 			{
 				this.activate();
 				return true;
@@ -126,7 +126,7 @@ public class GoalTraverseEdge : Goal
 		return false;
 	}
 
-	public override void SaveState(global::Prot2D.MemStream.TMemoryStream memStream)
+	public override void SaveState(Prot2D.MemStream.TMemoryStream memStream)
 	{
 		base.SaveState(memStream);
 		if(this.edge != null)
@@ -139,7 +139,7 @@ public class GoalTraverseEdge : Goal
 		}
 	}
 
-	public override void RestoreState(global::Prot2D.MemStream.TMemoryStream memStream)
+	public override void RestoreState(Prot2D.MemStream.TMemoryStream memStream)
 	{
 		base.RestoreState(memStream);
 		memStream.ReadFloat();
@@ -149,16 +149,16 @@ public class GoalTraverseEdge : Goal
 		memStream.ReadFloat();
 	}
 
-	public override void AssertState(global::Prot2D.MemStream.TMemoryStream memStream)
+	public override void AssertState(Prot2D.MemStream.TMemoryStream memStream)
 	{
 		base.AssertState(memStream);
 		if(this.edge != null)
 		{
-			memStream.LogAssertValue(this.edge.destination.x, "GoalTraverseEdge::EdgeDestX", global::Prot2D.Replay.MediaReplay.sb);
-			memStream.LogAssertValue(this.edge.destination.y, "GoalTraverseEdge::EdgeDestY", global::Prot2D.Replay.MediaReplay.sb);
-			memStream.LogAssertValue(this.distTest, "GoalTraverseEdge::Dist", global::Prot2D.Replay.MediaReplay.sb);
-			memStream.LogAssertValue(this.durTest, "GoalTraverseEdge::Duration", global::Prot2D.Replay.MediaReplay.sb);
-			memStream.LogAssertValue(this.owner.affectPropsApplier.ap.speed, "GoalTraverseEdge::Speed", global::Prot2D.Replay.MediaReplay.sb);
+			memStream.LogAssertValue(this.edge.destination.x, "GoalTraverseEdge::EdgeDestX", Prot2D.Replay.MediaReplay.sb);
+			memStream.LogAssertValue(this.edge.destination.y, "GoalTraverseEdge::EdgeDestY", Prot2D.Replay.MediaReplay.sb);
+			memStream.LogAssertValue(this.distTest, "GoalTraverseEdge::Dist", Prot2D.Replay.MediaReplay.sb);
+			memStream.LogAssertValue(this.durTest, "GoalTraverseEdge::Duration", Prot2D.Replay.MediaReplay.sb);
+			memStream.LogAssertValue(this.owner.affectPropsApplier.ap.speed, "GoalTraverseEdge::Speed", Prot2D.Replay.MediaReplay.sb);
 		}
 	}
 }

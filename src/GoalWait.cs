@@ -1,14 +1,14 @@
-public class GoalWait : global::Goal
+public class GoalWait : Goal
 {
 	private float seconds;
-	public GoalWait() : base(null, global::GoalType.goal_wait)
+	public GoalWait() : base(null, GoalType.goal_wait)
     {
     }
 
-	public global::GoalWait init(global::Unit pUnit, float sec = float.MaxValue)
+	public GoalWait init(Unit pUnit, float sec = float.MaxValue)
 	{
 		this.owner = pUnit;
-		this.status = global::Goal.GoalResults.inactive;
+		this.status = Goal.GoalResults.inactive;
 		this.seconds = sec;
 		return this;
 	}
@@ -21,16 +21,16 @@ public class GoalWait : global::Goal
 	public override void activate()
 	{
 		this.owner.getSteering().moveToOff();
-		this.status = global::Goal.GoalResults.active;
+		this.status = Goal.GoalResults.active;
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
 		this.seconds -= UnityEngine.Time.deltaTime;
 		if(this.seconds <= 0f)
 		{
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
 		return this.status;
 	}

@@ -1,14 +1,14 @@
-public class GoalWaitStatic : global::Goal
+public class GoalWaitStatic : Goal
 {
 	private float seconds;
-	public GoalWaitStatic() : base(null, global::GoalType.goal_wait_static)
+	public GoalWaitStatic() : base(null, GoalType.goal_wait_static)
     {
     }
 
-	public global::GoalWaitStatic init(global::Unit pUnit, float sec = float.MaxValue)
+	public GoalWaitStatic init(Unit pUnit, float sec = float.MaxValue)
 	{
 		this.owner = pUnit;
-		this.status = global::Goal.GoalResults.inactive;
+		this.status = Goal.GoalResults.inactive;
 		this.seconds = sec;
 		return this;
 	}
@@ -22,16 +22,16 @@ public class GoalWaitStatic : global::Goal
 	{
 		this.owner.getSteering().moveToOff();
 		this.owner.becomeStatic(true);
-		this.status = global::Goal.GoalResults.active;
+		this.status = Goal.GoalResults.active;
 	}
 
-	public override global::Goal.GoalResults process()
+	public override Goal.GoalResults process()
 	{
 		this.activateIfInactive();
 		this.seconds -= UnityEngine.Time.deltaTime;
 		if(this.seconds <= 0f)
 		{
-			this.status = global::Goal.GoalResults.completed;
+			this.status = Goal.GoalResults.completed;
 		}
 		return this.status;
 	}
