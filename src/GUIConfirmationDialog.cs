@@ -253,11 +253,11 @@ public class GUIConfirmationDialog : GUIElement
 			return;
 		}
 		_clickAlready = true;
+		hide();
 		if (_data.cancelMethod != null)
 		{
 			_data.cancelMethod();
 		}
-		hide();
 	}
 
 	public void clickInBackground()

@@ -68,6 +68,15 @@ public class GUIElement : MonoBehaviour
 		// Cancels any delayed hide scheduled by hide(float), so a show during a fade-out is not
 		// undone by the pending call.
 		SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeId);
+
+		// A show during the hide's fade-out and slide-down stops them and puts the panel back first.
+		if(_downAnimInitalPos!=Vector3.zero)
+		{
+			transform.position=_downAnimInitalPos;
+			_downAnimInitalPos=Vector3.zero;
+			Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(transform);
+			Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(GetComponent<CanvasGroup>());
+		}
 		
         if(!gameObject.activeSelf)
             gameObject.SetActive(true);
