@@ -512,6 +512,10 @@ public partial class ChestCardSystem
                 if (difference < 0)
                 {
                     chestProperties.itemsQualities[i].numberTypeCards += difference;
+                    if (i == 0 || chestProperties.itemsQualities[i - 1] == null)
+                    {
+                        continue;
+                    }
                     chestProperties.itemsQualities[i - 1].numberTypeCards += -difference;
                     if (chestProperties.itemsQualities[i].numberTypeCards <= 0)
                     {

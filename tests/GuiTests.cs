@@ -55,6 +55,36 @@ public class GuiTests
         }
     }
 
+    // A confirmation whose cancel asks another question: the dialog hides, then comes back up in its place with the new one;
+    // opened again halfway down its slide, it comes back up in its place too
+    [Fact]
+    public void aConfirmationWhoseCancelAsksAgainComesBackUpInPlace()
+    {
+        using (TestGame game = new TestGame())
+        {
+            bootToVillage(game);
+            GUIConfirmationDialog dialog = SingletonMono<BothGUIManager>.Instance.getConfirmationDialog();
+            dialog.transform.position = new Vector3(0f, 300f, 0f);   // off the origin, which a panel takes for no place kept
+            GUIConfirmationDialogInfo again = new GUIConfirmationDialogInfo { headerText = TID.TID_DIALOG_CANCEL };
+            dialog.open(new GUIConfirmationDialogInfo { headerText = TID.TID_DIALOG_CONFIRM, cancelMethod = () => dialog.open(again) });
+            TestGame.frames(30);
+            Vector3 place = dialog.transform.position;
+            dialog.clickInReject();
+            TestGame.frames(60);
+            Assert.True(dialog.isVisible() && !dialog.isHiding());
+            Assert.Equal("Cancel", text(dialog, "Dialog/Header/Text/Text"));
+            Assert.Equal(place, dialog.transform.position);
+            Assert.Equal(1f, dialog.GetComponent<CanvasGroup>().alpha);
+
+            dialog.hide();
+            TestGame.frames(6);
+            dialog.open(again);
+            TestGame.frames(60);
+            Assert.Equal(place, dialog.transform.position);
+            Assert.Equal(1f, dialog.GetComponent<CanvasGroup>().alpha);
+        }
+    }
+
     //---------------------------------------------------------------------------------------------
     // Info dialog
 
@@ -400,6 +430,20 @@ public class GuiTests
             Assert.True(cards.getCurrentCards(TID.TID_MAGIC_DUST) > 0);
             Assert.True(TestGame.runUntil(() => count(served, "POST /cmd/AddCards -> 200") == 1
                 && count(served, "POST /cmd/ChestsQuality -> 200") == 2));
+
+            // the claimed chest is active again at once: the next star counts
+            chests.addValue(ChestSequenceQuality.dailyChest, 1);
+            Assert.Equal(1, daily.getValue());
+
+            // a chest's qualities ask for no more kinds of card than there are: the rest go a quality down, where there is one
+            ChestProperties asked = new ChestProperties { unitsCardsAndRemaining = new Dictionary<string, List<ChestPropertiesCardsAndRemaining>>() };
+            foreach (EvtaDor.Quality.EQuality quality in new[] { EvtaDor.Quality.EQuality.Common, EvtaDor.Quality.EQuality.Rare, EvtaDor.Quality.EQuality.Epic, EvtaDor.Quality.EQuality.Legendary })
+                asked.unitsCardsAndRemaining[quality.ToString()] = new List<ChestPropertiesCardsAndRemaining> { new ChestPropertiesCardsAndRemaining() };
+            asked.itemsQualities[0] = new ChestPropertiesItemsQualities(EvtaDor.Quality.EQuality.Common, 2, 6);
+            asked.itemsQualities[2] = new ChestPropertiesItemsQualities(EvtaDor.Quality.EQuality.Epic, 3, 3);
+            cards.calculateChestItemsQualitiesSecurityChecking(asked);
+            Assert.Equal(1, asked.itemsQualities[0].numberTypeCards);
+            Assert.Equal(1, asked.itemsQualities[2].numberTypeCards);
         }
     }
 

@@ -227,7 +227,8 @@ namespace EvtaDor.Chests
                     int colddownCT = 0;
                     // este no lo deberia de cambiar nunca jeje
                     chest.setColdDownCT(colddownCT);
-                    chest.setState(QChestState.Inactive);
+                    // as at load, a chest whose CT has passed is active at once
+                    chest.setState(SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(colddownCT) > 0 ? QChestState.Inactive : QChestState.Active);
                     this.scheduleColdDownCallback(chest);
 
                 }
