@@ -22,7 +22,7 @@ public class BuildingInformation
 	//------------------------------------------------------------------------
 	public String getLevel()
 	{
-		return building.buildingModel.Name;
+		return building.buildingModel.getLevel().ToString();
 	}
 	//------------------------------------------------------------------------
 	public String getDescription()
