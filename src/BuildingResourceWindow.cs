@@ -13,10 +13,11 @@ public class BuildingResourceWindow: BattleMapEditorWindow
     protected BuildingModel buildingModel;
 
     /// <summary>
-    /// Only the resource building is stored here; buildingModel is read by getMaxResourceLoot.
+    /// The resource building and its model are stored here; buildingModel is read by getMaxResourceLoot.
     /// </summary>
     public BuildingResourceWindow(BuildingResource br){
         buildingRes = br;
+        buildingModel = br.buildingModel;
     }
 
     protected override void buildingWindowHandler(int windowID) {
