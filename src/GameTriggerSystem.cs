@@ -67,7 +67,7 @@ public class GameTriggerSystem
 
     private void addOrRemove (GameTrigger trigger, bool add)
     {
-        bool targetsAttacker = true;
+        bool targetsAttacker = trigger.Info.targetsAttacker;
 
         bool targetsDefender = trigger.Info.targetsDefender;
 
