@@ -470,7 +470,7 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col + width, row + h, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + width, row + h)))
                 {
-                    return (TID)grid.getValue(col + width, row + h);
+                    return GridExtensions.validCell(col + width, row + h, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + width, row + h) : TID.TID_BLOCKED;
                 }
             }
         }
@@ -481,7 +481,7 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col - 1, row + h, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col - 1, row + h)))
                 {
-                    return (TID)grid.getValue(col - 1, row + h);
+                    return GridExtensions.validCell(col - 1, row + h, grid.nCols, grid.nRows) ? (TID)grid.getValue(col - 1, row + h) : TID.TID_BLOCKED;
                 }
             }
         }
@@ -492,7 +492,7 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col + w, row + height, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + w, row + height)))
                 {
-                    return (TID)grid.getValue(col + w, row + height);
+                    return GridExtensions.validCell(col + w, row + height, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + w, row + height) : TID.TID_BLOCKED;
                 }
             }
         }
@@ -503,7 +503,7 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col + w, row - 1, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + w, row - 1)))
                 {
-                    return (TID)grid.getValue(col + w, row - 1);
+                    return GridExtensions.validCell(col + w, row - 1, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + w, row - 1) : TID.TID_BLOCKED;
                 }
             }
         }
@@ -514,7 +514,7 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col + width, row + h, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + width, row + h)))
                 {
-                    return (TID)grid.getValue(col + width, row + h);
+                    return GridExtensions.validCell(col + width, row + h, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + width, row + h) : TID.TID_BLOCKED;
                 }
             }
 
@@ -522,13 +522,13 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col + w, row - 1, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + w, row - 1)))
                 {
-                    return (TID)grid.getValue(col + w, row - 1);
+                    return GridExtensions.validCell(col + w, row - 1, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + w, row - 1) : TID.TID_BLOCKED;
                 }
             }
 
             if (!GridExtensions.validCell(col + width, row - 1, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + width, row - 1)))
             {
-                return (TID)grid.getValue(col + width, row - 1);
+                return GridExtensions.validCell(col + width, row - 1, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + width, row - 1) : TID.TID_BLOCKED;
             }
         }
         else if (difY == -1 && difX == -1)
@@ -538,20 +538,20 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col - 1, row + h, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col - 1, row + h)))
                 {
-                    return (TID)grid.getValue(col - 1, row + h);
+                    return GridExtensions.validCell(col - 1, row + h, grid.nCols, grid.nRows) ? (TID)grid.getValue(col - 1, row + h) : TID.TID_BLOCKED;
                 }
             }
             for (int w = 0; w < width - 1; w++)
             {
                 if (!GridExtensions.validCell(col + w, row - 1, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + w, row - 1)))
                 {
-                    return (TID)grid.getValue(col + w, row - 1);
+                    return GridExtensions.validCell(col + w, row - 1, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + w, row - 1) : TID.TID_BLOCKED;
                 }
             }
 
             if (!GridExtensions.validCell(col - 1, row - 1, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col - 1, row - 1)))
             {
-                return (TID)grid.getValue(col - 1, row - 1);
+                return GridExtensions.validCell(col - 1, row - 1, grid.nCols, grid.nRows) ? (TID)grid.getValue(col - 1, row - 1) : TID.TID_BLOCKED;
             }
         }
         else if (difY == 1 && difX == 1)
@@ -561,20 +561,20 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col + width, row + h, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + width, row + h)))
                 {
-                    return (TID)grid.getValue(col + width, row + h);
+                    return GridExtensions.validCell(col + width, row + h, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + width, row + h) : TID.TID_BLOCKED;
                 }
             }
             for (int w = 1; w < width; w++)
             {
                 if (!GridExtensions.validCell(col + w, row + height, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + w, row + height)))
                 {
-                    return (TID)grid.getValue(col + w, row + height);
+                    return GridExtensions.validCell(col + w, row + height, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + w, row + height) : TID.TID_BLOCKED;
                 }
             }
 
             if (!GridExtensions.validCell(col + width, row + height, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + width, row + height)))
             {
-                return (TID)grid.getValue(col + width, row + height);
+                return GridExtensions.validCell(col + width, row + height, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + width, row + height) : TID.TID_BLOCKED;
             }
         }
         else if (difY == 1 && difX == -1)
@@ -584,20 +584,20 @@ public class GridExtensions
             {
                 if (!GridExtensions.validCell(col - 1, row + h, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col - 1, row + h)))
                 {
-                    return (TID)grid.getValue(col - 1, row + h);
+                    return GridExtensions.validCell(col - 1, row + h, grid.nCols, grid.nRows) ? (TID)grid.getValue(col - 1, row + h) : TID.TID_BLOCKED;
                 }
             }
             for (int w = 0; w < width - 1; w++)
             {
                 if (!GridExtensions.validCell(col + w, row + height, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col + w, row + height)))
                 {
-                    return (TID)grid.getValue(col + w, row + height);
+                    return GridExtensions.validCell(col + w, row + height, grid.nCols, grid.nRows) ? (TID)grid.getValue(col + w, row + height) : TID.TID_BLOCKED;
                 }
             }
 
             if (!GridExtensions.validCell(col - 1, row + height, grid.nCols, grid.nRows) || !PathFinderExtensions.isWalkable(idObstaclesToAvoid, (TID)grid.getValue(col - 1, row + height)))
             {
-                return (TID)grid.getValue(col - 1, row + height);
+                return GridExtensions.validCell(col - 1, row + height, grid.nCols, grid.nRows) ? (TID)grid.getValue(col - 1, row + height) : TID.TID_BLOCKED;
             }
         }
 
