@@ -7,7 +7,7 @@ public class SpawnHeroButton : SpawnUnitButton {
 
 	private UnityEngine.GameObject _hpObject;
 
-	private UnityEngine.Color disableColor;
+	private UnityEngine.Color disableColor = UnityEngine.Color.grey;
 
 	private bool heroTransforms;
 
