@@ -18,12 +18,12 @@ public class SwapVisibilityHelper
 	
 	public void setVisible( Transform target, bool visible )
 	{
+		if( this.visible == visible )
+			return;
 		if( !visible )
 		{
 			nonVisibleMem.Clear();
 		}
-		if( this.visible == visible )
-			return;
 		this.visible = visible;
 		setVisibleRecurisveMemorizing( target, visible );
 	}
