@@ -764,6 +764,7 @@ public class TouchCameraController : TouchDelegate
 	private void finishTransitionZoomingSpeed()
 	{
 		_zoomingSpeed = false;
+		setZoomEnabled(true);
 	}
 
 	public void setFinalPos(Vector3 finalPos)
