@@ -13,6 +13,7 @@ public class TutorialGUIArrowScreen : TutorialGUI
 	private Vector3 _lastPos;
 	private Vector3 _originalPos;
 	private Vector3 _moveTo;
+	private int _hideInvokeId; // the delayed hide that a show cancels
 
 	/// <summary>
 	/// Inits the GUI.
@@ -31,6 +32,7 @@ public class TutorialGUIArrowScreen : TutorialGUI
 	{
 		if(show)
 		{
+			SingletonMono<GlobalTimePlanner>.Instance.unRegisterPlanner(_hideInvokeId);
 			if(base.show (show, delay, force))
 			{
 				startAnimation();
@@ -43,6 +45,7 @@ public class TutorialGUIArrowScreen : TutorialGUI
 			base.show(show, delay, force);
 			if(!force)
 			{
+				_hideInvokeId = _invokeId;
 				// no respetar delay nulo o pequeño con show a falso y el intro de animación en curso
 				// hay que esperar a que acabe siempre la animación de salida
 				TimePlanner planner = SingletonMono<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), delay - _animationDuration, delegate {
