@@ -78,7 +78,7 @@ public class AchievementInfo {
 
     public void copyData(AchievementInfo dailyAchievement)
     {
-        setValue(dailyAchievement.getValue());
+        _value = dailyAchievement._value;
         completionTime = dailyAchievement.completionTime;
         model = dailyAchievement.model;
     }
