@@ -2,9 +2,9 @@
  * Shows a fill bar and a countdown label for a spell house's running mana production. init reads
  * the child text and bar and sets the first visibility. registerAllListeners ties subscription to
  * the spell house's own register and unregister events, which add or remove the production manager
- * and app pause handlers. A production start stores the production and enables the component so
- * Update redraws the bar every frame. Pause, finish and resume toggle enabled and visibility
- * together.
+ * and app pause handlers. A production running at init or a production start stores the production
+ * and enables the component so Update redraws the bar every frame. Pause, finish and resume toggle
+ * enabled and visibility together.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -43,6 +43,7 @@ public class BHUDManaProductionTimeBar : BHUD
 			bool productionStarted = SingletonMono<EvtaDor.Production.UnitProductionManager>.Instance.isProductionOn(_bmEntity.getID());
 			if(productionStarted)
 			{
+				_manaProduction = (EvtaDor.Production.ResourceProduction)SingletonMono<EvtaDor.Production.UnitProductionManager>.Instance.getProduction(_bmEntity.getID());
 				show();
 			}
 			else
@@ -51,9 +52,9 @@ public class BHUDManaProductionTimeBar : BHUD
 			}
 		}
 
-		// Update stays off until a production start arrives, because it reads _manaProduction,
-		// which is only set there.
-		enabled = false;
+		// Update stays off until a production is known, because it reads _manaProduction, which is
+		// set from a running production here or from a production start.
+		enabled = _manaProduction != null;
 	}
 		
 	protected override void registerAllListeners()
