@@ -34,8 +34,8 @@ public class CredentialsChoiceHandler
         if (e.state == ScenesTransition.State.Open)
         {
             SingletonMono<SceneManager>.Instance.getTransition().OnTransitionStateChanged -= OnTransitionStateChanged;
+            showChoice();
         }
-        showChoice();
     }
 
     void showChoice()
