@@ -60,7 +60,7 @@ public class GUIAttackEnergyNotFullContent : GUIAttackEnergyFullContent
 		{
 			BarImage.fillAmount = 1f - energySys.NextEnergyRemainingPC();
 		}
-		FullEnergyTimeText.text = TimeUtils.getFullTimeString(remainingTime);
+		FullEnergyTimeText.text = TimeUtils.getFullTimeString(energySys.FullEnergyRemainingPC());
 		if (lastCostFinishNow != energySys.getCostToFinishNow())
 		{
 			lastCostFinishNow = energySys.getCostToFinishNow();
