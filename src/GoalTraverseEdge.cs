@@ -142,11 +142,14 @@ public class GoalTraverseEdge : Goal
 	public override void RestoreState(Prot2D.MemStream.TMemoryStream memStream)
 	{
 		base.RestoreState(memStream);
-		memStream.ReadFloat();
-		memStream.ReadFloat();
-		memStream.ReadFloat();
-		memStream.ReadFloat();
-		memStream.ReadFloat();
+		if(this.edge != null)
+		{
+			memStream.ReadFloat();
+			memStream.ReadFloat();
+			memStream.ReadFloat();
+			memStream.ReadFloat();
+			memStream.ReadFloat();
+		}
 	}
 
 	public override void AssertState(Prot2D.MemStream.TMemoryStream memStream)
