@@ -78,7 +78,7 @@ public class PowerLevelExperienceModel : BaseModel<PowerLevelExperienceModel>
         }
         else//use current level target
         {
-            if (playerLevel >= 0)//not enough crowns in his level and there is no other higher level
+            if (playerLevel - 1 + 5 >= powerleves.Length)//not enough crowns in his level and there is no other higher level
                 return playerCrowns;//use is regular crowns
 
             //over level 0
