@@ -49,7 +49,7 @@ public class GUIShowdownStarted : MonoBehaviour {
 	}
 
 	void Update () {
-		// The completed-round count is the index that remainingTimeSec uses to pick the timer.
+		// CompleteCt is the round's end time ("ct"), which remainingTimeSec counts down to.
 		int idx = _showdown.Current.Data.CompleteCt;
 		int sec = SingletonMono<GlobalTimePlanner>.Instance.remainingTimeSec(idx);
 		TimeRemainingToEnd.text = TimeUtils.getTimeString(sec);
