@@ -602,7 +602,7 @@ public partial class ChestCardSystem
             }
             else
             {
-                return index;
+                return index + 1;
             }
         }
         return index + 1;

@@ -391,6 +391,19 @@ public class GuiTests
             Assert.True(cards.getCurrentCards(TID.TID_MAGIC_DUST) >= chest.getModel().MagicDust);
             Assert.True(countCards(cards) > cardsBefore);
             Assert.True(TestGame.runUntil(() => count(served, "POST /cmd/BuyChest -> 200") == 1 && count(served, "POST /cmd/AddCards -> 200") == 2));
+
+            // kinds of card that are as likely come alike: footmen and archers too few to level up are both ahead of
+            // the earthquake (it can level up), and small chests of one common kind bring either
+            HashSet<TID> alone = new HashSet<TID>();
+            for (int i = 0; i < 20; i++)
+            {
+                cards.setCardsAmount(TID.TID_FOOTMAN, 3);
+                cards.setCardsAmount(TID.TID_ARCHER, 0);
+                ChestProperties small = new ChestProperties { getBy = EChestGetBy.BoughtGems, chestSize = "Small" };
+                cards.openChest(small, true);
+                if (small.cardsChoosen[0] != null && small.cardsChoosen[0].units.Count == 1) alone.Add(small.cardsChoosen[0].units[0].getTID());
+            }
+            Assert.Equal(new HashSet<TID> { TID.TID_FOOTMAN, TID.TID_ARCHER }, alone);
         }
     }
 
