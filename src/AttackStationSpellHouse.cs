@@ -180,6 +180,7 @@ public class AttackStationSpellHouse
         }
         OnUnRegisterListenersHandler = null;
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
+        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().removeListener(EResource.MANA, onManaChange);
         if (_invokeId != -1)
         {
             if (SingletonMono<GlobalTimePlanner>.Instance != null)

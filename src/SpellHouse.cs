@@ -288,6 +288,7 @@ public class SpellHouse : Building
         OnUnRegisterListenersHandler = null;
 
         SingletonMono<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapSceneWasLoaded;
+        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().removeListener(EResource.MANA, onManaChange);
         if (getController() != null)
         {
             getController().getListeners().removeFinishUpgradeListener(handleFinishUpgrade);
