@@ -43,6 +43,19 @@ public class BHUDUnitCounter : BHUD{
 		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().addListener(EResource.POBLATION, poblationChange);
 	}
 
+	public override void unRegisterAllListeners()
+	{
+		base.unRegisterAllListeners();
+		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceManager().removeListener(EResource.POBLATION, poblationChange);
+	}
+
+	protected override void OnDestroy()
+	{
+		if(GameApplication.reLoading || GameApplication.quitting){ return; }
+		base.OnDestroy();
+		unRegisterAllListeners();
+	}
+
 	private void poblationChange(int currentValue, int maxValue)
 	{
 		checkName(currentValue,maxValue);
