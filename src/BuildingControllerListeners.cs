@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Threading;
 
 public class BuildingControllerListeners : IListener
 {
@@ -98,15 +97,13 @@ public class BuildingControllerListeners : IListener
 
     public void executeCanBuildListenerInXSeconds(bool canBuild, float time)
     {
-        new Timer(delegate (object obj)
-            {
-                this.executeCBL();
-            }, null, (int)(time * 1000.0f), -1);
+        SingletonMono<GlobalTimePlanner>.Instance.callInXSeconds(this.executeCBL, time);
     }
 
     private void executeCBL()
     {
-        this.executeCanBuildListeners(this._battleMapEntityController.canBuild());
+        if (this._battleMapEntityController != null)
+            this.executeCanBuildListeners(this._battleMapEntityController.canBuild());
     }
 
     #endregion
@@ -170,15 +167,13 @@ public class BuildingControllerListeners : IListener
     public void executeSelectedListenerInXSeconds(bool selected, float time)
     {
         this._battleMapEntityController.setSelected(selected, 0);
-        new Timer(delegate (object obj)
-            {
-                this.executeSL();
-            }, null, (int)(time * 1000.0f), -1);
+        SingletonMono<GlobalTimePlanner>.Instance.callInXSeconds(this.executeSL, time);
     }
 
     private void executeSL()
     {
-        this.executeSelectedListeners(this._battleMapEntityController.isSelected());
+        if (this._battleMapEntityController != null)
+            this.executeSelectedListeners(this._battleMapEntityController.isSelected());
     }
 
     #endregion
