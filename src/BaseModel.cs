@@ -597,9 +597,9 @@ public abstract class BaseModel<T> where T : BaseModel<T>
         if (associativeLevels)
         {
             Dictionary<Object, T> levelsByNumber;
-            if (cacheNonSeqLevels[prop].TryGetValue(value, out levelsByNumber))
+            if (cacheNonSeqLevels[prop].TryGetValue(value, out levelsByNumber) && !levelsByNumber.TryGetValue(level, out item))
             {
-                item = levelsByNumber[level];
+                item = levelsByNumber.Values.First();  // a level that does not exist gives the first one, as without a Level column
             }
         }
         else
