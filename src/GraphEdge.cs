@@ -55,4 +55,12 @@ public class GraphEdge
 	{
 		this.cost = cost;
 	}
+
+	/// <summary>
+	/// A copy of this edge, of the same type and with all its fields (a NavGraphEdge keeps its flags).
+	/// </summary>
+	public GraphEdge clone()
+	{
+		return (GraphEdge)MemberwiseClone();
+	}
 }

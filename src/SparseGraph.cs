@@ -142,11 +142,11 @@ public class SparseGraph<Node,Edge> where Node : GraphNode where Edge : GraphEdg
                     if (uniqueEdge(edge.getTo(), edge.getFrom()))
                     {
                         /* the edge must be added in the opposite direction too */
-                        GraphEdge newE = new GraphEdge(edge.getTo(), edge.getFrom(), edge.getCost());
+                        Edge newE = (Edge)edge.clone();
 
                         newE.setTo(edge.getFrom());
                         newE.setFrom(edge.getTo());
-                        edges[edge.getTo()].AddLast((Edge)newE);
+                        edges[edge.getTo()].AddLast(newE);
 
                     }
                 }
