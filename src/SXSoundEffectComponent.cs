@@ -128,7 +128,7 @@ public class SXSoundEffectComponent : SXEffectComponent
         if (pause)
             AudioSource.Pause();
         else
-            AudioSource.Play();
+            AudioSource.UnPause();
     }
     public override void ResetNEffectComponent()
     {

@@ -25,6 +25,7 @@ namespace UnityEngine
         public void Play() { playing = clip != null; paused = false; }
         public void Stop() { playing = false; paused = false; }
         public void Pause() { if (playing) paused = true; }
+        public void UnPause() { paused = false; }
         // Plays a clip over whatever the source plays; it does not change the source's own clip or state.
         public void PlayOneShot(AudioClip clip) { }
     }
