@@ -24,10 +24,8 @@ public class SpriteAnimationFactory
         }
         else
         {
-            // The speed, fps and actionFrame arguments are not passed on here, so every cached
-            // animation is built with 0.2, 60 and -1.
-            a = SpriteAnimationFactory.createSpriteAnimation(unitName_anim_lvl, spriteInfo, looping, 0.2f
-            , 60, -1);
+            a = SpriteAnimationFactory.createSpriteAnimation(unitName_anim_lvl, spriteInfo, looping, speed
+            , fps, actionFrame);
             if(a != null)
                 SPRITE_ANIM_CACHE.Add(unitName_anim_lvl, a);
         }
