@@ -483,17 +483,18 @@ public class UIInfiniteScroll : UnityEngine.UI.ScrollRect, IPointerEnterHandler,
         {
             moveBot();
         }
-        else if (horizontal)
+        else
         {
-            this.content.anchoredPosition = Vector2.zero + Vector2.up * offsetY;
+            this.content.anchoredPosition = horizontal ? Vector2.up * offsetY : Vector2.right * offsetX;
             this._inBotBorder = this._inTopBorder = false;
             int auxPos = pos;
             if (pos > (_numElements - content.childCount))
             {
                 auxPos = _numElements - content.childCount;
-                content.anchoredPosition -= (pos - auxPos) * Vector2.right * (content.GetChild(0) as RectTransform).sizeDelta.x;
+                Vector2 size = (content.GetChild(0) as RectTransform).sizeDelta;
+                content.anchoredPosition -= (pos - auxPos) * (horizontal ? Vector2.right * size.x : Vector2.down * size.y);
             }
-            content.anchoredPosition += Vector2.right * offsetX;
+            content.anchoredPosition += horizontal ? Vector2.right * offsetX : Vector2.up * offsetY;
             int indexElement = auxPos;
             for (int i = 0; i < content.childCount; i++)
             {
